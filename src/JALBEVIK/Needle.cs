@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace JALBEVIK
+{
+    /// <summary>
+    /// Marker component with no members.
+    /// </summary>
+    public class Needle : MonoBehaviour
+    {
+    }
+}

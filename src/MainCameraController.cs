@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class MainCameraController : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+		
+	}
+
+	void Awake() {
+	}
+
+	void Update() {
+	}
+}
