@@ -543,7 +543,7 @@ public class Board : MonoBehaviour
             tile.transform.parent = transform;
             var spTile = tile.GetComponent<Tile>();
             spTile.UpdateSortingLayerName("BoardFill");
-            spTile.UpdateSortingOrder();
+            spTile.UpdateSortingOrder(0);
 
             tile.name = "Tile Fill " + i + " - " + j;
             tile.transform.position = tileBgr.transform.position;
@@ -825,9 +825,37 @@ public class Board : MonoBehaviour
         return CheckGameOver(out tmp);
     }
 
+    /// <summary>
+    /// The first tray block that fits somewhere on the board, with the anchor where it fits (for
+    /// RunHint); null and (0, 0) when none fits.
+    /// </summary>
+    public GameObject CheckGameOver(out Vector2 fillPos)
+    {
+        foreach (GameObject cblock in gameController.blockListMono.listBlocks)
+        {
+            if (cblock)
+            {
+                for (int x = 0; x < matrixFill.GetLength(0); x++)
+                {
+                    for (int y = 0; y < matrixFill.GetLength(1); y++)
+                    {
+                        fillPos = new Vector2(x, y);
+                        if (CheckBlockCanFillInBoardWithIndex(cblock, fillPos))
+                        {
+                            return cblock;
+                        }
+                    }
+                }
+            }
+        }
+
+        fillPos = Vector2.zero;
+        return null;
+    }
+
     public void UpdateCanFill()
     {
-        foreach (var cblock in gameController.blockListMono.listBlocks)
+        foreach (GameObject cblock in gameController.blockListMono.listBlocks)
         {
             if (cblock)
             {

@@ -178,7 +178,7 @@ public class BoardHex : MonoBehaviour
         }
 
         highlightedTiles.Clear();
-        BlockRandomDataHex.RandomShapeColors();
+        HexBlockRandomData.RandomShapeColors();
         bombGenerateCount = 0;
     }
 
@@ -221,8 +221,8 @@ public class BoardHex : MonoBehaviour
         // Snaps the tile onto its background cell so it lines up with the grid.
         tile.transform.position = shadow.transform.position;
 
-        // Only Classic lets pieces rotate, so placed tiles are straightened back.
-        if (gameMode == GameController.GameMode.Classic)
+        // Only Rotate lets pieces rotate, so placed tiles are straightened back.
+        if (gameMode == GameController.GameMode.Rotate)
         {
             tile.transform.rotation = Quaternion.Euler(Vector3.zero);
         }
@@ -355,12 +355,12 @@ public class BoardHex : MonoBehaviour
             {
                 bombGenerateCount++;
                 // Every fifth placement plants a new bomb, starting at 9, on a random filled tile
-                // without one.
+                // without one; with no such tile none is planted.
                 if (bombGenerateCount == 5)
                 {
                     bombGenerateCount = 0;
                     GameObject tile = RandomOneFilledTile();
-                    tile.GetComponent<TileHex>().SetHaveBomb();
+                    if (tile) tile.GetComponent<TileHex>().SetHaveBomb();
                 }
             }
         }
@@ -369,27 +369,17 @@ public class BoardHex : MonoBehaviour
     }
 
     /// <summary>
-    /// Retries random cells until it hits a filled tile without a bomb; it only returns when such a
-    /// tile exists, otherwise it keeps looping.
+    /// Picks a random filled tile without a bomb, or returns null when there is none (for example
+    /// after the whole board was cleared, or when every tile left holds a bomb).
     /// </summary>
     public GameObject RandomOneFilledTile()
     {
-        GameObject go = null;
-        do
+        List<GameObject> candidates = new List<GameObject>();
+        foreach (GameObject go in hexMatrixFill)
         {
-            int q = UnityEngine.Random.Range(-N, N + 1);
-            int r1 = Mathf.Max(-N, -q - N);
-            int r2 = Mathf.Min(N, -q + N);
-            int r = UnityEngine.Random.Range(r1, r2 + 1);
-            int s = -q - r;
-            Hex h = new Hex(q, r, s);
-            go = Utilities.GetHexMatrixValue(hexMatrixFill, N, h);
-            if (go && go.GetComponent<TileHex>().isHaveBomb)
-            {
-                go = null;
-            }
-        } while (go == null);
-        return go;
+            if (go && !go.GetComponent<TileHex>().isHaveBomb) candidates.Add(go);
+        }
+        return candidates.Count > 0 ? candidates[UnityEngine.Random.Range(0, candidates.Count)] : null;
     }
 
     /*return the block can fill in board, if not exists return null*/
@@ -416,9 +406,9 @@ public class BoardHex : MonoBehaviour
                     int s = -q - r;
                     Hex hexCenter = new Hex(q, r, s);
 
-                    // Classic tries all six 60-degree rotations (0 to 5); other modes only the
+                    // Rotate tries all six 60-degree rotations (0 to 5); other modes only the
                     // shape as given.
-                    int numRotate = GameControllerHex.gameMode == GameController.GameMode.Classic ? 5 : 0;
+                    int numRotate = GameControllerHex.gameMode == GameController.GameMode.Rotate ? 5 : 0;
                     Hex[] points = _blockHex.blockInfo.points;
                     for (int i = 0; i <= numRotate; i++)
                     {

@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 
 using GooglePlayGames;
 using JALBEVIK;
+using ExtensionMethods;
 
 /// <summary>
 /// Continue offer: a countdown during which the player can continue for free once, by watching a

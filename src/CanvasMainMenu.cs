@@ -273,7 +273,7 @@ public class CanvasMainMenu : CanvasGame
         // Uses the assigned canvas when present, otherwise loads it from Resources.
         if (myPrefab == null)
         {
-            myPrefab = Resources.Load("Prefab/CanvasMoreSettingsPopup") as Canvas;
+            myPrefab = Resources.Load<GameObject>("Prefab/CanvasMoreSettingsPopup").GetComponent<Canvas>();
         }
         Instantiate<Canvas>(myPrefab);
         Firebase.Analytics.FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_more_settings");

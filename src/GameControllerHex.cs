@@ -117,7 +117,7 @@ public class GameControllerHex : MonoBehaviour
             canvasGameOverWatchVideoPrefab = Resources.Load<GameObject>("Prefab/CanvasGameOverWatchVideo");
 
         // Khởi tạo shape & color cho block
-        BlockRandomDataHex.RandomShapeColors();
+        HexBlockRandomData.RandomShapeColors();
 
         gameData  = GameData.GetSharedGamedata();
         gameState = GameController.GameState.Playing;
@@ -579,9 +579,6 @@ public class GameControllerHex : MonoBehaviour
 
                         if (numCombo > 0)
                         {
-                            // Highlights are hidden 0.3 seconds before Board.waitTime.
-                            Invoke("HideAllCanClearHighlights", Board.waitTime - 0.3f);
-
                             // Clearing the whole board awards one hat after a 0.5 second delay.
                             if (boardMono.CheckIsAllCleared())
                                 StartCoroutine(RunAnimationAddMagicHat(1, .5f));

@@ -281,8 +281,8 @@ public class GlobalServices : MonoBehaviour
 			{
 				if (SoundMusicToogle.currentSocialButton != null)
 				{
-					// The share reward needs the button that was tapped, since
-					// AddRewardedMagicHats animates from its position.
+					// Only a share started from a share button is rewarded; the stars fly from
+					// that button.
 					AddRewardedMagicHats(FirebaseRemoteConfig.shareSocialReward);
 				}
 				SoundMusicToogle.didShareSocial = false;
@@ -519,9 +519,9 @@ public class GlobalServices : MonoBehaviour
 			effect.GetComponent<Canvas>().worldCamera = Camera.main;
 			JALBEVIK.PanelReward panelReward = effect.GetComponentInChildren<JALBEVIK.PanelReward>();
 			panelReward.SetValue(numHat, null, false);
-			// SoundMusicToogle.currentSocialButton gives the start point of the animation, so it
-			// must be set before this is called.
-			panelReward.PlayAnimationShowReward(SoundMusicToogle.currentSocialButton.transform.position, () =>
+			// The stars start from the last share button while it exists, else from the middle of
+			// the screen (free gift, rewarded video).
+			panelReward.PlayAnimationShowReward(SoundMusicToogle.currentSocialButton != null ? SoundMusicToogle.currentSocialButton.transform.position : Vector3.zero, () =>
 			{
 				gameData.numMagicHat += numHat;
 			});

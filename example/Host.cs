@@ -1,0 +1,370 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// Does Unity's part and no more: registers the views and scenes, loads the loader scene and runs
+    /// the frame loop, fed by typed commands (Run) or by tests calling the same methods.
+    /// </summary>
+    public class Host
+    {
+        const float FrameSeconds = 1f / 60f;
+
+        /// <summary>Where Host output and caught game exceptions go (Run points it at its writer).</summary>
+        public TextWriter Out = Console.Out;
+
+        public Host(string dataDir, int seed)
+        {
+            StandIn.Reset(dataDir, seed);
+            Views.RegisterAll();
+            Scenes.RegisterAll();
+            Guard(() => StandIn.LoadSceneNow(Scenes.Loader));
+        }
+
+        public string SceneName => SceneManager.GetActiveScene().name;
+
+        public void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+                Guard(StandIn.Frame);
+        }
+
+        /// <summary>Runs frames until Time.time (which follows timeScale) has advanced by <paramref name="seconds"/>.</summary>
+        public void Wait(float seconds)
+        {
+            // With timeScale 0 game time stands still; the cap keeps the command finite.
+            int cap = Mathf.CeilToInt(seconds / FrameSeconds) * 10 + 60;
+            float end = Time.time + seconds - 1e-4f;
+            for (int i = 0; i < cap && Time.time < end; i++)
+                Guard(StandIn.Frame);
+        }
+
+        public void Tap(float x, float y)
+        {
+            var pos = new Vector2(x, y);
+            StandIn.SetTouch(0, pos, TouchPhase.Began);
+            Guard(StandIn.Frame);
+            StandIn.SetTouch(0, pos, TouchPhase.Ended);
+            Guard(StandIn.Frame);
+            StandIn.ClearTouches();
+        }
+
+        public void Drag(float x1, float y1, float x2, float y2)
+        {
+            const int steps = 10;
+            StandIn.SetTouch(0, new Vector2(x1, y1), TouchPhase.Began);
+            Guard(StandIn.Frame);
+            for (int i = 1; i <= steps; i++)
+            {
+                float t = i / (float)steps;
+                StandIn.SetTouch(0, new Vector2(x1 + (x2 - x1) * t, y1 + (y2 - y1) * t), TouchPhase.Moved);
+                Guard(StandIn.Frame);
+            }
+            StandIn.SetTouch(0, new Vector2(x2, y2), TouchPhase.Ended);
+            Guard(StandIn.Frame);
+            StandIn.ClearTouches();
+        }
+
+        /// <summary>Taps the active UI object with that name or path ("A/B/C"), then runs one frame.</summary>
+        public void Click(string nameOrPath)
+        {
+            var go = Find(nameOrPath, clickable: true);
+            if (go == null)
+                throw new HostError("no active object " + nameOrPath);
+            bool clicked = false;
+            Guard(() => clicked = StandIn.Click(go));
+            if (!clicked)
+                Out.WriteLine("error: " + nameOrPath + " did not take the click");
+            Guard(StandIn.Frame);
+        }
+
+        public void Key(string name)
+        {
+            if (!Enum.TryParse(name, true, out KeyCode key))
+                throw new HostError("unknown key " + name);
+            StandIn.PressKey(key);
+            Guard(StandIn.Frame);
+        }
+
+        public void Pause() => Guard(() => StandIn.SetAppPaused(true));
+
+        public void Resume() => Guard(() => StandIn.SetAppPaused(false));
+
+        /// <summary>Presses the button labelled <paramref name="text"/> of the open native dialog, then runs one frame.</summary>
+        public void Answer(string text)
+        {
+            bool pressed = false;
+            Guard(() => pressed = TheNextFlow.UnityPlugins.MobileNativePopups.PressButton(text));
+            if (!pressed)
+                throw new HostError("no open dialog with a button " + text);
+            Guard(StandIn.Frame);
+        }
+
+        public void Quit() => Guard(StandIn.QuitApp);
+
+        /// <summary>The active objects (or the subtree of one): name, components, screen position, texts, boards.</summary>
+        public string Dump(string name = null)
+        {
+            var sb = new StringBuilder();
+            if (name == null)
+            {
+                foreach (var root in Roots())
+                    if (root.activeSelf)
+                        DumpObject(sb, root, 0);
+            }
+            else
+            {
+                var go = Find(name, clickable: false);
+                if (go == null)
+                    throw new HostError("no active object " + name);
+                DumpObject(sb, go, 0);
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>The command loop of the start; ends at "quit" or at the end of input.</summary>
+        public void Run(TextReader input, TextWriter output)
+        {
+            Out = output;
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                int hash = line.IndexOf('#');
+                if (hash >= 0)
+                    line = line.Substring(0, hash);
+                line = line.Trim();
+                if (line.Length == 0)
+                    continue;
+                try
+                {
+                    if (!Command(line))
+                        return;
+                }
+                catch (HostError e)
+                {
+                    output.WriteLine("error: " + e.Message);
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                }
+                if (StandIn.QuitRequested)
+                    break; // Application.Quit from the game
+            }
+            Quit();
+        }
+
+        bool Command(string line)
+        {
+            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string rest = line.Substring(words[0].Length).Trim();
+            switch (words[0].ToLowerInvariant())
+            {
+                case "frames": Args(words, 1); Frames(Int(words[1])); break;
+                case "wait": Args(words, 1); Wait(Num(words[1])); break;
+                case "tap": Args(words, 2); Tap(Num(words[1]), Num(words[2])); break;
+                case "drag": Args(words, 4); Drag(Num(words[1]), Num(words[2]), Num(words[3]), Num(words[4])); break;
+                case "click": Need(rest); Click(rest); break;
+                case "key": Args(words, 1); Key(words[1]); break;
+                case "pause": Pause(); break;
+                case "resume": Resume(); break;
+                case "answer": Need(rest); Answer(rest); break;
+                case "dump": Out.Write(Dump(rest.Length == 0 ? null : rest)); break;
+                case "scene": Out.WriteLine(SceneName); break;
+                case "quit": Quit(); return false;
+                default: throw new HostError("unknown command " + words[0]);
+            }
+            return true;
+        }
+
+        static void Args(string[] words, int n)
+        {
+            if (words.Length != n + 1)
+                throw new HostError(words[0] + " takes " + n + " argument" + (n == 1 ? "" : "s"));
+        }
+
+        static void Need(string rest)
+        {
+            if (rest.Length == 0)
+                throw new HostError("missing argument");
+        }
+
+        static int Int(string s)
+        {
+            if (!int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) || v < 0)
+                throw new HostError("not a count: " + s);
+            return v;
+        }
+
+        static float Num(string s)
+        {
+            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
+                throw new HostError("not a number: " + s);
+            return v;
+        }
+
+        /// <summary>
+        /// Runs game code. The engine already catches, logs and keeps (StandIn.Exceptions) what a message, coroutine or
+        /// UI event throws; what still escapes is printed, kept in the same list, and the host carries on.
+        /// </summary>
+        void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+        }
+
+        void Report(Exception e)
+        {
+            while (e is TargetInvocationException && e.InnerException != null)
+                e = e.InnerException;
+            StandIn.Exceptions.Add(e);
+            Out.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
+            var frames = (e.StackTrace ?? "").Split('\n');
+            foreach (var frame in frames.Take(4))
+                if (frame.Trim().Length > 0)
+                    Out.WriteLine("  " + frame.Trim());
+        }
+
+        // ---- the object tree ----
+
+        static IEnumerable<GameObject> Roots()
+        {
+            return StandIn.RootObjects();
+        }
+
+        static IEnumerable<GameObject> Children(GameObject go)
+        {
+            var t = go.transform;
+            for (int i = 0; i < t.childCount; i++)
+                yield return t.GetChild(i).gameObject;
+        }
+
+        /// <summary>Active objects in tree order: roots in creation order, children in sibling order.</summary>
+        static IEnumerable<GameObject> Active()
+        {
+            var stack = new Stack<GameObject>(Roots().Where(r => r != null && r.activeSelf).Reverse());
+            while (stack.Count > 0)
+            {
+                var go = stack.Pop();
+                yield return go;
+                foreach (var child in Children(go).Where(c => c != null && c.activeSelf).Reverse())
+                    stack.Push(child);
+            }
+        }
+
+        /// <summary>
+        /// The active object named <paramref name="nameOrPath"/>, or whose path ends with it ("A/B/C"). Of several, the
+        /// last in tree order wins: a popup opened later lies above the menu. For a click, objects that take pointer
+        /// events (Selectable, EventTrigger) are preferred.
+        /// </summary>
+        static GameObject Find(string nameOrPath, bool clickable)
+        {
+            var parts = nameOrPath.Split('/');
+            var matches = Active().Where(go => PathEndsWith(go, parts)).ToList();
+            if (clickable)
+            {
+                var takers = matches.Where(go => go.GetComponent<Selectable>() != null || go.GetComponent<EventTrigger>() != null).ToList();
+                if (takers.Count > 0)
+                    matches = takers;
+            }
+            return matches.LastOrDefault();
+        }
+
+        static bool PathEndsWith(GameObject go, string[] parts)
+        {
+            Transform t = go.transform;
+            for (int i = parts.Length - 1; i >= 0; i--)
+            {
+                if (t == null || t.gameObject.name != parts[i])
+                    return false;
+                t = t.parent;
+            }
+            return true;
+        }
+
+        static void DumpObject(StringBuilder sb, GameObject go, int depth)
+        {
+            string indent = new string(' ', depth * 2);
+            sb.Append(indent).Append(go.name);
+            var components = go.GetComponents<Component>()
+                .Where(c => c != null && !(c is Transform))
+                .Select(c => c.GetType().Name).ToList();
+            if (components.Count > 0)
+                sb.Append(" [").Append(string.Join(", ", components)).Append(']');
+            var cam = Camera.main;
+            if (cam != null)
+            {
+                Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+                sb.Append(" @").Append(Mathf.RoundToInt(p.x)).Append(',').Append(Mathf.RoundToInt(p.y));
+            }
+            var text = go.GetComponent<Text>();
+            if (text != null && !string.IsNullOrEmpty(text.text))
+                sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+            sb.Append('\n');
+            foreach (var row in DescribeBoard(go))
+                sb.Append(indent).Append("  | ").Append(row).Append('\n');
+            foreach (var child in Children(go))
+                if (child != null && child.activeSelf)
+                    DumpObject(sb, child, depth + 1);
+        }
+
+        /// <summary>
+        /// Rows of a board's cells, top row first: '#' a filled tile, '.' an empty cell. The hex board's array holds
+        /// cells outside the hexagon as null; each row is indented by their count, which draws the hexagon's outline.
+        /// </summary>
+        static IEnumerable<string> DescribeBoard(GameObject go)
+        {
+            var board = go.GetComponent<Board>();
+            if (board != null && board.matrix != null && board.matrixFill != null)
+            {
+                // matrix[i, j]: column i from the left, row j from the top.
+                for (int j = 0; j < board.matrix.GetLength(1); j++)
+                {
+                    var row = new StringBuilder();
+                    for (int i = 0; i < board.matrix.GetLength(0); i++)
+                        row.Append(board.matrixFill[i, j] != null ? '#' : '.');
+                    yield return row.ToString();
+                }
+            }
+            var hex = go.GetComponent<BoardHex>();
+            if (hex != null && hex.hexMatrix != null && hex.hexMatrixFill != null)
+            {
+                for (int j = 0; j < hex.hexMatrix.GetLength(1); j++)
+                {
+                    var row = new StringBuilder();
+                    int outside = 0;
+                    for (int i = 0; i < hex.hexMatrix.GetLength(0); i++)
+                    {
+                        if (hex.hexMatrix[i, j] == null)
+                            outside++;
+                        else
+                            row.Append(hex.hexMatrixFill[i, j] != null ? "# " : ". ");
+                    }
+                    yield return new string(' ', outside) + row.ToString().TrimEnd();
+                }
+            }
+        }
+
+        /// <summary>A mistake in a command (not in the game): printed as "error: ...".</summary>
+        class HostError : Exception
+        {
+            public HostError(string message) : base(message) { }
+        }
+    }
+}

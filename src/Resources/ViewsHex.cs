@@ -1,0 +1,531 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The hex game scene (VersionConfig.SCENE_GAME_HEX_NAME): its camera, the game root with
+/// GameControllerHex, board, tray, magic hat and HUD, the level bar that the game-over screen
+/// resets, and the prefabs the hex game loads. CanvasPause, CanvasGameOver and CanvasBuyMagicHat
+/// are shared with the square game, so they carry every field and handler both games use.
+/// </summary>
+public static partial class Views
+{
+    // Orthographic camera of the game scenes: 10 world units high, 5.625 wide on 1080x1920.
+    const float HexCameraSize = 5f;
+
+    // Board: a rect 4.5 high gives tiles 4.5 / 6.75 = 0.667 high and 0.577 wide, so the nine
+    // tiles of the widest row (5.2) fit the screen width. Centred above the tray.
+    const float HexBoardY = 0.8f;
+    const float HexBoardHeight = 4.5f;
+    const float HexBoardWidth = 5.2f;
+
+    // Tray: BlockListHex scales its blocks to trayHeight / (5 tile heights) and spreads the slots
+    // over the camera's full width, in its own local space (so it sits at x = 0, unscaled).
+    const float HexTrayY = -3.4f;
+    const float HexTrayHeight = 2f;
+
+    // Magic hat, top right above the board; a block dropped inside hatBounds uses a hat.
+    static readonly Vector3 HexHatPosition = new Vector3(1.9f, 3.95f, 0f);
+    static readonly Vector2 HexHatBoundsSize = new Vector2(1.3f, 1.1f);
+
+    public const string HexBlockPrefabPath = "Prefab/Hex/BlockHex";
+    public const string HexTilePrefabPath = "Prefab/Hex/TileHex";
+    public const string HexBombPrefabPath = "Prefab/Hex/Bomb";
+
+    static partial void RegisterHex()
+    {
+        var scene = VersionConfig.SCENE_GAME_HEX_NAME;
+        SceneRoot(scene, "Main Camera", BuildGameCamera);
+        SceneRoot(scene, "ProgressBarManager", BuildLevelProgressBar);
+        SceneRoot(scene, "GameHex", BuildGameHex);
+
+        // Prefab fields of the hex game (no Resources path in the code).
+        Prefab(HexTilePrefabPath, BuildHexTile);
+        Prefab(HexBlockPrefabPath, BuildHexBlock);
+        Prefab(HexBombPrefabPath, BuildHexBomb);
+
+        // Loaded by GameControllerHex.Start (shared with the square game where marked).
+        Prefab("Prefab/CanvasPause", BuildCanvasPause);                 // shared
+        Prefab("Prefab/CanvasBuyMagicHat", BuildCanvasBuyMagicHat);     // shared
+        Prefab("Prefab/CanvasGameOver", BuildCanvasGameOver);           // shared
+        Prefab("Prefab/CanvasMagicHatTutorial", BuildCanvasMagicHatTutorial);
+        Prefab("Prefab/CanvasGameOverUseHat", () => BuildCanvasGameOverContinue("CanvasGameOverUseHat", true));
+        Prefab("Prefab/CanvasGameOverWatchVideo", () => BuildCanvasGameOverContinue("CanvasGameOverWatchVideo", false));
+        Prefab("Prefab/PopupMagicHatAdd", BuildPopupMagicHatAdd);
+        Prefab("Prefab/PopupBoardClearedBonus", BuildPopupBoardClearedBonus);
+        // GlobalServices.canvasTutorialPrefab (ViewsLoader loads it from this path).
+        Prefab("Prefab/CanvasTutorialPrefab", BuildCanvasTutorial);
+    }
+
+    // ------------------------------------------------------------------------------------------
+    //  Scene roots
+    // ------------------------------------------------------------------------------------------
+
+    /// <summary>
+    /// The orthographic camera of a game scene, tagged MainCamera, looking at the origin.
+    /// </summary>
+    static GameObject BuildGameCamera()
+    {
+        var go = ViewKit.Child(null, "Main Camera");
+        ViewKit.AddCamera(go, HexCameraSize);
+        go.transform.position = new Vector3(0f, 0f, -10f);
+        return go;
+    }
+
+    /// <summary>
+    /// The level progress bar: ProgressBarManager (the src subclass) with its JALBEVIK.ProgressBar,
+    /// dot particles and glow. CanvasGameOver and CanvasPause read ProgressBarManager.instance.
+    /// </summary>
+    static GameObject BuildLevelProgressBar()
+    {
+        var canvas = ViewKit.NewCanvas("ProgressBarManager", RenderMode.ScreenSpaceOverlay, 1);
+        var go = canvas.gameObject;
+
+        var barGo = ViewKit.Child(go, "ProgressBar", true);
+        var filler = ViewKit.AddImage(barGo, "ImgFiller");
+        filler.type = Image.Type.Filled;
+        ViewKit.Add<Coffee.UIExtensions.UIShiny>(filler.gameObject);
+        var currentLevel = ViewKit.AddText(barGo, "TextCurrentLevel", "");
+        var nextLevel = ViewKit.AddText(barGo, "TextNextLevel", "");
+
+        // The bar's OnEnable needs its filler, so it is added after its children.
+        var bar = ViewKit.Add<JALBEVIK.ProgressBar>(barGo);
+        bar.ProgressSpeed = 1f;
+        bar.imgFiller = filler;
+        SetSerialized(bar, "txtCurrentLevel", currentLevel);
+        SetSerialized(bar, "txtNextLevel", nextLevel);
+        SetSerialized(bar, "onComplete", new JALBEVIK.OnCompleteEvent());
+
+        var glow = ViewKit.AddImage(go, "ImgGlow");
+        glow.color = new Color(1f, 1f, 1f, 0f);
+
+        var manager = ViewKit.Add<global::ProgressBarManager>(go);
+        manager.progressBar = bar;
+        manager.particleDot = ViewKit.AddParticles(barGo, "ParticleDot");
+        manager.imgGlow = glow;
+        return go;
+    }
+
+    /// <summary>
+    /// The hex game: board, tray, magic hat, hand, particles and the HUD canvas, with
+    /// GameControllerHex on the last child so that BoardHex and BlockListHex start first
+    /// (BlockListHex.Start creates the list that GameControllerHex.Start fills).
+    /// </summary>
+    static GameObject BuildGameHex()
+    {
+        var root = ViewKit.Child(null, "GameHex");
+        var tilePrefab = ViewKit.LoadPrefab(HexTilePrefabPath);
+        var blockPrefab = ViewKit.LoadPrefab(HexBlockPrefabPath);
+
+        // Board background art, hidden when the colour background is used.
+        var boardUI = ViewKit.Child(root, "BoardUI");
+        ViewKit.AddSprite(boardUI);
+        boardUI.transform.position = new Vector3(0f, HexBoardY, 0f);
+
+        var board = ViewKit.Child(root, "Board", true);
+        board.transform.position = new Vector3(0f, HexBoardY, 0f);
+        ((RectTransform)board.transform).sizeDelta = new Vector2(HexBoardWidth, HexBoardHeight);
+        var boardHex = ViewKit.Add<BoardHex>(board);
+        boardHex.tilePrefab = tilePrefab;
+
+        var blockList = ViewKit.Child(root, "BlockList", true);
+        blockList.transform.position = new Vector3(0f, HexTrayY, 0f);
+        ((RectTransform)blockList.transform).sizeDelta = new Vector2(Screen.width / (float)Screen.height * HexCameraSize * 2f, HexTrayHeight);
+        var blockListHex = ViewKit.Add<BlockListHex>(blockList);
+        blockListHex.blockPrefab = blockPrefab;
+        blockListHex.tilePrefab = tilePrefab;
+
+        // Magic hat with its drop zone, wand, particles and halo.
+        var magicHat = ViewKit.Child(root, "MagicHat");
+        magicHat.transform.position = HexHatPosition;
+        ViewKit.AddSprite(magicHat);
+        var hatBounds = ViewKit.Child(magicHat, "HatBounds");
+        ViewKit.AddBox2D(hatBounds, HexHatBoundsSize);
+        var magicWandParent = ViewKit.Child(magicHat, "MagicWandParent");
+        ViewKit.AddSprite(ViewKit.Child(magicWandParent, "MagicWand"));
+        var particleApply = ViewKit.AddParticles(magicHat, "ParticleMagicHatApply");
+        var particleAdd = ViewKit.AddParticles(magicHat, "ParticleMagicHatAdd");
+        var halo = ViewKit.Child(magicHat, "Halo");
+        ViewKit.AddSprite(halo);
+        var haloAnimator = ViewKit.AddAnimator(halo, "ShowHalo", 1f, false);
+
+        // Hidden until the hat hint; child 0 is the hand sprite that fades.
+        var tutorialHand = ViewKit.Child(root, "TutorialHand");
+        ViewKit.AddSprite(ViewKit.Child(tutorialHand, "Hand"));
+        tutorialHand.SetActive(false);
+
+        var particleCombo = ViewKit.AddParticles(root, "ParticleCombo");
+
+        // HUD: a screen-space overlay.
+        var mainCanvas = ViewKit.NewCanvas("MainCanvas", RenderMode.ScreenSpaceOverlay, 0);
+        mainCanvas.transform.SetParent(root.transform, false);
+        var hud = mainCanvas.gameObject;
+        var textPointsScored = ViewKit.AddText(hud, "TextPointsScored", "0");
+        var textBestScore = ViewKit.AddText(hud, "TextBestScore", "0");
+        var textNumMagicHat = ViewKit.AddText(hud, "TextNumMagicHat", "0");
+        var textPointsAdd = ViewKit.AddText(hud, "TextPointsAdd", "");
+        textPointsAdd.gameObject.SetActive(false);
+        var comboMessage = ViewKit.AddImage(hud, "ComboMessage");
+        comboMessage.gameObject.SetActive(false);
+        var textTapRotate = ViewKit.AddText(hud, "TextTapRotate", "Tap a block to rotate it");
+        textTapRotate.gameObject.SetActive(false);
+        // Rotate hints, moved over the tray slots by BlockListHex and shown by ShowRotateHint.
+        var buttonRotates = new Button[3];
+        for (int i = 0; i < buttonRotates.Length; i++)
+        {
+            buttonRotates[i] = ViewKit.AddButton(hud, "ButtonRotate" + i, null, null);
+            buttonRotates[i].gameObject.SetActive(false);
+        }
+
+        var bombPrefab = ViewKit.LoadPrefab(HexBombPrefabPath);
+
+        var controllerGo = ViewKit.Child(root, "GameControllerHex");
+        var controller = ViewKit.Add<GameControllerHex>(controllerGo);
+        controller.board = board;
+        controller.boardUI = boardUI;
+        controller.blockList = blockList;
+        controller.blockPrefab = blockPrefab;
+        controller.magicHat = magicHat;
+        controller.hatBounds = hatBounds;
+        controller.magicWandParent = magicWandParent;
+        controller.particleMagicHatApply = particleApply.gameObject;
+        controller.particleMagicHatAdd = particleAdd.gameObject;
+        controller.animationMagicHatHalo = haloAnimator;
+        controller.buttonRotates = buttonRotates;
+        controller.tutorialHand = tutorialHand;
+        controller.textNumMagicHat = textNumMagicHat;
+        controller.textPointsAdd = textPointsAdd;
+        controller.textPointsScored = textPointsScored;
+        controller.textBestScore = textBestScore;
+        controller.mainCanvas = mainCanvas;
+        controller.bombPrefab = bombPrefab;
+        controller.particleSystemCombo = particleCombo;
+        controller.comboMessage = comboMessage;
+        controller.combo2Images = ComboSprites(2);
+        controller.combo3Images = ComboSprites(3);
+        controller.combo4Images = ComboSprites(4);
+        controller.combo5Images = ComboSprites(5);
+        controller.textTapRotate = textTapRotate;
+
+        ViewKit.AddButton(hud, "ButtonPause", controller, "PauseGame");
+        ViewKit.AddButton(hud, "ButtonMagicHat", controller, "ButtonMagicHat");
+        ViewKit.AddButton(hud, "ButtonChangeSkin", controller, "ChangeToNextSkin");
+        return root;
+    }
+
+    static Sprite[] ComboSprites(int combo)
+    {
+        // ShowPointsScored picks index 0 or 1 of each row.
+        return new[] { ViewKit.Blank("combo" + combo + "_0"), ViewKit.Blank("combo" + combo + "_1") };
+    }
+
+    // ------------------------------------------------------------------------------------------
+    //  Board pieces
+    // ------------------------------------------------------------------------------------------
+
+    /// <summary>
+    /// A hex cell: its sprite (one world unit; BoardHex scales it to a tile), TileHex, and a
+    /// Rigidbody2D left unsimulated until the tile falls off (WOOD_FALL).
+    /// </summary>
+    static GameObject BuildHexTile()
+    {
+        var go = ViewKit.Child(null, "TileHex");
+        ViewKit.AddSprite(go, "Tile");
+        ViewKit.Add<TileHex>(go);
+        ViewKit.Add<Rigidbody2D>(go).simulated = false;
+        return go;
+    }
+
+    /// <summary>
+    /// A tray block: BlockHex builds its tiles from tilePrefab and sizes the BoxCollider that the
+    /// touch raycast hits.
+    /// </summary>
+    static GameObject BuildHexBlock()
+    {
+        var go = ViewKit.Child(null, "BlockHex");
+        var block = ViewKit.Add<BlockHex>(go);
+        block.tilePrefab = ViewKit.LoadPrefab(HexTilePrefabPath);
+        ViewKit.AddBox(go, Vector3.one);
+        return go;
+    }
+
+    /// <summary>
+    /// The bomb shown on a tile: Bomb with its countdown text, and the hidden "BombWarning" child
+    /// with an Animator (TileHex shows it at 3 and sets its "isExploded" bool at 0).
+    /// </summary>
+    static GameObject BuildHexBomb()
+    {
+        var go = ViewKit.Child(null, "Bomb");
+        ViewKit.AddSprite(go);
+        var bomb = ViewKit.Add<Bomb>(go);
+        bomb.textBombCount = ViewKit.AddText(go, "TextBombCount", "9");
+        var warning = ViewKit.Child(go, "BombWarning");
+        ViewKit.AddSprite(warning);
+        var animator = ViewKit.AddAnimator(warning, "BombWarning", 1f, true);
+        animator.clips[0].loop = true;
+        warning.SetActive(false);
+        return go;
+    }
+
+    // ------------------------------------------------------------------------------------------
+    //  Popups of the hex game
+    // ------------------------------------------------------------------------------------------
+
+    /// <summary>
+    /// The "+1 hat" popup over the board. Its clip plays when it appears and ends with the
+    /// DidRunAnimation event, which flies it to the hat and counts the hat (and unfreezes input).
+    /// </summary>
+    static GameObject BuildPopupMagicHatAdd()
+    {
+        var go = ViewKit.Child(null, "PopupMagicHatAdd");
+        go.transform.position = new Vector3(0f, HexBoardY, 0f);
+        var popup = ViewKit.Add<MagicHatAdd>(go);
+        var main = ViewKit.Child(go, "ImgMain");
+        popup.imgMain = ViewKit.AddSprite(main);
+        popup.imgMain.sortingLayerName = "TopMost";
+        var bonus = ViewKit.Child(go, "ImgBonus");
+        popup.imgBonus = ViewKit.AddSprite(bonus);
+        popup.imgBonus.sortingLayerName = "TopMost";
+        popup.textMessage = ViewKit.AddText(go, "TextMessage", "Magic Hat!");
+        popup.textNumHat = ViewKit.AddText(go, "TextNumHat", "+1");
+        ViewKit.AddAnimator(go, "PopupMagicHatAdd", 1f, true,
+            new AnimationEvent { time = 0.1f, functionName = "AnimImageMain" },
+            new AnimationEvent { time = 1f, functionName = "DidRunAnimation" });
+        return go;
+    }
+
+    /// <summary>
+    /// The board-cleared bonus banner (scaled in and out by iTween).
+    /// </summary>
+    static GameObject BuildPopupBoardClearedBonus()
+    {
+        var go = ViewKit.Child(null, "PopupBoardClearedBonus");
+        go.transform.position = new Vector3(0f, HexBoardY, 0f);
+        ViewKit.AddSprite(go).sortingLayerName = "TopMost";
+        ViewKit.AddText(go, "TextBonus", "Board cleared!");
+        return go;
+    }
+
+    /// <summary>
+    /// Two pages of hat help; ButtonNextPage turns to page 2, then closes.
+    /// </summary>
+    static GameObject BuildCanvasMagicHatTutorial()
+    {
+        GameObject panelMain;
+        var go = PopupCanvas("CanvasMagicHatTutorial", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
+        var tutorial = ViewKit.Add<CanvasMagicHatTutorial>(go);
+        tutorial.panelMain = panelMain;
+        tutorial.panelBgr = panelBgr;
+        tutorial.textPage = ViewKit.AddText(panelMain, "TextPage", "1/2");
+        tutorial.textContent1 = ViewKit.AddText(panelMain, "TextContent1", "Drop a block on the magic hat to turn it into a single cell.");
+        tutorial.textContent2 = ViewKit.AddText(panelMain, "TextContent2", "You win a hat every 1000 points and for clearing the board.");
+        tutorial.textContent2.gameObject.SetActive(false);
+        tutorial.textNumHat = ViewKit.AddText(panelMain, "TextNumHat", "x0");
+        ViewKit.AddButton(panelMain, "ButtonNextPage", tutorial, "ButtonNextPage", "Next");
+        return go;
+    }
+
+    /// <summary>
+    /// The first-game tutorial of each mode (GlobalServices.canvasTutorialPrefab): one text and
+    /// picture per GameMode value, for the hex and the square boards. ButtonOK closes it.
+    /// </summary>
+    static GameObject BuildCanvasTutorial()
+    {
+        GameObject panelMain;
+        var go = PopupCanvas("CanvasTutorial", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
+        var tutorial = ViewKit.Add<CanvasTutorial>(go);
+        tutorial.panelMain = panelMain;
+        tutorial.panelBgr = panelBgr;
+        tutorial.textMessage = ViewKit.AddText(panelMain, "TextMessage", "");
+        tutorial.imageTutorial = ViewKit.AddImage(panelMain, "ImageTutorial");
+
+        // Indexed by (int)GameMode: Classic, Bomb, Hard, Rotate, DailyMode, DoubleCross, None.
+        string[] square =
+        {
+            "Drag the blocks onto the board. Fill a row or a column to clear it.",
+            "Clear a bomb's line before its count reaches zero.",
+            "Blocks come two at a time. Plan ahead!",
+            "Tap a block to rotate it, then drag it onto the board.",
+            "Clear every ice tile to win the daily challenge.",
+            "Fill the lines of the cross board to clear them.",
+            "",
+        };
+        string[] hex =
+        {
+            "Drag the blocks onto the board. Fill a line in any of the three directions to clear it.",
+            "Clear a bomb's line before its count reaches zero.",
+            "Blocks come two at a time. Plan ahead!",
+            "Tap a block to turn it, then drag it onto the board.",
+            "", "", "",
+        };
+        tutorial.listStringTutorial = square;
+        tutorial.listStringTutorialHex = hex;
+        tutorial.listImageTutorialSQRPrefab = new Sprite[square.Length];
+        tutorial.listImageTutorialHexPrefab = new Sprite[hex.Length];
+        for (int i = 0; i < square.Length; i++)
+        {
+            tutorial.listImageTutorialSQRPrefab[i] = ViewKit.Blank("tutorial_square_" + i);
+            tutorial.listImageTutorialHexPrefab[i] = ViewKit.Blank("tutorial_hex_" + i);
+        }
+        ViewKit.AddButton(panelMain, "ButtonOK", tutorial, "HidePanelMain", "OK");
+        return go;
+    }
+
+    /// <summary>
+    /// The continue offer after no moves (CanvasGameOverContinue): with useHat the main button
+    /// spends a hat, otherwise it plays a reward video. Close (or the countdown) ends the game.
+    /// </summary>
+    static GameObject BuildCanvasGameOverContinue(string name, bool useHat)
+    {
+        GameObject panelMain;
+        var go = PopupCanvas(name, RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
+        var canvas = ViewKit.Add<CanvasGameOverContinue>(go);
+        canvas.useHat = useHat;
+        canvas.panelMain = panelMain;
+        canvas.panelBgr = panelBgr;
+        canvas.mainImage = ViewKit.AddImage(panelMain, "MainImage");
+        canvas.spriteBombExploded = ViewKit.Blank("BombExploded");
+        canvas.textFinalPoints = ViewKit.AddText(panelMain, "TextFinalPoints", "0");
+        canvas.textBest = ViewKit.AddText(panelMain, "TextBest", "0");
+        canvas.imageBest = ViewKit.AddImage(panelMain, "ImageBest");
+        canvas.txtNumStar = ViewKit.AddText(panelMain, "TextNumStar", "1");
+        canvas.panelGameOver = ViewKit.Child(panelMain, "PanelGameOver", true);
+
+        var countdown = ViewKit.Child(panelMain, "Countdown", true);
+        canvas.countdownNumbers = new GameObject[5];
+        for (int i = 0; i < canvas.countdownNumbers.Length; i++)
+        {
+            // Index 0 shows last, so number i reads i + 1.
+            var number = ViewKit.AddText(countdown, "Countdown" + (i + 1), (i + 1).ToString()).gameObject;
+            number.SetActive(false);
+            canvas.countdownNumbers[i] = number;
+        }
+        canvas.particleSystemCD1 = ViewKit.AddParticles(countdown, "ParticleCD1");
+        canvas.particleSystemCD2 = ViewKit.AddParticles(countdown, "ParticleCD2");
+
+        canvas.spriteContinueVideo = ViewKit.Blank("ContinueVideo");
+        canvas.spriteContinueVideoHover = ViewKit.Blank("ContinueVideoHover");
+        canvas.spriteContinueFree = ViewKit.Blank("ContinueFree");
+        canvas.spriteContinueFreeHover = ViewKit.Blank("ContinueFreeHover");
+
+        canvas.btnContinue = ViewKit.AddButton(panelMain, "ButtonContinue", canvas,
+            useHat ? "ButtonUseMagicHat" : "ButtonWatchVideo", useHat ? "Use a hat" : "Watch a video");
+        canvas.btnWatchAdsToContinue = ViewKit.AddButton(panelMain, "ButtonWatchVideo", canvas, "ButtonWatchVideo", "Watch a video");
+        canvas.btnUseStarToContinue = ViewKit.AddButton(panelMain, "ButtonUseMagicHat", canvas, "ButtonUseMagicHat", "Use a hat");
+        canvas.btnClose = ViewKit.AddButton(panelMain, "ButtonNo", canvas, "ButtonNo", "No thanks");
+        return go;
+    }
+
+    // ------------------------------------------------------------------------------------------
+    //  Popups shared with the square game
+    // ------------------------------------------------------------------------------------------
+
+    /// <summary>
+    /// Pause (Screen Space-Camera: it moves its panel through Camera.main). "ButtonRestart" is
+    /// found by name; the quest button is hidden when VersionConfig.QUEST is off.
+    /// </summary>
+    static GameObject BuildCanvasPause()
+    {
+        GameObject panelMain;
+        var go = PopupCanvas("CanvasPause", RenderMode.ScreenSpaceCamera, 30, out panelMain, out var panelBgr);
+        var pause = ViewKit.Add<CanvasPause>(go);
+        pause.panelMain = panelMain;
+        pause.panelBgr = panelBgr;
+        pause.particleTitle = ViewKit.AddParticles(panelMain, "ParticleTitle").gameObject;
+        ViewKit.AddText(panelMain, "TextTitle", "Paused");
+        ViewKit.AddButton(panelMain, "ButtonClose", pause, "ButtonClose", "Resume");
+        ViewKit.AddButton(panelMain, "ButtonRestart", pause, "RestartGame", "Restart");
+        ViewKit.AddButton(panelMain, "ButtonHome", pause, "BackToHome", "Home");
+        ViewKit.AddButton(panelMain, "ButtonBuyMagicHat", pause, "ButtonBuyMagicHat", "Buy 3 hats");
+        ViewKit.AddButton(panelMain, "ButtonShop", pause, "ButtonShowShopNow", "Shop");
+        pause.goButtonQuest = ViewKit.AddButton(panelMain, "ButtonQuest", pause, "ButtonShowQuest", "Quests").gameObject;
+        return go;
+    }
+
+    /// <summary>
+    /// Buy hats (a screen-space overlay that slides in; the game pauses while it is shown).
+    /// </summary>
+    static GameObject BuildCanvasBuyMagicHat()
+    {
+        GameObject panelMain;
+        var go = PopupCanvas("CanvasBuyMagicHat", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
+        var buy = ViewKit.Add<CanvasBuyMagicHat>(go);
+        buy.panelMain = panelMain;
+        buy.panelBgr = panelBgr;
+        ViewKit.AddText(panelMain, "TextTitle", "Magic Hats");
+        ViewKit.AddButton(panelMain, "ButtonBuyMagicHat", buy, "ButtonBuyMagicHat", "Buy 3 hats");
+        ViewKit.AddButton(panelMain, "ButtonNoAds", buy, "ButtonNoAds", "No ads");
+        ViewKit.AddButton(panelMain, "ButtonBack", buy, "ButtonBack", "Back");
+        ViewKit.AddButton(panelMain, "ButtonQuestion", buy, "ButtonQuestion", "?");
+        return go;
+    }
+
+    /// <summary>
+    /// Game over (Screen Space-Camera, panel shown in place: showAnchor None). Score counts up in
+    /// TextFinalPoints; listUI pops out before a restart; the restart button is named
+    /// "ButtonRestart". The best-score badge and the dark panel are used by the new-best effect.
+    /// </summary>
+    static GameObject BuildCanvasGameOver()
+    {
+        GameObject panelMain;
+        var go = PopupCanvas("CanvasGameOver", RenderMode.ScreenSpaceCamera, 30, out panelMain, out var panelBgr);
+        var over = ViewKit.Add<CanvasGameOver>(go);
+        over.panelMain = panelMain;
+        over.panelBgr = panelBgr;
+        over.showAnchor = CanvasGame.PopUpAnchor.None;
+        over.hideAnchor = CanvasGame.PopUpAnchor.None;
+        over.mainImage = ViewKit.AddImage(panelMain, "MainImage");
+        over.spriteBombExploded = ViewKit.Blank("BombExploded");
+        over.particleTitle = ViewKit.AddParticles(panelMain, "ParticleTitle").gameObject;
+        var title = ViewKit.AddText(panelMain, "TextTitle", "Game Over");
+        over.textFinalPoints = ViewKit.AddText(panelMain, "TextFinalPoints", "0");
+        over.textBest = ViewKit.AddText(panelMain, "TextBest", "0");
+        over.imageBest = ViewKit.AddImage(panelMain, "ImageBest");
+        var restart = ViewKit.AddButton(panelMain, "ButtonRestart", over, "RestartGame", "Restart");
+        var home = ViewKit.AddButton(panelMain, "ButtonHome", over, "BackToHome", "Home");
+        over.listButtons = new[] { restart, home };
+        over.listUI = new[] { title.gameObject, over.textFinalPoints.gameObject, over.textBest.gameObject, restart.gameObject, home.gameObject };
+        over.panelDark = ViewKit.AddImage(go, "PanelDark").gameObject;
+        over.panelDark.SetActive(false);
+        return go;
+    }
+
+    // ------------------------------------------------------------------------------------------
+    //  Helpers
+    // ------------------------------------------------------------------------------------------
+
+    /// <summary>
+    /// A popup canvas: the root Canvas, a full-screen background "PanelBgr" (an Image, faded by
+    /// CanvasGame) and the moving "PanelMain" (a RectTransform of the given size in pixels).
+    /// </summary>
+    static GameObject PopupCanvas(string name, RenderMode mode, int sortingOrder, out GameObject panelMain, out GameObject panelBgr)
+    {
+        var canvas = ViewKit.NewCanvas(name, mode, sortingOrder);
+        var go = canvas.gameObject;
+        var bgr = ViewKit.AddImage(go, "PanelBgr");
+        bgr.color = new Color(0f, 0f, 0f, 0f);
+        ((RectTransform)bgr.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        panelBgr = bgr.gameObject;
+        panelMain = ViewKit.Child(go, "PanelMain", true);
+        ((RectTransform)panelMain.transform).sizeDelta = new Vector2(900f, 1200f);
+        return go;
+    }
+
+    /// <summary>
+    /// Sets a serialized private field (the inspector's [SerializeField]) declared on the
+    /// component's type or a base type.
+    /// </summary>
+    static void SetSerialized(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new System.MissingFieldException(target.GetType().Name, field);
+    }
+}

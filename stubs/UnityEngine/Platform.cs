@@ -1,0 +1,365 @@
+// Stand-in for the Unity engine (UnityEngine): Debug, PlayerPrefs, Application, Screen, Input, Handheld, Social, JsonUtility,
+// Resources and SceneManager.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine
+{
+    /// <summary>Writes to Console.Out.</summary>
+    public static class Debug
+    {
+        public static void Log(object message) => Console.Out.WriteLine(message?.ToString() ?? "Null");
+        public static void Log(object message, Object context) => Log(message);
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
+        public static void LogWarning(object message, Object context) => LogWarning(message);
+        public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
+        public static void LogError(object message, Object context) => LogError(message);
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+        public static void LogException(Exception e) => Console.Out.WriteLine("Exception: " + e);
+        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
+    }
+
+    /// <summary>Kept in a file under Application.persistentDataPath, written through on every change.</summary>
+    public static class PlayerPrefs
+    {
+        const string FileName = "PlayerPrefs.json";
+        static Dictionary<string, object> values = new Dictionary<string, object>();
+        static string FilePath => Path.Combine(Application.persistentDataPath, FileName);
+
+        internal static void Load()
+        {
+            values = new Dictionary<string, object>();
+            if (!File.Exists(FilePath)) return;
+            var raw = JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(FilePath));
+            foreach (var kv in raw ?? new Dictionary<string, string[]>())
+                values[kv.Key] = kv.Value[0] == "int" ? int.Parse(kv.Value[1], CultureInfo.InvariantCulture)
+                    : kv.Value[0] == "float" ? float.Parse(kv.Value[1], CultureInfo.InvariantCulture) : (object)kv.Value[1];
+        }
+        static void Save()
+        {
+            var raw = new SortedDictionary<string, string[]>(StringComparer.Ordinal);
+            foreach (var kv in values)
+                raw[kv.Key] = new[] { kv.Value is int ? "int" : kv.Value is float ? "float" : "string", Convert.ToString(kv.Value, CultureInfo.InvariantCulture) };
+            Directory.CreateDirectory(Application.persistentDataPath);
+            string tmp = FilePath + ".tmp";
+            File.WriteAllText(tmp, JsonSerializer.Serialize(raw, new JsonSerializerOptions { WriteIndented = true }));
+            File.Move(tmp, FilePath, true);
+        }
+        static void Set(string key, object v) { values[key] = v; Save(); }
+
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static void SetString(string key, string value) => Set(key, value ?? "");
+        public static int GetInt(string key) => GetInt(key, 0);
+        public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key) => GetFloat(key, 0f);
+        public static float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static string GetString(string key) => GetString(key, "");
+        public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
+        public static void DeleteAll() { values.Clear(); Save(); }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        internal static string persistentDataPathValue = Path.Combine(Path.GetTempPath(), "standin-data");
+        public static string persistentDataPath => persistentDataPathValue;
+        public static string temporaryCachePath => persistentDataPathValue;
+        public static string dataPath => persistentDataPathValue;
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => true;
+        public static string productName => "Block Puzzle";
+        public static string identifier => "com.example.blockpuzzle";
+        public static string version => "1.0";
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+        public static NetworkReachability internetReachability =>
+            StandIn.InternetReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+        public static void OpenURL(string url)
+        {
+            StandIn.OpenedUrls.Add(url);
+            Console.Out.WriteLine("[Application] OpenURL " + url);
+        }
+        public static void Quit()
+        {
+            StandIn.QuitRequested = true;
+            Console.Out.WriteLine("[Application] Quit");
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width => 1080;
+        public static int height => 1920;
+        public static float dpi => 420;
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+        public int tapCount { get; set; }
+    }
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    /// <summary>Touches and keys fed by StandIn for the next frame.</summary>
+    public static class Input
+    {
+        static readonly List<Touch> next = new List<Touch>();
+        static readonly HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
+        static Touch[] current = new Touch[0];
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        static readonly Dictionary<int, Vector2> lastPos = new Dictionary<int, Vector2>();
+
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static Touch[] touches => (Touch[])current.Clone();
+        public static int touchCount => current.Length;
+        public static Touch GetTouch(int index) => current[index];
+        public static bool touchSupported => true;
+        public static Vector3 mousePosition => current.Length > 0 ? (Vector3)current[0].position : Vector3.zero;
+        public static bool GetMouseButtonDown(int button) => button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Began;
+        public static bool GetMouseButtonUp(int button) => button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Ended;
+        public static bool GetMouseButton(int button) => button == 0 && current.Length > 0;
+        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
+        public static bool GetKey(KeyCode key) => keys.Contains(key);
+
+        internal static void SetTouch(int fingerId, Vector2 pos, TouchPhase phase)
+        {
+            next.RemoveAll(t => t.fingerId == fingerId);
+            Vector2 delta = lastPos.TryGetValue(fingerId, out var last) && phase != TouchPhase.Began ? pos - last : Vector2.zero;
+            lastPos[fingerId] = pos;
+            next.Add(new Touch { fingerId = fingerId, position = pos, deltaPosition = delta, phase = phase, tapCount = 1 });
+        }
+        internal static void ClearTouches() { next.Clear(); lastPos.Clear(); }
+        internal static void PressKey(KeyCode key) => nextKeys.Add(key);
+        internal static void BeginFrame()
+        {
+            current = next.ToArray(); next.Clear();
+            keys.Clear(); keys.UnionWith(nextKeys); nextKeys.Clear();
+        }
+        internal static void EndFrame() { current = new Touch[0]; keys.Clear(); }
+        internal static void Clear() { ClearTouches(); nextKeys.Clear(); EndFrame(); }
+    }
+
+    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+    public static class Handheld
+    {
+        internal static int vibrations;
+        /// <summary>How often Vibrate was called since StandIn.Reset.</summary>
+        public static int VibrateCount => vibrations;
+        public static void Vibrate() { vibrations++; Console.Out.WriteLine("[Handheld] Vibrate"); }
+        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
+        public static void StartActivityIndicator() { }
+        public static void StopActivityIndicator() { }
+    }
+
+    /// <summary>Sign-in and leaderboards: Authenticate signs a local player in; ReportScore keeps the best score per board.</summary>
+    public static class Social
+    {
+        internal sealed class LocalUser : ILocalUser
+        {
+            public bool authenticated { get; internal set; }
+            public string userName => authenticated ? "Player" : "";
+            public string id => authenticated ? "local-player" : "";
+            public bool underage => false;
+            public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
+            public void Authenticate(Action<bool, string> callback) { authenticated = true; callback?.Invoke(true, null); }
+        }
+        static LocalUser user = new LocalUser();
+        static readonly SortedDictionary<string, long> best = new SortedDictionary<string, long>(StringComparer.Ordinal);
+
+        internal static void Clear() { user = new LocalUser(); best.Clear(); }
+        public static ILocalUser localUser => user;
+        public static ISocialPlatform Active { get; set; }
+        /// <summary>Best reported score per leaderboard id (stand-in view for tests).</summary>
+        public static IReadOnlyDictionary<string, long> Scores => best;
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            if (!user.authenticated) { callback?.Invoke(false); return; }
+            if (!best.TryGetValue(board ?? "", out long b) || score > b) best[board ?? ""] = score;
+            callback?.Invoke(true);
+        }
+        public static void ShowLeaderboardUI()
+        {
+            Console.Out.WriteLine("[Social] Leaderboards" + (user.authenticated ? ":" : ": not signed in"));
+            foreach (var kv in best) Console.Out.WriteLine("[Social]   " + kv.Key + " " + kv.Value);
+        }
+        public static void ShowAchievementsUI() => Console.Out.WriteLine("[Social] Achievements");
+    }
+
+    /// <summary>Unity's rules: public and [SerializeField] fields, no properties.</summary>
+    public static class JsonUtility
+    {
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { Modify } },
+        };
+        static void Modify(JsonTypeInfo ti)
+        {
+            if (ti.Kind != JsonTypeInfoKind.Object) return;
+            for (int i = ti.Properties.Count - 1; i >= 0; i--)
+            {
+                var p = ti.Properties[i];
+                if (p.AttributeProvider is PropertyInfo || p.AttributeProvider is FieldInfo f && (f.IsNotSerialized || f.IsInitOnly)) ti.Properties.RemoveAt(i);
+            }
+            for (Type t = ti.Type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsDefined(typeof(SerializeField), true)) continue;
+                    var p = ti.CreateJsonPropertyInfo(f.FieldType, f.Name);
+                    var field = f;
+                    p.Get = o => field.GetValue(o);
+                    p.Set = (o, v) => field.SetValue(o, v);
+                    ti.Properties.Add(p);
+                }
+            Type type = ti.Type;
+            if (!type.IsValueType && !type.IsAbstract)
+                ti.CreateObject = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? () => Activator.CreateInstance(type, true) : () => RuntimeHelpers.GetUninitializedObject(type);
+        }
+        public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
+        public static string ToJson(object obj, bool prettyPrint) => ToJson(obj);
+        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, options);
+    }
+
+    /// <summary>Registered prefabs (built once, as assets; null for a path with none, as in Unity); blank placeholder sprites,
+    /// clips and textures for any path.</summary>
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> placeholders = new Dictionary<(string, Type), Object>();
+
+        static Object Prefab(string path)
+        {
+            if (Engine.prefabs.TryGetValue(path, out var p) && !Object.IsNull(p)) return p;
+            if (!Engine.prefabBuilders.TryGetValue(path, out var build)) return null;
+            p = StandIn.Asset(build);
+            Engine.prefabs[path] = p;
+            return p;
+        }
+
+        public static Object Load(string path)
+        {
+            var p = Prefab(path);
+            return p is Component c ? c.gameObject : p;
+        }
+
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path, Type type)
+        {
+            if (type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Texture2D) || type == typeof(Texture))
+            {
+                if (placeholders.TryGetValue((path, type), out var o)) return o;
+                string n = Path.GetFileName(path);
+                o = type == typeof(Sprite) ? Sprite.Create(n) : type == typeof(AudioClip) ? AudioClip.Create(n) : (Object)new Texture2D(100, 100) { name = n };
+                return placeholders[(path, type)] = o;
+            }
+            var p = Prefab(path);
+            if (p == null) return null;
+            GameObject go = p as GameObject ?? (p as Component)?.gameObject;
+            if (type == typeof(GameObject)) return go;
+            if (typeof(Component).IsAssignableFrom(type)) return go?.GetComponent(type);
+            return type.IsInstanceOfType(p) ? p : null;
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public bool isLoaded => true;
+        public bool IsValid() => !string.IsNullOrEmpty(name);
+    }
+    public enum LoadSceneMode { Single, Additive }
+
+    /// <summary>LoadScene: at the end of the frame every object not kept by DontDestroyOnLoad is destroyed and the registered scene is built.</summary>
+    public static class SceneManager
+    {
+        public static void LoadScene(string sceneName) => Engine.pendingScene = sceneName;
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.pendingScene = sceneName;
+        public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface IUserProfile { string userName { get; } string id { get; } }
+    public interface ILocalUser : IUserProfile
+    {
+        bool authenticated { get; }
+        bool underage { get; }
+        void Authenticate(Action<bool> callback);
+        void Authenticate(Action<bool, string> callback);
+    }
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+        void ReportScore(long score, string board, Action<bool> callback);
+        void ShowLeaderboardUI();
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler
+    {
+        public string text => "";
+        public byte[] data => new byte[0];
+    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    /// <summary>No network: a request completes at once with a connection error.</summary>
+    public class UnityWebRequest : IDisposable
+    {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public string url { get; set; }
+        public string method { get; set; } = "GET";
+        public bool isDone { get; private set; }
+        public bool isNetworkError => isDone;
+        public bool isHttpError => false;
+        public Result result => isDone ? Result.ConnectionError : Result.InProgress;
+        public string error => isDone ? "Cannot connect to destination host" : null;
+        public long responseCode => 0;
+        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
+        public int timeout { get; set; }
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            isDone = true;
+            return new UnityWebRequestAsyncOperation { webRequest = this };
+        }
+        public void SetRequestHeader(string name, string value) { }
+        public void Abort() { }
+        public void Dispose() { }
+    }
+}

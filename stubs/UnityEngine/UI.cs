@@ -1,0 +1,330 @@
+// Stand-in for the Unity engine (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): Canvas, Graphic, Image,
+// RawImage, Text, Selectable, Button, UnityEvent and EventTrigger. Nothing is drawn; taps come from StandIn.Click.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public string sortingLayerName = "Default";
+        public int sortingOrder;
+        public bool overrideSorting;
+        public float planeDistance = 100f;
+        public float scaleFactor = 1f;
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public bool IsActive() => isActiveAndEnabled;
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+        public bool used { get; private set; }
+        public void Use() { used = true; }
+    }
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public int pointerId { get; set; }
+        public int clickCount { get; set; } = 1;
+        public InputButton button { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public GameObject rawPointerPress { get; set; }
+    }
+
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+
+    /// <summary>All pointer handlers are public virtual; the entries (if any) are invoked as in Unity.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData data)
+        {
+            foreach (var e in triggers.ToArray()) if (e.eventID == id) e.callback?.Invoke(data);
+        }
+        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+    }
+
+    /// <summary>The stand-in's event system: a tap on an object (StandIn.Click).</summary>
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        internal static bool Tap(GameObject go)
+        {
+            if (Object.IsNull(go) || !go.activeInHierarchy) return false;
+            var cam = Camera.main;
+            Vector3 sp = cam != null ? cam.WorldToScreenPoint(go.transform.position) : Vector3.zero;
+            var data = new PointerEventData(current) { position = sp, pressPosition = sp, pointerEnter = go, rawPointerPress = go };
+            bool handled = false;
+            Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data), ref handled);
+            var pressed = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data), ref handled);
+            data.pointerPress = pressed;
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data), ref handled);
+            if (Object.IsNull(go) || !go.activeInHierarchy) return true;
+            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data), ref handled);
+            if (!Object.IsNull(go)) Send<IPointerExitHandler>(go, h => h.OnPointerExit(data), ref handled);
+            return true;
+        }
+
+        /// <summary>To the handlers of the nearest object (go or an ancestor) that has one, as ExecuteEvents.ExecuteHierarchy does.</summary>
+        static GameObject Send<T>(GameObject go, Action<T> call, ref bool handled) where T : class
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                var handlers = new List<T>();
+                foreach (var c in t.gameObject.components) if (!c.destroyed && c is T h && c is Behaviour b && b.isActiveAndEnabled) handlers.Add(h);
+                if (handlers.Count == 0) continue;
+                foreach (var h in handlers)
+                {
+                    try { call(h); }
+                    catch (Exception e) { Engine.Report(e); }
+                }
+                handled = true;
+                return t.gameObject;
+            }
+            return null;
+        }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    /// <summary>A listener wired as the inspector wires it: target object, method name and an optional argument.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        [SerializeField] internal Object target;
+        [SerializeField] internal string methodName;
+        [SerializeField] internal object argument;
+        [SerializeField] internal bool hasArgument;
+
+        internal void Invoke(object[] dynamicArgs)
+        {
+            if (Object.IsNull(target)) return;
+            MethodInfo m = null;
+            int argc = hasArgument ? 1 : dynamicArgs.Length;
+            for (Type t = target.GetType(); t != null && m == null; t = t.BaseType)
+                foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (mi.Name == methodName && mi.GetParameters().Length == argc) { m = mi; break; }
+            if (m == null)
+            {
+                Debug.LogError("Persistent listener: no method " + methodName + " with " + argc + " argument(s) on " + target.GetType().Name);
+                return;
+            }
+            object[] args = hasArgument ? new[] { Messages.Convert(argument, m.GetParameters()[0].ParameterType) } : dynamicArgs.Length == 0 ? null : dynamicArgs;
+            try { m.Invoke(target, args); }
+            catch (TargetInvocationException e) when (e.InnerException != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        /// <summary>Stand-in: wires target.methodName as the inspector does (copied and re-targeted by Instantiate).</summary>
+        public void AddPersistentListener(Object target, string methodName) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        /// <summary>Stand-in: as above, with the inspector's single argument (int, float, string, bool or Object).</summary>
+        public void AddPersistentListener(Object target, string methodName, object argument) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
+        public int GetPersistentEventCount() => m_PersistentCalls.Count;
+        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].methodName;
+        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
+        /// <summary>Removes the runtime (AddListener) listeners, as in Unity; persistent ones stay.</summary>
+        public abstract void RemoveAllListeners();
+
+        protected void InvokePersistent(object[] args) { foreach (var c in m_PersistentCalls.ToArray()) c.Invoke(args); }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) => calls.Add(call);
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
+        public override void RemoveAllListeners() => calls.Clear();
+        public void Invoke()
+        {
+            InvokePersistent(new object[0]);
+            foreach (var c in calls.ToArray()) c();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
+        public override void RemoveAllListeners() => calls.Clear();
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent(new object[] { arg0 });
+            foreach (var c in calls.ToArray()) c(arg0);
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UIBehaviour = UnityEngine.EventSystems.UIBehaviour;
+
+    public class Graphic : UIBehaviour
+    {
+        [SerializeField] Color m_Color = Color.white;
+        [SerializeField] bool m_RaycastTarget = true;
+        [SerializeField] Material m_Material;
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+        public Material material { get => m_Material; set => m_Material = value; }
+        public RectTransform rectTransform => transform as RectTransform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
+        public void SetAllDirty() { }
+        public void SetNativeSize()
+        {
+            var sp = this is Image i ? i.sprite : null;
+            if (sp != null && rectTransform != null) rectTransform.sizeDelta = sp.rect.size;
+        }
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
+    }
+    public class MaskableGraphic : Graphic { public bool maskable = true; }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] float m_FillAmount = 1f;
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+        public Type type;
+        public FillMethod fillMethod;
+        public bool fillClockwise = true;
+        public int fillOrigin;
+        public bool preserveAspect;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+        public Texture texture { get => m_Texture; set => m_Texture = value; }
+        public Rect uvRect = new Rect(0, 0, 1, 1);
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string m_Text = "";
+        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
+        public float lineSpacing = 1f;
+        public bool resizeTextForBestFit;
+    }
+
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public float colorMultiplier, fadeDuration;
+        public static ColorBlock defaultColorBlock => new ColorBlock
+        {
+            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1), pressedColor = new Color(0.78f, 0.78f, 0.78f, 1),
+            selectedColor = new Color(0.96f, 0.96f, 0.96f, 1), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1, fadeDuration = 0.1f,
+        };
+    }
+
+    [Serializable]
+    public struct SpriteState
+    {
+        public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite;
+    }
+
+    /// <summary>interactable, transition, colours and sprite states are kept; pointer handlers are public virtual.</summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] Transition m_Transition = Transition.ColorTint;
+        [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
+        [SerializeField] SpriteState m_SpriteState;
+        [SerializeField] Graphic m_TargetGraphic;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public Transition transition { get => m_Transition; set => m_Transition = value; }
+        public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
+        public SpriteState spriteState { get => m_SpriteState; set => m_SpriteState = value; }
+        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
+        /// <summary>The target graphic as an Image (the object's own Image when no target graphic was set).</summary>
+        public Image image
+        {
+            get => m_TargetGraphic as Image ?? (m_TargetGraphic == null ? GetComponent<Image>() : null);
+            set => m_TargetGraphic = value;
+        }
+        public bool IsInteractable() => m_Interactable;
+        internal bool pressed, hovered;
+
+        public virtual void OnPointerDown(PointerEventData eventData) { if (IsActive() && IsInteractable()) pressed = true; }
+        public virtual void OnPointerUp(PointerEventData eventData) { pressed = false; }
+        public virtual void OnPointerEnter(PointerEventData eventData) { hovered = true; }
+        public virtual void OnPointerExit(PointerEventData eventData) { hovered = false; }
+        public virtual void Select() { }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        /// <summary>Raises onClick when active and interactable.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+    }
+}

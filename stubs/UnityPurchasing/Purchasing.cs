@@ -1,0 +1,166 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the types of the usual "Purchaser" sample and
+// a billing stand-in behind them. No store is reached: initialization succeeds at once with the
+// products the builder lists (priced like Unity's fake editor store), every purchase answers
+// unpaid (OnPurchaseFailed, PaymentDeclined) and no product is ever owned. Only a test may make
+// it pay (BillingStandIn.PayForTests): then ProcessPurchase runs and a non-consumable is owned.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Purchasing
+{
+    public static class BillingStandIn
+    {
+        /// Tests only: purchases are paid instead of failing.
+        public static bool PayForTests;
+    }
+
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+
+    public class ProductDefinition
+    {
+        public string id { get; private set; }
+        public string storeSpecificId { get { return id; } }
+        public ProductType type { get; private set; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+    }
+
+    public class ProductMetadata
+    {
+        public string localizedPriceString { get; private set; }
+        public string localizedTitle { get; private set; }
+        public string localizedDescription { get; private set; }
+        public string isoCurrencyCode { get; private set; }
+        public decimal localizedPrice { get; private set; }
+
+        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal price)
+        {
+            localizedPriceString = priceString; localizedTitle = title; localizedDescription = description;
+            isoCurrencyCode = currencyCode; localizedPrice = price;
+        }
+    }
+
+    public class Product
+    {
+        public ProductDefinition definition { get; private set; }
+        public ProductMetadata metadata { get; private set; }
+        public bool availableToPurchase { get; private set; }
+        public bool hasReceipt { get; internal set; }
+
+        internal Product(ProductDefinition definition)
+        {
+            this.definition = definition;
+            metadata = new ProductMetadata("$0.01", "Fake title for " + definition.id, "Fake description", "USD", 0.01m);
+            availableToPurchase = true;
+        }
+    }
+
+    public class ProductCollection
+    {
+        readonly List<Product> products;
+        internal ProductCollection(List<Product> products) { this.products = products; }
+        public Product[] all { get { return products.ToArray(); } }
+        public Product WithID(string id) { return products.Find(p => p.definition.id == id); }
+    }
+
+    public class PurchaseEventArgs
+    {
+        public Product purchasedProduct { get; private set; }
+        internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void InitiatePurchase(string productId);
+    }
+
+    public interface IStoreExtension { }
+    public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
+    public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
+    public interface IPurchasingModule { }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+        StandardPurchasingModule() { }
+        public static StandardPurchasingModule Instance() { return instance; }
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+        ConfigurationBuilder() { }
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.RemoveAll(p => p.id == id);
+            products.Add(new ProductDefinition(id, type));
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var products = builder.products.ConvertAll(d => new Product(d));
+            if (products.Count == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
+            var store = new StandInStore(listener, new ProductCollection(products));
+            Debug.Log("[Billing] store ready: " + products.Count + " products");
+            listener.OnInitialized(store, store);
+        }
+    }
+
+    /// The billing stand-in: the controller, the extension provider and the Apple extension.
+    class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
+    {
+        readonly IStoreListener listener;
+        public ProductCollection products { get; private set; }
+
+        public StandInStore(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
+
+        public void InitiatePurchase(string productId)
+        {
+            var product = products.WithID(productId);
+            if (product == null) { Debug.LogWarning("[Billing] unknown product " + productId); return; }
+            InitiatePurchase(product);
+        }
+
+        public void InitiatePurchase(Product product)
+        {
+            if (product == null) { Debug.LogWarning("[Billing] no product to purchase"); return; }
+            if (!BillingStandIn.PayForTests)
+            {
+                Debug.Log("[Billing] purchase of " + product.definition.id + ": unpaid");
+                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                return;
+            }
+            Debug.Log("[Billing] purchase of " + product.definition.id + ": paid (test)");
+            if (product.definition.type != ProductType.Consumable) product.hasReceipt = true;
+            listener.ProcessPurchase(new PurchaseEventArgs(product));
+        }
+
+        public T GetExtension<T>() where T : IStoreExtension { return this is T t ? t : default(T); }
+
+        /// Nothing was ever bought, so nothing is restored; the restore itself succeeds.
+        public void RestoreTransactions(Action<bool> callback)
+        {
+            Debug.Log("[Billing] restore: nothing to restore");
+            callback?.Invoke(true);
+        }
+    }
+}
