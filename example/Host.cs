@@ -23,12 +23,34 @@ namespace Example
         /// <summary>Where Host output and caught game exceptions go (Run points it at its writer).</summary>
         public TextWriter Out = Console.Out;
 
+        static bool started;
+
         public Host(string dataDir, int seed)
         {
             StandIn.Reset(dataDir, seed);
+            if (started)
+            {
+                // Every run of the game starts with fresh statics (Unity starts a new domain); a second
+                // host in this process gets the same from the game's and the plug-ins' types.
+                ResetStatics(typeof(GameData).Assembly, ns => true);
+                ResetStatics(typeof(DG.Tweening.DOTween).Assembly, ns => ns == null || !ns.StartsWith("UnityEngine") || ns == "UnityEngine.Purchasing");
+            }
+            started = true;
             Views.RegisterAll();
             Scenes.RegisterAll();
             Guard(() => StandIn.LoadSceneNow(Scenes.Loader));
+        }
+
+        static void ResetStatics(Assembly assembly, Func<string, bool> inNamespace)
+        {
+            var types = assembly.GetTypes().Where(t => !t.ContainsGenericParameters && inNamespace(t.Namespace)).ToList();
+            const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            foreach (var t in types)
+                foreach (var f in t.GetFields(flags))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            foreach (var t in types)
+                t.TypeInitializer?.Invoke(null, null);
         }
 
         public string SceneName => SceneManager.GetActiveScene().name;

@@ -671,10 +671,15 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        if (gameState == GameState.GameOver ||
-            gameState == GameState.Pause) return;
-        // Input is held off while a hat is awarded or a piece is being changed.
-        if (isRunningAddMagicHatEffect || isRunningEffect) return;
+        // Input is held off while paused, after the game, while a hat is awarded or a piece is
+        // being changed; a drag cut off by it goes back to the tray.
+        if (gameState == GameState.GameOver || gameState == GameState.Pause ||
+            isRunningAddMagicHatEffect || isRunningEffect)
+        {
+            if (gameObjectToDrag)
+                ReturnBlockToOriginal();
+            return;
+        }
 
         // The device's back key opens the pause panel; CanvasPause clears the flag once shown.
         if (Input.GetKeyDown(KeyCode.Escape) && gameObjectToDrag == null && !isTutorial)
@@ -696,8 +701,12 @@ public class GameController : MonoBehaviour
                 if (blockHint)
                 {
                     blockHintScale = blockHint.transform.localScale;
-                    blockHint.GetComponent<Block>().RunHintAnimation(blockHintScale);
-                    hintTiles = boardMono.RunHint(blockHint, fillPos);
+                    Block hintMono = blockHint.GetComponent<Block>();
+                    hintMono.RunHintAnimation(blockHintScale);
+                    // In the rotate mode the piece may fit only once turned; its place is
+                    // outlined only when it fits as it is.
+                    if (boardMono.CheckBlockCanFillInBoardWithIndex(hintMono.matrix, fillPos))
+                        hintTiles = boardMono.RunHint(blockHint, fillPos);
                     // Only the rotate mode has rotate buttons.
                     if (gameMode == GameMode.Normal)
                         blockListMono.ShowRotateHint();

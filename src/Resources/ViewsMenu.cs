@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The main menu scene (its camera, the "background" that the menu hides, CanvasMainMenu) and the
 /// prefabs that the menu opens: the mode picker, skins, settings, shop, reward and daily-mode
-/// canvases, the loading canvas, the fade overlay and the exit dialog.
+/// canvases, the loading canvas and the fade overlay.
 /// </summary>
 public static partial class Views
 {
@@ -45,7 +45,7 @@ public static partial class Views
             Prefab("Prefab/CanvasClaimReward", BuildCanvasClaimReward);
             Prefab("Prefab/Game Objects/ImageOverlay", BuildImageOverlay);
             Prefab("Prefab/CanvasShop", BuildCanvasShop);
-            Prefab("Prefab/CanvasExitGamePrefab", BuildCanvasExitGame);
+            // "Prefab/CanvasExitGamePrefab" (GlobalServices.canvasExitGamePrefab) is built in ViewsScreens.
             Prefab("Prefab/CanvasGameOverDailyModeIntro", BuildCanvasDailyIntro);
             Prefab("Prefab/CanvasGameOverDailyMode", BuildCanvasDailyGameOver);
             Prefab("Prefab/CanvasGameOverDailyModeWon", BuildCanvasDailyWon);
@@ -563,22 +563,6 @@ public static partial class Views
             var reward = AddPanelReward(main, star, false);
             reward.gameObject.SetActive(false);
             shop.panelReward = reward;
-            return go;
-        }
-
-        /// <summary>
-        /// GlobalServices.canvasExitGamePrefab: yes quits, no closes (no show animation).
-        /// </summary>
-        static GameObject BuildCanvasExitGame()
-        {
-            var go = Overlay("CanvasExitGame", 60);
-            var canvas = ViewKit.Add<CanvasExitGame>(go);
-            canvas.panelBgr = Backdrop(go, "PanelBgr", 0.8f).gameObject;
-            var main = Panel(go, "PanelMain", 800f, 500f);
-            canvas.panelMain = main;
-            ViewKit.AddText(main, "TextMessage", "Are you sure you want to exit?").transform.localPosition = new Vector3(0f, 100f);
-            At(ViewKit.AddButton(main, "ButtonYes", canvas, "ButtonYes", "Yes"), -180f, -120f);
-            At(ViewKit.AddButton(main, "ButtonNo", canvas, "ButtonNo", "No"), 180f, -120f);
             return go;
         }
 

@@ -819,6 +819,12 @@ public static partial class Views
     {
         var canvas = ViewKit.NewCanvas(name, mode, sortingOrder);
         var go = canvas.gameObject;
+        if (mode == RenderMode.ScreenSpaceCamera)
+        {
+            // As Unity scales a camera canvas: one pixel of its layout is one screen pixel of the
+            // camera's view, so panels placed in world space keep their children near them.
+            go.transform.localScale = Vector3.one * (SquareCameraSize * 2f / Screen.height);
+        }
         var bgr = ViewKit.AddImage(go, "PanelBgr");
         bgr.color = new Color(0f, 0f, 0f, 0f);
         ((RectTransform)bgr.transform).sizeDelta = new Vector2(Screen.width, Screen.height);

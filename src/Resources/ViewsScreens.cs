@@ -1,0 +1,795 @@
+using System.Collections.Generic;
+using System.Reflection;
+using JALBEVIK;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// The feature screens: quests (CanvasQuest and its rows, CanvasQuestCompleted), the spin wheel
+/// (CanvasSpinWheel with Spinner, Pieces, Needle, LEDs and PanelReward), the item overlay
+/// (CanvasUseItem), the level reward (CanvasLevelCompleted), the ranking notices (CanvasShowNoti,
+/// CanvasYourRanking, CanvasShowRanking and their light effect), the exit dialog, the share
+/// screenshot (GameOverShareSocial) and the new-best-score effect with its point lights.
+/// </summary>
+public static partial class Views
+{
+    public const string CanvasQuestPath = "Prefab/CanvasQuest";
+    public const string CanvasSpinWheelPath = "Prefab/CanvasSpinWheel";
+    public const string CanvasQuestCompletedPath = "Prefab/CanvasQuestCompleted";
+    public const string CanvasQuestCompleted2Path = "Prefab/CanvasQuestCompleted2";
+    public const string CanvasUseItemPath = "Prefab/CanvasUseItem";
+    public const string CanvasLevelCompletedPath = "Prefab/CanvasLevelCompleted";
+    public const string CanvasRankingNotificationPath = "Prefab/CanvasRankingNotification";
+    public const string CanvasExitGamePrefabPath = "Prefab/CanvasExitGamePrefab";
+    public const string CanvasShowRankingPath = "Prefab/CanvasShowRanking";
+    public const string CanvasYourRankingPath = "Prefab/CanvasYourRanking";
+    public const string LightEffectPath = "Prefab/LightEffect";
+    public const string GameOverShareSocialPath = "Prefab/GameOverShareSocial";
+    public const string NewBestEffectPath = "Prefab/NewBestEffect";
+    public const string PointLightPath = "Prefab/PointLight";
+
+    static partial void RegisterScreens()
+    {
+        ScreenViews.Register();
+    }
+
+    /// <summary>
+    /// The builders of the feature screens. Screen Space-Overlay canvases are laid out in screen
+    /// pixels; Screen Space-Camera canvases (the ones whose code sets worldCamera and moves
+    /// panelMain to ScreenToWorldPoint) in world units of the orthographic camera.
+    /// </summary>
+    static class ScreenViews
+    {
+        // The ranking bands of FirebaseRemoteConfig.rankingsInfo give medals 0..6.
+        const int MedalCount = 7;
+        // Slices of the wheel: Spinner reads one value per child, 45 degrees each.
+        const int WheelPieces = 8;
+        const int WheelLeds = 16;
+        // Orthographic size of the game cameras, which the camera canvases fill.
+        const float CameraCanvasViewSize = 5f;
+
+        public static void Register()
+        {
+            // GlobalServices slots (ViewsLoader loads "Prefab/FieldNameInPascal").
+            Prefab(CanvasQuestPath, BuildCanvasQuest);
+            Prefab(CanvasSpinWheelPath, BuildCanvasSpinWheel);
+            Prefab(CanvasQuestCompletedPath, () => BuildCanvasQuestCompleted("CanvasQuestCompleted"));
+            Prefab(CanvasQuestCompleted2Path, () => BuildCanvasQuestCompleted("CanvasQuestCompleted2"));
+            Prefab(CanvasUseItemPath, BuildCanvasUseItem);
+            Prefab(CanvasLevelCompletedPath, BuildCanvasLevelCompleted);
+            Prefab(CanvasRankingNotificationPath, BuildCanvasShowNoti);
+            Prefab(CanvasExitGamePrefabPath, BuildCanvasExitGame);
+
+            // CanvasMainGame slots, CanvasShowNoti.prefabPanelYourRanking and
+            // ButtonShareScreenshot.shareSocialPrefab.
+            Prefab(CanvasShowRankingPath, BuildCanvasShowRanking);
+            Prefab(CanvasYourRankingPath, BuildCanvasYourRanking);
+            Prefab(LightEffectPath, BuildLightEffect);
+            Prefab(GameOverShareSocialPath, BuildGameOverShareSocial);
+
+            // Loaded by path (CanvasGameOver, EffectNewBestScore).
+            Prefab(NewBestEffectPath, BuildNewBestEffect);
+            Prefab(PointLightPath, BuildPointLight);
+        }
+
+        // ----------------------------------------
+        // Pieces
+        // ----------------------------------------
+
+        /// <summary>
+        /// A popup canvas: the root Canvas, a full-screen background "PanelBgr" (an Image, faded by
+        /// CanvasGame) and the moving "PanelMain" (a RectTransform of the given size in pixels).
+        /// </summary>
+        static GameObject Popup(string name, RenderMode mode, int sortingOrder, float width, float height, out GameObject panelMain, out GameObject panelBgr)
+        {
+            var canvas = ViewKit.NewCanvas(name, mode, sortingOrder);
+            var go = canvas.gameObject;
+            ((RectTransform)go.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            if (mode == RenderMode.ScreenSpaceOverlay)
+            {
+                go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+            }
+            else
+            {
+                // As Unity scales a camera canvas: the screen height fills the camera's view.
+                go.transform.localScale = Vector3.one * (2f * CameraCanvasViewSize / Screen.height);
+            }
+            var bgr = ViewKit.AddImage(go, "PanelBgr");
+            bgr.color = new Color(0f, 0f, 0f, 0f);
+            ((RectTransform)bgr.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            panelBgr = bgr.gameObject;
+            panelMain = ViewKit.Child(go, "PanelMain", true);
+            ((RectTransform)panelMain.transform).sizeDelta = new Vector2(width, height);
+            return go;
+        }
+
+        static GameObject Panel(GameObject parent, string name, float width, float height, float x = 0f, float y = 0f)
+        {
+            var go = ViewKit.Child(parent, name, true);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(width, height);
+            go.transform.localPosition = new Vector3(x, y);
+            return go;
+        }
+
+        static T At<T>(T component, float x, float y) where T : Component
+        {
+            component.transform.localPosition = new Vector3(x, y);
+            return component;
+        }
+
+        static GameObject At(GameObject go, float x, float y)
+        {
+            go.transform.localPosition = new Vector3(x, y);
+            return go;
+        }
+
+        /// <summary>
+        /// A particle child that waits to be played by code (playOnAwake off).
+        /// </summary>
+        static ParticleSystem Particles(GameObject parent, string name)
+        {
+            var particles = ViewKit.AddParticles(parent, name);
+            var main = particles.main;
+            main.playOnAwake = false;
+            return particles;
+        }
+
+        static List<Sprite> Sprites(string prefix, int count)
+        {
+            var list = new List<Sprite>();
+            for (int i = 0; i < count; i++)
+            {
+                list.Add(ViewKit.Blank(prefix + i));
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// A UnityEvent whose persistent listener calls target.method (the inspector's wiring).
+        /// </summary>
+        static UnityEvent Event(Object target, string method)
+        {
+            var e = new UnityEvent();
+            if (target != null)
+            {
+                e.AddPersistentListener(target, method);
+            }
+            return e;
+        }
+
+        /// <summary>
+        /// Sets a serialized private field (the inspector's [SerializeField]) declared on the
+        /// component's type or a base type.
+        /// </summary>
+        static void SetSerialized(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        /// <summary>
+        /// The square block (Block with its collider), registered by the square views.
+        /// </summary>
+        static GameObject BlockPrefab()
+        {
+            return ViewKit.LoadPrefab(SquareBlockPrefabPath);
+        }
+
+        /// <summary>
+        /// A small bar with a filled foreground and a percent label (MiniProgressBar).
+        /// </summary>
+        static MiniProgressBar MiniBar(GameObject parent, string name, float x, float y)
+        {
+            var go = Panel(parent, name, 300f, 40f, x, y);
+            var bar = ViewKit.Add<MiniProgressBar>(go);
+            bar.imgBackground = ViewKit.AddImage(go, "ImgBackground");
+            bar.imgForeground = ViewKit.AddImage(go, "ImgForeground");
+            bar.imgForeground.type = Image.Type.Filled;
+            bar.txtPercent = ViewKit.AddText(go, "TextPercent", "0%");
+            return bar;
+        }
+
+        /// <summary>
+        /// A star that flies to a counter (Star: the sprite and its particles), as PanelReward
+        /// spawns it. Built inside a prefab builder it is an asset.
+        /// </summary>
+        static GameObject RewardStar()
+        {
+            var go = ViewKit.Child(null, "Star");
+            var star = ViewKit.Add<Star>(go);
+            star.spriteStar = ViewKit.Blank("star");
+            star.sp = ViewKit.AddSprite(go, "star");
+            star.particleStar = ViewKit.AddParticles(go, "ParticleStar");
+            return go;
+        }
+
+        // ----------------------------------------
+        // Quests
+        // ----------------------------------------
+
+        /// <summary>
+        /// GlobalServices.canvasQuest, opened from the pause menu (Screen Space-Camera). The rows
+        /// are built into Content by CanvasQuest.ShowAllItem from the four row prefabs; Back is
+        /// enabled once the last row is there.
+        /// </summary>
+        static GameObject BuildCanvasQuest()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasQuest", RenderMode.ScreenSpaceCamera, 30, 1000f, 1700f, out panelMain, out panelBgr);
+            var quest = ViewKit.Add<CanvasQuest>(go);
+            quest.panelMain = panelMain;
+            quest.panelBgr = panelBgr;
+            quest.particleTitle = ViewKit.AddParticles(panelMain, "ParticleTitle").gameObject;
+            At(ViewKit.AddText(panelMain, "TextTitle", "Quests"), 0f, 780f);
+            quest.imgLight = At(ViewKit.AddImage(panelMain, "ImgLight"), 0f, 780f);
+            quest.content = Panel(panelMain, "Content", 1000f, 1500f, 0f, -50f).transform;
+            quest.btnBack = At(ViewKit.AddButton(panelMain, "ButtonBack", quest, "ButtonCloseQuest", "Back"), -420f, 780f);
+            quest.btnBack.interactable = false;
+
+            quest.sprBGActive = ViewKit.Blank("quest_bg_active");
+            quest.sprBGDeactive = ViewKit.Blank("quest_bg_deactive");
+            quest.prefabBlock = BlockPrefab();
+            quest.prefabItemVideo = BuildItemQuestVideo();
+            quest.prefabItemUpgradeBlock = BuildItemQuestUpgradeStar();
+            quest.prefabItemNormal = BuildItemQuestNormal();
+            quest.prefabItemSeprate = BuildItemSeparator();
+            quest.listItems = new List<ItemQuest>();
+            return go;
+        }
+
+        /// <summary>
+        /// The common part of a quest row: its background (img), the description and the place
+        /// of the block (imgBlock).
+        /// </summary>
+        static GameObject QuestRow(string name, out Image img, out Text description, out Image imgBlock)
+        {
+            var go = ViewKit.Child(null, name, true);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(950f, 220f);
+            img = ViewKit.AddImage(go, "ImgBackground");
+            ((RectTransform)img.transform).sizeDelta = new Vector2(950f, 220f);
+            imgBlock = At(ViewKit.AddImage(go, "ImgBlock"), -330f, 0f);
+            description = At(ViewKit.AddText(go, "TextDescription", ""), 0f, 40f);
+            return go;
+        }
+
+        /// <summary>
+        /// A video quest row: the watch button (OnButtonClicked shows the reward video), its title
+        /// ("Try!" or "X n"), and the timer panel shown while the quest is unlocked.
+        /// </summary>
+        static GameObject BuildItemQuestVideo()
+        {
+            Image img, imgBlock;
+            Text description;
+            var go = QuestRow("ItemQuestVideo", out img, out description, out imgBlock);
+            var item = ViewKit.Add<ItemQuestVideo>(go);
+            item.img = img;
+            item.imgBlock = imgBlock;
+            item.txtDescription = description;
+            item.btnWatchAds = At(ViewKit.AddButton(go, "ButtonWatchAds", item, "OnButtonClicked"), 330f, 0f);
+            item.txtTitleOfButton = ViewKit.AddText(item.btnWatchAds.gameObject, "TextTitle", "Try!");
+            item.panelTimer = Panel(go, "PanelTimer", 250f, 80f, 330f, 0f);
+            item.txtTime = ViewKit.AddText(item.panelTimer, "TextTime", "00:00:00");
+            item.panelTimer.SetActive(false);
+            return go;
+        }
+
+        /// <summary>
+        /// A level milestone row: "Reach level N" with its bar, or "Completed".
+        /// </summary>
+        static GameObject BuildItemQuestUpgradeStar()
+        {
+            Image img, imgBlock;
+            Text description;
+            var go = QuestRow("ItemQuestUpgradeStar", out img, out description, out imgBlock);
+            var item = ViewKit.Add<ItemQuestUpgradeStar>(go);
+            item.img = img;
+            item.imgBlock = imgBlock;
+            item.txtDescription = description;
+            item.progressBar = MiniBar(go, "MiniProgressBar", 150f, -50f);
+            item.sprCompletedProgressbarBg = ViewKit.Blank("progressbar_completed_bg");
+            item.sprCompletedProgressbarFg = ViewKit.Blank("progressbar_completed_fg");
+            return go;
+        }
+
+        /// <summary>
+        /// A stat milestone row: its bar until reached, then the use toggle (ButtonUseBlock).
+        /// </summary>
+        static GameObject BuildItemQuestNormal()
+        {
+            Image img, imgBlock;
+            Text description;
+            var go = QuestRow("ItemQuestNormal", out img, out description, out imgBlock);
+            var item = ViewKit.Add<ItemQuestNormal>(go);
+            item.img = img;
+            item.imgBlock = imgBlock;
+            item.txtDescription = description;
+            item.progressBar = MiniBar(go, "MiniProgressBar", 150f, -50f);
+
+            var useButton = At(ViewKit.AddButton(go, "ButtonUse", null, null), 330f, 0f);
+            var use = ViewKit.Add<ButtonUseBlock>(useButton.gameObject);
+            useButton.onClick.AddPersistentListener(use, "OnClick");
+            use.spriteOn = ViewKit.Blank("use_on");
+            use.spriteOnHover = ViewKit.Blank("use_on_hover");
+            use.spriteOff = ViewKit.Blank("use_off");
+            use.spriteOffHover = ViewKit.Blank("use_off_hover");
+            item.btnUse = use;
+            useButton.gameObject.SetActive(false);
+            return go;
+        }
+
+        static GameObject BuildItemSeparator()
+        {
+            var go = ViewKit.Child(null, "ItemSeparate", true);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(950f, 20f);
+            ViewKit.AddImage(go, "Line");
+            return go;
+        }
+
+        /// <summary>
+        /// GlobalServices.canvasQuestCompleted (and canvasQuestCompleted2): the unlocked block with
+        /// its text (Screen Space-Camera, pauses the game); OK slides it away.
+        /// </summary>
+        static GameObject BuildCanvasQuestCompleted(string name)
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup(name, RenderMode.ScreenSpaceCamera, 35, 900f, 1000f, out panelMain, out panelBgr);
+            var completed = ViewKit.Add<CanvasQuestCompleted>(go);
+            completed.panelMain = panelMain;
+            completed.panelBgr = panelBgr;
+            At(ViewKit.AddText(panelMain, "TextTitle", "Quest completed!"), 0f, 400f);
+            completed.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, 250f);
+            completed.blockPos = Panel(panelMain, "BlockPos", 300f, 300f, 0f, 0f).transform;
+            completed.prefabBlock = BlockPrefab();
+            At(ViewKit.AddButton(panelMain, "ButtonOK", completed, "HidePanelMain", "OK"), 0f, -380f);
+            return go;
+        }
+
+        // ----------------------------------------
+        // Spin wheel
+        // ----------------------------------------
+
+        /// <summary>
+        /// GlobalServices.canvasSpinWheel, opened from the menu (Screen Space-Camera). The wheel
+        /// (Spinner) has eight Pieces as its only children; its events go to the canvas. Stop,
+        /// Claim, Spin again and No thanks start hidden and are shown by the canvas.
+        /// </summary>
+        static GameObject BuildCanvasSpinWheel()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasSpinWheel", RenderMode.ScreenSpaceCamera, 30, 1000f, 1800f, out panelMain, out panelBgr);
+            var wheel = ViewKit.Add<CanvasSpinWheel>(go);
+            wheel.panelMain = panelMain;
+            wheel.panelBgr = panelBgr;
+
+            var audio = ViewKit.Add<AudioSource>(go);
+            audio.playOnAwake = false;
+            audio.loop = true;
+            wheel.audioSourceSpin = audio;
+
+            // The hat counter the reward stars fly to.
+            var counter = Panel(panelMain, "StarCounter", 300f, 100f, 300f, 800f);
+            wheel.transformStar = ViewKit.AddImage(counter, "ImgStar").transform;
+            wheel.txtNumStar = At(ViewKit.AddText(counter, "TextNumStar", "0"), 80f, 0f);
+            wheel.particleStarHolder = Particles(counter, "ParticleStarHolder");
+            wheel.listStarSprites = new[] { ViewKit.Blank("star_1"), ViewKit.Blank("star_2"), ViewKit.Blank("star_3") };
+
+            wheel.txtTimeToNextFreeSpin = At(ViewKit.AddText(panelMain, "TextTimeToNextFreeSpin", ""), 0f, -650f);
+            wheel.txtTimeToNextFreeSpin.gameObject.SetActive(false);
+
+            // The wheel and its rim of lights.
+            var wheelHolder = Panel(panelMain, "WheelHolder", 900f, 900f, 0f, 100f);
+            ViewKit.AddImage(wheelHolder, "WheelBgr");
+            var leds = ViewKit.Child(wheelHolder, "Leds", true);
+            var ledList = new List<Led>();
+            for (int i = 0; i < WheelLeds; i++)
+            {
+                var ledGo = ViewKit.Child(leds, "Led" + i);
+                float a = i * Mathf.PI * 2f / WheelLeds;
+                ledGo.transform.localPosition = new Vector3(Mathf.Sin(a) * 440f, Mathf.Cos(a) * 440f);
+                var led = ViewKit.Add<Led>(ledGo);
+                led.spriteRenderer = ViewKit.AddSprite(ledGo, "led_off");
+                led.spriteOn = ViewKit.Blank("led_on");
+                led.spriteOff = ViewKit.Blank("led_off");
+                ledList.Add(led);
+            }
+            SetSerialized(wheel, "leds", ledList);
+
+            var spinnerGo = ViewKit.Child(wheelHolder, "Spinner", true);
+            var spinner = ViewKit.Add<Spinner>(spinnerGo);
+            SetSerialized(spinner, "sprite1Star", ViewKit.Blank("piece_1star"));
+            SetSerialized(spinner, "sprite2Stars", ViewKit.Blank("piece_2stars"));
+            SetSerialized(spinner, "sprite3Stars", ViewKit.Blank("piece_3stars"));
+            for (int i = 0; i < WheelPieces; i++)
+            {
+                var pieceGo = ViewKit.Child(spinnerGo, "Piece" + i);
+                pieceGo.transform.localEulerAngles = new Vector3(0f, 0f, -45f * i);
+                var piece = ViewKit.Add<Piece>(pieceGo);
+                var starGo = ViewKit.Child(pieceGo, "Star");
+                starGo.transform.localPosition = new Vector3(0f, 300f);
+                SetSerialized(piece, "_spriteRenderer", ViewKit.AddSprite(starGo, "piece_star"));
+                var number = ViewKit.Child(pieceGo, "Number");
+                number.transform.localPosition = new Vector3(0f, 220f);
+                SetSerialized(piece, "_textMeshNumber", ViewKit.Add<TextMesh>(number));
+                var lost = ViewKit.Child(pieceGo, "LostTurn");
+                lost.transform.localPosition = new Vector3(0f, 260f);
+                var lostText = ViewKit.Add<TextMesh>(lost);
+                lostText.text = "Lost";
+                SetSerialized(piece, "_textMeshLostTurn", lostText);
+                lost.SetActive(false);
+            }
+            wheel.spinner = spinner;
+
+            var needleGo = At(ViewKit.AddImage(wheelHolder, "Needle"), 0f, 470f).gameObject;
+            wheel.needle = ViewKit.Add<Needle>(needleGo);
+
+            // Buttons.
+            var stop = At(ViewKit.AddButton(panelMain, "ButtonStop", spinner, "ButtonStop", "Stop"), 0f, -500f);
+            stop.gameObject.SetActive(false);
+            var claim = At(ViewKit.AddButton(panelMain, "ButtonClaim", wheel, "ClaimReward", "Claim"), 0f, -500f);
+            claim.gameObject.SetActive(false);
+            var spinAgain = At(ViewKit.AddButton(panelMain, "ButtonSpinAgain", wheel, "ShowRewardAds"), 0f, -500f);
+            spinAgain.gameObject.SetActive(false);
+            var noThanks = At(ViewKit.AddButton(panelMain, "ButtonNoThanks", wheel, "HidePanelMain", "No thanks"), 0f, -700f);
+            noThanks.gameObject.SetActive(false);
+            var back = At(ViewKit.AddButton(panelMain, "ButtonBack", wheel, "HidePanelMain", "Back"), -400f, 800f);
+            At(ViewKit.AddButton(panelMain, "ButtonShop", wheel, "ButtonShop", "Shop"), 400f, 650f);
+            SetSerialized(wheel, "btnStop", stop);
+            SetSerialized(wheel, "btnClaim", claim);
+            SetSerialized(wheel, "btnWatchAds", spinAgain);
+            SetSerialized(wheel, "btnNoThanks", noThanks);
+            SetSerialized(wheel, "btnBack", back);
+            SetSerialized(spinner, "btnStop", stop);
+            SetSerialized(spinner, "btnWatchAds", spinAgain);
+            SetSerialized(spinner, "btnNoThanks", noThanks);
+
+            wheel.spriteSpinAgain = ViewKit.Blank("spin_again");
+            wheel.spriteSpinAgainHover = ViewKit.Blank("spin_again_hover");
+            wheel.spriteSpinAgainNoVideo = ViewKit.Blank("spin_again_no_video");
+            wheel.spriteSpinAgainNoVideoHover = ViewKit.Blank("spin_again_no_video_hover");
+            wheel.spriteSpinNow = ViewKit.Blank("spin_now");
+            wheel.spriteSpinNowHover = ViewKit.Blank("spin_now_hover");
+
+            spinner.OnSpinStart = Event(wheel, "OnSpinStart");
+            spinner.OnSpinComplete = Event(wheel, "OnSpinComplete");
+            spinner.OnStopSpin = Event(wheel, "OnButtonStopPressed");
+            spinner.OnSpinRotateInfinity = Event(null, null);
+
+            // The prize: shown over the wheel when the spin ends (hidden until then).
+            wheel.panelReward = BuildPanelReward(panelMain, counter);
+            return go;
+        }
+
+        /// <summary>
+        /// The prize panel of the wheel (PanelReward): the star and amount (inside CanvasStar,
+        /// which flies up from the winning piece), the lost text, and the stars that fly to the
+        /// counter. The wheel's own Claim button is used, so btnClaim stays empty.
+        /// </summary>
+        static PanelReward BuildPanelReward(GameObject parent, GameObject starHolder)
+        {
+            var go = Panel(parent, "PanelReward", 600f, 600f, 0f, 100f);
+            var reward = ViewKit.Add<PanelReward>(go);
+            var canvasStar = Panel(go, "CanvasStar", 400f, 400f);
+            reward.canvasStar = canvasStar;
+            reward.imgStar = ViewKit.AddImage(canvasStar, "ImgStar");
+            reward.txtNumStar = At(ViewKit.AddText(canvasStar, "TextNumStar", "0"), 0f, -120f);
+            reward.txtLost = At(ViewKit.AddText(go, "TextLost", "Lost turn"), 0f, -120f);
+            reward.txtLost.gameObject.SetActive(false);
+            reward.starHolder = starHolder;
+            reward.particle = Particles(go, "ParticleReward");
+            reward.prefabStar = RewardStar();
+            reward.listStarSprites = new[] { ViewKit.Blank("star_1"), ViewKit.Blank("star_2"), ViewKit.Blank("star_3") };
+            var holder = ViewKit.Child(null, "ParticleHolder");
+            ViewKit.AddParticles(holder, "Sparkles");
+            reward.prefabParticleHolder = holder;
+            reward.listStars = new GameObject[0];
+            go.SetActive(false);
+            return reward;
+        }
+
+        // ----------------------------------------
+        // Square game popups
+        // ----------------------------------------
+
+        /// <summary>
+        /// GlobalServices.canvasUseItem, the overlay while an item is in use (Screen Space-Camera):
+        /// PanelMain's child 0 ("Content") holds the icon, title and description and is shown
+        /// and hidden with it; "Overlay" is moved over the board. listAnimPrefab and listSprites
+        /// follow the item order Destroy, MakeBlockSmall, RotateBlock.
+        /// </summary>
+        static GameObject BuildCanvasUseItem()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasUseItem", RenderMode.ScreenSpaceCamera, 15, 1000f, 500f, out panelMain, out panelBgr);
+            var useItem = ViewKit.Add<CanvasUseItem>(go);
+            useItem.panelMain = panelMain;
+            useItem.panelBgr = panelBgr;
+            var content = ViewKit.Child(panelMain, "Content", true);
+            useItem.imgTitle = At(ViewKit.AddImage(content, "ImgTitle"), 0f, 150f);
+            useItem.imgItemIcon = At(ViewKit.AddImage(content, "ImgItemIcon"), -350f, 0f);
+            useItem.txtDescription = At(ViewKit.AddText(content, "TextDescription", ""), 80f, 0f);
+            useItem.particleStar = ViewKit.AddParticles(content, "ParticleStar").gameObject;
+            useItem.overlay = ViewKit.AddImage(go, "Overlay").gameObject;
+
+            var names = new[] { "delete", "make_small", "rotate" };
+            useItem.listAnimPrefab = new GameObject[names.Length];
+            useItem.listSprites = new Sprite[names.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                // The item's hint animation, played under Content at the icon.
+                var anim = ViewKit.Child(null, "AnimItem_" + names[i], true);
+                anim.AddComponent<Image>().sprite = ViewKit.Blank("anim_item_" + names[i]);
+                ViewKit.AddAnimator(anim, "AnimItem_" + names[i], 1f, true).clips[0].loop = true;
+                useItem.listAnimPrefab[i] = anim;
+                useItem.listSprites[i] = ViewKit.Blank("title_" + names[i]);
+            }
+            return go;
+        }
+
+        /// <summary>
+        /// GlobalServices.canvasLevelCompleted (Screen Space-Camera): the gift flies out of the
+        /// gift box (AnimGift) and opens on the reward; Claim adds it, Claim x2 doubles it (free
+        /// the first time, then by reward video). Stars fly from listPosition to the hat counter.
+        /// </summary>
+        static GameObject BuildCanvasLevelCompleted()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasLevelCompleted", RenderMode.ScreenSpaceCamera, 25, 900f, 1400f, out panelMain, out panelBgr);
+            var level = ViewKit.Add<CanvasLevelCompleted>(go);
+            level.panelMain = panelMain;
+            level.panelBgr = panelBgr;
+
+            // The gift box the gift comes out of and goes back to.
+            var giftBox = At(ViewKit.AddImage(go, "GiftBox"), 0f, -700f);
+            ViewKit.Add<AnimGift>(giftBox.gameObject);
+
+            level.imgGlow = ViewKit.AddImage(panelMain, "ImgGlow");
+            level.imgLevelUp = At(ViewKit.AddImage(panelMain, "ImgLevelUp"), 0f, 500f);
+            level.txtLevel = At(ViewKit.AddText(panelMain, "TextLevel", ""), 0f, 400f);
+            level.imgYourReward = At(ViewKit.AddImage(panelMain, "ImgYourReward"), 0f, 250f);
+            level.imgBigCircle = ViewKit.AddImage(panelMain, "ImgBigCircle");
+            level.imgSmallCircle = ViewKit.AddImage(panelMain, "ImgSmallCircle");
+            level.middlePos = Panel(panelMain, "MiddlePos", 10f, 10f, 0f, 100f).transform;
+            level.panelText = Panel(panelMain, "PanelText", 800f, 200f, 0f, 400f);
+
+            var gift = Panel(panelMain, "Gift", 400f, 400f, 0f, -50f);
+            level.giftGO = gift;
+            level.giftBack = ViewKit.AddImage(gift, "GiftBack");
+            level.giftLight = ViewKit.AddImage(gift, "GiftLight");
+            // The hat count and its star scale in through their parent.
+            var reward = ViewKit.Child(gift, "MagicHat", true);
+            level.imgStars = ViewKit.AddImage(reward, "ImgStars");
+            level.txtNumStar = ViewKit.AddText(reward, "TextNumStar", "");
+            level.giftFront = ViewKit.AddImage(gift, "GiftFront");
+            level.listPosition = new Transform[3];
+            for (int i = 0; i < level.listPosition.Length; i++)
+            {
+                level.listPosition[i] = Panel(reward, "StarPosition" + i, 10f, 10f, (i - 1) * 60f, 0f).transform;
+            }
+
+            level.particleStar = ViewKit.AddParticles(gift, "ParticleStar").gameObject;
+            // Child 1 is hidden in battery-saving mode.
+            level.particleCongrat = ViewKit.AddParticles(panelMain, "ParticleCongrat");
+            ViewKit.AddParticles(level.particleCongrat.gameObject, "Confetti");
+            ViewKit.AddParticles(level.particleCongrat.gameObject, "Sparkles");
+
+            level.spriteClaimX2Video = ViewKit.Blank("claim_x2_video");
+            level.spriteClaimX2VideoHover = ViewKit.Blank("claim_x2_video_hover");
+            level.spriteClaimX2NoVideo = ViewKit.Blank("claim_x2_no_video");
+            level.spriteClaimX2NoVideoHover = ViewKit.Blank("claim_x2_no_video_hover");
+            level.btnClaim = At(ViewKit.AddButton(panelMain, "ButtonClaim", level, "ButtonClaim", "Claim"), -200f, -500f);
+            level.btnClaimX2 = At(ViewKit.AddButton(panelMain, "ButtonClaimX2", level, "ButtonClaimX2", "Claim x2"), 200f, -500f);
+            level.btnClaimX2.image.sprite = level.spriteClaimX2Video;
+            return go;
+        }
+
+        // ----------------------------------------
+        // Ranking notices
+        // ----------------------------------------
+
+        /// <summary>
+        /// The light behind a medal just reached (CanvasMainGame.lighEffectPrefab and the ranking
+        /// panels' lightEffectPrefab): a UI image.
+        /// </summary>
+        static GameObject BuildLightEffect()
+        {
+            var go = ViewKit.Child(null, "LightEffect", true);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(300f, 300f);
+            go.AddComponent<Image>().sprite = ViewKit.Blank("LightEffect");
+            return go;
+        }
+
+        /// <summary>
+        /// CanvasMainGame.canvasCongratulationsPrefab (Screen Space-Overlay): the previous, current
+        /// and next medals and the top-percent text, when the highest medal is passed. OK closes it.
+        /// </summary>
+        static GameObject BuildCanvasShowRanking()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasShowRanking", RenderMode.ScreenSpaceOverlay, 40, 900f, 1100f, out panelMain, out panelBgr);
+            var ranking = ViewKit.Add<CanvasShowRanking>(go);
+            ranking.panelMain = panelMain;
+            ranking.panelBgr = panelBgr;
+            ranking.txtCongrat = At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
+            ranking.txtBastOnBest = At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
+            // Child 0 of Medals is its background, so the light goes in at index 1, behind the medals.
+            var medals = Panel(panelMain, "Medals", 900f, 400f, 0f, 50f);
+            ViewKit.AddImage(medals, "MedalsBgr");
+            ranking.imgPreviousMedal = At(ViewKit.AddImage(medals, "ImgPreviousMedal"), -280f, 0f);
+            ranking.imgCurrentMedal = ViewKit.AddImage(medals, "ImgCurrentMedal");
+            ranking.imgNextMedal = At(ViewKit.AddImage(medals, "ImgNextMedal"), 280f, 0f);
+            ranking.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
+            ranking.lightEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
+            At(ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK"), 0f, -430f);
+            return go;
+        }
+
+        /// <summary>
+        /// GlobalServices.canvasRankingNotification (CanvasShowNoti, Screen Space-Overlay): "Check
+        /// it now" slides it away and opens CanvasYourRanking with the medal of the best score.
+        /// </summary>
+        static GameObject BuildCanvasShowNoti()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasShowNoti", RenderMode.ScreenSpaceOverlay, 40, 900f, 1000f, out panelMain, out panelBgr);
+            var noti = ViewKit.Add<CanvasShowNoti>(go);
+            noti.panelMain = panelMain;
+            noti.panelBgr = panelBgr;
+            noti.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", "See where your best score ranks among all players!"), 0f, 200f);
+            noti.txtThanks = At(ViewKit.AddText(panelMain, "TextThanks", "Thank you for playing!"), 0f, 0f);
+            noti.txtTeamName = At(ViewKit.AddText(panelMain, "TextTeamName", ""), 0f, -100f);
+            noti.listMedalEnable = Sprites("medal_enable_", MedalCount);
+            noti.listMedalDisable = Sprites("medal_disable_", MedalCount);
+            noti.prefabPanelYourRanking = ViewKit.LoadPrefab(CanvasYourRankingPath);
+            At(ViewKit.AddButton(panelMain, "ButtonCheckItNow", noti, "ButtonCheckItNow", "Check it now"), 0f, -350f);
+            return go;
+        }
+
+        /// <summary>
+        /// CanvasShowNoti.prefabPanelYourRanking (Screen Space-Overlay): the medals in a strip
+        /// (ScrollViewController) that scrolls up to the medal earned; OK closes it.
+        /// </summary>
+        static GameObject BuildCanvasYourRanking()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasYourRanking", RenderMode.ScreenSpaceOverlay, 41, 900f, 1100f, out panelMain, out panelBgr);
+            var ranking = ViewKit.Add<CanvasYourRanking>(go);
+            ranking.panelMain = panelMain;
+            ranking.panelBgr = panelBgr;
+            ranking.txtCongrat = At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
+            ranking.txtBastOnBest = At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
+            ranking.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
+            ranking.listMedalEnable = Sprites("medal_enable_", MedalCount);
+            ranking.listMedalDisable = Sprites("medal_disable_", MedalCount);
+            ranking.lightEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
+
+            // The light is put under the center's parent, behind the strip.
+            var viewport = Panel(panelMain, "ScrollView", 900f, 400f, 0f, 50f);
+            var scroll = ViewKit.Add<ScrollViewController>(viewport);
+            scroll.center = Panel(viewport, "Center", 250f, 250f);
+            scroll.content = Panel(viewport, "Content", 900f, 300f).transform;
+            var item = ViewKit.Child(null, "MedalItem", true);
+            ((RectTransform)item.transform).sizeDelta = new Vector2(250f, 250f);
+            item.AddComponent<Image>().sprite = ViewKit.Blank("medal");
+            scroll.itemPrefab = item;
+            ranking.scrollView = scroll;
+
+            At(ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK"), 0f, -430f);
+            return go;
+        }
+
+        // ----------------------------------------
+        // Exit, share, new best score
+        // ----------------------------------------
+
+        /// <summary>
+        /// GlobalServices.canvasExitGamePrefab: yes quits, no closes (no show animation).
+        /// </summary>
+        static GameObject BuildCanvasExitGame()
+        {
+            GameObject panelMain, panelBgr;
+            var go = Popup("CanvasExitGame", RenderMode.ScreenSpaceOverlay, 60, 800f, 500f, out panelMain, out panelBgr);
+            var exit = ViewKit.Add<CanvasExitGame>(go);
+            exit.panelMain = panelMain;
+            exit.panelBgr = panelBgr;
+            panelBgr.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
+            panelMain.transform.localPosition = Vector3.zero;
+            At(ViewKit.AddText(panelMain, "TextMessage", "Are you sure you want to exit?"), 0f, 100f);
+            At(ViewKit.AddButton(panelMain, "ButtonYes", exit, "ButtonYes", "Yes"), -180f, -120f);
+            At(ViewKit.AddButton(panelMain, "ButtonNo", exit, "ButtonNo", "No"), 180f, -120f);
+            return go;
+        }
+
+        /// <summary>
+        /// ButtonShareScreenshot.shareSocialPrefab (GameOverShareSocial): a share layout with the
+        /// score, the places of the three tray blocks and of the board, and its own camera (off,
+        /// rendered on demand into the RenderTexture that the RawImage shows).
+        /// </summary>
+        static GameObject BuildGameOverShareSocial()
+        {
+            var go = ViewKit.Child(null, "GameOverShareSocial");
+            var share = ViewKit.Add<GameOverShareSocial>(go);
+
+            var texture = new RenderTexture(1280, 720, 24);
+            var cameraGo = ViewKit.Child(go, "ShareCamera");
+            cameraGo.transform.position = new Vector3(0f, 0f, -10f);
+            var camera = ViewKit.Add<Camera>(cameraGo);
+            camera.orthographic = true;
+            camera.orthographicSize = 5f;
+            camera.targetTexture = texture;
+            // Off, so that it is never Camera.main; Capture renders it by hand.
+            camera.enabled = false;
+            share.myCamera = camera;
+
+            var canvas = ViewKit.NewCanvas("CanvasShare", RenderMode.ScreenSpaceCamera, 50).gameObject;
+            canvas.transform.SetParent(go.transform, false);
+            share.rawImage = ViewKit.Child(canvas, "RawImage", true).AddComponent<RawImage>();
+            share.rawImage.texture = texture;
+            share.textScore = ViewKit.AddText(canvas, "TextScore", "0");
+            share.textHashtag = ViewKit.AddText(canvas, "TextHashtag", "#blockpuzzle");
+
+            // World places of the board and the three tray blocks in the share picture.
+            share.posBoard = ViewKit.Child(go, "PosBoard");
+            share.posBoard.transform.localPosition = new Vector3(-1.5f, 0f, 0f);
+            share.posBlocks = new GameObject[3];
+            for (int i = 0; i < share.posBlocks.Length; i++)
+            {
+                share.posBlocks[i] = ViewKit.Child(go, "PosBlock" + i);
+                share.posBlocks[i].transform.localPosition = new Vector3(2.5f, 1.5f - 1.5f * i, 0f);
+            }
+            return go;
+        }
+
+        /// <summary>
+        /// "Prefab/NewBestEffect" (EffectNewBestScore), shown on the game-over screen for a new best
+        /// score: two point lights fly along the path markers, then the Animator plays
+        /// "NewBestEffect", whose event FinishEffect flies the "new" label to the best score.
+        /// </summary>
+        static GameObject BuildNewBestEffect()
+        {
+            var go = ViewKit.Child(null, "NewBestEffect");
+            var effect = ViewKit.Add<EffectNewBestScore>(go);
+
+            // 0 start, 1 and 2 the two midpoints, 3 the shared end.
+            var positions = new[] { new Vector3(0f, 0f), new Vector3(-1.5f, 1f), new Vector3(1.5f, 1f), new Vector3(0f, 2f) };
+            effect.listPathPosUI = new GameObject[positions.Length];
+            for (int i = 0; i < positions.Length; i++)
+            {
+                var pos = ViewKit.Child(go, "PathPos" + i);
+                pos.transform.localPosition = positions[i];
+                effect.listPathPosUI[i] = pos;
+            }
+
+            effect.mainGeo = ViewKit.Child(go, "MainGeo");
+            ViewKit.AddSprite(effect.mainGeo, "new_best_glow");
+            effect.textNew = ViewKit.Child(go, "TextNew");
+            ViewKit.AddSprite(effect.textNew, "text_new");
+            effect.textNew.SetActive(false);
+            effect.particle = Particles(go, "Particle");
+
+            var finish = new AnimationEvent();
+            finish.time = 1f;
+            finish.functionName = "FinishEffect";
+            effect.animator = ViewKit.AddAnimator(go, "NewBestEffect", 1f, false, finish);
+            return go;
+        }
+
+        /// <summary>
+        /// "Prefab/PointLight", the light EffectNewBestScore flies (a SpriteRenderer it fades).
+        /// </summary>
+        static GameObject BuildPointLight()
+        {
+            var go = ViewKit.Child(null, "PointLight");
+            ViewKit.AddSprite(go, "point_light");
+            return go;
+        }
+    }
+}
