@@ -1129,6 +1129,8 @@ public class GameController : MonoBehaviour
         {
             blockListMono.HideHintItem(ItemType.Destroy, 0.2f);
             blockListMono.Deleteblock(go);
+            // BlockList holds input while the piece spins away (0.75 s) and does not release it.
+            StartCoroutine(EndEffectWhenRemoved(go));
             if (!isTutorial)
             {
                 Statistics.AddNumDelete(1);
@@ -1163,6 +1165,15 @@ public class GameController : MonoBehaviour
                 GlobalServices.shareInstance.CheckUnlockNewQuest(QuestData.QuestType.RotateBlock);
             }
         }
+    }
+
+    private IEnumerator EndEffectWhenRemoved(GameObject block)
+    {
+        while (block && blockListMono.listBlocks.Contains(block))
+            yield return null;
+        isRunningEffect = false;
+        if (!isTutorial)
+            CheckGameOVer();
     }
 
     private void FinishItem()

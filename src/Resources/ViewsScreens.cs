@@ -436,7 +436,7 @@ public static partial class Views
             stop.gameObject.SetActive(false);
             var claim = At(ViewKit.AddButton(panelMain, "ButtonClaim", wheel, "ClaimReward", "Claim"), 0f, -500f);
             claim.gameObject.SetActive(false);
-            var spinAgain = At(ViewKit.AddButton(panelMain, "ButtonSpinAgain", wheel, "ShowRewardAds"), 0f, -500f);
+            var spinAgain = At(ViewKit.AddButton(panelMain, "ButtonSpinAgain", wheel, "ShowRewardAds", "Spin again"), 0f, -500f);
             spinAgain.gameObject.SetActive(false);
             var noThanks = At(ViewKit.AddButton(panelMain, "ButtonNoThanks", wheel, "HidePanelMain", "No thanks"), 0f, -700f);
             noThanks.gameObject.SetActive(false);
@@ -546,6 +546,9 @@ public static partial class Views
             var level = ViewKit.Add<CanvasLevelCompleted>(go);
             level.panelMain = panelMain;
             level.panelBgr = panelBgr;
+            // ShowPanelMain only places the panel at the show anchor: it stays in the middle.
+            level.showAnchor = CanvasGame.PopUpAnchor.None;
+            level.hideAnchor = CanvasGame.PopUpAnchor.None;
 
             // The gift box the gift comes out of and goes back to.
             var giftBox = At(ViewKit.AddImage(go, "GiftBox"), 0f, -700f);
