@@ -50,7 +50,21 @@ namespace Example
                     if (!f.IsLiteral && !f.IsInitOnly)
                         f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
             foreach (var t in types)
-                t.TypeInitializer?.Invoke(null, null);
+                if (t.TypeInitializer != null)
+                    RunTypeInitializer(t.TypeInitializer);
+        }
+
+        /// <summary>
+        /// Runs a type initializer's body again: reflection's Invoke on it only makes sure that it
+        /// has run once, and leaves the statics zeroed above.
+        /// </summary>
+        static void RunTypeInitializer(ConstructorInfo initializer)
+        {
+            var method = new System.Reflection.Emit.DynamicMethod("cctor", null, Type.EmptyTypes, initializer.DeclaringType.Module, true);
+            var il = method.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, initializer);
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            method.Invoke(null, null);
         }
 
         public string SceneName => SceneManager.GetActiveScene().name;
@@ -329,12 +343,8 @@ namespace Example
                 .Select(c => c.GetType().Name).ToList();
             if (components.Count > 0)
                 sb.Append(" [").Append(string.Join(", ", components)).Append(']');
-            var cam = Camera.main;
-            if (cam != null)
-            {
-                Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+            if (ScreenPosition(go) is Vector3 p)
                 sb.Append(" @").Append(Mathf.RoundToInt(p.x)).Append(',').Append(Mathf.RoundToInt(p.y));
-            }
             var text = go.GetComponent<Text>();
             if (text != null && !string.IsNullOrEmpty(text.text))
                 sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
@@ -344,6 +354,27 @@ namespace Example
             foreach (var child in Children(go))
                 if (child != null && child.activeSelf)
                     DumpObject(sb, child, depth + 1);
+        }
+
+        /// <summary>
+        /// Where the object shows on the screen, in pixels. An overlay canvas covers the screen whatever its root's place
+        /// in the world, so an object under one sits at the screen's centre plus its offset in the outermost canvas's
+        /// local space (anchoredPosition is the local position in the stand-in) times the canvas's scaleFactor. A camera
+        /// canvas lies in front of its camera, so it and anything else go through Camera.main.
+        /// </summary>
+        static Vector3? ScreenPosition(GameObject go)
+        {
+            Canvas root = null;
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (t.GetComponent<Canvas>() is Canvas c && c != null)
+                    root = c;
+            if (root != null && root.renderMode == RenderMode.ScreenSpaceOverlay)
+            {
+                Vector3 local = root.transform.InverseTransformPoint(go.transform.position);
+                return new Vector3(Screen.width / 2f + local.x * root.scaleFactor, Screen.height / 2f + local.y * root.scaleFactor);
+            }
+            var cam = Camera.main;
+            return cam != null ? cam.WorldToScreenPoint(go.transform.position) : (Vector3?)null;
         }
 
         /// <summary>
@@ -367,7 +398,8 @@ namespace Example
             var hex = go.GetComponent<BoardHex>();
             if (hex != null && hex.hexMatrix != null && hex.hexMatrixFill != null)
             {
-                for (int j = 0; j < hex.hexMatrix.GetLength(1); j++)
+                // hexMatrix[q, r]: r grows upwards on the screen, so the last r is the top row.
+                for (int j = hex.hexMatrix.GetLength(1) - 1; j >= 0; j--)
                 {
                     var row = new StringBuilder();
                     int outside = 0;

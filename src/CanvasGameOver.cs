@@ -174,8 +174,8 @@ public class CanvasGameOver : CanvasGame
 	}
 
 	/// <summary>
-	/// Sets the global state to GameOver before reading scores. In hex mode bestScore stays 0, so
-	/// the best text shows 0.
+	/// Sets the global state to GameOver before reading scores (hex: its controller has already
+	/// stored the new best of its mode).
 	/// </summary>
 	protected void UpdateUI()
 	{
@@ -186,6 +186,7 @@ public class CanvasGameOver : CanvasGame
 		if (GameData.GetSharedGamedata().isHex)
 		{
 			currentPoints = GameControllerHex.instance.pointsScored;
+			bestScore = GameControllerHex.instance.GetBestScore();
 		}
 		else
 		{
@@ -208,8 +209,9 @@ public class CanvasGameOver : CanvasGame
 
 		ProgressBarManager.instance.ResetToCurrentLevel();
 
-		// The high-score flag is always read from GameController, even in hex mode.
-		if (GameController.instance.isBeatHighScore)
+		// The high-score flag is read from GameController; the hex scene has none, so hex shows no
+		// new-best effect.
+		if (GameController.instance != null && GameController.instance.isBeatHighScore)
 		{
 			Invoke("ShowEffectNewBestScore", delayShowEffect + 0.5f);
 		}
@@ -333,8 +335,9 @@ public class CanvasGameOver : CanvasGame
 		// LOG EVENT BUTTON HOME CLICKED
 		Firebase.Analytics.FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "game_over_click_home");
 
-		// SAVE BEST SCORE TO CLOUD
-		GameController.instance.ReportBestScore();
+		// SAVE BEST SCORE TO CLOUD (the hex game reported its score at game over)
+		if (GameController.instance != null)
+			GameController.instance.ReportBestScore();
 
 		// Report level
 		Utilities.ReportCurrentLevel();
@@ -359,7 +362,9 @@ public class CanvasGameOver : CanvasGame
 		Sequence s = DOTween.Sequence();
 		s.Append(panelMain.transform.DOScaleY(0f, transitionDurationTime).SetEase(easeInType).OnStart(() =>
 		{
-			GameController.instance.GetBoard().Reset();
+			// Hex: RestartGame clears its board at the end of the hide.
+			if (GameController.instance != null)
+				GameController.instance.GetBoard().Reset();
 			panelBgr.GetComponent<Image>().DOFade(0, transitionDurationTime).SetEase(easeInType);
 		}
 		));

@@ -104,14 +104,8 @@ public class CanvasGameOverContinue : CanvasGameOver
 		// The first tick comes after 0.6 seconds, then one every second.
 		InvokeRepeating("Countdown", 0.6f, 1.0f);
 
-		if (GameController.instance.isBeatHighScore)
-		{
-			imageBest.gameObject.SetActive(GameController.instance.isBeatHighScore);
-		}
-		else
-		{
-			imageBest.gameObject.SetActive(GameController.instance.isBeatHighScore);
-		}
+		// The hex scene has no GameController (and no new-best flag).
+		imageBest.gameObject.SetActive(GameController.instance != null && GameController.instance.isBeatHighScore);
 	}
 
 	private void Update()
@@ -213,7 +207,11 @@ public class CanvasGameOverContinue : CanvasGameOver
 			}
 			if (freeContinue)
 			{
-				GameController.instance.ContinueGameWithoutUseStar();
+				// Hex has no free-continue effect of its own: its continue replaces the biggest block.
+				if (GameData.GetSharedGamedata().isHex)
+					GameControllerHex.instance.Invoke("AutoUseOneMagicHat", 0.5f);
+				else
+					GameController.instance.ContinueGameWithoutUseStar();
 				// LOG EVENT FIRST TIME CONTINUE
 				Firebase.Analytics.FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "first_time_continue");
 
@@ -232,6 +230,7 @@ public class CanvasGameOverContinue : CanvasGameOver
 		if (GameData.GetSharedGamedata().isHex)
 		{
 			currentPoints = GameControllerHex.instance.pointsScored;
+			bestScore = GameControllerHex.instance.GetBestScore();
 		}
 		else
 		{
@@ -248,7 +247,7 @@ public class CanvasGameOverContinue : CanvasGameOver
 		{
 			// Two trailing spaces pad the text when there is no new best, matching the padding in
 			// the base UpdateUI.
-			string starBest = (GameController.instance.isBeatHighScore) ? string.Empty : "  ";
+			string starBest = (GameController.instance != null && GameController.instance.isBeatHighScore) ? string.Empty : "  ";
 			textBest.text = bestScore.ToString(VersionConfig.FORMAT_NUMBER) + starBest;
 		}
 	}
@@ -262,7 +261,8 @@ public class CanvasGameOverContinue : CanvasGameOver
 
 	public void ButtonUseMagicHat()
 	{
-		GameController.instance.isRunningEffect = true;
+		if (GameController.instance != null)
+			GameController.instance.isRunningEffect = true;
 		isCountDown = false;
 		HidePanelMain();
 		// Set after HidePanelMain starts. It takes effect because DidHidePanelMain runs only when
@@ -274,7 +274,8 @@ public class CanvasGameOverContinue : CanvasGameOver
 	{
 		isCountDown = false;
 
-		GameController.instance.isRunningEffect = true;
+		if (GameController.instance != null)
+			GameController.instance.isRunningEffect = true;
 
 		// Handle free continue
 		if (Utilities.IsFirstTimeContinue())

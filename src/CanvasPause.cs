@@ -98,9 +98,9 @@ public class CanvasPause : CanvasGame
         {
             return;
         }
-        // Skipped while the game controller is handling its own back press; DidShowPanelMain
-        // clears that flag.
-        if (GameController.instance.isBackButtonClicked)
+        // Skipped while the square game controller is handling its own back press; DidShowPanelMain
+        // clears that flag. The hex scene has no GameController.
+        if (GameController.instance != null && GameController.instance.isBackButtonClicked)
         {
             return;
         }
@@ -143,7 +143,8 @@ public class CanvasPause : CanvasGame
         base.DidShowPanelMain();
         // The game is paused only once the panel has fully arrived.
         PauseGame();
-        GameController.instance.isBackButtonClicked = false;
+        if (GameController.instance != null)
+            GameController.instance.isBackButtonClicked = false;
     }
 
     public void RestartGame()
@@ -209,8 +210,9 @@ public class CanvasPause : CanvasGame
         }
         FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "pause_click_back_home");
 
-        // Report best
-        GameController.instance.ReportBestScore();
+        // Report best (the hex game reports its scores at game over)
+        if (GameController.instance != null)
+            GameController.instance.ReportBestScore();
         Utilities.ReportCurrentLevel();
     }
 

@@ -97,7 +97,7 @@ public class DailyModeButton : MonoBehaviour
             iTween.MoveTo(goMsg, iTween.Hash("position", target, "time", 0.5f));
             // Slides back out after 3 seconds; the completion handler is looked up by name on
             // GlobalServices.shareInstance, not on this class.
-            iTween.MoveTo(goMsg, iTween.Hash("position", posInit, "delay", 3.0f, "time", 0.5f, "oncompletetarget", GlobalServices.shareInstance,
+            iTween.MoveTo(goMsg, iTween.Hash("position", posInit, "delay", 3.0f, "time", 0.5f, "oncompletetarget", GlobalServices.shareInstance.gameObject,
                 "oncomplete", "DestroyGameObject", "oncompleteparams", goMsg));
         }
     }

@@ -294,13 +294,19 @@ public class GameControllerHex : MonoBehaviour
 
     private void UpdateBestScoreText()
     {
-        textBestScore.text = gameMode == GameController.GameMode.Bomb
-            ? gameData.bestScoredBombHex.ToString()
+        textBestScore.text = GetBestScore().ToString();
+    }
+
+    /// <summary>The best score of the current mode (read by the game-over screens).</summary>
+    public int GetBestScore()
+    {
+        return gameMode == GameController.GameMode.Bomb
+            ? gameData.bestScoredBombHex
             : gameMode == GameController.GameMode.Rotate
-                ? gameData.bestScoredRotateHex.ToString()
+                ? gameData.bestScoredRotateHex
                 : gameMode == GameController.GameMode.Hard
-                    ? gameData.bestScoredHardHex.ToString()
-                    : gameData.bestScoredHex.ToString();
+                    ? gameData.bestScoredHardHex
+                    : gameData.bestScoredHex;
     }
 
     // ---------- Game over ----------
@@ -558,7 +564,7 @@ public class GameControllerHex : MonoBehaviour
                 else
                 {
                     // Đặt vào board
-                    int points = board.GetComponent<BoardHex>().SetSelectedBlock(gameObjectToDrag, out int numCombo);
+                    int points = board.GetComponent<BoardHex>().SetSelectedBlock(gameObjectToDrag, out numCombo);
 
                     // Zero points means the board rejected the drop, so the block snaps straight
                     // back to its slot with its scale restored.
@@ -630,8 +636,7 @@ public class GameControllerHex : MonoBehaviour
         textPointsAdd.text = "+" + points;
         textPointsAdd.gameObject.SetActive(true);
 
-        // This reads the numCombo field, not the local numCombo that SetSelectedBlock fills in
-        // TouchEnded. The combo banner therefore shows only if something else has set the field.
+        // numCombo is the field that SetSelectedBlock fills in TouchEnded.
         if (comboMessage != null && numCombo >= 2)
         {
             comboMessage.gameObject.SetActive(true);

@@ -63,10 +63,10 @@ public class ThemeModeController : MonoBehaviour {
 			};
 		}
 
-		// These act as counts in the bounds checks. With 3, indices 0-2 pass and 3 falls back to
-		// 0.
-		nSkinSquare = 0;
-		nSkinHex = 0;
+		// These act as counts in the bounds checks: the square sprites come only from folder 0
+		// (InitCurrentSkin), the hex ones from folders 0-2, the skins CanvasSelectSkin offers.
+		nSkinSquare = 1;
+		nSkinHex = 3;
 
 		InitCurrentSkin();
 	}

@@ -14,5 +14,21 @@ namespace Tests
         {
             return new Host(Directory.CreateTempSubdirectory("game-test-").FullName, 1);
         }
+
+        /// <summary>
+        /// A later launch, after the first tutorial has ended (it writes "ShowTutorial"), so the
+        /// loader opens the main menu; <paramref name="prefs"/> may store more of what earlier
+        /// runs left in PlayerPrefs. Runs until the menu has started.
+        /// </summary>
+        public static Host OnMenu(System.Action prefs = null)
+        {
+            string dir = Directory.CreateTempSubdirectory("game-test-").FullName;
+            UnityEngine.StandIn.Reset(dir, 1);
+            UnityEngine.PlayerPrefs.SetInt("ShowTutorial", 1);
+            prefs?.Invoke();
+            var host = new Host(dir, 1);
+            host.Frames(10);
+            return host;
+        }
     }
 }

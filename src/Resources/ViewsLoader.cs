@@ -85,14 +85,16 @@ public static partial class Views
         services.canvasQuest = ViewKit.LoadPrefab("Prefab/CanvasQuest");
         services.canvasSpinWheel = ViewKit.LoadPrefab("Prefab/CanvasSpinWheel");
         services.canvasQuestCompleted = ViewKit.LoadPrefab("Prefab/CanvasQuestCompleted");
+        services.canvasQuestCompleted2 = ViewKit.LoadPrefab("Prefab/CanvasQuestCompleted2");
+        services.canvasRankingNotification = ViewKit.LoadPrefab("Prefab/CanvasRankingNotification");
+        services.canvasExitGamePrefab = ViewKit.LoadPrefab("Prefab/CanvasExitGamePrefab");
         services.canvasUseItem = ViewKit.LoadPrefab("Prefab/CanvasUseItem");
         services.canvasLevelCompleted = ViewKit.LoadPrefab("Prefab/CanvasLevelCompleted");
         services.tutorialNewControllerPrefab = ViewKit.LoadPrefab<TutorialNewController>("Prefab/TutorialNewControllerPrefab");
         services.tutorialNewControllerHatPrefab = ViewKit.LoadPrefab<TutorialNewController>("Prefab/TutorialNewControllerHatPrefab");
         // canvasDailyIntroPrefab, canvasDailyGameOverPrefab and canvasDailyWonPrefab stay empty:
         // GlobalServices.Start loads them from their own Resources paths. The slots no code reads
-        // (canvasLeaves, canvasExitGamePrefab, canvasRankingNotification, canvasQuestCompleted2,
-        // spriteAtlasSquare) stay empty too.
+        // (canvasLeaves, spriteAtlasSquare) stay empty too.
         return go;
     }
 

@@ -366,8 +366,8 @@ public static partial class Views
 
         /// <summary>
         /// The settings (CanvasMainMenu.canvasMoreSettings): sound and music (SoundMusicToogle),
-        /// vibration, leaderboard, rate, remove ads and a rewarded video for hats. Screen
-        /// Space-Camera; back or the close button slides it out.
+        /// vibration, battery saving, leaderboard, rate, remove ads and a rewarded video for hats.
+        /// Screen Space-Camera; back or the close button slides it out.
         /// </summary>
         static GameObject BuildCanvasSetting()
         {
@@ -396,6 +396,12 @@ public static partial class Views
             vibrate.spriteOnHover = ViewKit.Blank("vibration_on_hover");
             vibrate.spriteOff = ViewKit.Blank("vibration_off");
             vibrate.spriteOffHover = ViewKit.Blank("vibration_off_hover");
+
+            var battery = AddFunctionButton<ButtonSaveBattery>(main, "ButtonSaveBattery", "Battery saving", "settings_click_save_battery", 0f, -2f);
+            battery.spriteOn = ViewKit.Blank("battery_saving_off");
+            battery.spriteOnHover = ViewKit.Blank("battery_saving_off_hover");
+            battery.spriteOff = ViewKit.Blank("battery_saving_on");
+            battery.spriteOffHover = ViewKit.Blank("battery_saving_on_hover");
 
             AddFunctionButton<ButtonLeaderboard>(main, "ButtonLeaderboardSettings", "Leaderboard", "settings_click_leaderboard", -1.2f, 1f);
             AddFunctionButton<ButtonRate>(main, "ButtonRateSettings", "Rate", "settings_click_rate", 0f, 1f);

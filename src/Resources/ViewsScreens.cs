@@ -232,6 +232,7 @@ public static partial class Views
             At(ViewKit.AddText(panelMain, "TextTitle", "Quests"), 0f, 780f);
             quest.imgLight = At(ViewKit.AddImage(panelMain, "ImgLight"), 0f, 780f);
             quest.content = Panel(panelMain, "Content", 1000f, 1500f, 0f, -50f).transform;
+            ViewKit.Add<VerticalListLayout>(quest.content.gameObject);
             quest.btnBack = At(ViewKit.AddButton(panelMain, "ButtonBack", quest, "ButtonCloseQuest", "Back"), -420f, 780f);
             quest.btnBack.interactable = false;
 
@@ -793,6 +794,40 @@ public static partial class Views
             var go = ViewKit.Child(null, "PointLight");
             ViewKit.AddSprite(go, "point_light");
             return go;
+        }
+    }
+}
+
+/// <summary>
+/// The vertical layout group of a scrolling list's Content (the quest rows): stacks the active
+/// children from the top by their heights, and names each instance after its prefab and its
+/// place among the rows of that prefab ("ItemQuestVideo(Clone)" becomes "ItemQuestVideo1"), so
+/// that rows made from one prefab can be told apart.
+/// </summary>
+public class VerticalListLayout : MonoBehaviour
+{
+    public float spacing = 10f;
+
+    void Update()
+    {
+        var counts = new Dictionary<string, int>();
+        float top = ((RectTransform)transform).sizeDelta.y / 2f;
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            var child = transform.GetChild(i);
+            var name = child.name.Replace("(Clone)", "").TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
+            int n;
+            counts.TryGetValue(name, out n);
+            counts[name] = ++n;
+            child.name = name + n;
+            if (!child.gameObject.activeSelf)
+            {
+                continue;
+            }
+            var rect = child as RectTransform;
+            float height = rect != null ? rect.sizeDelta.y : 0f;
+            child.localPosition = new Vector3(0f, top - height / 2f, child.localPosition.z);
+            top -= height + spacing;
         }
     }
 }

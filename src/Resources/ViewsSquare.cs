@@ -68,9 +68,8 @@ public static partial class Views
         Prefab("Prefab/Game Objects/ParticleNewBlock", BuildParticleNewBlock);
         Prefab("Prefab/CanvasGameOverContinue", BuildSquareCanvasGameOverContinue);
 
-        // GlobalServices slots (ViewsLoader loads them from these paths).
-        Prefab("Prefab/CanvasUseItem", BuildCanvasUseItem);
-        Prefab("Prefab/CanvasLevelCompleted", BuildCanvasLevelCompleted);
+        // GlobalServices slots (ViewsLoader loads them from these paths; CanvasUseItem and
+        // CanvasLevelCompleted are built in ViewsScreens).
         Prefab("Prefab/TutorialNewControllerPrefab", () => BuildTutorialNewController("TutorialNewController", false));
         Prefab("Prefab/TutorialNewControllerHatPrefab", () => BuildTutorialNewController("TutorialNewControllerHat", true));
     }
@@ -337,9 +336,8 @@ public static partial class Views
             main.listMedalEnable.Add(ViewKit.Blank("medal_" + i));
             main.listMedalDisable.Add(ViewKit.Blank("medal_disabled_" + i));
         }
-        var lightEffect = BuildLightEffectAsset();
-        main.lighEffectPrefab = lightEffect;
-        main.canvasCongratulationsPrefab = BuildCanvasShowRankingAsset(lightEffect);
+        main.lighEffectPrefab = ViewKit.LoadPrefab("Prefab/LightEffect");
+        main.canvasCongratulationsPrefab = ViewKit.LoadPrefab("Prefab/CanvasShowRanking");
 
         // Items, in the order ItemManager indexes them: Destroy, MakeBlockSmall, RotateBlock.
         var itemsPanel = ViewKit.Child(go, "ItemsPanel", true);
@@ -435,7 +433,7 @@ public static partial class Views
         var audio = ViewKit.Add<AudioSource>(go);
         audio.playOnAwake = false;
         audio.clip = Resources.Load<AudioClip>("Sounds/iceAppear");
-        ViewKit.Add<Tile>(go);
+        ViewKit.Add<Tile>(go).smileFacePrefab = BuildSmileFaceAsset();
         ViewKit.Add<Rigidbody2D>(go).simulated = false;
         return go;
     }
@@ -611,7 +609,7 @@ public static partial class Views
     /// <summary>
     /// The continue offer after no moves (CanvasGameOverContinue, a screen-space overlay that
     /// slides in). ButtonContinue is the free first continue, or the reward video (hidden while
-    /// none is loaded); ButtonUseHat spends hats; ButtonNo (or the countdown) ends the game.
+    /// none is loaded); ButtonUseStar (hat spending) is hidden by Start; ButtonNo (or the countdown) ends the game.
     /// </summary>
     static GameObject BuildSquareCanvasGameOverContinue()
     {
@@ -650,93 +648,10 @@ public static partial class Views
         var continueButton = ViewKit.AddButton(panelMain, "ButtonContinue", canvas, "ButtonWatchVideo", "Continue");
         canvas.btnContinue = continueButton;
         canvas.btnWatchAdsToContinue = continueButton;
-        // Hidden by Start; ButtonUseHat is the one that shows.
+        // Start always hides it: the square offer continues free or by video only.
         canvas.btnUseStarToContinue = ViewKit.AddButton(panelMain, "ButtonUseStar", canvas, "ButtonUseMagicHat", "Use stars");
-        var useHat = ViewKit.AddButton(panelMain, "ButtonUseHat", canvas, "ButtonUseMagicHat");
-        canvas.txtNumStar = ViewKit.AddText(useHat.gameObject, "TextNumStar", "0");
+        canvas.txtNumStar = ViewKit.AddText(canvas.btnUseStarToContinue.gameObject, "TextNumStar", "0");
         canvas.btnClose = ViewKit.AddButton(panelMain, "ButtonNo", canvas, "ButtonNo", "No thanks");
-        return go;
-    }
-
-    /// <summary>
-    /// The item overlay (Screen Space-Camera): description, icon and title of the item in use;
-    /// PanelMain's child 0 is shown and hidden with it. "Overlay" is moved over the board.
-    /// </summary>
-    static GameObject BuildCanvasUseItem()
-    {
-        GameObject panelMain, panelBgr;
-        var go = SquarePopup("CanvasUseItem", RenderMode.ScreenSpaceCamera, 15, out panelMain, out panelBgr);
-        var useItem = ViewKit.Add<CanvasUseItem>(go);
-        useItem.panelMain = panelMain;
-        useItem.panelBgr = panelBgr;
-        var content = ViewKit.Child(panelMain, "Content", true);
-        useItem.imgItemIcon = ViewKit.AddImage(content, "ImgItemIcon");
-        useItem.imgTitle = ViewKit.AddImage(content, "ImgTitle");
-        useItem.txtDescription = ViewKit.AddText(content, "TextDescription", "");
-        useItem.particleStar = ViewKit.AddParticles(content, "ParticleStar").gameObject;
-        useItem.overlay = ViewKit.AddImage(go, "Overlay").gameObject;
-        useItem.listAnimPrefab = new GameObject[0];
-        useItem.listSprites = new[] { ViewKit.Blank("title_delete"), ViewKit.Blank("title_make_small"), ViewKit.Blank("title_rotate") };
-        return go;
-    }
-
-    /// <summary>
-    /// Level completed (Screen Space-Camera): the gift flies out of the gift box (AnimGift) and
-    /// opens on the reward; Claim adds it, Claim x2 doubles it (free the first time, then by
-    /// video). The reward stars fly from listPosition to the star counter.
-    /// </summary>
-    static GameObject BuildCanvasLevelCompleted()
-    {
-        GameObject panelMain, panelBgr;
-        var go = SquarePopup("CanvasLevelCompleted", RenderMode.ScreenSpaceCamera, 25, out panelMain, out panelBgr);
-        var level = ViewKit.Add<CanvasLevelCompleted>(go);
-        level.panelMain = panelMain;
-        level.panelBgr = panelBgr;
-
-        // The gift box the gift comes out of, and goes back to.
-        var giftBox = ViewKit.AddImage(go, "GiftBox");
-        giftBox.transform.localPosition = new Vector3(0f, -700f, 0f);
-        ViewKit.Add<AnimGift>(giftBox.gameObject);
-
-        level.imgGlow = ViewKit.AddImage(panelMain, "ImgGlow");
-        level.imgLevelUp = ViewKit.AddImage(panelMain, "ImgLevelUp");
-        level.txtLevel = ViewKit.AddText(panelMain, "TextLevel", "");
-        level.imgYourReward = ViewKit.AddImage(panelMain, "ImgYourReward");
-        level.imgBigCircle = ViewKit.AddImage(panelMain, "ImgBigCircle");
-        level.imgSmallCircle = ViewKit.AddImage(panelMain, "ImgSmallCircle");
-        level.middlePos = ViewKit.Child(panelMain, "MiddlePos", true).transform;
-        level.panelText = ViewKit.Child(panelMain, "PanelText", true);
-
-        var gift = ViewKit.Child(panelMain, "Gift", true);
-        level.giftGO = gift;
-        level.giftBack = ViewKit.AddImage(gift, "GiftBack");
-        level.giftLight = ViewKit.AddImage(gift, "GiftLight");
-        // The hat count and its star scale in through their parent.
-        var reward = ViewKit.Child(gift, "MagicHat", true);
-        level.imgStars = ViewKit.AddImage(reward, "ImgStars");
-        level.txtNumStar = ViewKit.AddText(reward, "TextNumStar", "");
-        level.giftFront = ViewKit.AddImage(gift, "GiftFront");
-
-        level.listPosition = new Transform[3];
-        for (int i = 0; i < level.listPosition.Length; i++)
-        {
-            var point = ViewKit.Child(reward, "StarPosition" + i, true);
-            point.transform.localPosition = new Vector3((i - 1) * 60f, 0f, 0f);
-            level.listPosition[i] = point.transform;
-        }
-
-        level.particleStar = ViewKit.AddParticles(gift, "ParticleStar").gameObject;
-        // Child 1 is hidden in battery-saving mode.
-        level.particleCongrat = ViewKit.AddParticles(panelMain, "ParticleCongrat");
-        ViewKit.AddParticles(level.particleCongrat.gameObject, "Confetti");
-        ViewKit.AddParticles(level.particleCongrat.gameObject, "Sparkles");
-
-        level.spriteClaimX2Video = ViewKit.Blank("ClaimX2Video");
-        level.spriteClaimX2VideoHover = ViewKit.Blank("ClaimX2VideoHover");
-        level.spriteClaimX2NoVideo = ViewKit.Blank("ClaimX2NoVideo");
-        level.spriteClaimX2NoVideoHover = ViewKit.Blank("ClaimX2NoVideoHover");
-        level.btnClaim = ViewKit.AddButton(panelMain, "ButtonClaim", level, "ButtonClaim", "Claim");
-        level.btnClaimX2 = ViewKit.AddButton(panelMain, "ButtonClaimX2", level, "ButtonClaimX2", "Claim x2");
         return go;
     }
 
@@ -773,37 +688,6 @@ public static partial class Views
         fade.color = Color.black;
         ((RectTransform)fade.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         controller.fadeBgrImage = fade;
-        return go;
-    }
-
-    /// <summary>
-    /// The congratulation panel of CanvasMainGame (CanvasShowRanking), shown when the highest
-    /// medal is passed: previous, current and next medals and the top-percent text. OK closes it.
-    /// </summary>
-    static GameObject BuildCanvasShowRankingAsset(GameObject lightEffect)
-    {
-        GameObject panelMain, panelBgr;
-        var go = SquarePopup("CanvasShowRanking", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out panelBgr);
-        var ranking = ViewKit.Add<CanvasShowRanking>(go);
-        ranking.panelMain = panelMain;
-        ranking.panelBgr = panelBgr;
-        ranking.txtCongrat = ViewKit.AddText(panelMain, "TextCongrat", "");
-        ranking.txtBastOnBest = ViewKit.AddText(panelMain, "TextBasedOnBest", "");
-        ranking.txtDescription = ViewKit.AddText(panelMain, "TextDescription", "");
-        var medals = ViewKit.Child(panelMain, "Medals", true);
-        ViewKit.AddImage(medals, "MedalsBgr");
-        ranking.imgPreviousMedal = ViewKit.AddImage(medals, "ImgPreviousMedal");
-        ranking.imgCurrentMedal = ViewKit.AddImage(medals, "ImgCurrentMedal");
-        ranking.imgNextMedal = ViewKit.AddImage(medals, "ImgNextMedal");
-        ranking.lightEffectPrefab = lightEffect;
-        ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK");
-        return go;
-    }
-
-    static GameObject BuildLightEffectAsset()
-    {
-        var go = ViewKit.Child(null, "LightEffect", true);
-        go.AddComponent<Image>().sprite = ViewKit.Blank("LightEffect");
         return go;
     }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -327,6 +328,7 @@ namespace UnityEngine
             Camera.ResetDefault();
             Social.Clear();
             Handheld.vibrations = 0;
+            MainThread.Instance.Clear();
             OpenedUrls.Clear(); QuitRequested = false; InternetReachable = true; Exceptions.Clear();
         }
 
@@ -343,16 +345,19 @@ namespace UnityEngine
 
         public static void LoadSceneNow(string name)
         {
-            Engine.pendingScene = null;
-            Engine.LoadSceneNow(name);
+            MainThread.Run(() =>
+            {
+                Engine.pendingScene = null;
+                Engine.LoadSceneNow(name);
+            });
         }
 
-        /// <summary>One frame of 1/60 s: input, Start, Update, Invoke, coroutines, animations, end of frame (WaitForEndOfFrame, Destroy, scene load).
+        /// <summary>One frame of 1/60 s: task continuations queued by game code (MainThread), input, Start, Update, Invoke, coroutines, animations, end of frame (WaitForEndOfFrame, Destroy, scene load).
         /// Exceptions from game code are caught where Unity would catch them (logged, kept in Exceptions; the frame goes on).</summary>
-        public static void Frame() => Engine.Frame();
+        public static void Frame() => MainThread.Run(() => { MainThread.Instance.RunQueued(); Engine.Frame(); });
 
-        public static void SetAppPaused(bool paused) => SendAll("OnApplicationPause", paused, true);
-        public static void QuitApp() => SendAll("OnApplicationQuit", null, false);
+        public static void SetAppPaused(bool paused) => MainThread.Run(() => SendAll("OnApplicationPause", paused, true));
+        public static void QuitApp() => MainThread.Run(() => SendAll("OnApplicationQuit", null, false));
 
         static void SendAll(string message, object arg, bool hasArg)
         {
@@ -366,7 +371,12 @@ namespace UnityEngine
 
         /// <summary>A tap on a UI object: pointer enter, down, up, click and exit go to the handlers of the object (or of its nearest
         /// ancestor that has one), as the event system does; Button.onClick runs if interactable. False if the object is inactive.</summary>
-        public static bool Click(GameObject go) => EventSystems.EventSystem.Tap(go);
+        public static bool Click(GameObject go)
+        {
+            bool taken = false;
+            MainThread.Run(() => taken = EventSystems.EventSystem.Tap(go));
+            return taken;
+        }
 
         /// <summary>Root scene objects in creation order (DontDestroyOnLoad ones included).</summary>
         public static List<GameObject> RootObjects()
@@ -375,5 +385,43 @@ namespace UnityEngine
             foreach (var go in Engine.LiveObjects()) if (ReferenceEquals(go.transform.m_Parent, null)) list.Add(go);
             return list;
         }
+    }
+
+    /// <summary>
+    /// Unity runs game code on one main thread. Game code runs here as a task on this scheduler, so a continuation it
+    /// schedules (Task.ContinueWith uses TaskScheduler.Current) is queued and runs on the main thread at the start of
+    /// the next frame, in order; an exception it throws is logged and kept like any other from game code.
+    /// </summary>
+    internal sealed class MainThread : TaskScheduler
+    {
+        internal static readonly MainThread Instance = new MainThread();
+        readonly Queue<Task> queue = new Queue<Task>();
+
+        /// <summary>Runs the action now, on this thread, with this scheduler current; its exception is rethrown as is.</summary>
+        internal static void Run(Action action)
+        {
+            if (Current == Instance) { action(); return; }
+            var task = new Task(action);
+            task.RunSynchronously(Instance);
+            task.GetAwaiter().GetResult();
+        }
+
+        internal void RunQueued()
+        {
+            Task[] due;
+            lock (queue) { due = queue.ToArray(); queue.Clear(); }
+            foreach (var task in due)
+            {
+                TryExecuteTask(task);
+                if (task.IsFaulted) Engine.Report(task.Exception.InnerException);
+            }
+        }
+
+        internal void Clear() { lock (queue) queue.Clear(); }
+
+        protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
+        // Only Run's own task runs inline; a queued one waits for its frame.
+        protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => !taskWasPreviouslyQueued && TryExecuteTask(task);
+        protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
     }
 }

@@ -1,0 +1,607 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+using Mode = GameController.GameMode;
+
+namespace Tests
+{
+    /// <summary>Drives the square game through the host: menu buttons, drags of tray blocks onto board cells.</summary>
+    static class Sq
+    {
+        public static GameController GC => GameController.instance;
+        public static Board B => GC.GetBoardMono();
+        public static GameData Data => GameData.GetSharedGamedata();
+
+        /// <summary>A host past the first-launch tutorial ("ShowTutorial" written), on the main menu.</summary>
+        public static Host Menu(params (string key, int value)[] prefs)
+        {
+            var host = TestHost.New();
+            PlayerPrefs.SetInt("ShowTutorial", 1);
+            foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
+            host.Frames(10);
+            host.Wait(1f);
+            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
+            return host;
+        }
+
+        /// <summary>Menu → size button → mode button of CanvasNewGame → the square game.</summary>
+        public static void Play(Host host, string mode = "ButtonClassic", string size = "ButtonPlay1010")
+        {
+            host.Click(size);
+            host.Wait(0.7f);
+            host.Click(mode);
+            host.Wait(2f);
+            Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
+        }
+
+        /// <summary>Saves a game of that mode, as a quit would ('#' tile, '*' tile with star, digit: bomb count).</summary>
+        public static void Save(Mode mode, int size, string[] rows, int points, params int[][,] tray)
+        {
+            var p = new GameProgress1010 { matrix = new TileData[size, size], pointsScored = points };
+            for (int j = 0; j < rows.Length; j++)
+                for (int i = 0; i < size; i++)
+                {
+                    char c = rows[j][i];
+                    if (c == '.') continue;
+                    var t = new TileData(1);
+                    if (c == '*') t.isHaveStar = true;
+                    if (char.IsDigit(c)) t.bombCount = c - '0';
+                    p.matrix[i, j] = t;
+                }
+            p.blockList = tray.Select(m => new BlockData { matrix = m, blockColor = 2, matrixStar = new int[m.GetLength(0), m.GetLength(1)] }).ToArray();
+            var old = GameController.gameMode;
+            GameController.gameMode = mode;
+            ProgressData.SaveGameProgress1010(p);
+            GameController.gameMode = old;
+        }
+
+        public static string[] Rows(string pattern, int size = 10) => Enumerable.Range(0, size).Select(j => j < pattern.Split('/').Length ? pattern.Split('/')[j].PadRight(size, '.') : new string('.', size)).ToArray();
+
+        public static string Cells()
+        {
+            var f = B.matrixFill;
+            return string.Join("/", Enumerable.Range(0, f.GetLength(1)).Select(j =>
+                new string(Enumerable.Range(0, f.GetLength(0)).Select(i => f[i, j] ? '#' : '.').ToArray())));
+        }
+
+        public static int Filled() => Cells().Count(c => c == '#');
+        public static GameObject Tray(int k) => (GameObject)GC.blockListMono.listBlocks[k];
+        public static int TrayCount => GC.blockListMono.listBlocks.Count;
+        public static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+        /// <summary>Screen points of a drag that lands the block's top-left tile on cell (i, j).</summary>
+        public static (Vector3 from, Vector3 to) DragPoints(GameObject block, int i, int j)
+        {
+            var b = block.GetComponent<Block>();
+            Vector3 pos0 = b.posInBlockList;
+            Vector3 cell = B.matrix[i, j].transform.position;
+            var centre = cell + new Vector3(b.blockWidth / 2 - Board.tileWidth / 2, -(b.blockHeight / 2 - Board.tileHeight / 2));
+            var lift = new Vector3(0, b.blockHeight * 0.5f + Board.tileHeight);
+            return (Screen(pos0), Screen(pos0 + centre - pos0 - lift));
+        }
+
+        public static void DragTo(Host host, GameObject block, int i, int j)
+        {
+            var (a, b) = DragPoints(block, i, j);
+            host.Drag(a.x, a.y, b.x, b.y);
+        }
+
+        /// <summary>Touches the block and moves it over cell (i, j) without releasing.</summary>
+        public static void Hover(GameObject block, int i, int j)
+        {
+            var (a, b) = DragPoints(block, i, j);
+            StandIn.SetTouch(0, a, TouchPhase.Began); StandIn.Frame();
+            for (int k = 1; k <= 5; k++) { StandIn.SetTouch(0, Vector3.Lerp(a, b, k / 5f), TouchPhase.Moved); StandIn.Frame(); }
+        }
+
+        public static void Release(GameObject block, int i, int j)
+        {
+            StandIn.SetTouch(0, DragPoints(block, i, j).to, TouchPhase.Ended); StandIn.Frame(); StandIn.ClearTouches();
+        }
+
+        public static void TapBlock(Host host, GameObject block)
+        {
+            var p = Screen(block.transform.position);
+            host.Tap(p.x, p.y);
+        }
+
+        public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+        public static readonly int[,] One = { { 1 } };
+        public static readonly int[,] Bar2 = { { 1 }, { 1 } };      // two wide
+        public static readonly int[,] Big = { { 1, 1, 1 }, { 1, 1, 1 }, { 1, 1, 1 } };
+        public static readonly int[,] Ell = { { 1, 1 }, { 0, 1 } };
+    }
+
+    public class SquareTests
+    {
+        // Job 1: drag, hover highlight, snap, rows+cols clear, score, invalid drop returns, tray refill.
+        [Fact]
+        public void ClassicDragHighlightClearScoreAndRefill()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Classic, 10, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
+            Sq.Play(host);
+            Assert.Equal(Mode.Classic, GameController.gameMode);
+            Assert.Equal(17, Sq.Filled());
+
+            // Invalid: onto filled cells; the block goes back to its slot.
+            var bar = Sq.Tray(0);
+            Sq.DragTo(host, bar, 5, 0);
+            host.Wait(0.5f);
+            Assert.Equal(3, Sq.TrayCount);
+            Assert.Equal(bar.GetComponent<Block>().posInBlockList, bar.transform.position);
+
+            // Hover over the gap: row 0 and column 0 would clear, their tiles are marked.
+            Sq.Hover(bar, 0, 0);
+            Assert.True(Sq.B.matrixFill[5, 0].GetComponentInChildren<SmileFace>() != null);
+            Sq.Release(bar, 0, 0);
+            host.Wait(2f);
+            Assert.Equal(0, Sq.Filled());
+            Assert.Equal(2 + 30, Sq.GC.pointsScored);
+
+            // The whole board is clear: a bonus hat is awarded first (input waits for it).
+            host.Wait(3f);
+            Sq.DragTo(host, Sq.Tray(0), 5, 5);
+            host.Wait(0.5f);
+            Assert.Equal(1, Sq.TrayCount);
+            Sq.DragTo(host, Sq.Tray(0), 7, 7);
+            host.Wait(1f);
+            Assert.Equal(3, Sq.TrayCount);
+            Assert.Equal(34, Sq.GC.pointsScored);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        static readonly string NoMoveBoard = "..########/#..#######/##..######/###..#####/####..####/#####..###/######..##/#######..#/########../.#########";
+
+        static int Bombs() => Enumerable.Range(0, 100).Select(k => Sq.B.matrixFill[k % 10, k / 10]).Where(t => t && t.GetComponent<Tile>().isHaveBomb).Select(t => t.GetComponent<Tile>().bombCount).Sum();
+
+        static int IceTiles() => Sq.B.matrixFill.Cast<GameObject>().Count(t => t && t.tag == "TileIce");
+
+        /// <summary>Drags the first tray block that fits somewhere to the first cell where it fits; false if none fits.</summary>
+        static bool PlaceAnywhere(Host host)
+        {
+            int w = Sq.B.matrixFill.GetLength(0);
+            var moves = from GameObject b in Sq.GC.blockListMono.listBlocks from k in Enumerable.Range(0, w * w)
+                        let v = new Vector2(k % w, k / w) where Sq.B.CheckBlockCanFillInBoardWithIndex(b.GetComponent<Block>().matrix, v) select (b, v);
+            if (!moves.Any()) return false;
+            var (block, cell) = moves.First();
+            Sq.DragTo(host, block, (int)cell.x, (int)cell.y);
+            host.Wait(1.2f);
+            return true;
+        }
+
+        /// <summary>Places blocks with no thought for lines until the game leaves Playing.</summary>
+        static void PlayBadly(Host host, int maxMoves)
+        {
+            for (int m = 0; m < maxMoves && GameController.gameState == GameController.GameState.Playing; m++)
+                if (!PlaceAnywhere(host)) host.Wait(1f);
+        }
+
+        // Job 1 (end): no move left → continue offer → No → game over, best score kept.
+        [Fact]
+        public void ClassicNoMoveOffersContinueThenGameOverKeepsBest()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 500, Sq.One, Sq.Big, Sq.Big);
+            Sq.Play(host);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(3f);
+            var offer = Sq.Find<CanvasGameOverContinue>();
+            Assert.NotNull(offer);
+            Assert.False(offer.btnUseStarToContinue.gameObject.activeInHierarchy);
+            host.Click("ButtonNo");
+            host.Wait(3f);
+            Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
+            Assert.NotNull(CanvasGameOver.instance);
+            Assert.Equal(501, Sq.Data.bestScored);
+            Assert.Null(ProgressData.GetSharedProgressData().progressClassic);
+        }
+
+        // Job 1 (sizes): ButtonPlay1010WithSize(8) gives an 8x8 board.
+        [Fact]
+        public void ClassicOnEightByEight()
+        {
+            var host = Sq.Menu();
+            Sq.Play(host, "ButtonClassic", "ButtonPlay1010Size8");
+            Assert.Equal(8, Sq.B.matrix.GetLength(0));
+            Assert.Equal(8, Sq.B.matrix.GetLength(1));
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(1f);
+            Assert.Equal(2, Sq.TrayCount);
+            Assert.True(Sq.Filled() > 0 && Sq.GC.pointsScored == Sq.Filled());
+        }
+
+        // Job 2: bombs tick down on each move; every fifth move brings a new bomb.
+        [Fact]
+        public void BombTicksDownAndNewBombEveryFifthMove()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Bomb, 10, Sq.Rows("9#"), 0, Sq.One, Sq.One, Sq.One);
+            Sq.Play(host, "ButtonBombMode");
+            Assert.True(Sq.GC.bombCanvas.activeSelf);
+            Assert.Equal(9, Bombs());
+            for (int k = 0; k < 5; k++)
+                Assert.True(PlaceAnywhere(host));
+            Assert.Equal(0, Sq.B.bombGenerateCount);
+            Assert.Equal(2, Sq.B.matrixFill.Cast<GameObject>().Count(t => t && t.GetComponent<Tile>().isHaveBomb));
+            Assert.Equal(4 + 9, Bombs());
+        }
+
+        // Job 3: Hard tops the tray up after every move.
+        [Fact]
+        public void HardRefillsTrayAfterEachMove()
+        {
+            var host = Sq.Menu();
+            Sq.Play(host, "ButtonHardMode");
+            Assert.Equal(Mode.Hard, GameController.gameMode);
+            var first = Sq.Tray(0);
+            Sq.DragTo(host, first, 0, 0);
+            host.Wait(1f);
+            Assert.Equal(3, Sq.TrayCount);
+            Assert.DoesNotContain(first, Sq.GC.blockListMono.listBlocks.Cast<GameObject>());
+        }
+
+        // Job 4: Rotate mode, a tap turns the block 90 degrees; a drag still places it.
+        [Fact]
+        public void RotateTapTurnsBlock()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Rotate, 10, Sq.Rows(""), 0, new int[,] { { 1, 1, 1 } }, Sq.One, Sq.One);
+            Sq.Play(host, "ButtonRotateMode");
+            var block = Sq.Tray(0).GetComponent<Block>();
+            Assert.Equal(1, block.matrix.GetLength(0));
+            Sq.TapBlock(host, block.gameObject);
+            host.Wait(0.5f);
+            Assert.Equal(3, block.matrix.GetLength(0));
+            Assert.Equal(1, block.matrix.GetLength(1));
+            Sq.DragTo(host, block.gameObject, 0, 0);
+            host.Wait(0.5f);
+            Assert.Equal("###.......", Sq.Cells().Split('/')[0]);
+        }
+
+        // Job 5: Double Cross from the menu: a 7x7 board, the tray tops up after each move.
+        [Fact]
+        public void DoubleCrossSevenBySeven()
+        {
+            var host = Sq.Menu();
+            host.Click("ButtonPlayDoubleCross");
+            host.Wait(2f);
+            Assert.Equal(Mode.DoubleCross, GameController.gameMode);
+            Assert.Equal(7, Sq.B.matrix.GetLength(0));
+            Assert.Equal(7, Sq.B.matrix.GetLength(1));
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(1f);
+            Assert.True(Sq.Filled() > 0);
+            Assert.Equal(3, Sq.TrayCount);
+        }
+
+        // Job 6: Daily mode from its intro: 17 ice tiles; no move left ends it with CanvasGameOverDailyMode.
+        [Fact]
+        public void DailyModeIceAndNoMoveEnds()
+        {
+            var host = Sq.Menu(("daily_mode_unlocked", 1));
+            host.Click("ButtonDailyMode");
+            host.Wait(1f);
+            host.Click("ButtonOKDailyIntro");
+            host.Wait(2f);
+            Assert.Equal(Mode.DailyMode, GameController.gameMode);
+            Assert.Equal(17, IceTiles());
+            PlayBadly(host, 80);
+            host.Wait(3f);
+            Assert.True(Sq.Find<CanvasGameOverDailyMode>() != null, Sq.Cells() + GameController.gameState + Sq.TrayCount + string.Join(",", StandIn.Exceptions.Select(e => e.Message)));
+            Assert.Null(Sq.Find<CanvasGameOverContinue>());
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 7: a star in a cleared line flies to the counter and adds a hat (stars unlocked by the documented key).
+        [Fact]
+        public void StarInClearedLineAddsHat()
+        {
+            var host = Sq.Menu(("KEY_UNLOCK_LIMIT", 4));
+            Sq.Save(Mode.Classic, 10, Sq.Rows("#*#######."), 0, Sq.One, Sq.One, Sq.One);
+            Sq.Play(host);
+            int hats = Sq.Data.numMagicHat;
+            Assert.True(Sq.B.matrixFill[1, 0].GetComponent<Tile>().isHaveStar);
+            Sq.DragTo(host, Sq.Tray(0), 9, 0);
+            host.Wait(3f);
+            Assert.Equal(0, Sq.Filled());
+            Assert.Equal(hats + 1, Sq.Data.numMagicHat);
+            Assert.Equal((hats + 1).ToString(), Sq.GC.textNumMagicHat.text);
+        }
+
+        // Job 8: items for their price; pressing again cancels; too few hats opens the shop.
+        [Fact]
+        public void ItemsDeleteMakeSmallRotate()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Classic, 10, Sq.Rows(""), 0, Sq.Big, Sq.Big, new int[,] { { 1, 1, 1 } });
+            Sq.Play(host);
+            int hats = Sq.Data.numMagicHat = 100;
+
+            host.Click("ButtonItemDelete");
+            host.Click("ButtonItemDelete");
+            host.Wait(0.5f);
+            Assert.False(Sq.GC.canDeleteBlock);
+            host.Click("ButtonItemDelete");
+            host.Wait(0.5f);
+            Sq.TapBlock(host, Sq.Tray(0));
+            host.Wait(1.5f);
+            Assert.Equal(2, Sq.TrayCount);
+            Assert.Equal(hats - 5, Sq.Data.numMagicHat);
+
+            host.Click("ButtonItemMakeSmall");
+            host.Wait(0.5f);
+            Sq.TapBlock(host, Sq.Tray(0));
+            host.Wait(1.5f);
+            Assert.True(Sq.Tray(0).GetComponent<Block>().IsSmallBlock() || Sq.Tray(1).GetComponent<Block>().IsSmallBlock());
+            Assert.Equal(hats - 35, Sq.Data.numMagicHat);
+
+            var bar = Sq.GC.blockListMono.listBlocks.Cast<GameObject>().First(b => b.GetComponent<Block>().matrix.Length == 3);
+            int w = bar.GetComponent<Block>().matrix.GetLength(0);
+            host.Click("ButtonItemRotate");
+            host.Wait(0.5f);
+            Sq.TapBlock(host, bar);
+            host.Wait(0.5f);
+            Assert.True(w != bar.GetComponent<Block>().matrix.GetLength(0));
+            host.Click("ButtonItemRotate");
+            host.Wait(0.5f);
+            Assert.Equal(hats - 55, Sq.Data.numMagicHat);
+
+            Sq.Data.numMagicHat = 3;
+            host.Click("ButtonItemMakeSmall");
+            host.Wait(1f);
+            Assert.NotNull(CanvasBuyMagicHat.instance);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 9: the free first continue clears a 4x4 area and play goes on.
+        [Fact]
+        public void FreeContinueClearsFourByFour()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
+            Sq.Play(host);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(3f);
+            int before = Sq.Filled();
+            host.Click("ButtonContinue");
+            host.Wait(4f);
+            Assert.Null(Sq.Find<CanvasGameOverContinue>());
+            Assert.True(before - Sq.Filled() >= 14);
+            Assert.False(Sq.GC.isRunningEffect);
+            Assert.Equal(GameController.GameState.Playing, GameController.gameState);
+            var big = Sq.Tray(0).GetComponent<Block>();
+            var spot = Enumerable.Range(0, 100).Select(k => new Vector2(k % 10, k / 10)).First(v => Sq.B.CheckBlockCanFillInBoardWithIndex(big.matrix, v));
+            Sq.DragTo(host, big.gameObject, (int)spot.x, (int)spot.y);
+            host.Wait(1f);
+            Assert.Equal(1, Sq.TrayCount);
+        }
+
+        // Job 10: the first-launch tutorial, four guided steps; then "ShowTutorial" is written and the next start opens the menu.
+        [Fact]
+        public void FirstLaunchTutorialThenMenu()
+        {
+            var host = TestHost.New();
+            string dir = Application.persistentDataPath;
+            host.Frames(10);
+            host.Wait(1f);
+            host.Click("ButtonNext");
+            host.Wait(1f);
+            host.Click("ButtonPlay");
+            host.Wait(1.5f);
+            int[][] targets = { new[] { 4, 4 }, new[] { 3, 4 }, new[] { 3, 3 }, new[] { 4, 4 } };
+            for (int step = 0; step < 4; step++)
+            {
+                Assert.Equal(step, Sq.GC.stepTutorial);
+                if (step == 2 || step == 3)
+                {
+                    host.Click(step == 2 ? "ButtonItemRotate" : "ButtonItemMakeSmall");
+                    host.Wait(0.5f);
+                    Sq.TapBlock(host, Sq.GC.tutorialBlock);
+                    host.Wait(1.5f);
+                }
+                Sq.DragTo(host, Sq.GC.tutorialBlock, targets[step][0], targets[step][1]);
+                host.Wait(4f);
+            }
+            Assert.False(Sq.GC.isTutorial);
+            Assert.True(PlayerPrefs.HasKey("ShowTutorial"));
+            Assert.Equal(3, Sq.TrayCount);
+            host.Quit();
+            host = new Host(dir, 1);
+            host.Frames(10);
+            host.Wait(1f);
+            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
+        }
+
+        // Job 11: points fill the level bar; a completed level opens CanvasLevelCompleted; Claim x2 (first time free) doubles the reward.
+        [Fact]
+        public void LevelCompletedClaimX2()
+        {
+            var host = Sq.Menu(("KEY_CURRENT_VALUE", 190));
+            Sq.Save(Mode.Classic, 10, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
+            Sq.Play(host);
+            Assert.Equal(10, JALBEVIK.ProgressBarManager.instance.GetValueToReachNextLevel());
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(3f);
+            var panel = CanvasLevelCompleted.instance;
+            Assert.NotNull(panel);
+            int hats = Sq.Data.numMagicHat;
+            host.Click("ButtonClaimX2");
+            host.Wait(5f);
+            Assert.True(Sq.Data.numMagicHat > hats);
+            Assert.Equal(2, PlayerPrefs.GetInt("KEY_CURRENT_LEVEL"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 12: pause → restart clears the game; pause → home goes to the menu.
+        [Fact]
+        public void PauseRestartAndHome()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Classic, 10, Sq.Rows("#####"), 120, Sq.One, Sq.One, Sq.One);
+            Sq.Play(host);
+            host.Click("ButtonPause");
+            host.Wait(1f);
+            Assert.Equal(GameController.GameState.Pause, GameController.gameState);
+            host.Click("ButtonRestart");
+            host.Wait(3f);
+            Assert.Equal(0, Sq.Filled());
+            Assert.Equal(0, Sq.GC.pointsScored);
+            Assert.Equal(GameController.GameState.Playing, GameController.gameState);
+            host.Click("ButtonPause");
+            host.Wait(1f);
+            host.Click("ButtonHome");
+            host.Wait(3f);
+            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
+        }
+
+        // Job 12: quit and start again with the same data: board, tray, score and bombs of that mode come back.
+        [Fact]
+        public void QuitAndRestartRestoresBombGame()
+        {
+            var host = Sq.Menu();
+            string dir = Application.persistentDataPath;
+            Sq.Save(Mode.Bomb, 10, Sq.Rows("7#"), 0, Sq.Bar2, Sq.One, Sq.Big);
+            Sq.Play(host, "ButtonBombMode");
+            Sq.DragTo(host, Sq.Tray(0), 4, 4);
+            host.Wait(1f);
+            string cells = Sq.Cells();
+            int points = Sq.GC.pointsScored;
+            var tray = Sq.GC.blockListMono.listBlocks.Cast<GameObject>().Select(b => b.GetComponent<Block>().matrix.Length).ToArray();
+            host.Quit();
+
+            host = new Host(dir, 1);
+            host.Frames(10);
+            host.Wait(1f);
+            Sq.Play(host, "ButtonBombMode");
+            Assert.Equal(cells, Sq.Cells());
+            Assert.Equal(points, Sq.GC.pointsScored);
+            Assert.Equal(6, Bombs());
+            Assert.Equal(tray, Sq.GC.blockListMono.listBlocks.Cast<GameObject>().Select(b => b.GetComponent<Block>().matrix.Length).ToArray());
+        }
+
+        /// <summary>The placement that clears the most ice (then most lines, then lies most on lines with ice).</summary>
+        static bool PlaceForIce(Host host)
+        {
+            var f = Sq.B.matrixFill;
+            int w = f.GetLength(0);
+            (GameObject b, int x, int y) best = (null, 0, 0);
+            int bestScore = int.MinValue;
+            foreach (GameObject b in Sq.GC.blockListMono.listBlocks)
+            {
+                var m = b.GetComponent<Block>().matrix;
+                for (int x = 0; x < w; x++)
+                    for (int y = 0; y < w; y++)
+                    {
+                        if (!Sq.B.CheckBlockCanFillInBoardWithIndex(m, new Vector2(x, y))) continue;
+                        var full = new bool[w, w];
+                        for (int i = 0; i < w; i++) for (int j = 0; j < w; j++) full[i, j] = f[i, j];
+                        for (int i = 0; i < m.GetLength(0); i++) for (int j = 0; j < m.GetLength(1); j++) if (m[i, j] == 1) full[x + i, y + j] = true;
+                        int score = 0;
+                        for (int k = 0; k < w; k++)
+                        {
+                            bool row = Enumerable.Range(0, w).All(i => full[i, k]), col = Enumerable.Range(0, w).All(j => full[k, j]);
+                            int iceRow = Enumerable.Range(0, w).Count(i => f[i, k] && f[i, k].tag == "TileIce");
+                            int iceCol = Enumerable.Range(0, w).Count(j => f[k, j] && f[k, j].tag == "TileIce");
+                            score += (row ? 1000 * iceRow + 50 : 0) + (col ? 1000 * iceCol + 50 : 0);
+                            score += (iceRow > 0 ? Enumerable.Range(0, w).Count(i => full[i, k]) : 0) + (iceCol > 0 ? Enumerable.Range(0, w).Count(j => full[k, j]) : 0);
+                        }
+                        if (score > bestScore) { bestScore = score; best = (b, x, y); }
+                    }
+            }
+            if (best.b == null) return false;
+            Sq.DragTo(host, best.b, best.x, best.y);
+            host.Wait(1.5f);
+            return true;
+        }
+
+        // Job 6 (win): clearing every ice tile wins; a gift is picked and hats are added.
+        [Fact]
+        public void DailyModeClearingIceWinsGift()
+        {
+            var host = Sq.Menu(("daily_mode_unlocked", 1));
+            host.Click("ButtonDailyMode");
+            host.Wait(1f);
+            host.Click("ButtonOKDailyIntro");
+            host.Wait(2f);
+            for (int m = 0; m < 200 && GameController.gameState == GameController.GameState.Playing; m++)
+                if (!PlaceForIce(host)) break;
+            host.Wait(3f);
+            Assert.Equal(0, IceTiles());
+            Assert.NotNull(Sq.Find<CanvasGameOverWonDailyMode>());
+            int hats = Sq.Data.numMagicHat;
+            host.Click("ButtonGift1");
+            host.Wait(5f);
+            Assert.True(Sq.Data.numMagicHat > hats);
+        }
+
+        // Rules: points are the tiles placed plus 10/30/60/100 for 1/2/3/4 lines cleared at once.
+        [Theory]
+        [InlineData("#########.", 9, 0, 1 + 10)]
+        [InlineData("#########./#########./#########.", 9, 0, 3 + 60)]
+        [InlineData("########../########../########/########/########/########/########/########/########/########", 8, 0, 4 + 100)]
+        public void ScoreForLinesClearedAtOnce(string rows, int x, int y, int points)
+        {
+            var host = Sq.Menu();
+            int[,] block = points == 63 ? new int[,] { { 1, 1, 1 } } : points == 104 ? new int[,] { { 1, 1 }, { 1, 1 } } : Sq.One;
+            Sq.Save(Mode.Classic, 10, Sq.Rows(rows), 0, block, Sq.One, Sq.One);
+            Sq.Play(host);
+            Sq.DragTo(host, Sq.Tray(0), x, y);
+            host.Wait(2f);
+            Assert.Equal(points, Sq.GC.pointsScored);
+        }
+
+        // Rules: a drop hanging over the board's edge returns the block; a block that still fits keeps the game going.
+        [Fact]
+        public void OffBoardDropReturnsAndGameOverOnlyWhenNothingFits()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 0, Sq.One, Sq.One, Sq.Big);
+            Sq.Play(host);
+            string cells = Sq.Cells();
+            Sq.DragTo(host, Sq.Tray(2), 8, 8);
+            host.Wait(1f);
+            Assert.Equal(cells, Sq.Cells());
+            Assert.Equal(3, Sq.TrayCount);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(3f);
+            Assert.Null(Sq.Find<CanvasGameOverContinue>());
+            Sq.DragTo(host, Sq.Tray(0), 1, 0);
+            host.Wait(3f);
+            Assert.NotNull(Sq.Find<CanvasGameOverContinue>());
+        }
+
+        // Rules: a bomb that reaches 0 explodes and ends the game (no continue offer).
+        [Fact]
+        public void BombExplosionEndsGame()
+        {
+            var host = Sq.Menu();
+            Sq.Save(Mode.Bomb, 10, Sq.Rows("1#"), 0, Sq.One, Sq.One, Sq.One);
+            Sq.Play(host, "ButtonBombMode");
+            Sq.DragTo(host, Sq.Tray(0), 5, 5);
+            host.Wait(4f);
+            Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
+            Assert.True(CanvasGameOver.instance.isBombExplode);
+            Assert.Null(Sq.Find<CanvasGameOverContinue>());
+        }
+
+        // Continue after the free one is used: a rewarded video clears a 4x4 area.
+        [Fact]
+        public void VideoContinueClearsFourByFour()
+        {
+            var host = Sq.Menu(("KEY_FIRST_TIME_CONTINUE", 1));
+            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
+            Sq.Play(host);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(3f);
+            int before = Sq.Filled();
+            host.Click("ButtonContinue");
+            host.Wait(5f);
+            Assert.True(before - Sq.Filled() >= 14);
+            Assert.False(Sq.GC.isRunningEffect);
+            Assert.Equal(GameController.GameState.Playing, GameController.gameState);
+        }
+    }
+}
