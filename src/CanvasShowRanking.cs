@@ -177,15 +177,6 @@ public class CanvasShowRanking : CanvasGame
         panelBgr.GetComponent<Image>().raycastTarget = true;
     }
 
-    /// <summary>
-    /// The ranking notice follows the congratulation; its "Check it now" opens the player's ranking.
-    /// </summary>
-    public override void DidHidePanelMain()
-    {
-        base.DidHidePanelMain();
-        Instantiate(GlobalServices.shareInstance.canvasRankingNotification);
-    }
-
   
     #endregion
 }

@@ -598,6 +598,9 @@ public class GameController : MonoBehaviour
                         gameData.bestScoredDoubleCross = pointsScored;
                         break;
                     default:
+                        // A best score in a higher ranking band brings the ranking notice.
+                        if (CanvasMainGame.GetCurrentMedal(pointsScored) > CanvasMainGame.GetCurrentMedal(gameData.bestScored))
+                            Instantiate(GlobalServices.shareInstance.canvasRankingNotification);
                         gameData.bestScored = pointsScored;
                         break;
                 }

@@ -282,8 +282,9 @@ public class GlobalServices : MonoBehaviour
 				if (SoundMusicToogle.currentSocialButton != null)
 				{
 					// Only a share started from a share button is rewarded; the stars fly from
-					// that button.
-					AddRewardedMagicHats(FirebaseRemoteConfig.shareSocialReward);
+					// that button. Outside the menu (the game-over button) the hats are added at once.
+					if (SceneManager.GetActiveScene().name == "MainMenuScene") AddRewardedMagicHats(FirebaseRemoteConfig.shareSocialReward);
+					else AddMagicHats(FirebaseRemoteConfig.shareSocialReward);
 				}
 				SoundMusicToogle.didShareSocial = false;
 			}

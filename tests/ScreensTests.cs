@@ -7,31 +7,21 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>Issue 10 through the host: quests, spin wheel, level reward, ranking notices, new best, share, debug.</summary>
     public class ScreensTests
     {
         static GameData Data => GameData.GetSharedGamedata();
 
-        static Host Menu()
+        /// <summary>A host past the first-launch tutorial, on the main menu; prefs set before the launch.</summary>
+        static Host Menu(params (string key, int value)[] prefs)
         {
             var host = TestHost.New();
             PlayerPrefs.SetInt("ShowTutorial", 1);
+            foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
             host.Frames(10);
             host.Wait(1f);
             Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
             return host;
-        }
-
-        /// <summary>Runs frames until the object is active (at most max seconds), then clicks it.</summary>
-        static void Tap(Host host, string name, float max = 10f)
-        {
-            for (float t = 0f; !Shown(host, name); t += 0.1f)
-            {
-                if (t >= max) File.WriteAllText("/tmp/scr/fail.txt", host.Dump());
-                Assert.True(t < max, name + " never shown");
-                host.Wait(0.1f);
-            }
-            host.Wait(0.4f); // its show tween ends, it turns interactable
-            host.Click(name);
         }
 
         static bool Shown(Host host, string name)
@@ -39,50 +29,51 @@ namespace Tests
             try { host.Dump(name); return true; } catch (System.Exception) { return false; }
         }
 
-        static string Text(Host host, string path) => host.Dump(path).Split('\n')[0];
-
-        /// <summary>A spin from the opened wheel: Stop once the button shows, then the prize lands.</summary>
-        static int Spin(Host host)
+        /// <summary>Runs frames until the object shows (at most max s), lets its show tween end, then clicks it.</summary>
+        static void Tap(Host host, string name, float max = 10f)
         {
-            Tap(host, "ButtonStop");
-            for (int i = 0; i < 600 && CanvasSpinWheel.instance.spinner.isRotating; i++) host.Frames(1);
-            host.Wait(2f);
-            return int.Parse(Text(host, "PanelReward/CanvasStar/TextNumStar").Split('"')[1]);
+            WaitShown(host, name, max);
+            host.Wait(0.4f);
+            host.Click(name);
         }
 
-        [Fact]
-        public void SpinWheel_FreeSpinGrantsPrize_ThenCountdown_ThenSpinAgainByVideo()
+        static void WaitShown(Host host, string name, float max = 10f)
         {
-            var host = Menu();
-            var log = new StringWriter(); System.Console.SetOut(log); host.Out = log;
-            try {
-            int hats = Data.numMagicHat;
-            host.Click("ButtonWheel");
-            int prize = Spin(host);
-            Assert.Equal(hats + prize, Data.numMagicHat);
-            Assert.True(PlayerPrefs.HasKey(Constants.KEY_LAST_TIME_SPIN));
-            host.Click("ButtonClaim");
-            // The first spin again is free; the second goes through a rewarded video.
-            Tap(host, "ButtonSpinAgain");
-            hats = Data.numMagicHat;
-            prize = Spin(host);
-            Assert.Equal(hats + prize, Data.numMagicHat);
-            host.Click("ButtonClaim");
-            Tap(host, "ButtonSpinAgain");
-            hats = Data.numMagicHat;
-            prize = Spin(host);
-            Assert.Equal(hats + prize, Data.numMagicHat);
-            host.Click("ButtonClaim");
-            Tap(host, "ButtonNoThanks");
-            host.Wait(1f);
-            Assert.Null(Object.FindObjectOfType<CanvasSpinWheel>());
-            // Reopened within NEXT_SPIN: no free spin, the countdown runs.
-            host.Click("ButtonWheel");
+            for (float t = 0f; !Shown(host, name); t += 0.1f)
+            {
+                Assert.True(t < max, name + " never shown");
+                host.Wait(0.1f);
+            }
+        }
+
+        static string Text(Host host, string path) => host.Dump(path).Split('\n')[0];
+
+        static int Number(Host host, string path) => int.Parse(Text(host, path).Split('"')[1]);
+
+        /// <summary>A classic game saved with that score, an empty board but for the holes pattern ('.'), and three 2-wide bars.</summary>
+        static void SaveGame(int points, string holes = null)
+        {
+            var bar = new int[,] { { 1 }, { 1 } };
+            var p = new GameProgress1010 { matrix = new TileData[10, 10], pointsScored = points };
+            if (holes != null)
+                for (int i = 0; i < 10; i++)
+                    for (int j = 0; j < 10; j++)
+                        if (!holes.Contains(i + "," + j + ";")) p.matrix[i, j] = new TileData(1);
+            p.blockList = Enumerable.Range(0, 3).Select(_ => new BlockData { matrix = bar, blockColor = 2, matrixStar = new int[2, 1] }).ToArray();
+            GameController.gameMode = GameController.GameMode.Classic;
+            ProgressData.SaveGameProgress1010(p);
+        }
+
+        // Holes of a full board: one 2-wide gap at (0,0)-(1,0) and singles that keep every line open.
+        const string LastMove = "0,0;1,0;5,0;0,5;1,7;";
+
+        static void Play(Host host)
+        {
+            host.Click("ButtonPlay1010");
+            host.Wait(0.7f);
+            host.Click("ButtonClassic");
             host.Wait(2f);
-            Assert.Contains("Next Turn:  00:59:5", Text(host, "TextTimeToNextFreeSpin"));
-            Assert.False(CanvasSpinWheel.instance.spinner.isRotating);
-            Assert.Empty(StandIn.Exceptions);
-            } finally { File.WriteAllText("/tmp/scr/log.txt", log.ToString()); }
+            Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
         }
 
         /// <summary>Drags tray block k so that its top-left tile lands on board cell (i, j).</summary>
@@ -95,49 +86,223 @@ namespace Tests
             host.Drag(a.x, a.y, c.x, c.y);
         }
 
-        /// <summary>A saved classic game with that score and an empty board (continued by Play).</summary>
-        static void SaveGame(int points)
+        /// <summary>From the menu: a saved game whose last move (+2 points) ends it; "No thanks" to the continue offer.</summary>
+        static void GameOverAfter(Host host, int points)
         {
-            var one = new int[,] { { 1 }, { 1 } };
-            var p = new GameProgress1010 { matrix = new TileData[10, 10], pointsScored = points };
-            p.blockList = new[] { one, one, one }.Select(m => new BlockData { matrix = m, blockColor = 2, matrixStar = new int[2, 1] }).ToArray();
-            var old = GameController.gameMode;
-            GameController.gameMode = GameController.GameMode.Classic;
-            ProgressData.SaveGameProgress1010(p);
-            GameController.gameMode = old;
-        }
-
-        static void Play(Host host)
-        {
-            host.Click("ButtonPlay1010");
-            host.Wait(0.7f);
-            host.Click("ButtonClassic");
-            host.Wait(2f);
-            Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
-        }
-
-        [Fact]
-        public void Explore()
-        {
-            var host = Menu();
-            var log = new StringWriter(); System.Console.SetOut(log); host.Out = log;
-            try {
-            SaveGame(249);
+            SaveGame(points, LastMove);
             Play(host);
             Place(host, 0, 0, 0);
+            Tap(host, "ButtonNo");
+            host.Wait(2f);
+            Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
+        }
+
+        /// <summary>A spin of the open wheel: Stop once it shows, then the prize lands; returns the prize shown.</summary>
+        static int Spin(Host host)
+        {
+            Tap(host, "ButtonStop");
+            for (int i = 0; i < 600 && CanvasSpinWheel.instance.spinner.isRotating; i++) host.Frames(1);
+            host.Wait(2f);
+            return Number(host, "PanelReward/CanvasStar/TextNumStar");
+        }
+
+        // Job 1
+        [Fact]
+        public void Quests_MilestoneUnlocksWithPopup_PanelListsProgress_VideoRunsTimer()
+        {
+            var host = Menu(("KEY_ITEM_NUM_DELETE", 49), ("KEY_NUM_STAR", 120));
+            host.Click("ButtonPlayNow");
+            host.Wait(2f);
+            // The 50th delete: the milestone unlocks with CanvasQuestCompleted.
+            host.Click("ButtonItemDelete");
+            host.Wait(1f);
+            host.Tap(540, 365);
+            host.Wait(2f);
+            Assert.Contains("You have deleted <color=white>50</color> blocks", Text(host, "CanvasQuestCompleted(Clone)/PanelMain/TextDescription"));
+            host.Click("ButtonOK");
+            host.Wait(1f);
+
+            host.Click("ButtonPause");
+            host.Wait(1f);
+            host.Click("ButtonQuest");
             host.Wait(3f);
-            log.WriteLine("PTS " + GameController.instance.pointsScored); log.WriteLine(host.Dump("CanvasMainGame"));
-            host.Click("ButtonOk");
+            Assert.Contains("Reach level\\n<color=white>30</color>", Text(host, "ItemQuestUpgradeStar1/TextDescription"));
+            Assert.Contains("\"3.3%\"", host.Dump("ItemQuestUpgradeStar1/MiniProgressBar"));
+            Assert.Contains("\"0%\"", host.Dump("ItemQuestNormal1/MiniProgressBar"));
+            // Unlocked by the popup, the delete-50 block (row 28) is in use; the toggle takes it out.
+            host.Click("ItemQuestNormal28/ButtonUse");
+            Assert.False(Quest2DataList.getSharedInstance().IsUsing(27));
+            // 120 stars reach "collect 100" (row 16): claimed, its block comes into use; 300 is not reached.
+            Assert.False(Shown(host, "ItemQuestNormal17/ButtonUse"));
+            Assert.Contains("\"40%\"", host.Dump("ItemQuestNormal17/MiniProgressBar"));
+            host.Click("ItemQuestNormal16/ButtonUse");
+            Assert.True(Quest2DataList.getSharedInstance().IsUsing(15));
+
+            // Video quests: one video opens quest 1 for its time, quest 2 needs two.
+            host.Click("ItemQuestVideo1/ButtonWatchAds");
+            host.Wait(1f); // the next video loads
+            host.Click("ItemQuestVideo2/ButtonWatchAds");
             host.Wait(2f);
-            log.WriteLine(host.Dump("CanvasShowNoti(Clone)"));
-            host.Click("ButtonCheckItNow");
-            host.Wait(4f);
-            log.WriteLine("BEST " + Data.bestScored);
-            log.WriteLine(host.Dump("CanvasYourRanking(Clone)"));
-            host.Click("ButtonOk");
+            Assert.True(QuestTimeManager.instance.isQuest1Unlocked);
+            Assert.Equal(2, PlayerPrefs.GetInt("KEY_UNLOCK_LIMIT"));
+            Assert.Contains("\"02:59:5", host.Dump("ItemQuestVideo1/PanelTimer"));
+            Assert.Contains("\"X1\"", host.Dump("ItemQuestVideo2/ButtonWatchAds"));
+            Assert.False(QuestTimeManager.instance.isQuest2Unlocked);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 2, and its rule: within NEXT_SPIN a reopened wheel does not spin free.
+        [Fact]
+        public void SpinWheel_FreeSpinGrantsPrize_SpinAgainByVideo_ThenCountdown()
+        {
+            var host = Menu();
+            int hats = Data.numMagicHat;
+            host.Click("ButtonWheel");
+            int prize = Spin(host);
+            Assert.Equal(CanvasSpinWheel.instance.spinner.resultPiece.value, prize);
+            Assert.Equal(hats + prize, Data.numMagicHat);
+            host.Click("ButtonClaim");
+            // The first spin again is free, the next one is by video.
+            for (int k = 0; k < 2; k++)
+            {
+                Tap(host, "ButtonSpinAgain");
+                hats = Data.numMagicHat;
+                prize = Spin(host);
+                Assert.Equal(hats + prize, Data.numMagicHat);
+                host.Click("ButtonClaim");
+            }
+            Tap(host, "ButtonNoThanks");
+            host.Wait(1f);
+            Assert.False(Shown(host, "CanvasSpinWheel(Clone)"));
+
+            host.Click("ButtonWheel");
             host.Wait(2f);
-            log.WriteLine(host.Dump());
-            } finally { File.WriteAllText("/tmp/scr/x.txt", log.ToString()); }
+            Assert.Contains("Next Turn:  00:59:5", Text(host, "TextTimeToNextFreeSpin"));
+            Assert.False(CanvasSpinWheel.instance.spinner.isRotating);
+            Assert.False(Shown(host, "ButtonStop"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 3: points raise the level; the level reward is claimed (x2 free the first time).
+        [Fact]
+        public void LevelUp_ClaimX2AddsTwiceTheReward()
+        {
+            var host = Menu(("KEY_CURRENT_VALUE", 199));
+            SaveGame(0);
+            Play(host);
+            int hats = Data.numMagicHat;
+            Place(host, 0, 0, 0);
+            Tap(host, "ButtonClaimX2");
+            host.Wait(3f);
+            Assert.Equal(2, PlayerPrefs.GetInt("KEY_CURRENT_LEVEL"));
+            Assert.Contains("Level 2", Text(host, "ProgressBarManager/ProgressBar/TextCurrentLevel"));
+            int gained = Data.numMagicHat - hats;
+            Assert.True(gained >= 20 && gained <= 60 && gained % 10 == 0, "gained " + gained);
+            Assert.Equal(1, PlayerPrefs.GetInt("KEY_FIRST_TIME_CLAIM_X2"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 3's other branch: once the free x2 is used, x2 goes through a rewarded video.
+        [Fact]
+        public void LevelUp_LaterClaimX2IsByVideo()
+        {
+            var host = Menu(("KEY_CURRENT_VALUE", 199), ("KEY_FIRST_TIME_CLAIM_X2", 1));
+            SaveGame(0);
+            Play(host);
+            Place(host, 0, 0, 0);
+            int hats = Data.numMagicHat;
+            GoogleMobileAds.Api.AdsStandIn.CloseWithoutReward = true;
+            Tap(host, "ButtonClaimX2");
+            GoogleMobileAds.Api.AdsStandIn.CloseWithoutReward = false;
+            host.Wait(2f);
+            Assert.Equal(hats, Data.numMagicHat);
+            host.Click("ButtonClaimX2");
+            host.Wait(3f);
+            int gained = Data.numMagicHat - hats;
+            Assert.True(gained >= 20 && gained <= 60 && gained % 10 == 0, "gained " + gained);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 4: a best score in a higher ranking band: the notice, then the ranking with the player's medal.
+        [Fact]
+        public void Ranking_NewBandBestShowsNoticeThenYourRanking()
+        {
+            var host = Menu();
+            SaveGame(249, LastMove);
+            Play(host);
+            Place(host, 0, 0, 0);
+            // 251 points pass the band of the best score (250) in play: the congratulation.
+            WaitShown(host, "CanvasShowRanking(Clone)");
+            host.Wait(0.5f);
+            Assert.Contains("You are in top 70%", host.Dump("CanvasShowRanking(Clone)"));
+            Tap(host, "CanvasShowRanking(Clone)/PanelMain/ButtonOk");
+            host.Wait(1f);
+            Tap(host, "ButtonNo");
+            host.Wait(2f);
+            Assert.Equal(251, Data.bestScored);
+            Tap(host, "ButtonCheckItNow");
+            host.Wait(3f);
+            Assert.Contains("You are in top 70%", Text(host, "CanvasYourRanking(Clone)/PanelMain/TextDescription"));
+            host.Click("CanvasYourRanking(Clone)/PanelMain/ButtonOk");
+            host.Wait(1f);
+            Assert.False(Shown(host, "CanvasYourRanking(Clone)"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 5: the new-best effect plays on the game-over screen and ends (FinishEffect).
+        [Fact]
+        public void NewBest_EffectPlaysAndFinishes()
+        {
+            var host = Menu();
+            GameOverAfter(host, 10);
+            Assert.True(GameController.instance.isBeatHighScore);
+            Assert.False(Shown(host, "CanvasShowNoti(Clone)")); // a new best in the same band: no notice
+            Assert.True(Shown(host, "NewBestEffect(Clone)"));
+            Assert.True(Shown(host, "CanvasGameOver(Clone)/PanelDark"));
+            // The clip's event FinishEffect shows "new" and flies it onto the best score's badge.
+            WaitShown(host, "NewBestEffect(Clone)/TextNew");
+            host.Wait(0.5f);
+            Assert.False(Shown(host, "CanvasGameOver(Clone)/PanelDark"));
+            string At(string path) => Text(host, path).Split('@')[1].Split(' ')[0];
+            Assert.Equal(At("CanvasGameOver(Clone)/PanelMain/ImageBest"), At("NewBestEffect(Clone)/TextNew"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 6: the game-over share buttons: a screenshot to the share sheet; the Facebook share earns its hats once.
+        [Fact]
+        public void Share_ScreenshotAndSocialReward()
+        {
+            var host = Menu();
+            GameOverAfter(host, 10);
+            int shared = NativeShare.Shared.Count;
+            host.Click("ButtonShare");
+            host.Wait(1f);
+            Assert.Equal(shared + 1, NativeShare.Shared.Count);
+            Assert.True(File.Exists(NativeShare.Shared.Last().Files[0].Key));
+            int hats = Data.numMagicHat;
+            host.Click("ButtonShareFacebook");
+            host.Pause();
+            host.Resume();
+            Assert.Equal(hats + FirebaseRemoteConfig.shareSocialReward, Data.numMagicHat);
+            // Not due again within a day.
+            host.Click("ButtonShareFacebook");
+            host.Pause();
+            host.Resume();
+            Assert.Equal(hats + FirebaseRemoteConfig.shareSocialReward, Data.numMagicHat);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Job 7
+        [Fact]
+        public void Debug_LogLinesInCanvasDebug_LunarActionsRegistered()
+        {
+            var host = Menu();
+            CanvasDebug.LogMessage("hello from a test");
+            Assert.Contains("hello from a test", Text(host, "CanvasDebug/TextDebug"));
+            Assert.Contains("Close debug canvas", LunarConsolePlugin.LunarConsole.Actions);
+            host.Click("CanvasDebug/ButtonClose");
+            Assert.False(Shown(host, "CanvasDebug"));
+            Assert.DoesNotContain("Close debug canvas", LunarConsolePlugin.LunarConsole.Actions);
         }
     }
 }

@@ -6,14 +6,14 @@ using Mode = GameController.GameMode;
 
 namespace Tests
 {
-    /// <summary>Drives the square game through the host: menu buttons, drags of tray blocks onto board cells.</summary>
+    // Drives the square game through the host: menu buttons, drags of tray blocks onto board cells.
     static class Sq
     {
         public static GameController GC => GameController.instance;
         public static Board B => GC.GetBoardMono();
         public static GameData Data => GameData.GetSharedGamedata();
 
-        /// <summary>A host past the first-launch tutorial ("ShowTutorial" written), on the main menu.</summary>
+        // A host past the first-launch tutorial ("ShowTutorial" written), on the main menu.
         public static Host Menu(params (string key, int value)[] prefs)
         {
             var host = TestHost.New();
@@ -25,7 +25,7 @@ namespace Tests
             return host;
         }
 
-        /// <summary>Menu → size button → mode button of CanvasNewGame → the square game.</summary>
+        // Menu → size button → mode button of CanvasNewGame → the square game.
         public static void Play(Host host, string mode = "ButtonClassic", string size = "ButtonPlay1010")
         {
             host.Click(size);
@@ -35,20 +35,14 @@ namespace Tests
             Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
         }
 
-        /// <summary>Saves a game of that mode, as a quit would ('#' tile, '*' tile with star, digit: bomb count).</summary>
-        public static void Save(Mode mode, int size, string[] rows, int points, params int[][,] tray)
+        // Saves a game of that mode, as a quit would ('#' tile, '*' tile with star, digit: bomb count).
+        public static void Save(Mode mode, string[] rows, int points, params int[][,] tray)
         {
-            var p = new GameProgress1010 { matrix = new TileData[size, size], pointsScored = points };
-            for (int j = 0; j < rows.Length; j++)
-                for (int i = 0; i < size; i++)
-                {
-                    char c = rows[j][i];
-                    if (c == '.') continue;
-                    var t = new TileData(1);
-                    if (c == '*') t.isHaveStar = true;
-                    if (char.IsDigit(c)) t.bombCount = c - '0';
-                    p.matrix[i, j] = t;
-                }
+            var p = new GameProgress1010 { matrix = new TileData[10, 10], pointsScored = points };
+            for (int j = 0; j < 10; j++)
+                for (int i = 0; i < 10; i++)
+                    if (rows[j][i] != '.')
+                        p.matrix[i, j] = new TileData(1) { isHaveStar = rows[j][i] == '*', bombCount = char.IsDigit(rows[j][i]) ? rows[j][i] - '0' : 0 };
             p.blockList = tray.Select(m => new BlockData { matrix = m, blockColor = 2, matrixStar = new int[m.GetLength(0), m.GetLength(1)] }).ToArray();
             var old = GameController.gameMode;
             GameController.gameMode = mode;
@@ -56,29 +50,23 @@ namespace Tests
             GameController.gameMode = old;
         }
 
-        public static string[] Rows(string pattern, int size = 10) => Enumerable.Range(0, size).Select(j => j < pattern.Split('/').Length ? pattern.Split('/')[j].PadRight(size, '.') : new string('.', size)).ToArray();
+        public static string[] Rows(string pattern) => pattern.Split('/').Concat(Enumerable.Repeat("", 10)).Take(10).Select(r => r.PadRight(10, '.')).ToArray();
 
-        public static string Cells()
-        {
-            var f = B.matrixFill;
-            return string.Join("/", Enumerable.Range(0, f.GetLength(1)).Select(j =>
-                new string(Enumerable.Range(0, f.GetLength(0)).Select(i => f[i, j] ? '#' : '.').ToArray())));
-        }
+        public static string Cells() => string.Join("/", Enumerable.Range(0, B.matrixFill.GetLength(1)).Select(j =>
+            new string(Enumerable.Range(0, B.matrixFill.GetLength(0)).Select(i => B.matrixFill[i, j] ? '#' : '.').ToArray())));
 
         public static int Filled() => Cells().Count(c => c == '#');
         public static GameObject Tray(int k) => (GameObject)GC.blockListMono.listBlocks[k];
         public static int TrayCount => GC.blockListMono.listBlocks.Count;
         public static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
-        /// <summary>Screen points of a drag that lands the block's top-left tile on cell (i, j).</summary>
+        // Screen points of a drag that lands the block's top-left tile on cell (i, j).
         public static (Vector3 from, Vector3 to) DragPoints(GameObject block, int i, int j)
         {
+            // The drag lifts the block by half its height plus a tile (GameController.TouchBegan).
             var b = block.GetComponent<Block>();
-            Vector3 pos0 = b.posInBlockList;
-            Vector3 cell = B.matrix[i, j].transform.position;
-            var centre = cell + new Vector3(b.blockWidth / 2 - Board.tileWidth / 2, -(b.blockHeight / 2 - Board.tileHeight / 2));
-            var lift = new Vector3(0, b.blockHeight * 0.5f + Board.tileHeight);
-            return (Screen(pos0), Screen(pos0 + centre - pos0 - lift));
+            var centre = B.matrix[i, j].transform.position + new Vector3(b.blockWidth / 2 - Board.tileWidth / 2, Board.tileHeight / 2 - b.blockHeight / 2);
+            return (Screen(b.posInBlockList), Screen(centre - new Vector3(0, b.blockHeight * 0.5f + Board.tileHeight)));
         }
 
         public static void DragTo(Host host, GameObject block, int i, int j)
@@ -87,17 +75,13 @@ namespace Tests
             host.Drag(a.x, a.y, b.x, b.y);
         }
 
-        /// <summary>Touches the block and moves it over cell (i, j) without releasing.</summary>
-        public static void Hover(GameObject block, int i, int j)
+        // Touches the block and moves it over cell (i, j); released by the next call with release.
+        public static void Hover(GameObject block, int i, int j, bool release = false)
         {
             var (a, b) = DragPoints(block, i, j);
+            if (release) { StandIn.SetTouch(0, b, TouchPhase.Ended); StandIn.Frame(); StandIn.ClearTouches(); return; }
             StandIn.SetTouch(0, a, TouchPhase.Began); StandIn.Frame();
             for (int k = 1; k <= 5; k++) { StandIn.SetTouch(0, Vector3.Lerp(a, b, k / 5f), TouchPhase.Moved); StandIn.Frame(); }
-        }
-
-        public static void Release(GameObject block, int i, int j)
-        {
-            StandIn.SetTouch(0, DragPoints(block, i, j).to, TouchPhase.Ended); StandIn.Frame(); StandIn.ClearTouches();
         }
 
         public static void TapBlock(Host host, GameObject block)
@@ -111,17 +95,19 @@ namespace Tests
         public static readonly int[,] One = { { 1 } };
         public static readonly int[,] Bar2 = { { 1 }, { 1 } };      // two wide
         public static readonly int[,] Big = { { 1, 1, 1 }, { 1, 1, 1 }, { 1, 1, 1 } };
-        public static readonly int[,] Ell = { { 1, 1 }, { 0, 1 } };
     }
 
-    public class SquareTests
+    public class SquareTests : System.IDisposable
     {
+        // Every job runs without an exception thrown by the game.
+        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
+
         // Job 1: drag, hover highlight, snap, rows+cols clear, score, invalid drop returns, tray refill.
         [Fact]
         public void ClassicDragHighlightClearScoreAndRefill()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Classic, 10, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
+            Sq.Save(Mode.Classic, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
             Sq.Play(host);
             Assert.Equal(Mode.Classic, GameController.gameMode);
             Assert.Equal(17, Sq.Filled());
@@ -136,7 +122,7 @@ namespace Tests
             // Hover over the gap: row 0 and column 0 would clear, their tiles are marked.
             Sq.Hover(bar, 0, 0);
             Assert.True(Sq.B.matrixFill[5, 0].GetComponentInChildren<SmileFace>() != null);
-            Sq.Release(bar, 0, 0);
+            Sq.Hover(bar, 0, 0, true);
             host.Wait(2f);
             Assert.Equal(0, Sq.Filled());
             Assert.Equal(2 + 30, Sq.GC.pointsScored);
@@ -150,7 +136,6 @@ namespace Tests
             host.Wait(1f);
             Assert.Equal(3, Sq.TrayCount);
             Assert.Equal(34, Sq.GC.pointsScored);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         static readonly string NoMoveBoard = "..########/#..#######/##..######/###..#####/####..####/#####..###/######..##/#######..#/########../.#########";
@@ -159,7 +144,7 @@ namespace Tests
 
         static int IceTiles() => Sq.B.matrixFill.Cast<GameObject>().Count(t => t && t.tag == "TileIce");
 
-        /// <summary>Drags the first tray block that fits somewhere to the first cell where it fits; false if none fits.</summary>
+        // Drags the first tray block that fits somewhere to the first cell where it fits; false if none fits.
         static bool PlaceAnywhere(Host host)
         {
             int w = Sq.B.matrixFill.GetLength(0);
@@ -172,7 +157,7 @@ namespace Tests
             return true;
         }
 
-        /// <summary>Places blocks with no thought for lines until the game leaves Playing.</summary>
+        // Places blocks with no thought for lines until the game leaves Playing.
         static void PlayBadly(Host host, int maxMoves)
         {
             for (int m = 0; m < maxMoves && GameController.gameState == GameController.GameState.Playing; m++)
@@ -184,7 +169,7 @@ namespace Tests
         public void ClassicNoMoveOffersContinueThenGameOverKeepsBest()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 500, Sq.One, Sq.Big, Sq.Big);
+            Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 500, Sq.One, Sq.Big, Sq.Big);
             Sq.Play(host);
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
             host.Wait(3f);
@@ -205,8 +190,7 @@ namespace Tests
         {
             var host = Sq.Menu();
             Sq.Play(host, "ButtonClassic", "ButtonPlay1010Size8");
-            Assert.Equal(8, Sq.B.matrix.GetLength(0));
-            Assert.Equal(8, Sq.B.matrix.GetLength(1));
+            Assert.Equal(new[] { 8, 8 }, new[] { Sq.B.matrix.GetLength(0), Sq.B.matrix.GetLength(1) });
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
             host.Wait(1f);
             Assert.Equal(2, Sq.TrayCount);
@@ -218,7 +202,7 @@ namespace Tests
         public void BombTicksDownAndNewBombEveryFifthMove()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Bomb, 10, Sq.Rows("9#"), 0, Sq.One, Sq.One, Sq.One);
+            Sq.Save(Mode.Bomb, Sq.Rows("9#"), 0, Sq.One, Sq.One, Sq.One);
             Sq.Play(host, "ButtonBombMode");
             Assert.True(Sq.GC.bombCanvas.activeSelf);
             Assert.Equal(9, Bombs());
@@ -248,7 +232,7 @@ namespace Tests
         public void RotateTapTurnsBlock()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Rotate, 10, Sq.Rows(""), 0, new int[,] { { 1, 1, 1 } }, Sq.One, Sq.One);
+            Sq.Save(Mode.Rotate, Sq.Rows(""), 0, new int[,] { { 1, 1, 1 } }, Sq.One, Sq.One);
             Sq.Play(host, "ButtonRotateMode");
             var block = Sq.Tray(0).GetComponent<Block>();
             Assert.Equal(1, block.matrix.GetLength(0));
@@ -269,8 +253,7 @@ namespace Tests
             host.Click("ButtonPlayDoubleCross");
             host.Wait(2f);
             Assert.Equal(Mode.DoubleCross, GameController.gameMode);
-            Assert.Equal(7, Sq.B.matrix.GetLength(0));
-            Assert.Equal(7, Sq.B.matrix.GetLength(1));
+            Assert.Equal(new[] { 7, 7 }, new[] { Sq.B.matrix.GetLength(0), Sq.B.matrix.GetLength(1) });
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
             host.Wait(1f);
             Assert.True(Sq.Filled() > 0);
@@ -292,7 +275,6 @@ namespace Tests
             host.Wait(3f);
             Assert.True(Sq.Find<CanvasGameOverDailyMode>() != null, Sq.Cells() + GameController.gameState + Sq.TrayCount + string.Join(",", StandIn.Exceptions.Select(e => e.Message)));
             Assert.Null(Sq.Find<CanvasGameOverContinue>());
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 7: a star in a cleared line flies to the counter and adds a hat (stars unlocked by the documented key).
@@ -300,7 +282,7 @@ namespace Tests
         public void StarInClearedLineAddsHat()
         {
             var host = Sq.Menu(("KEY_UNLOCK_LIMIT", 4));
-            Sq.Save(Mode.Classic, 10, Sq.Rows("#*#######."), 0, Sq.One, Sq.One, Sq.One);
+            Sq.Save(Mode.Classic, Sq.Rows("#*#######."), 0, Sq.One, Sq.One, Sq.One);
             Sq.Play(host);
             int hats = Sq.Data.numMagicHat;
             Assert.True(Sq.B.matrixFill[1, 0].GetComponent<Tile>().isHaveStar);
@@ -316,7 +298,7 @@ namespace Tests
         public void ItemsDeleteMakeSmallRotate()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Classic, 10, Sq.Rows(""), 0, Sq.Big, Sq.Big, new int[,] { { 1, 1, 1 } });
+            Sq.Save(Mode.Classic, Sq.Rows(""), 0, Sq.Big, Sq.Big, new int[,] { { 1, 1, 1 } });
             Sq.Play(host);
             int hats = Sq.Data.numMagicHat = 100;
 
@@ -353,29 +335,27 @@ namespace Tests
             host.Click("ButtonItemMakeSmall");
             host.Wait(1f);
             Assert.NotNull(CanvasBuyMagicHat.instance);
-            Assert.Empty(StandIn.Exceptions);
         }
 
-        // Job 9: the free first continue clears a 4x4 area and play goes on.
-        [Fact]
-        public void FreeContinueClearsFourByFour()
+        // Job 9: the free first continue, or a rewarded video once it is used, clears a 4x4 area and play goes on.
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void ContinueClearsFourByFour(int freeContinueUsed)
         {
-            var host = Sq.Menu();
-            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
+            var host = Sq.Menu(("KEY_FIRST_TIME_CONTINUE", freeContinueUsed));
+            Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
             Sq.Play(host);
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
             host.Wait(3f);
             int before = Sq.Filled();
             host.Click("ButtonContinue");
-            host.Wait(4f);
+            host.Wait(5f);
             Assert.Null(Sq.Find<CanvasGameOverContinue>());
             Assert.True(before - Sq.Filled() >= 14);
             Assert.False(Sq.GC.isRunningEffect);
             Assert.Equal(GameController.GameState.Playing, GameController.gameState);
-            var big = Sq.Tray(0).GetComponent<Block>();
-            var spot = Enumerable.Range(0, 100).Select(k => new Vector2(k % 10, k / 10)).First(v => Sq.B.CheckBlockCanFillInBoardWithIndex(big.matrix, v));
-            Sq.DragTo(host, big.gameObject, (int)spot.x, (int)spot.y);
-            host.Wait(1f);
+            Assert.True(PlaceAnywhere(host));
             Assert.Equal(1, Sq.TrayCount);
         }
 
@@ -420,19 +400,17 @@ namespace Tests
         public void LevelCompletedClaimX2()
         {
             var host = Sq.Menu(("KEY_CURRENT_VALUE", 190));
-            Sq.Save(Mode.Classic, 10, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
+            Sq.Save(Mode.Classic, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
             Sq.Play(host);
             Assert.Equal(10, JALBEVIK.ProgressBarManager.instance.GetValueToReachNextLevel());
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
             host.Wait(3f);
-            var panel = CanvasLevelCompleted.instance;
-            Assert.NotNull(panel);
+            Assert.NotNull(CanvasLevelCompleted.instance);
             int hats = Sq.Data.numMagicHat;
             host.Click("ButtonClaimX2");
             host.Wait(5f);
             Assert.True(Sq.Data.numMagicHat > hats);
             Assert.Equal(2, PlayerPrefs.GetInt("KEY_CURRENT_LEVEL"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 12: pause → restart clears the game; pause → home goes to the menu.
@@ -440,7 +418,7 @@ namespace Tests
         public void PauseRestartAndHome()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Classic, 10, Sq.Rows("#####"), 120, Sq.One, Sq.One, Sq.One);
+            Sq.Save(Mode.Classic, Sq.Rows("#####"), 120, Sq.One, Sq.One, Sq.One);
             Sq.Play(host);
             host.Click("ButtonPause");
             host.Wait(1f);
@@ -463,7 +441,7 @@ namespace Tests
         {
             var host = Sq.Menu();
             string dir = Application.persistentDataPath;
-            Sq.Save(Mode.Bomb, 10, Sq.Rows("7#"), 0, Sq.Bar2, Sq.One, Sq.Big);
+            Sq.Save(Mode.Bomb, Sq.Rows("7#"), 0, Sq.Bar2, Sq.One, Sq.Big);
             Sq.Play(host, "ButtonBombMode");
             Sq.DragTo(host, Sq.Tray(0), 4, 4);
             host.Wait(1f);
@@ -482,36 +460,24 @@ namespace Tests
             Assert.Equal(tray, Sq.GC.blockListMono.listBlocks.Cast<GameObject>().Select(b => b.GetComponent<Block>().matrix.Length).ToArray());
         }
 
-        /// <summary>The placement that clears the most ice (then most lines, then lies most on lines with ice).</summary>
+        // The placement that clears the most ice, then most lines, then lies most on lines with ice.
         static bool PlaceForIce(Host host)
         {
             var f = Sq.B.matrixFill;
             int w = f.GetLength(0);
-            (GameObject b, int x, int y) best = (null, 0, 0);
-            int bestScore = int.MinValue;
-            foreach (GameObject b in Sq.GC.blockListMono.listBlocks)
-            {
-                var m = b.GetComponent<Block>().matrix;
-                for (int x = 0; x < w; x++)
-                    for (int y = 0; y < w; y++)
-                    {
-                        if (!Sq.B.CheckBlockCanFillInBoardWithIndex(m, new Vector2(x, y))) continue;
-                        var full = new bool[w, w];
-                        for (int i = 0; i < w; i++) for (int j = 0; j < w; j++) full[i, j] = f[i, j];
-                        for (int i = 0; i < m.GetLength(0); i++) for (int j = 0; j < m.GetLength(1); j++) if (m[i, j] == 1) full[x + i, y + j] = true;
-                        int score = 0;
-                        for (int k = 0; k < w; k++)
+            System.Func<int, int, bool> ice = (i, j) => f[i, j] && f[i, j].tag == "TileIce";
+            var moves = from GameObject b in Sq.GC.blockListMono.listBlocks let m = b.GetComponent<Block>().matrix
+                        from k in Enumerable.Range(0, w * w) let x = k % w let y = k / w
+                        where Sq.B.CheckBlockCanFillInBoardWithIndex(m, new Vector2(x, y))
+                        let full = new System.Func<int, int, bool>((i, j) => f[i, j] || (i >= x && j >= y && i - x < m.GetLength(0) && j - y < m.GetLength(1) && m[i - x, j - y]))
+                        select (b, x, y, score: Enumerable.Range(0, w).Sum(n =>
                         {
-                            bool row = Enumerable.Range(0, w).All(i => full[i, k]), col = Enumerable.Range(0, w).All(j => full[k, j]);
-                            int iceRow = Enumerable.Range(0, w).Count(i => f[i, k] && f[i, k].tag == "TileIce");
-                            int iceCol = Enumerable.Range(0, w).Count(j => f[k, j] && f[k, j].tag == "TileIce");
-                            score += (row ? 1000 * iceRow + 50 : 0) + (col ? 1000 * iceCol + 50 : 0);
-                            score += (iceRow > 0 ? Enumerable.Range(0, w).Count(i => full[i, k]) : 0) + (iceCol > 0 ? Enumerable.Range(0, w).Count(j => full[k, j]) : 0);
-                        }
-                        if (score > bestScore) { bestScore = score; best = (b, x, y); }
-                    }
-            }
-            if (best.b == null) return false;
+                            int iceRow = Enumerable.Range(0, w).Count(i => ice(i, n)), iceCol = Enumerable.Range(0, w).Count(j => ice(n, j));
+                            int row = Enumerable.Range(0, w).Count(i => full(i, n)), col = Enumerable.Range(0, w).Count(j => full(n, j));
+                            return (row == w ? 1000 * iceRow + 50 : 0) + (col == w ? 1000 * iceCol + 50 : 0) + (iceRow > 0 ? row : 0) + (iceCol > 0 ? col : 0);
+                        }));
+            if (!moves.Any()) return false;
+            var best = moves.OrderByDescending(mv => mv.score).First();
             Sq.DragTo(host, best.b, best.x, best.y);
             host.Wait(1.5f);
             return true;
@@ -541,12 +507,12 @@ namespace Tests
         [Theory]
         [InlineData("#########.", 9, 0, 1 + 10)]
         [InlineData("#########./#########./#########.", 9, 0, 3 + 60)]
-        [InlineData("########../########../########/########/########/########/########/########/########/########", 8, 0, 4 + 100)]
+        [InlineData("########../########../.#########/#.########/##.#######/###.######/####.#####/#####.####/######.###/#######.##", 8, 0, 4 + 100)]
         public void ScoreForLinesClearedAtOnce(string rows, int x, int y, int points)
         {
             var host = Sq.Menu();
             int[,] block = points == 63 ? new int[,] { { 1, 1, 1 } } : points == 104 ? new int[,] { { 1, 1 }, { 1, 1 } } : Sq.One;
-            Sq.Save(Mode.Classic, 10, Sq.Rows(rows), 0, block, Sq.One, Sq.One);
+            Sq.Save(Mode.Classic, Sq.Rows(rows), 0, block, Sq.One, Sq.One);
             Sq.Play(host);
             Sq.DragTo(host, Sq.Tray(0), x, y);
             host.Wait(2f);
@@ -558,7 +524,7 @@ namespace Tests
         public void OffBoardDropReturnsAndGameOverOnlyWhenNothingFits()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 0, Sq.One, Sq.One, Sq.Big);
+            Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 0, Sq.One, Sq.One, Sq.Big);
             Sq.Play(host);
             string cells = Sq.Cells();
             Sq.DragTo(host, Sq.Tray(2), 8, 8);
@@ -578,30 +544,13 @@ namespace Tests
         public void BombExplosionEndsGame()
         {
             var host = Sq.Menu();
-            Sq.Save(Mode.Bomb, 10, Sq.Rows("1#"), 0, Sq.One, Sq.One, Sq.One);
+            Sq.Save(Mode.Bomb, Sq.Rows("1#"), 0, Sq.One, Sq.One, Sq.One);
             Sq.Play(host, "ButtonBombMode");
             Sq.DragTo(host, Sq.Tray(0), 5, 5);
             host.Wait(4f);
             Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
             Assert.True(CanvasGameOver.instance.isBombExplode);
             Assert.Null(Sq.Find<CanvasGameOverContinue>());
-        }
-
-        // Continue after the free one is used: a rewarded video clears a 4x4 area.
-        [Fact]
-        public void VideoContinueClearsFourByFour()
-        {
-            var host = Sq.Menu(("KEY_FIRST_TIME_CONTINUE", 1));
-            Sq.Save(Mode.Classic, 10, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
-            Sq.Play(host);
-            Sq.DragTo(host, Sq.Tray(0), 0, 0);
-            host.Wait(3f);
-            int before = Sq.Filled();
-            host.Click("ButtonContinue");
-            host.Wait(5f);
-            Assert.True(before - Sq.Filled() >= 14);
-            Assert.False(Sq.GC.isRunningEffect);
-            Assert.Equal(GameController.GameState.Playing, GameController.gameState);
         }
     }
 }

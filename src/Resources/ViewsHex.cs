@@ -47,7 +47,8 @@ public static partial class Views
         // Loaded by GameControllerHex.Start (shared with the square game where marked).
         Prefab("Prefab/CanvasPause", BuildCanvasPause);                 // shared
         Prefab("Prefab/CanvasBuyMagicHat", BuildCanvasBuyMagicHat);     // shared
-        Prefab("Prefab/CanvasGameOver", BuildCanvasGameOver);           // shared
+        Prefab("Prefab/CanvasGameOver", () => BuildCanvasGameOver(true));  // the square game's
+        Prefab("Prefab/Hex/CanvasGameOver", () => BuildCanvasGameOver(false));
         Prefab("Prefab/CanvasMagicHatTutorial", BuildCanvasMagicHatTutorial);
         Prefab("Prefab/CanvasGameOverUseHat", () => BuildCanvasGameOverContinue("CanvasGameOverUseHat", true));
         Prefab("Prefab/CanvasGameOverWatchVideo", () => BuildCanvasGameOverContinue("CanvasGameOverWatchVideo", false));
@@ -92,9 +93,9 @@ public static partial class Views
         var bar = ViewKit.Add<JALBEVIK.ProgressBar>(barGo);
         bar.ProgressSpeed = 1f;
         bar.imgFiller = filler;
-        SetSerialized(bar, "txtCurrentLevel", currentLevel);
-        SetSerialized(bar, "txtNextLevel", nextLevel);
-        SetSerialized(bar, "onComplete", new JALBEVIK.OnCompleteEvent());
+        ViewKit.SetSerialized(bar, "txtCurrentLevel", currentLevel);
+        ViewKit.SetSerialized(bar, "txtNextLevel", nextLevel);
+        ViewKit.SetSerialized(bar, "onComplete", new JALBEVIK.OnCompleteEvent());
 
         var glow = ViewKit.AddImage(go, "ImgGlow");
         glow.color = new Color(1f, 1f, 1f, 0f);
@@ -199,6 +200,7 @@ public static partial class Views
         controller.textBestScore = textBestScore;
         controller.mainCanvas = mainCanvas;
         controller.bombPrefab = bombPrefab;
+        controller.canvasGameOverPrefab = ViewKit.LoadPrefab("Prefab/Hex/CanvasGameOver");
         controller.particleSystemCombo = particleCombo;
         controller.comboMessage = comboMessage;
         controller.combo2Images = ComboSprites(2);
@@ -465,7 +467,8 @@ public static partial class Views
     /// TextFinalPoints; listUI pops out before a restart; the restart button is named
     /// "ButtonRestart". The best-score badge and the dark panel are used by the new-best effect.
     /// </summary>
-    static GameObject BuildCanvasGameOver()
+    /// <summary>The game-over screen; the picture share (GameOverShareSocial) draws the square board only.</summary>
+    static GameObject BuildCanvasGameOver(bool shareScreenshot)
     {
         GameObject panelMain;
         var go = PopupCanvas("CanvasGameOver", RenderMode.ScreenSpaceCamera, 30, out panelMain, out var panelBgr);
@@ -485,6 +488,19 @@ public static partial class Views
         var home = ViewKit.AddButton(panelMain, "ButtonHome", over, "BackToHome", "Home");
         over.listButtons = new[] { restart, home };
         over.listUI = new[] { title.gameObject, over.textFinalPoints.gameObject, over.textBest.gameObject, restart.gameObject, home.gameObject };
+        // Share: a picture of the board (GameOverShareSocial, square game) and the Facebook share
+        // that earns hats ("+reward").
+        if (shareScreenshot)
+        {
+            var share = ViewKit.AddButton(panelMain, "ButtonShare", null, null, "Share");
+            var screenshot = ViewKit.Add<ButtonShareScreenshot>(share.gameObject);
+            screenshot.shareSocialPrefab = ViewKit.LoadPrefab("Prefab/GameOverShareSocial");
+            share.onClick.AddPersistentListener(screenshot, "OnClick");
+        }
+        var shareFb = ViewKit.AddButton(panelMain, "ButtonShareFacebook", null, null);
+        over.buttonShareFb = ViewKit.Add<ButtonShareFacebook>(shareFb.gameObject);
+        over.buttonShareFb.textNumHats = ViewKit.AddText(shareFb.gameObject, "TextNumHats", "");
+        shareFb.onClick.AddPersistentListener(over.buttonShareFb, "OnClick");
         over.panelDark = ViewKit.AddImage(go, "PanelDark").gameObject;
         over.panelDark.SetActive(false);
         return go;
@@ -511,21 +527,4 @@ public static partial class Views
         return go;
     }
 
-    /// <summary>
-    /// Sets a serialized private field (the inspector's [SerializeField]) declared on the
-    /// component's type or a base type.
-    /// </summary>
-    static void SetSerialized(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
-    }
 }

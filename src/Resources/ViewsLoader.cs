@@ -162,6 +162,16 @@ public static partial class Views
         var debug = ViewKit.Add<CanvasDebug>(go);
         debug.textDebug = ViewKit.AddText(go, "TextDebug", "");
         ViewKit.AddButton(go, "ButtonClose", debug, "CloseCanvas", "X");
+
+        // The Lunar console's inspector actions, registered while they live when the console's
+        // actions are enabled (kept with CanvasDebug).
+        var lunar = ViewKit.Child(go, "LunarConsoleActions");
+        var actions = ViewKit.Add<LunarConsolePluginInternal.LunarConsoleLegacyActions>(lunar);
+        var close = new LunarConsolePluginInternal.LunarConsoleLegacyAction("Close debug canvas");
+        close.calls.AddPersistentListener(debug, "CloseCanvas");
+        typeof(LunarConsolePluginInternal.LunarConsoleLegacyActions)
+            .GetField("m_actions", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(actions, new List<LunarConsolePluginInternal.LunarConsoleLegacyAction> { close });
         return go;
     }
 

@@ -216,6 +216,7 @@ public static partial class Views
             At(ViewKit.AddButton(go, "ButtonPlayHex", menu, "ButtonPlayHex", "Play Hex"), -250f, 250f);
             At(ViewKit.AddButtonArg(go, "ButtonPlay1010", menu, "ButtonPlay1010WithSize", VersionConfig.DELTA_SIZE, "Play 1010"), 250f, 250f);
             At(ViewKit.AddButtonArg(go, "ButtonPlay1010Size8", menu, "ButtonPlay1010WithSize", 8, "Play 1010 8x8"), 250f, 100f);
+            At(ViewKit.AddButtonArg(go, "ButtonPlay1010Size9", menu, "ButtonPlay1010WithSize", 9, "Play 1010 9x9"), 350f, -50f);
             At(ViewKit.AddButton(go, "ButtonPlayDoubleCross", menu, "ButtonPlayDoubleCross", "Double Cross"), -250f, 100f);
 
             menu.buttonDailyMode = AddDailyModeButton(go);

@@ -158,23 +158,6 @@ public static partial class Views
             return e;
         }
 
-        /// <summary>
-        /// Sets a serialized private field (the inspector's [SerializeField]) declared on the
-        /// component's type or a base type.
-        /// </summary>
-        static void SetSerialized(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new System.MissingFieldException(target.GetType().Name, field);
-        }
 
         /// <summary>
         /// The square block (Block with its collider), registered by the square views.
@@ -402,13 +385,13 @@ public static partial class Views
                 led.spriteOff = ViewKit.Blank("led_off");
                 ledList.Add(led);
             }
-            SetSerialized(wheel, "leds", ledList);
+            ViewKit.SetSerialized(wheel, "leds", ledList);
 
             var spinnerGo = ViewKit.Child(wheelHolder, "Spinner", true);
             var spinner = ViewKit.Add<Spinner>(spinnerGo);
-            SetSerialized(spinner, "sprite1Star", ViewKit.Blank("piece_1star"));
-            SetSerialized(spinner, "sprite2Stars", ViewKit.Blank("piece_2stars"));
-            SetSerialized(spinner, "sprite3Stars", ViewKit.Blank("piece_3stars"));
+            ViewKit.SetSerialized(spinner, "sprite1Star", ViewKit.Blank("piece_1star"));
+            ViewKit.SetSerialized(spinner, "sprite2Stars", ViewKit.Blank("piece_2stars"));
+            ViewKit.SetSerialized(spinner, "sprite3Stars", ViewKit.Blank("piece_3stars"));
             for (int i = 0; i < WheelPieces; i++)
             {
                 var pieceGo = ViewKit.Child(spinnerGo, "Piece" + i);
@@ -416,15 +399,15 @@ public static partial class Views
                 var piece = ViewKit.Add<Piece>(pieceGo);
                 var starGo = ViewKit.Child(pieceGo, "Star");
                 starGo.transform.localPosition = new Vector3(0f, 300f);
-                SetSerialized(piece, "_spriteRenderer", ViewKit.AddSprite(starGo, "piece_star"));
+                ViewKit.SetSerialized(piece, "_spriteRenderer", ViewKit.AddSprite(starGo, "piece_star"));
                 var number = ViewKit.Child(pieceGo, "Number");
                 number.transform.localPosition = new Vector3(0f, 220f);
-                SetSerialized(piece, "_textMeshNumber", ViewKit.Add<TextMesh>(number));
+                ViewKit.SetSerialized(piece, "_textMeshNumber", ViewKit.Add<TextMesh>(number));
                 var lost = ViewKit.Child(pieceGo, "LostTurn");
                 lost.transform.localPosition = new Vector3(0f, 260f);
                 var lostText = ViewKit.Add<TextMesh>(lost);
                 lostText.text = "Lost";
-                SetSerialized(piece, "_textMeshLostTurn", lostText);
+                ViewKit.SetSerialized(piece, "_textMeshLostTurn", lostText);
                 lost.SetActive(false);
             }
             wheel.spinner = spinner;
@@ -443,14 +426,14 @@ public static partial class Views
             noThanks.gameObject.SetActive(false);
             var back = At(ViewKit.AddButton(panelMain, "ButtonBack", wheel, "HidePanelMain", "Back"), -400f, 800f);
             At(ViewKit.AddButton(panelMain, "ButtonShop", wheel, "ButtonShop", "Shop"), 400f, 650f);
-            SetSerialized(wheel, "btnStop", stop);
-            SetSerialized(wheel, "btnClaim", claim);
-            SetSerialized(wheel, "btnWatchAds", spinAgain);
-            SetSerialized(wheel, "btnNoThanks", noThanks);
-            SetSerialized(wheel, "btnBack", back);
-            SetSerialized(spinner, "btnStop", stop);
-            SetSerialized(spinner, "btnWatchAds", spinAgain);
-            SetSerialized(spinner, "btnNoThanks", noThanks);
+            ViewKit.SetSerialized(wheel, "btnStop", stop);
+            ViewKit.SetSerialized(wheel, "btnClaim", claim);
+            ViewKit.SetSerialized(wheel, "btnWatchAds", spinAgain);
+            ViewKit.SetSerialized(wheel, "btnNoThanks", noThanks);
+            ViewKit.SetSerialized(wheel, "btnBack", back);
+            ViewKit.SetSerialized(spinner, "btnStop", stop);
+            ViewKit.SetSerialized(spinner, "btnWatchAds", spinAgain);
+            ViewKit.SetSerialized(spinner, "btnNoThanks", noThanks);
 
             wheel.spriteSpinAgain = ViewKit.Blank("spin_again");
             wheel.spriteSpinAgainHover = ViewKit.Blank("spin_again_hover");

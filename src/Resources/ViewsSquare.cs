@@ -115,8 +115,8 @@ public static partial class Views
         var bar = ViewKit.Add<JALBEVIK.ProgressBar>(barGo);
         bar.ProgressSpeed = 1f;
         bar.imgFiller = filler;
-        SquareSetField(bar, "txtCurrentLevel", currentLevel);
-        SquareSetField(bar, "txtNextLevel", nextLevel);
+        ViewKit.SetSerialized(bar, "txtCurrentLevel", currentLevel);
+        ViewKit.SetSerialized(bar, "txtNextLevel", nextLevel);
 
         var manager = ViewKit.Add<global::ProgressBarManager>(go);
         manager.progressBar = bar;
@@ -125,7 +125,7 @@ public static partial class Views
 
         var onComplete = new JALBEVIK.OnCompleteEvent();
         onComplete.AddPersistentListener(manager, "OnProgressBarComplete");
-        SquareSetField(bar, "onComplete", onComplete);
+        ViewKit.SetSerialized(bar, "onComplete", onComplete);
         return go;
     }
 
@@ -727,21 +727,4 @@ public static partial class Views
         main.playOnAwake = false;
     }
 
-    /// <summary>
-    /// Sets a field the inspector sets ([SerializeField], private too) on the component's type or
-    /// a base type.
-    /// </summary>
-    static void SquareSetField(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
-    }
 }
