@@ -74,20 +74,26 @@ public static partial class Views
     }
 
     /// <summary>
-    /// The level progress bar: ProgressBarManager (the src subclass) with its JALBEVIK.ProgressBar,
-    /// dot particles and glow. CanvasGameOver and CanvasPause read ProgressBarManager.instance.
+    /// The level bar: ProgressBarManager (the src subclass) with its JALBEVIK.ProgressBar, whose
+    /// onComplete calls OnProgressBarComplete (the level-completed panel), dot particles and glow.
+    /// CanvasGameOver and CanvasPause read ProgressBarManager.instance in both games.
     /// </summary>
     static GameObject BuildLevelProgressBar()
     {
         var canvas = ViewKit.NewCanvas("ProgressBarManager", RenderMode.ScreenSpaceOverlay, 1);
         var go = canvas.gameObject;
+        go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 
         var barGo = ViewKit.Child(go, "ProgressBar", true);
+        barGo.transform.localPosition = new Vector3(0f, 760f, 0f);
         var filler = ViewKit.AddImage(barGo, "ImgFiller");
         filler.type = Image.Type.Filled;
         ViewKit.Add<Coffee.UIExtensions.UIShiny>(filler.gameObject);
         var currentLevel = ViewKit.AddText(barGo, "TextCurrentLevel", "");
         var nextLevel = ViewKit.AddText(barGo, "TextNextLevel", "");
+        var glow = ViewKit.AddImage(barGo, "ImgGlow");
+        glow.color = new Color(1f, 1f, 1f, 0f);
+        var dot = ViewKit.AddParticles(barGo, "ParticleDot");
 
         // The bar's OnEnable needs its filler, so it is added after its children.
         var bar = ViewKit.Add<JALBEVIK.ProgressBar>(barGo);
@@ -95,15 +101,15 @@ public static partial class Views
         bar.imgFiller = filler;
         ViewKit.SetSerialized(bar, "txtCurrentLevel", currentLevel);
         ViewKit.SetSerialized(bar, "txtNextLevel", nextLevel);
-        ViewKit.SetSerialized(bar, "onComplete", new JALBEVIK.OnCompleteEvent());
-
-        var glow = ViewKit.AddImage(go, "ImgGlow");
-        glow.color = new Color(1f, 1f, 1f, 0f);
 
         var manager = ViewKit.Add<global::ProgressBarManager>(go);
         manager.progressBar = bar;
-        manager.particleDot = ViewKit.AddParticles(barGo, "ParticleDot");
+        manager.particleDot = dot;
         manager.imgGlow = glow;
+
+        var onComplete = new JALBEVIK.OnCompleteEvent();
+        onComplete.AddPersistentListener(manager, "OnProgressBarComplete");
+        ViewKit.SetSerialized(bar, "onComplete", onComplete);
         return go;
     }
 

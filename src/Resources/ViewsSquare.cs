@@ -41,8 +41,8 @@ public static partial class Views
         // ObjectPooler is the scene's first root (ViewsLoader), so the pools exist before the
         // game wakes.
         var scene = VersionConfig.SCENE_GAME_1010_NAME;
-        SceneRoot(scene, "Main Camera", BuildSquareCamera);
-        SceneRoot(scene, "ProgressBarManager", BuildSquareLevelProgressBar);
+        SceneRoot(scene, "Main Camera", BuildGameCamera);
+        SceneRoot(scene, "ProgressBarManager", BuildLevelProgressBar);
         SceneRoot(scene, "Game1010", BuildGame1010);
 
         // Prefab fields of the square game (no Resources path in the code).
@@ -77,57 +77,6 @@ public static partial class Views
     // ------------------------------------------------------------------------------------------
     //  Scene roots
     // ------------------------------------------------------------------------------------------
-
-    /// <summary>
-    /// The orthographic camera, tagged MainCamera, looking at the origin from z = -10 (so the
-    /// touch ray runs along +z through the blocks at z = 0).
-    /// </summary>
-    static GameObject BuildSquareCamera()
-    {
-        var go = ViewKit.Child(null, "Main Camera");
-        ViewKit.AddCamera(go, SquareCameraSize);
-        go.transform.position = new Vector3(0f, 0f, -10f);
-        return go;
-    }
-
-    /// <summary>
-    /// The level bar: ProgressBarManager (the src subclass) with its JALBEVIK.ProgressBar, whose
-    /// onComplete calls OnProgressBarComplete (the level-completed panel), dot particles and glow.
-    /// </summary>
-    static GameObject BuildSquareLevelProgressBar()
-    {
-        var canvas = ViewKit.NewCanvas("ProgressBarManager", RenderMode.ScreenSpaceOverlay, 1);
-        var go = canvas.gameObject;
-        go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-
-        var barGo = ViewKit.Child(go, "ProgressBar", true);
-        barGo.transform.localPosition = new Vector3(0f, 760f, 0f);
-        var filler = ViewKit.AddImage(barGo, "ImgFiller");
-        filler.type = Image.Type.Filled;
-        ViewKit.Add<Coffee.UIExtensions.UIShiny>(filler.gameObject);
-        var currentLevel = ViewKit.AddText(barGo, "TextCurrentLevel", "");
-        var nextLevel = ViewKit.AddText(barGo, "TextNextLevel", "");
-        var glow = ViewKit.AddImage(barGo, "ImgGlow");
-        glow.color = new Color(1f, 1f, 1f, 0f);
-        var dot = ViewKit.AddParticles(barGo, "ParticleDot");
-
-        // The bar's OnEnable needs its filler, so it is added after its children.
-        var bar = ViewKit.Add<JALBEVIK.ProgressBar>(barGo);
-        bar.ProgressSpeed = 1f;
-        bar.imgFiller = filler;
-        ViewKit.SetSerialized(bar, "txtCurrentLevel", currentLevel);
-        ViewKit.SetSerialized(bar, "txtNextLevel", nextLevel);
-
-        var manager = ViewKit.Add<global::ProgressBarManager>(go);
-        manager.progressBar = bar;
-        manager.particleDot = dot;
-        manager.imgGlow = glow;
-
-        var onComplete = new JALBEVIK.OnCompleteEvent();
-        onComplete.AddPersistentListener(manager, "OnProgressBarComplete");
-        ViewKit.SetSerialized(bar, "onComplete", onComplete);
-        return go;
-    }
 
     /// <summary>
     /// The square game: board, tray, magic hat, star counter, hand, particles and the HUD canvas
