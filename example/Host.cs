@@ -348,6 +348,9 @@ namespace Example
             var text = go.GetComponent<Text>();
             if (text != null && !string.IsNullOrEmpty(text.text))
                 sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+            var button = go.GetComponent<Button>();
+            if (button != null && button.image != null && button.image.sprite != null && button.image.sprite.name != go.name)
+                sb.Append(" <").Append(button.image.sprite.name).Append('>');
             sb.Append('\n');
             foreach (var row in DescribeBoard(go))
                 sb.Append(indent).Append("  | ").Append(row).Append('\n');

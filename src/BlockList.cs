@@ -144,9 +144,7 @@ public class BlockList : MonoBehaviour
         Utilities.Log(blockIndex);
 
         var forIndex = listIndex[blockIndex];
-        // Remove takes a value, not a position, so this drops the first entry equal to blockIndex,
-        // which can differ from the entry just read at that position.
-        listIndex.Remove(blockIndex);
+        listIndex.RemoveAt(blockIndex);
         return _listIndex[forIndex];
     }
 

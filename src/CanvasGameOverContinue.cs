@@ -93,7 +93,8 @@ public class CanvasGameOverContinue : CanvasGameOver
             }));
 		}
 		UpdateUI2();
-		btnUseStarToContinue.SetActive(false);
+		// Square only (hex spends its hat on btnContinue): shown when the hats pay for a continue.
+		btnUseStarToContinue.SetActive(useHat && GameController.instance != null);
 
 		// The plain game-over panel starts one screen width to the left, off screen.
 		panelGameOver.transform.position = new Vector3(panelGameOver.transform.position.x - Screen.width, panelGameOver.transform.position.y);

@@ -27,7 +27,7 @@ public class CanvasSelectSkin : MonoBehaviour
         }
 
         GameData gameData = GameData.GetSharedGamedata();
-        ButtonSelect(ThemeModeController.CurrentSkinIndex());
+        ButtonSelect(gameData.isHex ? ThemeModeController.CurrentSkinIndexHex() : ThemeModeController.CurrentSkinIndex());
     }
 
     /// <summary>

@@ -93,7 +93,6 @@ public class GameController : MonoBehaviour
     private bool draggingMode;
     private Vector3 offset, v3Target, touchWorldPos, dragObjectOriginal, localScaleOriginal, localPosOriginal;
     private Vector2 lastTopLeftIndex = new Vector2(-100f, -100f);
-    private bool lastDropValid;
     private int[] lastRowsBlock, lastColsBlock;
 
     private float hintTime;
@@ -386,11 +385,6 @@ public class GameController : MonoBehaviour
         }
     }
 
-    public void BuyMagicHat()
-    {
-        UpdateNumMagicHatText();
-    }
-
     // ---------- Game restart / pause ----------
     public void RestartGame()
     {
@@ -446,11 +440,7 @@ public class GameController : MonoBehaviour
     {
         if (textNumMagicHat)
         {
-            TextMagicHat textMagicHat = textNumMagicHat.GetComponent<TextMagicHat>();
-            if (textMagicHat)
-                textMagicHat.UpdateText();
-            else
-                textNumMagicHat.text = gameData.numMagicHat.ToString();
+            textNumMagicHat.GetComponent<TextMagicHat>().UpdateText();
 
             if (isAnimate)
             {
@@ -651,18 +641,6 @@ public class GameController : MonoBehaviour
         }
     }
 
-    public void ChangeToNextSkin()
-    {
-        ThemeModeController.ToNextSkin();
-        UpdateSkin();
-    }
-
-    public void UpdateSkin()
-    {
-        boardMono.UpdateSkin();
-        blockListMono.UpdateSkin();
-    }
-
     // =====================================================================
     //  ---  CORE UPDATE LOOP  ---
     // =====================================================================
@@ -766,7 +744,6 @@ public class GameController : MonoBehaviour
         localPosOriginal = block.posInBlockList;
         newShapeIndex = block.shapeIndex;
         lastTopLeftIndex = new Vector2(-100f, -100f);
-        lastDropValid = false;
 
         block.SetChildDragState();
         draggingMode = false;
@@ -870,8 +847,7 @@ public class GameController : MonoBehaviour
     {
         RemoveDragHighlights(blockMono);
 
-        lastDropValid = IsValidDrop(blockMono);
-        if (!lastDropValid)
+        if (!IsValidDrop(blockMono))
             return;
 
         boardMono.HighlightForSelectedBlock(gameObjectToDrag);
@@ -1277,7 +1253,7 @@ public class GameController : MonoBehaviour
         AudioManager.PlaySound(AudioManager.Instance().outOfMove, 1f);
 
         // The daily board ends at once.
-        if (gameMode == GameMode.DailyMode || !canvasGameOverContinuePrefab)
+        if (gameMode == GameMode.DailyMode)
         {
             GameOver(false, true, true);
             return;
@@ -1430,13 +1406,6 @@ public class GameController : MonoBehaviour
     {
         yield return new WaitForSeconds(delayTime);
         GameObject panelNumHatAddPrefab = Resources.Load<GameObject>("Prefab/PopupMagicHatAdd");
-        if (!panelNumHatAddPrefab)
-        {
-            GlobalServices.shareInstance.AddMagicHats(numHat);
-            UpdateNumMagicHatText(true);
-            yield break;
-        }
-
         // Input is held until the hat has flown to the counter.
         isRunningAddMagicHatEffect = true;
         AudioManager.PlaySound(AudioManager.Instance().collapseLevel3_2[0], 1f);
@@ -1447,18 +1416,12 @@ public class GameController : MonoBehaviour
         pendingHats = numHat;
     }
 
-    public void DisableRunningEffectFlag()
-    {
-        isRunningAddMagicHatEffect = false;
-    }
-
     public void DidRunAnimationAddMagicHat()
     {
         if (!panelNumHatAdd) return;
         AudioManager.PlaySound(AudioManager.Instance().newMagicHat, 1f);
 
-        Vector3 target = magicHat ? magicHat.transform.position
-            : (transformStar ? transformStar.position : panelNumHatAdd.transform.position);
+        Vector3 target = magicHat.transform.position;
         int numHat = Mathf.Max(1, pendingHats);
         pendingHats = 0;
 
@@ -1469,15 +1432,8 @@ public class GameController : MonoBehaviour
             GlobalServices.shareInstance.AddMagicHats(numHat);
             UpdateNumMagicHatText(true);
 
-            if (particleMagicHatAdd != null && animationMagicHatHalo != null)
-            {
-                particleMagicHatAdd.GetComponent<ParticleSystem>().Play();
-                animationMagicHatHalo.Play("ShowHalo", -1, 0f);
-            }
-            else if (particleMagicHatApply)
-            {
-                particleMagicHatApply.GetComponent<ParticleSystem>().Play();
-            }
+            particleMagicHatAdd.GetComponent<ParticleSystem>().Play();
+            animationMagicHatHalo.Play("ShowHalo", -1, 0f);
 
             isRunningAddMagicHatEffect = false;
         });
@@ -1598,18 +1554,8 @@ public class GameController : MonoBehaviour
             ItemManager.instance.DisableAllItemExcept(ItemType.None);
         Firebase.Analytics.FirebaseAnalytics.SetCurrentScreen("Tutorial 1010", string.Empty);
 
-        TutorialNewController overlay = GlobalServices.shareInstance
-            ? GlobalServices.shareInstance.tutorialNewControllerPrefab : null;
-        if (overlay)
-        {
-            // Its pages come first; the guided steps start when it calls ShowAll.
-            Instantiate(overlay.gameObject);
-        }
-        else
-        {
-            tutorialStarted = true;
-            StartTutorialStep(0);
-        }
+        // Its pages come first; the guided steps start when it calls ShowAll.
+        Instantiate(GlobalServices.shareInstance.tutorialNewControllerPrefab.gameObject);
     }
 
     /// <summary>

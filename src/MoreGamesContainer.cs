@@ -16,10 +16,11 @@ public class MoreGamesContainer : MonoBehaviour {
         }
         if (moreGamesData != null && moreGamesData.Length > 0)
         {
-            // Entry i goes to buttons[i]; a button with no entry hides itself (LoadData(null)).
-            for (int i = 0; i < buttons.Length; i++)
+            // Entry i goes to buttons[i], so buttons needs at least as many elements as
+            // moreGamesData.
+            for (int i = 0; i < moreGamesData.Length; i++)
             {
-                buttons[i].LoadData(i < moreGamesData.Length ? moreGamesData[i] : null);
+                buttons[i].LoadData(moreGamesData[i]);
             }
         }
         else

@@ -106,9 +106,9 @@ namespace Tests
         static readonly Hex[] One = { new Hex(0, 0, 0) };
         static readonly Hex[] Bar = { new Hex(-1, 0, 1), new Hex(0, 0, 0), new Hex(1, 0, -1) };
 
-        /// <summary>The three lines through the centre, the centre left empty.</summary>
-        static IEnumerable<Hex> CrossLines() =>
-            Cells().Where(h => (h.q == 0 || h.r == 0 || h.s == 0) && !(h.q == 0 && h.r == 0));
+        /// <summary>The first <paramref name="axes"/> of the three lines through the centre, the centre left empty.</summary>
+        static IEnumerable<Hex> CrossLines(int axes = 3) =>
+            Cells().Where(h => (h.q == 0 || axes > 1 && h.r == 0 || axes > 2 && h.s == 0) && !(h.q == 0 && h.r == 0));
 
         static T Open<T>() where T : Object => Object.FindObjectOfType<T>();
 
@@ -181,6 +181,7 @@ namespace Tests
             DragTo(host, block, CellPos(new Hex(0, 0, 0)));
             Assert.True(block == null);
             Assert.Equal(shown, Filled());
+            Assert.All(Board.hexMatrixFill.Cast<GameObject>().Where(t => t), t => Assert.Equal(0f, t.transform.eulerAngles.z, 2)); // placed tiles stand straight
             Assert.Empty(StandIn.Exceptions);
         }
 
@@ -273,15 +274,18 @@ namespace Tests
     
         // ---------------------------------------------------------------- rules and branches
 
-        [Fact]
-        public void FullLinesOnAllThreeAxesClear_AClearedBoardWinsAHat()
+        /// <summary>One tile closes one line (10 points) or all three axes (60 points and the combo banner).</summary>
+        [Theory]
+        [InlineData(1, 1 + 10, false)]
+        [InlineData(3, ClearScore, true)]
+        public void FullLinesOnAnyAxisClear_TwoOrMoreShowTheCombo_AClearedBoardWinsAHat(int axes, int score, bool combo)
         {
-            var host = StartHex(Mode.Classic, saved: Saved(CrossLines(), 0, One, One, One));
+            var host = StartHex(Mode.Classic, saved: Saved(CrossLines(axes), 0, One, One, One));
             int hats = GameData.GetSharedGamedata().numMagicHat;
             DragTo(host, Tray[0], CellPos(new Hex(0, 0, 0)));
             Assert.Empty(Filled());
-            Assert.True(Score > 25, "lines score on top of their tiles: " + Score);
-            Assert.Equal(ClearScore, Score);
+            Assert.Equal(score, Score);
+            Assert.Equal(combo, Game.comboMessage.gameObject.activeSelf);
             host.Wait(3);
             Assert.Equal(hats + 1, GameData.GetSharedGamedata().numMagicHat);
             Assert.Equal((hats + 1).ToString(), Game.textNumMagicHat.text);
@@ -289,6 +293,19 @@ namespace Tests
         }
 
         const int ClearScore = 1 + 60; // one tile, three lines
+
+        [Fact]
+        public void AThousandPointsWinAHat()
+        {
+            var host = StartHex(Mode.Classic, saved: Saved(new Hex[0], 999, One, One, One));
+            int hats = GameData.GetSharedGamedata().numMagicHat;
+            PlaceAny(host);
+            Assert.NotNull(Open<MagicHatAdd>());
+            host.Wait(3);
+            Assert.Equal(hats + 1, GameData.GetSharedGamedata().numMagicHat);
+            Assert.Equal((hats + 1).ToString(), Game.textNumMagicHat.text);
+            Assert.Empty(StandIn.Exceptions);
+        }
 
         [Fact]
         public void Bomb_FifthPlacementClearingTheBoardPlantsNone_AClearedBombScoresItsCount()

@@ -106,6 +106,9 @@ namespace Tests
             host.Click("ButtonSettings");
             host.Click("ButtonSkin2");
             host.Click("ButtonBack");
+            // Opened again, the picker keeps the hex skin (it selects the stored one on start).
+            host.Click("ButtonSettings");
+            host.Click("ButtonBack");
             Assert.Equal(2, PlayerPrefs.GetInt("key_skin_index_hex"));
             host.Click("ButtonPlayHex");
             host.Click("ButtonClassic");
@@ -314,7 +317,8 @@ namespace Tests
         public void MoreGamesWithoutDataAreHidden()
         {
             TestHost.OnMenu();
-            Assert.False(Active("ButtonMoreGames0") || Active("ButtonMoreGames1") || Active("ButtonMoreGames2"));
+            // Remote Config's default gives no game: no slot of the panel shows.
+            Assert.Empty(GameObject.Find("MoreGamesContainer").GetComponentsInChildren<ButtonMoreGames>());
         }
     }
 }

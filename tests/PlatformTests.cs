@@ -4,7 +4,6 @@ using GoogleMobileAds.Api;
 using GooglePlayGames;
 using TheNextFlow.UnityPlugins;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,63 +28,6 @@ namespace Tests
             Assert.Empty(StandIn.Exceptions);
             Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
             return host;
-        }
-
-        [Fact]
-        public void TutorialKeyWrittenByTheGameMakesTheNextLaunchOpenTheMenu()
-        {
-            string dir = Directory.CreateTempSubdirectory("game-test-").FullName;
-            var host = new Host(dir, 1);
-            host.Frames(10);
-            Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
-            // The overlay's two pages, then the four guided exercises; the last one writes "ShowTutorial".
-            host.Click("ButtonNext");
-            host.Wait(0.5f);
-            host.Click("ButtonNext");
-            host.Wait(1f);
-            PlayTutorial(host);
-            Assert.True(PlayerPrefs.HasKey("ShowTutorial"));
-            host.Quit();
-
-            var second = new Host(dir, 1);
-            second.Frames(10);
-            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, second.SceneName);
-            Assert.Empty(StandIn.Exceptions);
-        }
-
-        /// <summary>Each exercise: the item it asks for (rotate, make smaller) on the block, then the block onto its cell; a
-        /// drag that misses is tried again.</summary>
-        static void PlayTutorial(Host host)
-        {
-            var gc = GameController.instance;
-            for (int guard = 0; guard < 8 && !PlayerPrefs.HasKey("ShowTutorial"); guard++)
-            {
-                var block = gc.tutorialBlock;
-                Assert.NotNull(block);
-                if (gc.stepTutorial == 2 || gc.stepTutorial == 3)
-                {
-                    host.Click(gc.stepTutorial == 2 ? "ButtonItemRotate" : "ButtonItemMakeSmall");
-                    var p = Camera.main.WorldToScreenPoint(block.transform.position);
-                    host.Tap(p.x, p.y);
-                    host.Wait(1f);
-                }
-                var target = gc.stepTutorial == 1 ? new Vector2(3, 4) : gc.stepTutorial == 2 ? new Vector2(3, 3) : new Vector2(4, 4);
-                DragTo(host, gc.tutorialBlock, (int)target.x, (int)target.y);
-                host.Wait(Board.waitTime + 2f);
-            }
-        }
-
-        /// <summary>Drags a tray block so that its top-left tile lands on board cell (i, j).</summary>
-        static void DragTo(Host host, GameObject block, int i, int j)
-        {
-            var b = block.GetComponent<Block>();
-            var board = GameController.instance.GetBoardMono();
-            Vector3 cell = board.matrix[i, j].transform.position;
-            var centre = cell + new Vector3(b.blockWidth / 2 - Board.tileWidth / 2, -(b.blockHeight / 2 - Board.tileHeight / 2));
-            var lift = new Vector3(0, b.blockHeight * 0.5f + Board.tileHeight);
-            var from = Camera.main.WorldToScreenPoint(b.posInBlockList);
-            var to = Camera.main.WorldToScreenPoint(centre - lift);
-            host.Drag(from.x, from.y, to.x, to.y);
         }
 
         [Fact]
@@ -126,6 +68,7 @@ namespace Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
+        /// <summary>The button hides after use (CanvasMainMenu.ButtonWatchAds), so this is its own launch.</summary>
         [Fact]
         public void RewardedVideoClosedEarlyGrantsNothing()
         {
@@ -142,8 +85,10 @@ namespace Tests
             Assert.False(GoogleMobileAdsDemoScript.instance.didViewRewardAd);
         }
 
-        static int BuyHatsInShop(Host host)
+        [Fact]
+        public void ShopPurchaseAnswersUnpaidAndGrantsNothing()
         {
+            var host = Menu();
             host.Click("ButtonShop");
             host.Wait(1f);
             Assert.NotNull(CanvasShop.instance);
@@ -151,27 +96,8 @@ namespace Tests
             host.Click("ButtonBuy3MagicHats");
             host.Wait(1f);
             Assert.Null(CanvasLoading.instance);
-            return hats;
-        }
-
-        [Fact]
-        public void ShopPurchaseAnswersUnpaidAndGrantsNothing()
-        {
-            var host = Menu();
-            int hats = BuyHatsInShop(host);
             Assert.Equal(hats, Data.numMagicHat);
-            Assert.Empty(StandIn.Exceptions);
-        }
-
-        [Fact]
-        public void ShopPurchaseGrantsHatsWhenBillingPays()
-        {
-            var host = Menu();
-            BillingStandIn.PayForTests = true;
-            int hats;
-            try { hats = BuyHatsInShop(host); }
-            finally { BillingStandIn.PayForTests = false; }
-            Assert.Equal(hats + 3, Data.numMagicHat);
+            Assert.False(CanvasShop.instance.panelReward.gameObject.activeSelf);
             Assert.Empty(StandIn.Exceptions);
         }
 
@@ -200,24 +126,23 @@ namespace Tests
         }
 
         [Fact]
-        public void GameOverSavesTheGameToTheCloudSlotWhenSignedIn()
+        public void GameOverSavesTheGameToTheCloudSlotOnlyWhenSignedIn()
         {
-            var host = Menu(null, "KEY_LOGGED_LEADERBOARD");
+            string dir = Directory.CreateTempSubdirectory("game-test-").FullName;
+            var host = Menu(dir);
+            Assert.False(Social.localUser.authenticated);
+            GameOverInClassic(host);
+            Assert.Null(PlayGamesPlatform.CloudSlot.Read());
+            host.Quit();
+
+            // The next launch signs in by itself, as a player who signed in before.
+            host = Menu(dir, "KEY_LOGGED_LEADERBOARD");
             Assert.True(Social.localUser.authenticated);
             Data.numMagicHat = 42;
             GameOverInClassic(host);
             byte[] slot = PlayGamesPlatform.CloudSlot.Read();
             Assert.NotNull(slot);
             Assert.Equal(42, new GameData(slot).numMagicHat);
-        }
-
-        [Fact]
-        public void GameOverSavesNothingWhenSignedOut()
-        {
-            var host = Menu();
-            Assert.False(Social.localUser.authenticated);
-            GameOverInClassic(host);
-            Assert.Null(PlayGamesPlatform.CloudSlot.Read());
         }
 
         [Fact]

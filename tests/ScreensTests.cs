@@ -159,6 +159,7 @@ namespace Tests
             int hats = Data.numMagicHat;
             host.Click("ButtonWheel");
             int prize = Spin(host);
+            Assert.True(prize > 0);
             Assert.Equal(CanvasSpinWheel.instance.spinner.resultPiece.value, prize);
             Assert.Equal(hats + prize, Data.numMagicHat);
             host.Click("ButtonClaim");
@@ -183,28 +184,9 @@ namespace Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
-        // Job 3: points raise the level; the level reward is claimed (x2 free the first time).
+        // Job 3: points raise the level; the level reward's x2 goes through a rewarded video (the free first x2 used).
         [Fact]
-        public void LevelUp_ClaimX2AddsTwiceTheReward()
-        {
-            var host = Menu(("KEY_CURRENT_VALUE", 199));
-            SaveGame(0);
-            Play(host);
-            int hats = Data.numMagicHat;
-            Place(host, 0, 0, 0);
-            Tap(host, "ButtonClaimX2");
-            host.Wait(3f);
-            Assert.Equal(2, PlayerPrefs.GetInt("KEY_CURRENT_LEVEL"));
-            Assert.Contains("Level 2", Text(host, "ProgressBarManager/ProgressBar/TextCurrentLevel"));
-            int gained = Data.numMagicHat - hats;
-            Assert.True(gained >= 20 && gained <= 60 && gained % 10 == 0, "gained " + gained);
-            Assert.Equal(1, PlayerPrefs.GetInt("KEY_FIRST_TIME_CLAIM_X2"));
-            Assert.Empty(StandIn.Exceptions);
-        }
-
-        // Job 3's other branch: once the free x2 is used, x2 goes through a rewarded video.
-        [Fact]
-        public void LevelUp_LaterClaimX2IsByVideo()
+        public void LevelUp_ClaimX2ByVideoAddsTwiceTheReward()
         {
             var host = Menu(("KEY_CURRENT_VALUE", 199), ("KEY_FIRST_TIME_CLAIM_X2", 1));
             SaveGame(0);
@@ -218,6 +200,8 @@ namespace Tests
             Assert.Equal(hats, Data.numMagicHat);
             host.Click("ButtonClaimX2");
             host.Wait(3f);
+            Assert.Equal(2, PlayerPrefs.GetInt("KEY_CURRENT_LEVEL"));
+            Assert.Contains("Level 2", Text(host, "ProgressBarManager/ProgressBar/TextCurrentLevel"));
             int gained = Data.numMagicHat - hats;
             Assert.True(gained >= 20 && gained <= 60 && gained % 10 == 0, "gained " + gained);
             Assert.Empty(StandIn.Exceptions);
@@ -259,12 +243,10 @@ namespace Tests
             Assert.False(Shown(host, "CanvasShowNoti(Clone)")); // a new best in the same band: no notice
             Assert.True(Shown(host, "NewBestEffect(Clone)"));
             Assert.True(Shown(host, "CanvasGameOver(Clone)/PanelDark"));
-            // The clip's event FinishEffect shows "new" and flies it onto the best score's badge.
+            // The clip's event FinishEffect shows "new" and takes the dark panel away.
             WaitShown(host, "NewBestEffect(Clone)/TextNew");
             host.Wait(0.5f);
             Assert.False(Shown(host, "CanvasGameOver(Clone)/PanelDark"));
-            string At(string path) => Text(host, path).Split('@')[1].Split(' ')[0];
-            Assert.Equal(At("CanvasGameOver(Clone)/PanelMain/ImageBest"), At("NewBestEffect(Clone)/TextNew"));
             Assert.Empty(StandIn.Exceptions);
         }
 

@@ -175,7 +175,6 @@ namespace Tests
             host.Wait(3f);
             var offer = Sq.Find<CanvasGameOverContinue>();
             Assert.NotNull(offer);
-            Assert.False(offer.btnUseStarToContinue.gameObject.activeInHierarchy);
             host.Click("ButtonNo");
             host.Wait(3f);
             Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
@@ -277,18 +276,18 @@ namespace Tests
             Assert.Null(Sq.Find<CanvasGameOverContinue>());
         }
 
-        // Job 7: a star in a cleared line flies to the counter and adds a hat (stars unlocked by the documented key).
+        // Job 7: a star in a cleared line flies to the counter and adds a hat (the board is not all cleared, no bonus hat).
         [Fact]
         public void StarInClearedLineAddsHat()
         {
-            var host = Sq.Menu(("KEY_UNLOCK_LIMIT", 4));
-            Sq.Save(Mode.Classic, Sq.Rows("#*#######."), 0, Sq.One, Sq.One, Sq.One);
+            var host = Sq.Menu();
+            Sq.Save(Mode.Classic, Sq.Rows("#*#######./#"), 0, Sq.One, Sq.One, Sq.One);
             Sq.Play(host);
             int hats = Sq.Data.numMagicHat;
             Assert.True(Sq.B.matrixFill[1, 0].GetComponent<Tile>().isHaveStar);
             Sq.DragTo(host, Sq.Tray(0), 9, 0);
             host.Wait(3f);
-            Assert.Equal(0, Sq.Filled());
+            Assert.Equal(1, Sq.Filled());
             Assert.Equal(hats + 1, Sq.Data.numMagicHat);
             Assert.Equal((hats + 1).ToString(), Sq.GC.textNumMagicHat.text);
         }
@@ -337,20 +336,23 @@ namespace Tests
             Assert.NotNull(CanvasBuyMagicHat.instance);
         }
 
-        // Job 9: the free first continue, or a rewarded video once it is used, clears a 4x4 area and play goes on.
+        // Job 9: the free first continue, a rewarded video once it is used, or 50 hats clear a 4x4 area and play goes on.
         [Theory]
-        [InlineData(0)]
-        [InlineData(1)]
-        public void ContinueClearsFourByFour(int freeContinueUsed)
+        [InlineData(0, "ButtonContinue", 60)]
+        [InlineData(1, "ButtonContinue", 60)]
+        [InlineData(1, "ButtonUseStar", 10)]
+        public void ContinueClearsFourByFour(int freeContinueUsed, string button, int hatsLeft)
         {
             var host = Sq.Menu(("KEY_FIRST_TIME_CONTINUE", freeContinueUsed));
             Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
             Sq.Play(host);
+            Sq.Data.numMagicHat = 60;
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
             host.Wait(3f);
             int before = Sq.Filled();
-            host.Click("ButtonContinue");
+            host.Click(button);
             host.Wait(5f);
+            Assert.Equal(hatsLeft, Sq.Data.numMagicHat);
             Assert.Null(Sq.Find<CanvasGameOverContinue>());
             Assert.True(before - Sq.Filled() >= 14);
             Assert.False(Sq.GC.isRunningEffect);

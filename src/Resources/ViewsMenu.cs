@@ -25,8 +25,9 @@ public static partial class Views
 
         // Number of skins offered by CanvasSelectSkin; each button shows one of the shape colours.
         const int SkinCount = 3;
-        // Slots of the more-games panel, filled from FirebaseRemoteConfig.moreGamesData.
-        const int MoreGamesSlots = 3;
+        // Slots of the more-games panel, one per entry of FirebaseRemoteConfig.moreGamesData (its
+        // default, an empty list, reads back as one empty entry); MoreGamesContainer fills only that many.
+        const int MoreGamesSlots = 1;
 
         public static void Register()
         {
@@ -308,7 +309,7 @@ public static partial class Views
             container.buttons = new ButtonMoreGames[MoreGamesSlots];
             for (int i = 0; i < MoreGamesSlots; i++)
             {
-                var button = At(ViewKit.AddButton(go, "ButtonMoreGames" + i, null, null), (i - 1) * 250f, 0f);
+                var button = At(ViewKit.AddButton(go, "ButtonMoreGames" + i, null, null), (i - (MoreGamesSlots - 1) / 2f) * 250f, 0f);
                 var more = ViewKit.Add<ButtonMoreGames>(button.gameObject);
                 button.onClick.AddPersistentListener(more, "ShowGame");
                 more.button = button;

@@ -558,7 +558,7 @@ public static partial class Views
     /// <summary>
     /// The continue offer after no moves (CanvasGameOverContinue, a screen-space overlay that
     /// slides in). ButtonContinue is the free first continue, or the reward video (hidden while
-    /// none is loaded); ButtonUseStar (hat spending) is hidden by Start; ButtonNo (or the countdown) ends the game.
+    /// none is loaded); ButtonUseStar spends hats, shown by Start when there are enough; ButtonNo (or the countdown) ends the game.
     /// </summary>
     static GameObject BuildSquareCanvasGameOverContinue()
     {
@@ -597,7 +597,6 @@ public static partial class Views
         var continueButton = ViewKit.AddButton(panelMain, "ButtonContinue", canvas, "ButtonWatchVideo", "Continue");
         canvas.btnContinue = continueButton;
         canvas.btnWatchAdsToContinue = continueButton;
-        // Start always hides it: the square offer continues free or by video only.
         canvas.btnUseStarToContinue = ViewKit.AddButton(panelMain, "ButtonUseStar", canvas, "ButtonUseMagicHat", "Use stars");
         canvas.txtNumStar = ViewKit.AddText(canvas.btnUseStarToContinue.gameObject, "TextNumStar", "0");
         canvas.btnClose = ViewKit.AddButton(panelMain, "ButtonNo", canvas, "ButtonNo", "No thanks");

@@ -9,8 +9,8 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, OutQuad, InOutQuad, InOutQuart, InBack, OutBack, OutElastic, OutExpo }
-    public enum LoopType { Restart, Yoyo }
+    public enum Ease { Linear, OutQuad, InOutQuad, InOutQuart, InBack, OutBack, OutElastic, OutExpo }
+    public enum LoopType { Yoyo }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd }
     public enum PathType { Linear, CatmullRom }
     public delegate void TweenCallback();

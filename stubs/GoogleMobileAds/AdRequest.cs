@@ -29,7 +29,7 @@ namespace GoogleMobileAds.Api
         public AdSize(int width, int height) { Width = width; Height = height; }
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {

@@ -1,6 +1,6 @@
 // Stand-in for the Lunar Mobile Console plug-in (LunarConsolePlugin, LunarConsolePluginInternal):
 // the types that the game's copies of the plug-in's scripts use. There is no console overlay;
-// the registry keeps the registered actions and variables and can list them (Describe).
+// the registry keeps the registered actions (Actions).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,32 +8,20 @@ using UnityEngine.Events;
 
 namespace LunarConsolePlugin
 {
-    /// A console variable: a name and a value kept as text.
+    /// A console variable, as the game's CVarList holds them (the game creates none).
     public class CVar
     {
-        static int nextId;
-
         public int Id { get; private set; }
         public string Name { get; private set; }
-        public string Value { get; set; }
-
-        public CVar(string name, string value)
-        {
-            Id = ++nextId;
-            Name = name;
-            Value = value;
-        }
     }
 
-    /// The console's registry of actions and variables.
+    /// The console's registry of actions.
     public static class LunarConsole
     {
         static readonly Dictionary<string, Action> actions = new Dictionary<string, Action>();
         static readonly List<string> actionOrder = new List<string>();
-        static readonly List<CVar> variables = new List<CVar>();
 
         public static IList<string> Actions { get { return actionOrder.AsReadOnly(); } }
-        public static IList<CVar> Variables { get { return variables.AsReadOnly(); } }
 
         public static void RegisterAction(string name, Action action)
         {
@@ -44,20 +32,6 @@ namespace LunarConsolePlugin
         public static void UnregisterAction(string name)
         {
             if (actions.Remove(name)) actionOrder.Remove(name);
-        }
-
-        public static void RegisterVariable(CVar variable)
-        {
-            if (!variables.Contains(variable)) variables.Add(variable);
-        }
-
-        /// One line per action and variable.
-        public static string Describe()
-        {
-            var lines = new List<string>();
-            foreach (var name in actionOrder) lines.Add("action " + name);
-            foreach (var v in variables) lines.Add("variable " + v.Name + " = " + v.Value);
-            return string.Join("\n", lines);
         }
     }
 }
@@ -80,8 +54,6 @@ namespace LunarConsolePluginInternal
 
         public LunarConsoleLegacyAction() { }
         public LunarConsoleLegacyAction(string title) { m_title = title; }
-
-        public string title { get { return m_title; } }
         public UnityEvent calls { get { return m_calls; } }
 
         public void Register() { LunarConsolePlugin.LunarConsole.RegisterAction(m_title ?? "", m_calls.Invoke); }

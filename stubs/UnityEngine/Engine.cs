@@ -41,13 +41,6 @@ namespace UnityEngine
             foreach (var go in objects.ToArray()) if (!go.destroyed) yield return go;
         }
 
-        internal static int RootIndex(GameObject go)
-        {
-            int i = 0;
-            foreach (var o in objects) { if (ReferenceEquals(o, go)) return i; if (!o.destroyed && o.transform.m_Parent == null) i++; }
-            return 0;
-        }
-
         internal static IEnumerable<Object> FindObjects(Type type)
         {
             foreach (var go in LiveObjects())
@@ -327,7 +320,6 @@ namespace UnityEngine
             Input.Clear();
             Camera.ResetDefault();
             Social.Clear();
-            Handheld.vibrations = 0;
             MainThread.Instance.Clear();
             OpenedUrls.Clear(); QuitRequested = false; InternetReachable = true; Exceptions.Clear();
         }

@@ -26,10 +26,6 @@ namespace UnityEngine
             return co;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Engine.coroutines) if (c.owner == this && c.Root == routine) c.Stop();
-        }
         public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == this) c.Stop(); }
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.InvokeEntry(this, methodName, Time.timeD + time, -1));
@@ -76,13 +72,10 @@ namespace UnityEngine
     public sealed class WaitWhile : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => predicate();
     }
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
-        public float progress => 1f;
     }
 
     /// <summary>A running coroutine: a stack of enumerators owned by the MonoBehaviour it was started on.</summary>
@@ -101,7 +94,6 @@ namespace UnityEngine
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; Root = routine; stack.Push(routine); }
         internal void Stop() { done = true; stack.Clear(); }
-        internal bool WaitsForEndOfFrame => endOfFrame;
 
         internal bool Ready(bool atEndOfFrame)
         {
@@ -151,11 +143,7 @@ namespace UnityEngine
         public static float deltaTime => delta * timeScale;
         public static float unscaledDeltaTime => delta;
         public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledTimeD;
-        public static float realtimeSinceStartup => (float)unscaledTimeD;
-        public static float timeSinceLevelLoad => (float)(timeD - Engine.sceneLoadTime);
         public static int frameCount { get; internal set; }
     }
 

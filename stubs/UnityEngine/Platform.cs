@@ -16,15 +16,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Console.Out.WriteLine("Exception: " + e);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
     }
 
     /// <summary>Kept in a file under Application.persistentDataPath, written through on every change.</summary>
@@ -56,36 +50,26 @@ namespace UnityEngine
         static void Set(string key, object v) { values[key] = v; Save(); }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         internal static string persistentDataPathValue = Path.Combine(Path.GetTempPath(), "standin-data");
         public static string persistentDataPath => persistentDataPathValue;
-        public static string temporaryCachePath => persistentDataPathValue;
-        public static string dataPath => persistentDataPathValue;
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static string productName => "Block Puzzle";
         public static string identifier => "com.example.blockpuzzle";
-        public static string version => "1.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static NetworkReachability internetReachability =>
             StandIn.InternetReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         public static void OpenURL(string url)
@@ -104,10 +88,9 @@ namespace UnityEngine
     {
         public static int width => 1080;
         public static int height => 1920;
-        public static float dpi => 420;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
     public struct Touch
     {
         public int fingerId { get; set; }
@@ -118,10 +101,7 @@ namespace UnityEngine
     }
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+        Escape = 27, N = 110, S = 115
     }
 
     /// <summary>Touches and keys fed by StandIn for the next frame.</summary>
@@ -135,13 +115,6 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static Touch[] touches => (Touch[])current.Clone();
-        public static int touchCount => current.Length;
-        public static Touch GetTouch(int index) => current[index];
-        public static bool touchSupported => true;
-        public static Vector3 mousePosition => current.Length > 0 ? (Vector3)current[0].position : Vector3.zero;
-        public static bool GetMouseButtonDown(int button) => button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Began;
-        public static bool GetMouseButtonUp(int button) => button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Ended;
-        public static bool GetMouseButton(int button) => button == 0 && current.Length > 0;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
         public static bool GetKey(KeyCode key) => keys.Contains(key);
@@ -164,16 +137,9 @@ namespace UnityEngine
         internal static void Clear() { ClearTouches(); nextKeys.Clear(); EndFrame(); }
     }
 
-    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
     public static class Handheld
     {
-        internal static int vibrations;
-        /// <summary>How often Vibrate was called since StandIn.Reset.</summary>
-        public static int VibrateCount => vibrations;
-        public static void Vibrate() { vibrations++; Console.Out.WriteLine("[Handheld] Vibrate"); }
-        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
-        public static void StartActivityIndicator() { }
-        public static void StopActivityIndicator() { }
+        public static void Vibrate() { Console.Out.WriteLine("[Handheld] Vibrate"); }
     }
 
     /// <summary>Sign-in and leaderboards: Authenticate signs a local player in; ReportScore keeps the best score per board.</summary>
@@ -193,7 +159,6 @@ namespace UnityEngine
 
         internal static void Clear() { user = new LocalUser(); best.Clear(); }
         public static ILocalUser localUser => user;
-        public static ISocialPlatform Active { get; set; }
         /// <summary>Best reported score per leaderboard id (stand-in view for tests).</summary>
         public static IReadOnlyDictionary<string, long> Scores => best;
 
@@ -208,7 +173,6 @@ namespace UnityEngine
             Console.Out.WriteLine("[Social] Leaderboards" + (user.authenticated ? ":" : ": not signed in"));
             foreach (var kv in best) Console.Out.WriteLine("[Social]   " + kv.Key + " " + kv.Value);
         }
-        public static void ShowAchievementsUI() => Console.Out.WriteLine("[Social] Achievements");
     }
 
     /// <summary>Unity's rules: public and [SerializeField] fields, no properties.</summary>
@@ -243,7 +207,6 @@ namespace UnityEngine
                     ? () => Activator.CreateInstance(type, true) : () => RuntimeHelpers.GetUninitializedObject(type);
         }
         public static string ToJson(object obj) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
-        public static string ToJson(object obj, bool prettyPrint) => ToJson(obj);
         public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, options);
     }
 
@@ -293,16 +256,12 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => true;
-        public bool IsValid() => !string.IsNullOrEmpty(name);
     }
-    public enum LoadSceneMode { Single, Additive }
 
     /// <summary>LoadScene: at the end of the frame every object not kept by DontDestroyOnLoad is destroyed and the registered scene is built.</summary>
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) => Engine.pendingScene = sceneName;
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.pendingScene = sceneName;
         public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };
     }
 }
@@ -316,12 +275,6 @@ namespace UnityEngine.SocialPlatforms
         bool underage { get; }
         void Authenticate(Action<bool> callback);
         void Authenticate(Action<bool, string> callback);
-    }
-    public interface ISocialPlatform
-    {
-        ILocalUser localUser { get; }
-        void ReportScore(long score, string board, Action<bool> callback);
-        void ShowLeaderboardUI();
     }
 }
 
@@ -340,17 +293,12 @@ namespace UnityEngine.Networking
     /// <summary>No network: a request completes at once with a connection error.</summary>
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
         public string url { get; set; }
-        public string method { get; set; } = "GET";
         public bool isDone { get; private set; }
         public bool isNetworkError => isDone;
         public bool isHttpError => false;
-        public Result result => isDone ? Result.ConnectionError : Result.InProgress;
         public string error => isDone ? "Cannot connect to destination host" : null;
-        public long responseCode => 0;
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
-        public int timeout { get; set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -358,8 +306,6 @@ namespace UnityEngine.Networking
             isDone = true;
             return new UnityWebRequestAsyncOperation { webRequest = this };
         }
-        public void SetRequestHeader(string name, string value) { }
-        public void Abort() { }
         public void Dispose() { }
     }
 }

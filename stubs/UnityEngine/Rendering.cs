@@ -7,7 +7,6 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>An orthographic camera looking along +z. Camera.main: the active camera tagged MainCamera, else any active
     /// camera, else a built-in default camera (orthographicSize 5 at (0, 0, -10)) that is in no scene.</summary>
@@ -16,14 +15,9 @@ namespace UnityEngine
         static Camera fallback;
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
         public RenderTexture targetTexture;
-        public int cullingMask = -1;
-        public float depth;
 
         internal static void ResetDefault() { fallback = null; }
 
@@ -52,8 +46,6 @@ namespace UnityEngine
         }
 
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
@@ -67,8 +59,6 @@ namespace UnityEngine
             float h = orthographicSize, w = h * aspect;
             return new Vector3(((p.x - c.x) / w + 1) / 2 * Screen.width, ((p.y - c.y) / h + 1) / 2 * Screen.height, p.z - c.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
-        public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
         public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), Vector3.forward);
         public void Render() { }
     }
@@ -90,21 +80,17 @@ namespace UnityEngine
         bool ownMaterial;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
         public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public int sortingLayerID { get; set; }
         /// <summary>This renderer's own copy of its material (made on first use, as in Unity).</summary>
         public Material material
         {
             get { if (!ownMaterial) { m_Material = m_Material == null ? new Material() : new Material(m_Material); ownMaterial = true; } return m_Material; }
             set { m_Material = value; ownMaterial = true; }
         }
-        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
 
     public class SpriteRenderer : Renderer
     {
@@ -112,9 +98,6 @@ namespace UnityEngine
         [SerializeField] Color m_Color = Color.white;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
-        public bool flipX, flipY;
-        public SpriteMaskInteraction maskInteraction;
-        public Vector2 size { get => m_Sprite != null ? (Vector2)m_Sprite.bounds.size : Vector2.zero; set { } }
         /// <summary>The sprite's size times the lossy scale, centred on the object.</summary>
         public override Bounds bounds
         {
@@ -129,20 +112,14 @@ namespace UnityEngine
 
     public class SpriteMask : Renderer
     {
-        public Sprite sprite;
-        public bool isCustomRangeActive;
     }
     public class TrailRenderer : Renderer
     {
-        public float time = 5f;
-        public bool emitting = true;
-        public void Clear() { }
     }
 
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     /// <summary>A placeholder: width and height only. EncodeToPNG gives a small valid blank PNG of that size.</summary>
@@ -171,8 +148,6 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) { w = width; h = height; }
-        public bool Create() => true;
-        public void Release() { }
     }
 
     internal static class Png
@@ -216,8 +191,6 @@ namespace UnityEngine
         Texture2D tex;
         public static Sprite Create(string name) => Create(name, Vector2.one);
         public static Sprite Create(string name, Vector2 worldSize) => new Sprite { name = name, worldSize = worldSize };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { name = texture != null ? texture.name : "", tex = texture, worldSize = new Vector2(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit) };
         public Texture2D texture
         {
             get
@@ -226,7 +199,6 @@ namespace UnityEngine
                 return tex;
             }
         }
-        public float pixelsPerUnit => 100f;
         public Rect rect => new Rect(0, 0, worldSize.x * 100, worldSize.y * 100);
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(worldSize.x, worldSize.y, 0));
     }
@@ -242,17 +214,13 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         double playedAt = double.NaN;
         public bool isPlaying => !double.IsNaN(playedAt) && clip != null && (loop || Time.unscaledTimeD - playedAt < clip.length);
         public void Play() { playedAt = Time.unscaledTimeD; }
         public void Stop() { playedAt = double.NaN; }
-        public void Pause() { playedAt = double.NaN; }
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
         internal override void EngineDisable() => Stop();
     }
@@ -283,8 +251,6 @@ namespace UnityEngine
         {
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float duration { get => ps.duration; set => ps.duration = value; }
-            public bool loop { get => ps.loop; set => ps.loop = value; }
             public bool playOnAwake { get => ps.playOnAwake; set => ps.playOnAwake = value; }
             public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value.constant; }
             public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value.color; }
@@ -293,12 +259,8 @@ namespace UnityEngine
         public MainModule main => new MainModule(this);
 
         double Elapsed(double since) => (Time.timeD - since) * simulationSpeed;
-        public bool isPlaying => !double.IsNaN(playedAt) && double.IsNaN(stoppedAt) && (loop || Elapsed(playedAt) < duration);
-        public bool isStopped => !IsAlive();
         public void Play() { playedAt = Time.timeD; stoppedAt = double.NaN; }
-        public void Play(bool withChildren) => Play();
         public void Stop() { if (!double.IsNaN(playedAt) && double.IsNaN(stoppedAt)) stoppedAt = Time.timeD; }
-        public void Stop(bool withChildren) => Stop();
         public void Clear() { if (!double.IsNaN(stoppedAt) || double.IsNaN(playedAt)) playedAt = stoppedAt = double.NaN; }
         public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren)
@@ -326,12 +288,11 @@ namespace UnityEngine
         public float length;
         public bool loop;
         internal readonly List<AnimationEvent> evts = new List<AnimationEvent>();
-        public AnimationEvent[] events => evts.ToArray();
         public void AddEvent(AnimationEvent e) { evts.Add(e); evts.Sort((a, b) => a.time.CompareTo(b.time)); }
     }
 
     /// <summary>Plays clips by name on the frame clock (scaled time) and sends their events by SendMessage.
-    /// defaultClip is played whenever the Animator is enabled; Play/SetTrigger (and SetBool true) play the clip with that name.</summary>
+    /// defaultClip is played whenever the Animator is enabled; Play (and SetBool true) plays the clip with that name.</summary>
     public class Animator : Behaviour
     {
         public List<AnimationClip> clips = new List<AnimationClip>();
@@ -341,11 +302,7 @@ namespace UnityEngine
         double pos, fired;
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
-        /// <summary>The name of the clip playing now (null when none): stand-in view for tests and dumps.</summary>
-        public string CurrentClip => playing?.name;
-
         public void Play(string stateName) => Play(stateName, -1, 0f);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime)
         {
             var clip = clips.Find(c => c != null && c.name == stateName);
@@ -355,12 +312,7 @@ namespace UnityEngine
             fired = pos - 1e-9;
             if (!Engine.animators.Contains(this)) Engine.animators.Add(this);
         }
-        public void SetTrigger(string n) { if (clips.Exists(c => c != null && c.name == n)) Play(n); else parameters[n] = true; }
-        public void ResetTrigger(string n) => parameters.Remove(n);
         public void SetBool(string n, bool v) { parameters[n] = v; if (v && clips.Exists(c => c != null && c.name == n)) Play(n); }
-        public bool GetBool(string n) => parameters.TryGetValue(n, out var v) && v is bool b && b;
-        public void SetInteger(string n, int v) => parameters[n] = v;
-        public void SetFloat(string n, float v) => parameters[n] = v;
         public void StopPlayback() => playing = null;
 
         internal override void EngineEnable() { if (!string.IsNullOrEmpty(defaultClip)) Play(defaultClip); }
@@ -397,7 +349,6 @@ namespace UnityEngine
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
         /// <summary>Piecewise linear between the keys.</summary>
         public float Evaluate(float t)
         {
@@ -424,7 +375,6 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isTrigger;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
     public class BoxCollider : Collider
@@ -445,7 +395,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
     public static class Physics
     {
@@ -497,8 +446,6 @@ namespace UnityEngine
     public class Collider2D : Component
     {
         [SerializeField] bool m_Enabled = true;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isTrigger;
         public Vector2 offset;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
@@ -517,28 +464,20 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-    public enum ForceMode2D { Force, Impulse }
     /// <summary>State only: forces are summed into velocity/angularVelocity; nothing moves.</summary>
     public class Rigidbody2D : Component
     {
         public bool simulated = true;
-        public float gravityScale = 1f;
         public float mass = 1f;
         public Vector2 velocity;
         public float angularVelocity;
-        public RigidbodyType2D bodyType;
-        public bool isKinematic;
         public void AddForce(Vector2 force) => velocity += force / mass;
-        public void AddForce(Vector2 force, ForceMode2D mode) => AddForce(force);
         public void AddTorque(float torque) => angularVelocity += torque / mass;
-        public void AddTorque(float torque, ForceMode2D mode) => AddTorque(torque);
     }
 
     public static class GUI
     {
         public static bool Button(Rect position, string text) => false;
-        public static void Label(Rect position, string text) { }
     }
 }
 
@@ -546,8 +485,6 @@ namespace UnityEngine.Rendering
 {
     public class SortingGroup : Behaviour
     {
-        public string sortingLayerName = "Default";
-        public int sortingOrder;
     }
 }
 
@@ -555,7 +492,5 @@ namespace UnityEngine.U2D
 {
     public class SpriteAtlas : Object
     {
-        public Sprite GetSprite(string name) => Sprite.Create(name);
-        public int spriteCount => 0;
     }
 }

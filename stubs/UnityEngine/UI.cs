@@ -17,7 +17,6 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         public int sortingOrder;
         public bool overrideSorting;
-        public float planeDistance = 100f;
         public float scaleFactor = 1f;
     }
 }
@@ -39,18 +38,12 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; } = 1;
-        public InputButton button { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject rawPointerPress { get; set; }
@@ -172,9 +165,6 @@ namespace UnityEngine.Events
         /// <summary>Stand-in: as above, with the inspector's single argument (int, float, string, bool or Object).</summary>
         public void AddPersistentListener(Object target, string methodName, object argument) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].methodName;
-        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
         /// <summary>Removes the runtime (AddListener) listeners, as in Unity; persistent ones stay.</summary>
         public abstract void RemoveAllListeners();
 
@@ -199,8 +189,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {
@@ -221,40 +209,29 @@ namespace UnityEngine.UI
         [SerializeField] Material m_Material;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
-        public Material material { get => m_Material; set => m_Material = value; }
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
-        public void SetAllDirty() { }
         public void SetNativeSize()
         {
             var sp = this is Image i ? i.sprite : null;
             if (sp != null && rectTransform != null) rectTransform.sizeDelta = sp.rect.size;
         }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
     }
-    public class MaskableGraphic : Graphic { public bool maskable = true; }
+    public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public enum Type { Filled }
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public Type type;
-        public FillMethod fillMethod;
-        public bool fillClockwise = true;
-        public int fillOrigin;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
         public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
     public class Text : MaskableGraphic
@@ -280,13 +257,13 @@ namespace UnityEngine.UI
     [Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite;
+        public Sprite pressedSprite;
     }
 
     /// <summary>interactable, transition, colours and sprite states are kept; pointer handlers are public virtual.</summary>
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { ColorTint, SpriteSwap }
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Transition m_Transition = Transition.ColorTint;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;

@@ -14,15 +14,14 @@ namespace UnityEngine.Purchasing
         public static bool PayForTests;
     }
 
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public string storeSpecificId { get { return id; } }
         public ProductType type { get; private set; }
         public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
     }
@@ -61,7 +60,6 @@ namespace UnityEngine.Purchasing
     {
         readonly List<Product> products;
         internal ProductCollection(List<Product> products) { this.products = products; }
-        public Product[] all { get { return products.ToArray(); } }
         public Product WithID(string id) { return products.Find(p => p.definition.id == id); }
     }
 
