@@ -451,7 +451,7 @@ public class Board : MonoBehaviour
                 for (int j = 0; j < matrixFill.GetLength(1); j++)
                 {
                     var cloneTile = matrixFill[i, j];
-                    RunRemoveTileEffect2(i, j, false);
+                    RunRemoveTileEffect2(i, j);
 
                     matrixFill[i, j] = null;
                 }
@@ -1186,7 +1186,7 @@ public class Board : MonoBehaviour
             .SetDelay(deltaDelay);
     }
 
-    private void RunRemoveTileEffect2(int i, int j, bool collectStar = true)
+    private void RunRemoveTileEffect2(int i, int j)
     {
         var tile = matrixFill[i, j];
         if (tile == null)
@@ -1202,17 +1202,6 @@ public class Board : MonoBehaviour
 
         iTween.Stop(tile);
         tileMono.SetRemoved();
-
-        // As in RunRemoveTileEffect: the star of a cleared line (not of a restart) flies to the counter and pays a hat.
-        if (collectStar && tileMono.isHaveStar)
-        {
-            GlobalServices.shareInstance.AddMagicHats(1);
-            tileMono.RemoveStar(false, 0.08f, 0);
-            Statistics.AddNumStarCollected(1);
-            gameController.numSoundToPlay++;
-            if (Statistics.GetNumStarCollected() / 50 > 0)
-                GlobalServices.shareInstance.CheckUnlockNewQuest(QuestData.QuestType.Star);
-        }
         
         tileMono.UpdateSortingLayerName("TopMost");
         // Sorting order grows with row and column so falling tiles overlap in a stable order, e.g.

@@ -16,8 +16,9 @@ public static class VersionConfig
 	public static bool NEW_ROTATE = true;
 	public static bool VIBRATE = true;
 
-	// Cleared tiles fall off the board with the wood sounds.
-	public static readonly bool WOOD_FALL = true;
+	// Cleared tiles shrink away (true: they fall off as physics bodies, which the headless engine
+	// does not move, with the wood sounds).
+	public static readonly bool WOOD_FALL = false;
 	// Eight tile colours with day/night mode and skins.
 	public static readonly bool CHANGE_SKIN = true;
 	// The "background" object is hidden and the camera colour follows the day/night theme.

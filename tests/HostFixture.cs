@@ -9,10 +9,10 @@ namespace Tests
 {
     public static class TestHost
     {
-        /// <summary>A host on a fresh, empty data directory (a first launch), seed 1.</summary>
-        public static Host New()
+        /// <summary>A host on a fresh, empty data directory (a first launch), seed 1 unless given.</summary>
+        public static Host New(int seed = 1)
         {
-            return new Host(Directory.CreateTempSubdirectory("game-test-").FullName, 1);
+            return new Host(Directory.CreateTempSubdirectory("game-test-").FullName, seed);
         }
 
         /// <summary>

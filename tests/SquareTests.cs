@@ -14,9 +14,11 @@ namespace Tests
         public static GameData Data => GameData.GetSharedGamedata();
 
         // A host past the first-launch tutorial ("ShowTutorial" written), on the main menu.
-        public static Host Menu(params (string key, int value)[] prefs)
+        public static Host Menu(params (string key, int value)[] prefs) => Menu(1, prefs);
+
+        public static Host Menu(int seed, params (string key, int value)[] prefs)
         {
-            var host = TestHost.New();
+            var host = TestHost.New(seed);
             PlayerPrefs.SetInt("ShowTutorial", 1);
             foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
             host.Frames(10);
@@ -485,18 +487,24 @@ namespace Tests
             return true;
         }
 
-        // Job 6 (win): clearing every ice tile wins; a gift is picked and hats are added.
+        // Job 6 (win): clearing every ice tile wins; a gift is picked and hats are added. The blocks are
+        // random and a daily game is played once a day, so a lost one is followed by another player's
+        // (another seed).
         [Fact]
         public void DailyModeClearingIceWinsGift()
         {
-            var host = Sq.Menu(("daily_mode_unlocked", 1));
-            host.Click("ButtonDailyMode");
-            host.Wait(1f);
-            host.Click("ButtonOKDailyIntro");
-            host.Wait(2f);
-            for (int m = 0; m < 200 && GameController.gameState == GameController.GameState.Playing; m++)
-                if (!PlaceForIce(host)) break;
-            host.Wait(3f);
+            Host host = null;
+            for (int seed = 1; seed <= 12 && (host == null || Sq.Find<CanvasGameOverWonDailyMode>() == null); seed++)
+            {
+                host = Sq.Menu(seed, ("daily_mode_unlocked", 1));
+                host.Click("ButtonDailyMode");
+                host.Wait(1f);
+                host.Click("ButtonOKDailyIntro");
+                host.Wait(2f);
+                for (int m = 0; m < 200 && GameController.gameState == GameController.GameState.Playing; m++)
+                    if (!PlaceForIce(host)) break;
+                host.Wait(3f);
+            }
             Assert.Equal(0, IceTiles());
             Assert.NotNull(Sq.Find<CanvasGameOverWonDailyMode>());
             int hats = Sq.Data.numMagicHat;
