@@ -18,6 +18,13 @@ namespace UnityEngine
         public int sortingOrder;
         public bool overrideSorting;
         public float scaleFactor = 1f;
+
+        // An overlay canvas covers the screen: its root sits at the screen's centre, so world positions under it are pixels.
+        internal override void EngineAwake()
+        {
+            if (renderMode == RenderMode.ScreenSpaceOverlay && transform.parent == null)
+                transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+        }
     }
 }
 
