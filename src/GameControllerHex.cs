@@ -563,8 +563,8 @@ public class GameControllerHex : MonoBehaviour
                 }
                 else
                 {
-                    // Đặt vào board (the numCombo field gets the line count from CheckFillRowsAndColumns)
-                    int points = board.GetComponent<BoardHex>().SetSelectedBlock(gameObjectToDrag, out int clearedPoints);
+                    // Đặt vào board
+                    int points = board.GetComponent<BoardHex>().SetSelectedBlock(gameObjectToDrag, out int numCombo);
 
                     // Zero points means the board rejected the drop, so the block snaps straight
                     // back to its slot with its scale restored.
@@ -583,7 +583,7 @@ public class GameControllerHex : MonoBehaviour
                         lastPointsScored = pointsScored;
                         float delay = 0f; int bonus = 0;
 
-                        if (clearedPoints > 0)
+                        if (numCombo > 0)
                         {
                             // Clearing the whole board awards one hat after a 0.5 second delay.
                             if (boardMono.CheckIsAllCleared())
@@ -636,7 +636,8 @@ public class GameControllerHex : MonoBehaviour
         textPointsAdd.text = "+" + points;
         textPointsAdd.gameObject.SetActive(true);
 
-        // numCombo is the number of lines cleared, set by BoardHex.CheckFillRowsAndColumns.
+        // This reads the numCombo field, not the local numCombo that SetSelectedBlock fills in
+        // TouchEnded. The combo banner therefore shows only if something else has set the field.
         if (comboMessage != null && numCombo >= 2)
         {
             comboMessage.gameObject.SetActive(true);
