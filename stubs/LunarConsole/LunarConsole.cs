@@ -1,6 +1,6 @@
 // Stand-in for the Lunar Mobile Console plug-in (LunarConsolePlugin, LunarConsolePluginInternal):
 // the types that the game's copies of the plug-in's scripts use. There is no console overlay;
-// the registry keeps the registered actions (Actions).
+// the registry keeps the registered actions (Actions) and prints each change.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,11 +27,13 @@ namespace LunarConsolePlugin
         {
             if (!actions.ContainsKey(name)) actionOrder.Add(name);
             actions[name] = action;
+            Debug.Log("[Lunar] action registered: " + name);
         }
 
         public static void UnregisterAction(string name)
         {
             if (actions.Remove(name)) actionOrder.Remove(name);
+            Debug.Log("[Lunar] action unregistered: " + name);
         }
     }
 }
