@@ -19,10 +19,11 @@ namespace UnityEngine
         public bool overrideSorting;
         public float scaleFactor = 1f;
 
-        // An overlay canvas covers the screen: its root sits at the screen's centre, so world positions under it are pixels.
+        // An overlay canvas with no canvas above it covers the screen: it sits at the screen's centre, so world positions
+        // under it are pixels.
         internal override void EngineAwake()
         {
-            if (renderMode == RenderMode.ScreenSpaceOverlay && transform.parent == null)
+            if (renderMode == RenderMode.ScreenSpaceOverlay && (transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null))
                 transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         }
     }
