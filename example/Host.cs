@@ -21,7 +21,7 @@ namespace Example
         const float FrameSeconds = 1f / 60f;
 
         /// <summary>Where Host output and caught game exceptions go (Run points it at its writer).</summary>
-        public TextWriter Out = Console.Out;
+        TextWriter Out = Console.Out;
 
         static bool started;
 
@@ -154,7 +154,7 @@ namespace Example
             var sb = new StringBuilder();
             if (name == null)
             {
-                foreach (var root in Roots())
+                foreach (var root in StandIn.RootObjects())
                     if (root.activeSelf)
                         DumpObject(sb, root, 0);
             }
@@ -279,11 +279,6 @@ namespace Example
 
         // ---- the object tree ----
 
-        static IEnumerable<GameObject> Roots()
-        {
-            return StandIn.RootObjects();
-        }
-
         static IEnumerable<GameObject> Children(GameObject go)
         {
             var t = go.transform;
@@ -294,7 +289,7 @@ namespace Example
         /// <summary>Active objects in tree order: roots in creation order, children in sibling order.</summary>
         static IEnumerable<GameObject> Active()
         {
-            var stack = new Stack<GameObject>(Roots().Where(r => r != null && r.activeSelf).Reverse());
+            var stack = new Stack<GameObject>(StandIn.RootObjects().Where(r => r != null && r.activeSelf).Reverse());
             while (stack.Count > 0)
             {
                 var go = stack.Pop();

@@ -43,14 +43,14 @@ public class BlockRandomData
     public BlockRandomData()
     {
         shapeColors = new Color[] {
-            ColorFromHex(0x6469D9),
-            ColorFromHex(0xCD5455),
-            ColorFromHex(0x56C2D2),
-            ColorFromHex(0xD75CAA),
-            ColorFromHex(0xD2C05A),
-            ColorFromHex(0x9D54E0),
-            ColorFromHex(0xFBA662),
-            ColorFromHex(0x51CF69)
+            "6469D9".hexToColor(),
+            "CD5455".hexToColor(),
+            "56C2D2".hexToColor(),
+            "D75CAA".hexToColor(),
+            "D2C05A".hexToColor(),
+            "9D54E0".hexToColor(),
+            "FBA662".hexToColor(),
+            "51CF69".hexToColor()
         };
 
         shapeData = new int[][,] {
@@ -126,22 +126,17 @@ public class BlockRandomData
         }
     }
 
-    static Color ColorFromHex(int rgb)
-    {
-        return new Color(((rgb >> 16) & 0xFF) / 255f, ((rgb >> 8) & 0xFF) / 255f, (rgb & 0xFF) / 255f, 1f);
-    }
-
     /// <summary>
-    /// Number of tiles of a shape matrix.
+    /// The tiles of a shape matrix as (x, y), x first.
     /// </summary>
-    static int CountTiles(int[,] shape)
+    static List<int[]> TileCells(int[,] shape)
     {
-        int n = 0;
+        List<int[]> cells = new List<int[]>();
         for (int x = 0; x < shape.GetLength(0); x++)
             for (int y = 0; y < shape.GetLength(1); y++)
                 if (shape[x, y] >= 1)
-                    n++;
-        return n;
+                    cells.Add(new[] { x, y });
+        return cells;
     }
 
     /// <summary>
@@ -164,7 +159,7 @@ public class BlockRandomData
     static int GetStarLimit(int shapeIndex)
     {
         int limit = Mathf.Max(QuestData.GetLimitStar(shapeIndex), PlayerPrefs.GetInt(KEY_UNLOCK_LIMIT, 0));
-        return Mathf.Min(limit, CountTiles(getSharedInstance().shapeData[shapeIndex]));
+        return Mathf.Min(limit, TileCells(getSharedInstance().shapeData[shapeIndex]).Count);
     }
 
     /// <summary>
@@ -220,7 +215,7 @@ public class BlockRandomData
         {
             int questIdx = quests[pick - data.shapeData.Length];
             shape = getShapeDataQuest(questIdx, out starMatrix);
-            starCount = CountTiles(starMatrix);
+            starCount = TileCells(starMatrix).Count;
             shapeIndex = ColorOfShape(questIdx);
         }
 
@@ -264,11 +259,7 @@ public class BlockRandomData
         int[,] shape = (int[,])data.shapeData[shapeIndex].Clone();
         starMatrix = new int[shape.GetLength(0), shape.GetLength(1)];
 
-        List<int[]> cells = new List<int[]>();
-        for (int x = 0; x < shape.GetLength(0); x++)
-            for (int y = 0; y < shape.GetLength(1); y++)
-                if (shape[x, y] >= 1)
-                    cells.Add(new[] { x, y });
+        List<int[]> cells = TileCells(shape);
 
         int n = Mathf.Clamp(starCount, 0, cells.Count);
         for (int k = 0; k < n; k++)
@@ -291,11 +282,7 @@ public class BlockRandomData
         int[,] shape = (int[,])data.questShapeData[questIdx].Clone();
         starMatrix = new int[shape.GetLength(0), shape.GetLength(1)];
 
-        List<int[]> cells = new List<int[]>();
-        for (int x = 0; x < shape.GetLength(0); x++)
-            for (int y = 0; y < shape.GetLength(1); y++)
-                if (shape[x, y] >= 1)
-                    cells.Add(new[] { x, y });
+        List<int[]> cells = TileCells(shape);
 
         int n = Mathf.Min(QuestData.quest2StarCount[questIdx], cells.Count);
         // Every other tile first, then the ones between, so few stars are spread out.

@@ -109,7 +109,6 @@ public class GameController : MonoBehaviour
     public GameObject canvasMagicHatTutorialPrefab;
     public GameObject canvasGameOverPrefab;
     public GameObject canvasGameOverContinuePrefab;
-    private GameObject canvasGameOver;
 
     public GameObject bombPrefab;
     public GameObject bombCanvas;
@@ -165,7 +164,6 @@ public class GameController : MonoBehaviour
         gameData = GameData.GetSharedGamedata();
         gameData.isHex = false;
         gameState = GameState.Playing;
-        instance = this;
 
         // The tutorial runs on the first launch (no "ShowTutorial" key yet, MainCameraLoadScene
         // then opens this scene directly) or when the menu asks for it.
@@ -260,26 +258,7 @@ public class GameController : MonoBehaviour
         if (gameMode == GameMode.DailyMode)
             return null;
 
-        ProgressData data = ProgressData.GetSharedProgressData();
-        GameProgress1010 progress;
-        switch (gameMode)
-        {
-            case GameMode.Bomb:
-                progress = data.progressBomb;
-                break;
-            case GameMode.Hard:
-                progress = data.progressHard;
-                break;
-            case GameMode.Rotate:
-                progress = data.progressRotate;
-                break;
-            case GameMode.DoubleCross:
-                progress = data.progressDoubleCross;
-                break;
-            default:
-                progress = data.progressClassic;
-                break;
-        }
+        GameProgress1010 progress = ProgressData.GetSharedProgressData().Slot1010(gameMode);
 
         // A game saved on a board of another size (8, 9 or 10) starts anew.
         if (progress != null && (progress.matrix == null ||
@@ -332,14 +311,7 @@ public class GameController : MonoBehaviour
         if (!tutorialHand) return;
         // A hand animation that is already showing is left alone.
         if (tutorialHand.activeSelf) return;
-        if (currentHandSequence != null) currentHandSequence.Kill(false);
-
-        tutorialHand.SetActive(true);
-        tutorialHand.transform.position = from;
-        tutorialHand.transform.localScale = Vector3.one;
-
-        var spr = tutorialHand.transform.GetChild(0).GetComponent<SpriteRenderer>();
-        spr.color = new Color(1, 1, 1, 0);
+        SpriteRenderer spr = ResetTutorialHand(from);
 
         Sequence seq = DOTween.Sequence();
         seq.AppendInterval(0.5f).Append(spr.DOFade(1, 0.5f)).Append(tutorialHand.transform.DOMove(to, 1f));
@@ -356,14 +328,7 @@ public class GameController : MonoBehaviour
     public void ShowTutorialHand2(Vector3 at)
     {
         if (!tutorialHand) return;
-        if (currentHandSequence != null) currentHandSequence.Kill(false);
-
-        tutorialHand.SetActive(true);
-        tutorialHand.transform.position = at;
-        tutorialHand.transform.localScale = Vector3.one;
-
-        var spr = tutorialHand.transform.GetChild(0).GetComponent<SpriteRenderer>();
-        spr.color = new Color(1, 1, 1, 0);
+        SpriteRenderer spr = ResetTutorialHand(at);
 
         Sequence seq = DOTween.Sequence();
         seq.AppendInterval(0.3f).Append(spr.DOFade(1, 0.3f));
@@ -373,6 +338,23 @@ public class GameController : MonoBehaviour
         seq.SetLoops(-1).Play();
 
         currentHandSequence = seq;
+    }
+
+    /// <summary>
+    /// The hand shows at a point, transparent, with its earlier animation stopped; returns its
+    /// sprite for the fades.
+    /// </summary>
+    private SpriteRenderer ResetTutorialHand(Vector3 at)
+    {
+        if (currentHandSequence != null) currentHandSequence.Kill(false);
+
+        tutorialHand.SetActive(true);
+        tutorialHand.transform.position = at;
+        tutorialHand.transform.localScale = Vector3.one;
+
+        var spr = tutorialHand.transform.GetChild(0).GetComponent<SpriteRenderer>();
+        spr.color = new Color(1, 1, 1, 0);
+        return spr;
     }
 
     private void HideTutorialHand()
@@ -462,9 +444,7 @@ public class GameController : MonoBehaviour
         if (numSoundToPlay > 0)
             numSoundToPlay--;
 
-        AudioClip[] clips = AudioManager.Instance().starCollision;
-        if (clips != null && clips.Length > 0)
-            AudioManager.PlaySound(clips[UnityEngine.Random.Range(0, clips.Length)], 0.6f);
+        PlayStarCollisionSound();
 
         if (textNumMagicHat)
         {
@@ -476,6 +456,13 @@ public class GameController : MonoBehaviour
 
         if (numSoundToPlay == 0)
             UpdateNumMagicHatText();
+    }
+
+    private static void PlayStarCollisionSound()
+    {
+        AudioClip[] clips = AudioManager.Instance().starCollision;
+        if (clips != null && clips.Length > 0)
+            AudioManager.PlaySound(clips[UnityEngine.Random.Range(0, clips.Length)], 0.6f);
     }
 
     public void PlayParticleStarHolder()
@@ -539,9 +526,14 @@ public class GameController : MonoBehaviour
 
     public void ReportBestScore()
     {
+        ReportScore(GetBestScore());
+    }
+
+    private void ReportScore(int score)
+    {
         if (Social.localUser.authenticated)
         {
-            Social.ReportScore(GetBestScore(), GetLeaderboardKey(),
+            Social.ReportScore(score, GetLeaderboardKey(),
                 (bool success) => { if (success) Utilities.Log("Success"); });
         }
     }
@@ -604,11 +596,7 @@ public class GameController : MonoBehaviour
                 PlayerPrefs.SetInt("PostedAllScores", 1);
             }
 
-            if (Social.localUser.authenticated)
-            {
-                Social.ReportScore(pointsScored, GetLeaderboardKey(),
-                    (bool success) => { if (success) Utilities.Log("Success"); });
-            }
+            ReportScore(pointsScored);
 
             GlobalServices.shareInstance.CheckUnlockNewQuest(QuestData.QuestType.Point);
         }
@@ -618,12 +606,11 @@ public class GameController : MonoBehaviour
             if (gameMode == GameMode.DailyMode)
             {
                 CanvasGameOverDailyMode.isTimeUp = false;
-                canvasGameOver = Instantiate(GlobalServices.shareInstance.canvasDailyGameOverPrefab);
+                Instantiate(GlobalServices.shareInstance.canvasDailyGameOverPrefab);
             }
             else
             {
-                canvasGameOver = Instantiate(canvasGameOverPrefab);
-                var pop = canvasGameOver.GetComponent<CanvasGameOver>();
+                var pop = Instantiate(canvasGameOverPrefab).GetComponent<CanvasGameOver>();
                 pop.isBombExplode = gameMode == GameMode.Bomb && bombExploded;
                 pop.showAds = showAds;
             }
@@ -914,10 +901,12 @@ public class GameController : MonoBehaviour
             else if (insideMagicHat && hatBounds &&
                      hatBounds.GetComponent<BoxCollider2D>().bounds.Contains(go.transform.position))
             {
-                RemoveDragHighlights(block);
-                block.SetChildNormalState();
                 if (gameData.numMagicHat > 0)
+                {
+                    RemoveDragHighlights(block);
+                    block.SetChildNormalState();
                     UsingMagicHat(go);
+                }
                 else
                 {
                     ReturnBlock(go);
@@ -934,7 +923,6 @@ public class GameController : MonoBehaviour
                 }
                 else
                 {
-                    RemoveDragHighlights(block);
                     ReturnBlock(go);
                 }
             }
@@ -946,12 +934,11 @@ public class GameController : MonoBehaviour
 
         draggingMode = false;
 
-        if (placed && isTutorial)
-            return;
-
         if (isTutorial)
         {
-            ShowTutorialHandForStep();
+            // A placed piece moves the exercise on; otherwise the hand shows it again.
+            if (!placed)
+                ShowTutorialHandForStep();
             return;
         }
 
@@ -961,12 +948,23 @@ public class GameController : MonoBehaviour
     private void ReturnBlock(GameObject go)
     {
         AudioManager.PlaySound(AudioManager.Instance().returned, 1f);
+        PutBackInTray(go);
+    }
+
+    /// <summary>
+    /// The dragged piece goes back to its place and size in the tray, and its highlights go.
+    /// </summary>
+    private void PutBackInTray(GameObject go)
+    {
+        Block blockMono = go.GetComponent<Block>();
         iTween.Stop(go);
-        Block block = go.GetComponent<Block>();
-        block.SetChildNormalState();
+        if (blockMono)
+        {
+            RemoveDragHighlights(blockMono);
+            blockMono.SetChildNormalState();
+        }
         go.transform.localScale = localScaleOriginal;
         go.transform.position = localPosOriginal;
-        boardMono.ClearHighlightedTiles();
     }
 
     /// <summary>
@@ -1359,7 +1357,6 @@ public class GameController : MonoBehaviour
         boardMono.RemoveRandom4x4Square(x, y);
 
         yield return new WaitForSeconds(1.3f);
-        isRunningEffect = false;
         CheckGameOVer();
     }
 
@@ -1381,18 +1378,8 @@ public class GameController : MonoBehaviour
     public void DisableBlockHint()
     {
         hintTime = 0f;
-        if (hintTiles != null)
-        {
-            foreach (GameObject tile in hintTiles)
-            {
-                if (tile)
-                {
-                    tile.GetComponent<SpriteRenderer>().DOKill(false);
-                    Destroy(tile);
-                }
-            }
-            hintTiles = null;
-        }
+        DestroyHintTiles(hintTiles);
+        hintTiles = null;
         if (blockHint && isShowHint)
         {
             blockHint.GetComponent<Block>().StopRunHintAnimation(blockHintScale);
@@ -1476,9 +1463,7 @@ public class GameController : MonoBehaviour
             }, () =>
             {
                 if (star && starObj.activeSelf) star.StartCoroutine(star.HidingStar());
-                AudioClip[] clips = AudioManager.Instance().starCollision;
-                if (clips != null && clips.Length > 0)
-                    AudioManager.PlaySound(clips[UnityEngine.Random.Range(0, clips.Length)], 0.6f);
+                PlayStarCollisionSound();
                 PlayParticleStarHolder();
                 remaining--;
                 if (remaining <= 0)
@@ -1500,17 +1485,7 @@ public class GameController : MonoBehaviour
     public void ReturnBlockToOriginal()
     {
         if (gameObjectToDrag)
-        {
-            Block blockMono = gameObjectToDrag.GetComponent<Block>();
-            iTween.Stop(gameObjectToDrag);
-            if (blockMono)
-            {
-                RemoveDragHighlights(blockMono);
-                blockMono.SetChildNormalState();
-            }
-            gameObjectToDrag.transform.localScale = localScaleOriginal;
-            gameObjectToDrag.transform.position = localPosOriginal;
-        }
+            PutBackInTray(gameObjectToDrag);
         insideMagicHat = false;
         gameObjectToDrag = null;
         draggingMode = false;
@@ -1579,26 +1554,27 @@ public class GameController : MonoBehaviour
 
     public void HideAll()
     {
-        board.SetActive(false);
-        blockList.SetActive(false);
-        if (listUIHideInTutorial != null)
-            foreach (GameObject ui in listUIHideInTutorial)
-                if (ui) ui.SetActive(false);
+        SetGameActive(false);
     }
 
     public void ShowAll()
     {
-        board.SetActive(true);
-        blockList.SetActive(true);
-        if (listUIHideInTutorial != null)
-            foreach (GameObject ui in listUIHideInTutorial)
-                if (ui) ui.SetActive(true);
+        SetGameActive(true);
 
         if (isTutorial && !tutorialStarted)
         {
             tutorialStarted = true;
             StartTutorialStep(0);
         }
+    }
+
+    private void SetGameActive(bool active)
+    {
+        board.SetActive(active);
+        blockList.SetActive(active);
+        if (listUIHideInTutorial != null)
+            foreach (GameObject ui in listUIHideInTutorial)
+                if (ui) ui.SetActive(active);
     }
 
     // The anchor (top-left cell) each exercise wants the piece at.
@@ -1734,8 +1710,17 @@ public class GameController : MonoBehaviour
 
     private void RemoveTutorialHints()
     {
-        if (tutorialHintTiles == null) return;
-        foreach (GameObject tile in tutorialHintTiles)
+        DestroyHintTiles(tutorialHintTiles);
+        tutorialHintTiles = null;
+    }
+
+    /// <summary>
+    /// The outline tiles of Board.RunHint / RunHint2 go, with their fades.
+    /// </summary>
+    private static void DestroyHintTiles(List<GameObject> tiles)
+    {
+        if (tiles == null) return;
+        foreach (GameObject tile in tiles)
         {
             if (tile)
             {
@@ -1743,7 +1728,6 @@ public class GameController : MonoBehaviour
                 Destroy(tile);
             }
         }
-        tutorialHintTiles = null;
     }
 
     private void OnTutorialStepDone()
@@ -1799,8 +1783,7 @@ public class GameController : MonoBehaviour
 
         boardMono.Reset();
         boardMono.InitBoard(null);
-        blockListMono.ClearListBlocks();
-        blockListMono.RandomBlocks(null);
+        blockListMono.Reset();
         boardMono.UpdateCanFill();
 
         pointsScored = 0;

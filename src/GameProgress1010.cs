@@ -1,5 +1,5 @@
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -50,23 +50,13 @@ public class GameProgress1010
         progress.bombGenerateCount = board.bombGenerateCount;
         progress.streak = board.streak;
 
-        ArrayList blocks = gameController.blockListMono.listBlocks;
-        int count = 0;
-        foreach (GameObject blockObj in blocks)
+        List<BlockData> blockList = new List<BlockData>();
+        foreach (GameObject blockObj in gameController.blockListMono.listBlocks)
         {
             if (blockObj && blockObj.GetComponent<Block>().renderMatrix != null)
-                count++;
+                blockList.Add(new BlockData(blockObj.GetComponent<Block>()));
         }
-        progress.blockList = new BlockData[count];
-        int k = 0;
-        foreach (GameObject blockObj in blocks)
-        {
-            if (blockObj && blockObj.GetComponent<Block>().renderMatrix != null)
-            {
-                progress.blockList[k] = new BlockData(blockObj.GetComponent<Block>());
-                k++;
-            }
-        }
+        progress.blockList = blockList.ToArray();
 
         progress.pointsScored = gameController.pointsScored;
 

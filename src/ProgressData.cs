@@ -41,35 +41,35 @@ public class ProgressData
     }
 
     /// <summary>
+    /// The square game's slot of a mode. Modes without a slot of their own (None) share the
+    /// Classic slot.
+    /// </summary>
+    public ref GameProgress1010 Slot1010(GameController.GameMode mode)
+    {
+        switch (mode)
+        {
+            case GameController.GameMode.Bomb:
+                return ref progressBomb;
+            case GameController.GameMode.Hard:
+                return ref progressHard;
+            case GameController.GameMode.Rotate:
+                return ref progressRotate;
+            case GameController.GameMode.DoubleCross:
+                return ref progressDoubleCross;
+            case GameController.GameMode.DailyMode:
+                return ref progressDailyMode;
+            default:
+                return ref progressClassic;
+        }
+    }
+
+    /// <summary>
     /// Keeps the square game's progress in the slot of GameController.gameMode (null clears it) and
-    /// writes progress.gd. Modes without a slot of their own (None) share the Classic slot.
+    /// writes progress.gd.
     /// </summary>
     public static void SaveGameProgress1010(GameProgress1010 gameProgress)
     {
-        ProgressData progressData = GetSharedProgressData();
-
-        switch (GameController.gameMode)
-        {
-            case GameController.GameMode.Bomb:
-                progressData.progressBomb = gameProgress;
-                break;
-            case GameController.GameMode.Hard:
-                progressData.progressHard = gameProgress;
-                break;
-            case GameController.GameMode.Rotate:
-                progressData.progressRotate = gameProgress;
-                break;
-            case GameController.GameMode.DoubleCross:
-                progressData.progressDoubleCross = gameProgress;
-                break;
-            case GameController.GameMode.DailyMode:
-                progressData.progressDailyMode = gameProgress;
-                break;
-            default:
-                progressData.progressClassic = gameProgress;
-                break;
-        }
-
+        GetSharedProgressData().Slot1010(GameController.gameMode) = gameProgress;
         SaveLoadProgress.SaveGame();
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
@@ -28,10 +27,7 @@ namespace Tests
         /// anything else left by earlier play.</summary>
         static Host StartHex(Mode mode, string dir = null, GameProgressHex saved = null, System.Action before = null)
         {
-            var host = new Host(dir ?? Directory.CreateTempSubdirectory("game-test-").FullName, 1);
-            PlayerPrefs.SetInt("ShowTutorial", 1);
-            host.Frames(10);
-            Assert.True(VersionConfig.SCENE_MAIN_MENU_NAME == host.SceneName, string.Join("\n", StandIn.Exceptions));
+            var host = TestHost.OnMenu(dir: dir);
             if (saved != null)
             {
                 var data = ProgressData.GetSharedProgressData();
@@ -235,7 +231,7 @@ namespace Tests
         [Fact]
         public void PauseResumeRestart_AndQuitRestoresTheBoard()
         {
-            var dir = Directory.CreateTempSubdirectory("game-test-").FullName;
+            var dir = TestHost.NewDir();
             var host = StartHex(Mode.Bomb, dir);
             host.Click("ButtonPause");
             host.Wait(1);

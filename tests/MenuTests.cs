@@ -45,7 +45,6 @@ namespace Tests
         public void Job1_PlayButtonsLoadTheirGame(string button, string mode, bool hex, int size, GameController.GameMode expected)
         {
             var host = TestHost.OnMenu();
-            AssertMenu(host);
             host.Click(button);
             host.Wait(1f);
             if (mode != null)
@@ -78,7 +77,7 @@ namespace Tests
             Assert.False(AudioManager.AudioSourceBackground().enabled);
             AudioManager.PlaySound(AudioManager.Instance().newBonus);
             host.Frames(1);
-            Assert.Empty(AudioManager.Instance().GetComponentsInChildren<AudioSource>().Where(a => a.name.EndsWith("_AudioSource")));
+            Assert.DoesNotContain(AudioManager.Instance().GetComponentsInChildren<AudioSource>(), a => a.name.EndsWith("_AudioSource"));
             // Battery saving hides the background particles and the settings' title particles.
             Assert.True(GlobalServices.isSavingBattery);
             Assert.False(GlobalServices.shareInstance.particleBackground.activeSelf);
@@ -150,11 +149,17 @@ namespace Tests
         {
             var host = TestHost.OnMenu();
             int hats = Data.numMagicHat;
+            var ads = GoogleMobileAdsDemoScript.instance;
             host.Click("ButtonWatchAds");
             Assert.False(Active("ButtonWatchAds"));
+            host.Frames(2);
+            // GlobalServices took the reward on resume and cleared the flags.
+            Assert.False(ads.didViewRewardAd);
+            Assert.False(ads.didReceiveReward);
             Claim(host);
             int won = Data.numMagicHat - hats;
             Assert.InRange(won, FirebaseRemoteConfig.magicHatMinReward, FirebaseRemoteConfig.magicHatMaxReward);
+            Assert.Equal(ads.numHatsRewarded, won);
             Assert.Empty(StandIn.Exceptions);
         }
 

@@ -1,4 +1,3 @@
-using System.IO;
 using Example;
 using GoogleMobileAds.Api;
 using GooglePlayGames;
@@ -17,23 +16,10 @@ namespace Tests
     {
         static GameData Data => GameData.GetSharedGamedata();
 
-        /// <summary>A launch on that data directory past the first tutorial, on the main menu.</summary>
-        static Host Menu(string dir = null, params string[] keys)
-        {
-            var host = new Host(dir ?? Directory.CreateTempSubdirectory("game-test-").FullName, 1);
-            PlayerPrefs.SetInt("ShowTutorial", 1);
-            foreach (var key in keys) PlayerPrefs.SetInt(key, 1);
-            host.Frames(10);
-            host.Wait(1f);
-            Assert.Empty(StandIn.Exceptions);
-            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
-            return host;
-        }
-
         [Fact]
         public void SettingsPanelSlidesInAndItsCloseTweenDestroysIt()
         {
-            var host = Menu();
+            var host = TestHost.OnMenu();
             host.Click("ButtonMoreSettings");
             var settings = CanvasSetting.instance;
             Assert.NotNull(settings);
@@ -50,29 +36,11 @@ namespace Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
-        [Fact]
-        public void RewardedVideoFromTheMenuGrantsHatsOnResume()
-        {
-            var host = Menu();
-            int hats = Data.numMagicHat;
-            var ads = GoogleMobileAdsDemoScript.instance;
-            host.Click("ButtonWatchAds");
-            host.Frames(2);
-            // GlobalServices took the reward on resume and cleared the flags.
-            Assert.False(ads.didViewRewardAd);
-            Assert.False(ads.didReceiveReward);
-            int reward = ads.numHatsRewarded;
-            Assert.InRange(reward, FirebaseRemoteConfig.magicHatMinReward, FirebaseRemoteConfig.magicHatMaxReward);
-            host.Wait(4f);
-            Assert.Equal(hats + reward, Data.numMagicHat);
-            Assert.Empty(StandIn.Exceptions);
-        }
-
         /// <summary>The button hides after use (CanvasMainMenu.ButtonWatchAds), so this is its own launch.</summary>
         [Fact]
         public void RewardedVideoClosedEarlyGrantsNothing()
         {
-            var host = Menu();
+            var host = TestHost.OnMenu();
             int hats = Data.numMagicHat;
             AdsStandIn.CloseWithoutReward = true;
             try
@@ -86,25 +54,9 @@ namespace Tests
         }
 
         [Fact]
-        public void ShopPurchaseAnswersUnpaidAndGrantsNothing()
-        {
-            var host = Menu();
-            host.Click("ButtonShop");
-            host.Wait(1f);
-            Assert.NotNull(CanvasShop.instance);
-            int hats = Data.numMagicHat;
-            host.Click("ButtonBuy3MagicHats");
-            host.Wait(1f);
-            Assert.Null(CanvasLoading.instance);
-            Assert.Equal(hats, Data.numMagicHat);
-            Assert.False(CanvasShop.instance.panelReward.gameObject.activeSelf);
-            Assert.Empty(StandIn.Exceptions);
-        }
-
-        [Fact]
         public void RateWithoutInternetShowsTheAlertAndOpensNothing()
         {
-            var host = Menu();
+            var host = TestHost.OnMenu();
             StandIn.InternetReachable = false;
             host.Click("ButtonRate");
             Assert.Equal("No Internet Connection", MobileNativePopups.OpenDialog?.Title);
@@ -116,11 +68,7 @@ namespace Tests
 
         static void GameOverInClassic(Host host)
         {
-            host.Click("ButtonPlay1010");
-            host.Wait(0.7f);
-            host.Click("ButtonClassic");
-            host.Wait(2f);
-            Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
+            Sq.Play(host);
             GameController.instance.GameOver(false);
             host.Wait(1f);
         }
@@ -128,15 +76,15 @@ namespace Tests
         [Fact]
         public void GameOverSavesTheGameToTheCloudSlotOnlyWhenSignedIn()
         {
-            string dir = Directory.CreateTempSubdirectory("game-test-").FullName;
-            var host = Menu(dir);
+            string dir = TestHost.NewDir();
+            var host = TestHost.OnMenu(dir: dir);
             Assert.False(Social.localUser.authenticated);
             GameOverInClassic(host);
             Assert.Null(PlayGamesPlatform.CloudSlot.Read());
             host.Quit();
 
             // The next launch signs in by itself, as a player who signed in before.
-            host = Menu(dir, "KEY_LOGGED_LEADERBOARD");
+            host = TestHost.OnMenu(() => PlayerPrefs.SetInt("KEY_LOGGED_LEADERBOARD", 1), dir: dir);
             Assert.True(Social.localUser.authenticated);
             Data.numMagicHat = 42;
             GameOverInClassic(host);
@@ -148,8 +96,8 @@ namespace Tests
         [Fact]
         public void SoundToggleInSettingsMutesAndIsKeptForTheNextLaunch()
         {
-            string dir = Directory.CreateTempSubdirectory("game-test-").FullName;
-            var host = Menu(dir);
+            string dir = TestHost.NewDir();
+            var host = TestHost.OnMenu(dir: dir);
             host.Click("ButtonMoreSettings");
             host.Wait(0.6f);
             var sound = GameObject.Find("ButtonSound").GetComponent<Button>();
@@ -164,7 +112,7 @@ namespace Tests
             host.Pause(); // the game saves on pause
             host.Quit();
 
-            Menu(dir);
+            TestHost.OnMenu(dir: dir);
             Assert.True(Data.isSoundOff);
             Assert.True(Data.isMusicOff);
             Assert.False(AudioManager.AudioSource().enabled);

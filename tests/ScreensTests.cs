@@ -12,18 +12,6 @@ namespace Tests
     {
         static GameData Data => GameData.GetSharedGamedata();
 
-        /// <summary>A host past the first-launch tutorial, on the main menu; prefs set before the launch.</summary>
-        static Host Menu(params (string key, int value)[] prefs)
-        {
-            var host = TestHost.New();
-            PlayerPrefs.SetInt("ShowTutorial", 1);
-            foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
-            host.Frames(10);
-            host.Wait(1f);
-            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
-            return host;
-        }
-
         static bool Shown(Host host, string name)
         {
             try { host.Dump(name); return true; } catch (System.Exception) { return false; }
@@ -50,48 +38,18 @@ namespace Tests
 
         static int Number(Host host, string path) => int.Parse(Text(host, path).Split('"')[1]);
 
-        /// <summary>A classic game saved with that score, an empty board but for the holes pattern ('.'), and three 2-wide bars.</summary>
-        static void SaveGame(int points, string holes = null)
-        {
-            var bar = new int[,] { { 1 }, { 1 } };
-            var p = new GameProgress1010 { matrix = new TileData[10, 10], pointsScored = points };
-            if (holes != null)
-                for (int i = 0; i < 10; i++)
-                    for (int j = 0; j < 10; j++)
-                        if (!holes.Contains(i + "," + j + ";")) p.matrix[i, j] = new TileData(1);
-            p.blockList = Enumerable.Range(0, 3).Select(_ => new BlockData { matrix = bar, blockColor = 2, matrixStar = new int[2, 1] }).ToArray();
-            GameController.gameMode = GameController.GameMode.Classic;
-            ProgressData.SaveGameProgress1010(p);
-        }
+        /// <summary>A classic game saved with that score, the board given as rows ('#' a tile), and three 2-wide bars.</summary>
+        static void SaveGame(int points, string rows = "") => Sq.Save(GameController.GameMode.Classic, Sq.Rows(rows), points, Sq.Bar2, Sq.Bar2, Sq.Bar2);
 
-        // Holes of a full board: one 2-wide gap at (0,0)-(1,0) and singles that keep every line open.
-        const string LastMove = "0,0;1,0;5,0;0,5;1,7;";
-
-        static void Play(Host host)
-        {
-            host.Click("ButtonPlay1010");
-            host.Wait(0.7f);
-            host.Click("ButtonClassic");
-            host.Wait(2f);
-            Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
-        }
-
-        /// <summary>Drags tray block k so that its top-left tile lands on board cell (i, j).</summary>
-        static void Place(Host host, int k, int i, int j)
-        {
-            var b = ((GameObject)GameController.instance.blockListMono.listBlocks[k]).GetComponent<Block>();
-            Vector3 cell = GameController.instance.GetBoardMono().matrix[i, j].transform.position;
-            var to = cell + new Vector3(b.blockWidth / 2 - Board.tileWidth / 2, -(b.blockHeight / 2 - Board.tileHeight / 2) - b.blockHeight * 0.5f - Board.tileHeight);
-            Vector3 a = Camera.main.WorldToScreenPoint(b.posInBlockList), c = Camera.main.WorldToScreenPoint(to);
-            host.Drag(a.x, a.y, c.x, c.y);
-        }
+        // A full board but for one 2-wide gap at (0,0)-(1,0) and singles that keep every line open.
+        const string LastMove = "..###.####/##########/##########/##########/##########/.#########/##########/#.########/##########/##########";
 
         /// <summary>From the menu: a saved game whose last move (+2 points) ends it; "No thanks" to the continue offer.</summary>
         static void GameOverAfter(Host host, int points)
         {
             SaveGame(points, LastMove);
-            Play(host);
-            Place(host, 0, 0, 0);
+            Sq.Play(host);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
             Tap(host, "ButtonNo");
             host.Wait(2f);
             Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
@@ -110,7 +68,7 @@ namespace Tests
         [Fact]
         public void Quests_MilestoneUnlocksWithPopup_PanelListsProgress_VideoRunsTimer()
         {
-            var host = Menu(("KEY_ITEM_NUM_DELETE", 49), ("KEY_NUM_STAR", 120));
+            var host = TestHost.Menu(("KEY_ITEM_NUM_DELETE", 49), ("KEY_NUM_STAR", 120));
             host.Click("ButtonPlayNow");
             host.Wait(2f);
             // The 50th delete: the milestone unlocks with CanvasQuestCompleted.
@@ -155,7 +113,7 @@ namespace Tests
         [Fact]
         public void SpinWheel_FreeSpinGrantsPrize_SpinAgainByVideo_ThenCountdown()
         {
-            var host = Menu();
+            var host = TestHost.Menu();
             int hats = Data.numMagicHat;
             host.Click("ButtonWheel");
             int prize = Spin(host);
@@ -188,10 +146,10 @@ namespace Tests
         [Fact]
         public void LevelUp_ClaimX2ByVideoAddsTwiceTheReward()
         {
-            var host = Menu(("KEY_CURRENT_VALUE", 199), ("KEY_FIRST_TIME_CLAIM_X2", 1));
+            var host = TestHost.Menu(("KEY_CURRENT_VALUE", 199), ("KEY_FIRST_TIME_CLAIM_X2", 1));
             SaveGame(0);
-            Play(host);
-            Place(host, 0, 0, 0);
+            Sq.Play(host);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
             int hats = Data.numMagicHat;
             GoogleMobileAds.Api.AdsStandIn.CloseWithoutReward = true;
             Tap(host, "ButtonClaimX2");
@@ -211,10 +169,10 @@ namespace Tests
         [Fact]
         public void Ranking_NewBandBestShowsNoticeThenYourRanking()
         {
-            var host = Menu();
+            var host = TestHost.Menu();
             SaveGame(249, LastMove);
-            Play(host);
-            Place(host, 0, 0, 0);
+            Sq.Play(host);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
             // 251 points pass the band of the best score (250) in play: the congratulation.
             WaitShown(host, "CanvasShowRanking(Clone)");
             host.Wait(0.5f);
@@ -237,7 +195,7 @@ namespace Tests
         [Fact]
         public void NewBest_EffectPlaysAndFinishes()
         {
-            var host = Menu();
+            var host = TestHost.Menu();
             GameOverAfter(host, 10);
             Assert.True(GameController.instance.isBeatHighScore);
             Assert.False(Shown(host, "CanvasShowNoti(Clone)")); // a new best in the same band: no notice
@@ -254,7 +212,7 @@ namespace Tests
         [Fact]
         public void Share_ScreenshotAndSocialReward()
         {
-            var host = Menu();
+            var host = TestHost.Menu();
             GameOverAfter(host, 10);
             int shared = NativeShare.Shared.Count;
             host.Click("ButtonShare");
@@ -278,7 +236,7 @@ namespace Tests
         [Fact]
         public void Debug_LogLinesInCanvasDebug_LunarActionsRegistered()
         {
-            var host = Menu();
+            var host = TestHost.Menu();
             CanvasDebug.LogMessage("hello from a test");
             Assert.Contains("hello from a test", Text(host, "CanvasDebug/TextDebug"));
             Assert.Contains("Close debug canvas", LunarConsolePlugin.LunarConsole.Actions);

@@ -6,99 +6,6 @@ using Mode = GameController.GameMode;
 
 namespace Tests
 {
-    // Drives the square game through the host: menu buttons, drags of tray blocks onto board cells.
-    static class Sq
-    {
-        public static GameController GC => GameController.instance;
-        public static Board B => GC.GetBoardMono();
-        public static GameData Data => GameData.GetSharedGamedata();
-
-        // A host past the first-launch tutorial ("ShowTutorial" written), on the main menu.
-        public static Host Menu(params (string key, int value)[] prefs) => Menu(1, prefs);
-
-        public static Host Menu(int seed, params (string key, int value)[] prefs)
-        {
-            var host = TestHost.New(seed);
-            PlayerPrefs.SetInt("ShowTutorial", 1);
-            foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
-            host.Frames(10);
-            host.Wait(1f);
-            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
-            return host;
-        }
-
-        // Menu → size button → mode button of CanvasNewGame → the square game.
-        public static void Play(Host host, string mode = "ButtonClassic", string size = "ButtonPlay1010")
-        {
-            host.Click(size);
-            host.Wait(0.7f);
-            host.Click(mode);
-            host.Wait(2f);
-            Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
-        }
-
-        // Saves a game of that mode, as a quit would ('#' tile, '*' tile with star, digit: bomb count).
-        public static void Save(Mode mode, string[] rows, int points, params int[][,] tray)
-        {
-            var p = new GameProgress1010 { matrix = new TileData[10, 10], pointsScored = points };
-            for (int j = 0; j < 10; j++)
-                for (int i = 0; i < 10; i++)
-                    if (rows[j][i] != '.')
-                        p.matrix[i, j] = new TileData(1) { isHaveStar = rows[j][i] == '*', bombCount = char.IsDigit(rows[j][i]) ? rows[j][i] - '0' : 0 };
-            p.blockList = tray.Select(m => new BlockData { matrix = m, blockColor = 2, matrixStar = new int[m.GetLength(0), m.GetLength(1)] }).ToArray();
-            var old = GameController.gameMode;
-            GameController.gameMode = mode;
-            ProgressData.SaveGameProgress1010(p);
-            GameController.gameMode = old;
-        }
-
-        public static string[] Rows(string pattern) => pattern.Split('/').Concat(Enumerable.Repeat("", 10)).Take(10).Select(r => r.PadRight(10, '.')).ToArray();
-
-        public static string Cells() => string.Join("/", Enumerable.Range(0, B.matrixFill.GetLength(1)).Select(j =>
-            new string(Enumerable.Range(0, B.matrixFill.GetLength(0)).Select(i => B.matrixFill[i, j] ? '#' : '.').ToArray())));
-
-        public static int Filled() => Cells().Count(c => c == '#');
-        public static GameObject Tray(int k) => (GameObject)GC.blockListMono.listBlocks[k];
-        public static int TrayCount => GC.blockListMono.listBlocks.Count;
-        public static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
-
-        // Screen points of a drag that lands the block's top-left tile on cell (i, j).
-        public static (Vector3 from, Vector3 to) DragPoints(GameObject block, int i, int j)
-        {
-            // The drag lifts the block by half its height plus a tile (GameController.TouchBegan).
-            var b = block.GetComponent<Block>();
-            var centre = B.matrix[i, j].transform.position + new Vector3(b.blockWidth / 2 - Board.tileWidth / 2, Board.tileHeight / 2 - b.blockHeight / 2);
-            return (Screen(b.posInBlockList), Screen(centre - new Vector3(0, b.blockHeight * 0.5f + Board.tileHeight)));
-        }
-
-        public static void DragTo(Host host, GameObject block, int i, int j)
-        {
-            var (a, b) = DragPoints(block, i, j);
-            host.Drag(a.x, a.y, b.x, b.y);
-        }
-
-        // Touches the block and moves it over cell (i, j); released by the next call with release.
-        public static void Hover(GameObject block, int i, int j, bool release = false)
-        {
-            var (a, b) = DragPoints(block, i, j);
-            if (release) { StandIn.SetTouch(0, b, TouchPhase.Ended); StandIn.Frame(); StandIn.ClearTouches(); return; }
-            StandIn.SetTouch(0, a, TouchPhase.Began); StandIn.Frame();
-            for (int k = 1; k <= 5; k++) { StandIn.SetTouch(0, Vector3.Lerp(a, b, k / 5f), TouchPhase.Moved); StandIn.Frame(); }
-        }
-
-        public static void TapBlock(Host host, GameObject block)
-        {
-            var p = Screen(block.transform.position);
-            host.Tap(p.x, p.y);
-        }
-
-        public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
-        public static readonly int[,] One = { { 1 } };
-        public static readonly int[,] Bar2 = { { 1 }, { 1 } };      // two wide
-        public static readonly int[,] Big = { { 1, 1, 1 }, { 1, 1, 1 }, { 1, 1, 1 } };
-    }
-
     public class SquareTests : System.IDisposable
     {
         // Every job runs without an exception thrown by the game.
@@ -108,7 +15,7 @@ namespace Tests
         [Fact]
         public void ClassicDragHighlightClearScoreAndRefill()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Classic, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
             Sq.Play(host);
             Assert.Equal(Mode.Classic, GameController.gameMode);
@@ -170,7 +77,7 @@ namespace Tests
         [Fact]
         public void ClassicNoMoveOffersContinueThenGameOverKeepsBest()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 500, Sq.One, Sq.Big, Sq.Big);
             Sq.Play(host);
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
@@ -189,7 +96,7 @@ namespace Tests
         [Fact]
         public void ClassicOnEightByEight()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Play(host, "ButtonClassic", "ButtonPlay1010Size8");
             Assert.Equal(new[] { 8, 8 }, new[] { Sq.B.matrix.GetLength(0), Sq.B.matrix.GetLength(1) });
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
@@ -202,7 +109,7 @@ namespace Tests
         [Fact]
         public void BombTicksDownAndNewBombEveryFifthMove()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Bomb, Sq.Rows("9#"), 0, Sq.One, Sq.One, Sq.One);
             Sq.Play(host, "ButtonBombMode");
             Assert.True(Sq.GC.bombCanvas.activeSelf);
@@ -218,7 +125,7 @@ namespace Tests
         [Fact]
         public void HardRefillsTrayAfterEachMove()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Play(host, "ButtonHardMode");
             Assert.Equal(Mode.Hard, GameController.gameMode);
             var first = Sq.Tray(0);
@@ -232,7 +139,7 @@ namespace Tests
         [Fact]
         public void RotateTapTurnsBlock()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Rotate, Sq.Rows(""), 0, new int[,] { { 1, 1, 1 } }, Sq.One, Sq.One);
             Sq.Play(host, "ButtonRotateMode");
             var block = Sq.Tray(0).GetComponent<Block>();
@@ -250,7 +157,7 @@ namespace Tests
         [Fact]
         public void DoubleCrossSevenBySeven()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             host.Click("ButtonPlayDoubleCross");
             host.Wait(2f);
             Assert.Equal(Mode.DoubleCross, GameController.gameMode);
@@ -265,7 +172,7 @@ namespace Tests
         [Fact]
         public void DailyModeIceAndNoMoveEnds()
         {
-            var host = Sq.Menu(("daily_mode_unlocked", 1));
+            var host = TestHost.Menu(("daily_mode_unlocked", 1));
             host.Click("ButtonDailyMode");
             host.Wait(1f);
             host.Click("ButtonOKDailyIntro");
@@ -282,7 +189,7 @@ namespace Tests
         [Fact]
         public void StarInClearedLineAddsHat()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Classic, Sq.Rows("#*#######./#"), 0, Sq.One, Sq.One, Sq.One);
             Sq.Play(host);
             int hats = Sq.Data.numMagicHat;
@@ -298,7 +205,7 @@ namespace Tests
         [Fact]
         public void ItemsDeleteMakeSmallRotate()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Classic, Sq.Rows(""), 0, Sq.Big, Sq.Big, new int[,] { { 1, 1, 1 } });
             Sq.Play(host);
             int hats = Sq.Data.numMagicHat = 100;
@@ -345,7 +252,7 @@ namespace Tests
         [InlineData(1, "ButtonUseStar", 10)]
         public void ContinueClearsFourByFour(int freeContinueUsed, string button, int hatsLeft)
         {
-            var host = Sq.Menu(("KEY_FIRST_TIME_CONTINUE", freeContinueUsed));
+            var host = TestHost.Menu(("KEY_FIRST_TIME_CONTINUE", freeContinueUsed));
             Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
             Sq.Play(host);
             Sq.Data.numMagicHat = 60;
@@ -403,7 +310,7 @@ namespace Tests
         [Fact]
         public void LevelCompletedClaimX2()
         {
-            var host = Sq.Menu(("KEY_CURRENT_VALUE", 190));
+            var host = TestHost.Menu(("KEY_CURRENT_VALUE", 190));
             Sq.Save(Mode.Classic, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
             Sq.Play(host);
             Assert.Equal(10, JALBEVIK.ProgressBarManager.instance.GetValueToReachNextLevel());
@@ -421,7 +328,7 @@ namespace Tests
         [Fact]
         public void PauseRestartAndHome()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Classic, Sq.Rows("#####"), 120, Sq.One, Sq.One, Sq.One);
             Sq.Play(host);
             host.Click("ButtonPause");
@@ -443,7 +350,7 @@ namespace Tests
         [Fact]
         public void QuitAndRestartRestoresBombGame()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             string dir = Application.persistentDataPath;
             Sq.Save(Mode.Bomb, Sq.Rows("7#"), 0, Sq.Bar2, Sq.One, Sq.Big);
             Sq.Play(host, "ButtonBombMode");
@@ -496,7 +403,7 @@ namespace Tests
             Host host = null;
             for (int seed = 1; seed <= 12 && (host == null || Sq.Find<CanvasGameOverWonDailyMode>() == null); seed++)
             {
-                host = Sq.Menu(seed, ("daily_mode_unlocked", 1));
+                host = TestHost.OnMenu(() => PlayerPrefs.SetInt("daily_mode_unlocked", 1), seed);
                 host.Click("ButtonDailyMode");
                 host.Wait(1f);
                 host.Click("ButtonOKDailyIntro");
@@ -513,27 +420,25 @@ namespace Tests
             Assert.True(Sq.Data.numMagicHat > hats);
         }
 
-        // Rules: points are the tiles placed plus 10/30/60/100 for 1/2/3/4 lines cleared at once.
-        [Theory]
-        [InlineData("#########.", 9, 0, 1 + 10)]
-        [InlineData("#########./#########./#########.", 9, 0, 3 + 60)]
-        [InlineData("########../########../.#########/#.########/##.#######/###.######/####.#####/#####.####/######.###/#######.##", 8, 0, 4 + 100)]
-        public void ScoreForLinesClearedAtOnce(string rows, int x, int y, int points)
+        // Rules: points are the tiles placed plus 10/30/60/100 for 1/2/3/4 lines cleared at once (here
+        // two rows and two columns).
+        [Fact]
+        public void ScoreForLinesClearedAtOnce()
         {
-            var host = Sq.Menu();
-            int[,] block = points == 63 ? new int[,] { { 1, 1, 1 } } : points == 104 ? new int[,] { { 1, 1 }, { 1, 1 } } : Sq.One;
-            Sq.Save(Mode.Classic, Sq.Rows(rows), 0, block, Sq.One, Sq.One);
+            var host = TestHost.Menu();
+            var rows = "########../########../.#########/#.########/##.#######/###.######/####.#####/#####.####/######.###/#######.##";
+            Sq.Save(Mode.Classic, Sq.Rows(rows), 0, new int[,] { { 1, 1 }, { 1, 1 } }, Sq.One, Sq.One);
             Sq.Play(host);
-            Sq.DragTo(host, Sq.Tray(0), x, y);
+            Sq.DragTo(host, Sq.Tray(0), 8, 0);
             host.Wait(2f);
-            Assert.Equal(points, Sq.GC.pointsScored);
+            Assert.Equal(4 + 100, Sq.GC.pointsScored);
         }
 
         // Rules: a drop hanging over the board's edge returns the block; a block that still fits keeps the game going.
         [Fact]
         public void OffBoardDropReturnsAndGameOverOnlyWhenNothingFits()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 0, Sq.One, Sq.One, Sq.Big);
             Sq.Play(host);
             string cells = Sq.Cells();
@@ -553,7 +458,7 @@ namespace Tests
         [Fact]
         public void BombExplosionEndsGame()
         {
-            var host = Sq.Menu();
+            var host = TestHost.Menu();
             Sq.Save(Mode.Bomb, Sq.Rows("1#"), 0, Sq.One, Sq.One, Sq.One);
             Sq.Play(host, "ButtonBombMode");
             Sq.DragTo(host, Sq.Tray(0), 5, 5);

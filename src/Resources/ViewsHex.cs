@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,7 +10,8 @@ using UnityEngine.UI;
 public static partial class Views
 {
     // Orthographic camera of the game scenes: 10 world units high, 5.625 wide on 1080x1920.
-    const float HexCameraSize = 5f;
+    const float GameCameraSize = 5f;
+    static float GameViewWidth => Screen.width / (float)Screen.height * GameCameraSize * 2f;
 
     // Board: a rect 4.5 high gives tiles 4.5 / 6.75 = 0.667 high and 0.577 wide, so the nine
     // tiles of the widest row (5.2) fit the screen width. Centred above the tray.
@@ -68,7 +68,7 @@ public static partial class Views
     static GameObject BuildGameCamera()
     {
         var go = ViewKit.Child(null, "Main Camera");
-        ViewKit.AddCamera(go, HexCameraSize);
+        ViewKit.AddCamera(go, GameCameraSize);
         go.transform.position = new Vector3(0f, 0f, -10f);
         return go;
     }
@@ -82,7 +82,6 @@ public static partial class Views
     {
         var canvas = ViewKit.NewCanvas("ProgressBarManager", RenderMode.ScreenSpaceOverlay, 1);
         var go = canvas.gameObject;
-        go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 
         var barGo = ViewKit.Child(go, "ProgressBar", true);
         barGo.transform.localPosition = new Vector3(0f, 760f, 0f);
@@ -137,7 +136,7 @@ public static partial class Views
 
         var blockList = ViewKit.Child(root, "BlockList", true);
         blockList.transform.position = new Vector3(0f, HexTrayY, 0f);
-        ((RectTransform)blockList.transform).sizeDelta = new Vector2(Screen.width / (float)Screen.height * HexCameraSize * 2f, HexTrayHeight);
+        ((RectTransform)blockList.transform).sizeDelta = new Vector2(GameViewWidth, HexTrayHeight);
         var blockListHex = ViewKit.Add<BlockListHex>(blockList);
         blockListHex.blockPrefab = blockPrefab;
         blockListHex.tilePrefab = tilePrefab;
@@ -156,10 +155,7 @@ public static partial class Views
         ViewKit.AddSprite(halo);
         var haloAnimator = ViewKit.AddAnimator(halo, "ShowHalo", 1f, false);
 
-        // Hidden until the hat hint; child 0 is the hand sprite that fades.
-        var tutorialHand = ViewKit.Child(root, "TutorialHand");
-        ViewKit.AddSprite(ViewKit.Child(tutorialHand, "Hand"));
-        tutorialHand.SetActive(false);
+        var tutorialHand = TutorialHand(root);
 
         var particleCombo = ViewKit.AddParticles(root, "ParticleCombo");
 
@@ -176,13 +172,7 @@ public static partial class Views
         comboMessage.gameObject.SetActive(false);
         var textTapRotate = ViewKit.AddText(hud, "TextTapRotate", "Tap a block to rotate it");
         textTapRotate.gameObject.SetActive(false);
-        // Rotate hints, moved over the tray slots by BlockListHex and shown by ShowRotateHint.
-        var buttonRotates = new Button[3];
-        for (int i = 0; i < buttonRotates.Length; i++)
-        {
-            buttonRotates[i] = ViewKit.AddButton(hud, "ButtonRotate" + i, null, null);
-            buttonRotates[i].gameObject.SetActive(false);
-        }
+        var buttonRotates = RotateButtons(hud);
 
         var bombPrefab = ViewKit.LoadPrefab(HexBombPrefabPath);
 
@@ -209,10 +199,11 @@ public static partial class Views
         controller.canvasGameOverPrefab = ViewKit.LoadPrefab("Prefab/Hex/CanvasGameOver");
         controller.particleSystemCombo = particleCombo;
         controller.comboMessage = comboMessage;
-        controller.combo2Images = ComboSprites(2);
-        controller.combo3Images = ComboSprites(3);
-        controller.combo4Images = ComboSprites(4);
-        controller.combo5Images = ComboSprites(5);
+        // ShowPointsScored picks index 0 or 1 of each row.
+        controller.combo2Images = ViewKit.Blanks("combo2", 2);
+        controller.combo3Images = ViewKit.Blanks("combo3", 2);
+        controller.combo4Images = ViewKit.Blanks("combo4", 2);
+        controller.combo5Images = ViewKit.Blanks("combo5", 2);
         controller.textTapRotate = textTapRotate;
 
         ViewKit.AddButton(hud, "ButtonPause", controller, "PauseGame");
@@ -221,10 +212,30 @@ public static partial class Views
         return root;
     }
 
-    static Sprite[] ComboSprites(int combo)
+    /// <summary>
+    /// The hint hand of a game, hidden until a hint; child 0 is the hand sprite that fades.
+    /// </summary>
+    static GameObject TutorialHand(GameObject root)
     {
-        // ShowPointsScored picks index 0 or 1 of each row.
-        return new[] { ViewKit.Blank("combo" + combo + "_0"), ViewKit.Blank("combo" + combo + "_1") };
+        var tutorialHand = ViewKit.Child(root, "TutorialHand");
+        ViewKit.AddSprite(ViewKit.Child(tutorialHand, "Hand"));
+        tutorialHand.SetActive(false);
+        return tutorialHand;
+    }
+
+    /// <summary>
+    /// The three hidden rotate hints of a game's HUD, moved over the tray slots by the tray (read
+    /// there without a check, so all three exist) and shown in the rotate mode.
+    /// </summary>
+    static Button[] RotateButtons(GameObject hud)
+    {
+        var buttonRotates = new Button[3];
+        for (int i = 0; i < buttonRotates.Length; i++)
+        {
+            buttonRotates[i] = ViewKit.AddButton(hud, "ButtonRotate" + i, null, null);
+            buttonRotates[i].gameObject.SetActive(false);
+        }
+        return buttonRotates;
     }
 
     // ------------------------------------------------------------------------------------------
@@ -267,12 +278,20 @@ public static partial class Views
         ViewKit.AddSprite(go);
         var bomb = ViewKit.Add<Bomb>(go);
         bomb.textBombCount = ViewKit.AddText(go, "TextBombCount", "9");
-        var warning = ViewKit.Child(go, "BombWarning");
+        AddBombWarning(go);
+        return go;
+    }
+
+    /// <summary>
+    /// The hidden "BombWarning" of a bomb: a sprite with a looping Animator, shown by the tile at 3.
+    /// </summary>
+    static void AddBombWarning(GameObject bomb)
+    {
+        var warning = ViewKit.Child(bomb, "BombWarning");
         ViewKit.AddSprite(warning);
         var animator = ViewKit.AddAnimator(warning, "BombWarning", 1f, true);
         animator.clips[0].loop = true;
         warning.SetActive(false);
-        return go;
     }
 
     // ------------------------------------------------------------------------------------------
@@ -319,18 +338,15 @@ public static partial class Views
     /// </summary>
     static GameObject BuildCanvasMagicHatTutorial()
     {
-        GameObject panelMain;
-        var go = PopupCanvas("CanvasMagicHatTutorial", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
-        var tutorial = ViewKit.Add<CanvasMagicHatTutorial>(go);
-        tutorial.panelMain = panelMain;
-        tutorial.panelBgr = panelBgr;
+        var tutorial = ViewKit.Popup<CanvasMagicHatTutorial>("CanvasMagicHatTutorial", RenderMode.ScreenSpaceOverlay, 20, 900f, 1200f);
+        var panelMain = tutorial.panelMain;
         tutorial.textPage = ViewKit.AddText(panelMain, "TextPage", "1/2");
         tutorial.textContent1 = ViewKit.AddText(panelMain, "TextContent1", "Drop a block on the magic hat to turn it into a single cell.");
         tutorial.textContent2 = ViewKit.AddText(panelMain, "TextContent2", "You win a hat every 1000 points and for clearing the board.");
         tutorial.textContent2.gameObject.SetActive(false);
         tutorial.textNumHat = ViewKit.AddText(panelMain, "TextNumHat", "x0");
         ViewKit.AddButton(panelMain, "ButtonNextPage", tutorial, "ButtonNextPage", "Next");
-        return go;
+        return tutorial.gameObject;
     }
 
     /// <summary>
@@ -339,11 +355,8 @@ public static partial class Views
     /// </summary>
     static GameObject BuildCanvasTutorial()
     {
-        GameObject panelMain;
-        var go = PopupCanvas("CanvasTutorial", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
-        var tutorial = ViewKit.Add<CanvasTutorial>(go);
-        tutorial.panelMain = panelMain;
-        tutorial.panelBgr = panelBgr;
+        var tutorial = ViewKit.Popup<CanvasTutorial>("CanvasTutorial", RenderMode.ScreenSpaceOverlay, 20, 900f, 1200f);
+        var panelMain = tutorial.panelMain;
         tutorial.textMessage = ViewKit.AddText(panelMain, "TextMessage", "");
         tutorial.imageTutorial = ViewKit.AddImage(panelMain, "ImageTutorial");
 
@@ -368,15 +381,10 @@ public static partial class Views
         };
         tutorial.listStringTutorial = square;
         tutorial.listStringTutorialHex = hex;
-        tutorial.listImageTutorialSQRPrefab = new Sprite[square.Length];
-        tutorial.listImageTutorialHexPrefab = new Sprite[hex.Length];
-        for (int i = 0; i < square.Length; i++)
-        {
-            tutorial.listImageTutorialSQRPrefab[i] = ViewKit.Blank("tutorial_square_" + i);
-            tutorial.listImageTutorialHexPrefab[i] = ViewKit.Blank("tutorial_hex_" + i);
-        }
+        tutorial.listImageTutorialSQRPrefab = ViewKit.Blanks("tutorial_square", square.Length);
+        tutorial.listImageTutorialHexPrefab = ViewKit.Blanks("tutorial_hex", hex.Length);
         ViewKit.AddButton(panelMain, "ButtonOK", tutorial, "HidePanelMain", "OK");
-        return go;
+        return tutorial.gameObject;
     }
 
     /// <summary>
@@ -386,17 +394,39 @@ public static partial class Views
     static GameObject BuildCanvasGameOverContinue(string name, bool useHat)
     {
         GameObject panelMain;
-        var go = PopupCanvas(name, RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
-        var canvas = ViewKit.Add<CanvasGameOverContinue>(go);
+        var canvas = ContinueCanvas(name, null, out panelMain);
         canvas.useHat = useHat;
-        canvas.panelMain = panelMain;
-        canvas.panelBgr = panelBgr;
+        canvas.txtNumStar = ViewKit.AddText(panelMain, "TextNumStar", "1");
+        canvas.btnContinue = ViewKit.AddButton(panelMain, "ButtonContinue", canvas,
+            useHat ? "ButtonUseMagicHat" : "ButtonWatchVideo", useHat ? "Use a hat" : "Watch a video");
+        canvas.btnWatchAdsToContinue = ViewKit.AddButton(panelMain, "ButtonWatchVideo", canvas, "ButtonWatchVideo", "Watch a video");
+        canvas.btnUseStarToContinue = ViewKit.AddButton(panelMain, "ButtonUseMagicHat", canvas, "ButtonUseMagicHat", "Use a hat");
+        canvas.btnClose = ViewKit.AddButton(panelMain, "ButtonNo", canvas, "ButtonNo", "No thanks");
+        return canvas.gameObject;
+    }
+
+    // ------------------------------------------------------------------------------------------
+    //  Popups shared with the square game
+    // ------------------------------------------------------------------------------------------
+
+    /// <summary>
+    /// What the continue offers of both games share (a screen-space overlay that slides in): the
+    /// score, best and title, and the countdown of five hidden numbers with its two particles
+    /// (played by the countdown). The caller adds the buttons.
+    /// </summary>
+    static CanvasGameOverContinue ContinueCanvas(string name, string title, out GameObject panelMain)
+    {
+        var canvas = ViewKit.Popup<CanvasGameOverContinue>(name, RenderMode.ScreenSpaceOverlay, 20, 900f, 1200f);
+        panelMain = canvas.panelMain;
         canvas.mainImage = ViewKit.AddImage(panelMain, "MainImage");
         canvas.spriteBombExploded = ViewKit.Blank("BombExploded");
+        if (title != null)
+        {
+            ViewKit.AddText(panelMain, "TextTitle", title);
+        }
         canvas.textFinalPoints = ViewKit.AddText(panelMain, "TextFinalPoints", "0");
         canvas.textBest = ViewKit.AddText(panelMain, "TextBest", "0");
         canvas.imageBest = ViewKit.AddImage(panelMain, "ImageBest");
-        canvas.txtNumStar = ViewKit.AddText(panelMain, "TextNumStar", "1");
         canvas.panelGameOver = ViewKit.Child(panelMain, "PanelGameOver", true);
 
         var countdown = ViewKit.Child(panelMain, "Countdown", true);
@@ -408,25 +438,15 @@ public static partial class Views
             number.SetActive(false);
             canvas.countdownNumbers[i] = number;
         }
-        canvas.particleSystemCD1 = ViewKit.AddParticles(countdown, "ParticleCD1");
-        canvas.particleSystemCD2 = ViewKit.AddParticles(countdown, "ParticleCD2");
+        canvas.particleSystemCD1 = ViewKit.AddParticles(countdown, "ParticleCD1", false);
+        canvas.particleSystemCD2 = ViewKit.AddParticles(countdown, "ParticleCD2", false);
 
         canvas.spriteContinueVideo = ViewKit.Blank("ContinueVideo");
         canvas.spriteContinueVideoHover = ViewKit.Blank("ContinueVideoHover");
         canvas.spriteContinueFree = ViewKit.Blank("ContinueFree");
         canvas.spriteContinueFreeHover = ViewKit.Blank("ContinueFreeHover");
-
-        canvas.btnContinue = ViewKit.AddButton(panelMain, "ButtonContinue", canvas,
-            useHat ? "ButtonUseMagicHat" : "ButtonWatchVideo", useHat ? "Use a hat" : "Watch a video");
-        canvas.btnWatchAdsToContinue = ViewKit.AddButton(panelMain, "ButtonWatchVideo", canvas, "ButtonWatchVideo", "Watch a video");
-        canvas.btnUseStarToContinue = ViewKit.AddButton(panelMain, "ButtonUseMagicHat", canvas, "ButtonUseMagicHat", "Use a hat");
-        canvas.btnClose = ViewKit.AddButton(panelMain, "ButtonNo", canvas, "ButtonNo", "No thanks");
-        return go;
+        return canvas;
     }
-
-    // ------------------------------------------------------------------------------------------
-    //  Popups shared with the square game
-    // ------------------------------------------------------------------------------------------
 
     /// <summary>
     /// Pause (Screen Space-Camera: it moves its panel through Camera.main). "ButtonRestart" is
@@ -434,11 +454,8 @@ public static partial class Views
     /// </summary>
     static GameObject BuildCanvasPause()
     {
-        GameObject panelMain;
-        var go = PopupCanvas("CanvasPause", RenderMode.ScreenSpaceCamera, 30, out panelMain, out var panelBgr);
-        var pause = ViewKit.Add<CanvasPause>(go);
-        pause.panelMain = panelMain;
-        pause.panelBgr = panelBgr;
+        var pause = ViewKit.Popup<CanvasPause>("CanvasPause", RenderMode.ScreenSpaceCamera, 30, 900f, 1200f);
+        var panelMain = pause.panelMain;
         pause.particleTitle = ViewKit.AddParticles(panelMain, "ParticleTitle").gameObject;
         ViewKit.AddText(panelMain, "TextTitle", "Paused");
         ViewKit.AddButton(panelMain, "ButtonClose", pause, "ButtonClose", "Resume");
@@ -447,7 +464,7 @@ public static partial class Views
         ViewKit.AddButton(panelMain, "ButtonBuyMagicHat", pause, "ButtonBuyMagicHat", "Buy 3 hats");
         ViewKit.AddButton(panelMain, "ButtonShop", pause, "ButtonShowShopNow", "Shop");
         pause.goButtonQuest = ViewKit.AddButton(panelMain, "ButtonQuest", pause, "ButtonShowQuest", "Quests").gameObject;
-        return go;
+        return pause.gameObject;
     }
 
     /// <summary>
@@ -455,32 +472,26 @@ public static partial class Views
     /// </summary>
     static GameObject BuildCanvasBuyMagicHat()
     {
-        GameObject panelMain;
-        var go = PopupCanvas("CanvasBuyMagicHat", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out var panelBgr);
-        var buy = ViewKit.Add<CanvasBuyMagicHat>(go);
-        buy.panelMain = panelMain;
-        buy.panelBgr = panelBgr;
+        var buy = ViewKit.Popup<CanvasBuyMagicHat>("CanvasBuyMagicHat", RenderMode.ScreenSpaceOverlay, 20, 900f, 1200f);
+        var panelMain = buy.panelMain;
         ViewKit.AddText(panelMain, "TextTitle", "Magic Hats");
         ViewKit.AddButton(panelMain, "ButtonBuyMagicHat", buy, "ButtonBuyMagicHat", "Buy 3 hats");
         ViewKit.AddButton(panelMain, "ButtonNoAds", buy, "ButtonNoAds", "No ads");
         ViewKit.AddButton(panelMain, "ButtonBack", buy, "ButtonBack", "Back");
         ViewKit.AddButton(panelMain, "ButtonQuestion", buy, "ButtonQuestion", "?");
-        return go;
+        return buy.gameObject;
     }
 
     /// <summary>
     /// Game over (Screen Space-Camera, panel shown in place: showAnchor None). Score counts up in
     /// TextFinalPoints; listUI pops out before a restart; the restart button is named
     /// "ButtonRestart". The best-score badge and the dark panel are used by the new-best effect.
+    /// The picture share (GameOverShareSocial) draws the square board only.
     /// </summary>
-    /// <summary>The game-over screen; the picture share (GameOverShareSocial) draws the square board only.</summary>
     static GameObject BuildCanvasGameOver(bool shareScreenshot)
     {
-        GameObject panelMain;
-        var go = PopupCanvas("CanvasGameOver", RenderMode.ScreenSpaceCamera, 30, out panelMain, out var panelBgr);
-        var over = ViewKit.Add<CanvasGameOver>(go);
-        over.panelMain = panelMain;
-        over.panelBgr = panelBgr;
+        var over = ViewKit.Popup<CanvasGameOver>("CanvasGameOver", RenderMode.ScreenSpaceCamera, 30, 900f, 1200f);
+        var panelMain = over.panelMain;
         over.showAnchor = CanvasGame.PopUpAnchor.None;
         over.hideAnchor = CanvasGame.PopUpAnchor.None;
         over.mainImage = ViewKit.AddImage(panelMain, "MainImage");
@@ -500,37 +511,15 @@ public static partial class Views
         {
             var share = ViewKit.AddButton(panelMain, "ButtonShare", null, null, "Share");
             var screenshot = ViewKit.Add<ButtonShareScreenshot>(share.gameObject);
-            screenshot.shareSocialPrefab = ViewKit.LoadPrefab("Prefab/GameOverShareSocial");
+            screenshot.shareSocialPrefab = ViewKit.LoadPrefab(GameOverShareSocialPath);
             share.onClick.AddPersistentListener(screenshot, "OnClick");
         }
         var shareFb = ViewKit.AddButton(panelMain, "ButtonShareFacebook", null, null);
         over.buttonShareFb = ViewKit.Add<ButtonShareFacebook>(shareFb.gameObject);
         over.buttonShareFb.textNumHats = ViewKit.AddText(shareFb.gameObject, "TextNumHats", "");
         shareFb.onClick.AddPersistentListener(over.buttonShareFb, "OnClick");
-        over.panelDark = ViewKit.AddImage(go, "PanelDark").gameObject;
+        over.panelDark = ViewKit.AddImage(over.gameObject, "PanelDark").gameObject;
         over.panelDark.SetActive(false);
-        return go;
+        return over.gameObject;
     }
-
-    // ------------------------------------------------------------------------------------------
-    //  Helpers
-    // ------------------------------------------------------------------------------------------
-
-    /// <summary>
-    /// A popup canvas: the root Canvas, a full-screen background "PanelBgr" (an Image, faded by
-    /// CanvasGame) and the moving "PanelMain" (a RectTransform of the given size in pixels).
-    /// </summary>
-    static GameObject PopupCanvas(string name, RenderMode mode, int sortingOrder, out GameObject panelMain, out GameObject panelBgr)
-    {
-        var canvas = ViewKit.NewCanvas(name, mode, sortingOrder);
-        var go = canvas.gameObject;
-        var bgr = ViewKit.AddImage(go, "PanelBgr");
-        bgr.color = new Color(0f, 0f, 0f, 0f);
-        ((RectTransform)bgr.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-        panelBgr = bgr.gameObject;
-        panelMain = ViewKit.Child(go, "PanelMain", true);
-        ((RectTransform)panelMain.transform).sizeDelta = new Vector2(900f, 1200f);
-        return go;
-    }
-
 }

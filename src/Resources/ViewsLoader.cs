@@ -57,7 +57,8 @@ public static partial class Views
 
     static GameObject BuildBackground()
     {
-        // Found by name and hidden by MainCameraLoadScene when the colour background is used.
+        // Found by name and hidden by MainCameraLoadScene (in the menu by CanvasMainMenu.Start) when
+        // the colour background is used.
         var go = ViewKit.Child(null, "background");
         ViewKit.AddSprite(go);
         return go;
@@ -82,14 +83,14 @@ public static partial class Views
 
         services.canvasTutorialPrefab = ViewKit.LoadPrefab("Prefab/CanvasTutorialPrefab");
         services.canvasShop = ViewKit.LoadPrefab("Prefab/CanvasShop");
-        services.canvasQuest = ViewKit.LoadPrefab("Prefab/CanvasQuest");
-        services.canvasSpinWheel = ViewKit.LoadPrefab("Prefab/CanvasSpinWheel");
-        services.canvasQuestCompleted = ViewKit.LoadPrefab("Prefab/CanvasQuestCompleted");
-        services.canvasQuestCompleted2 = ViewKit.LoadPrefab("Prefab/CanvasQuestCompleted2");
-        services.canvasRankingNotification = ViewKit.LoadPrefab("Prefab/CanvasRankingNotification");
-        services.canvasExitGamePrefab = ViewKit.LoadPrefab("Prefab/CanvasExitGamePrefab");
-        services.canvasUseItem = ViewKit.LoadPrefab("Prefab/CanvasUseItem");
-        services.canvasLevelCompleted = ViewKit.LoadPrefab("Prefab/CanvasLevelCompleted");
+        services.canvasQuest = ViewKit.LoadPrefab(CanvasQuestPath);
+        services.canvasSpinWheel = ViewKit.LoadPrefab(CanvasSpinWheelPath);
+        services.canvasQuestCompleted = ViewKit.LoadPrefab(CanvasQuestCompletedPath);
+        services.canvasQuestCompleted2 = ViewKit.LoadPrefab(CanvasQuestCompleted2Path);
+        services.canvasRankingNotification = ViewKit.LoadPrefab(CanvasRankingNotificationPath);
+        services.canvasExitGamePrefab = ViewKit.LoadPrefab(CanvasExitGamePrefabPath);
+        services.canvasUseItem = ViewKit.LoadPrefab(CanvasUseItemPath);
+        services.canvasLevelCompleted = ViewKit.LoadPrefab(CanvasLevelCompletedPath);
         services.tutorialNewControllerPrefab = ViewKit.LoadPrefab<TutorialNewController>("Prefab/TutorialNewControllerPrefab");
         services.tutorialNewControllerHatPrefab = ViewKit.LoadPrefab<TutorialNewController>("Prefab/TutorialNewControllerHatPrefab");
         // canvasDailyIntroPrefab, canvasDailyGameOverPrefab and canvasDailyWonPrefab stay empty:
@@ -169,9 +170,7 @@ public static partial class Views
         var actions = ViewKit.Add<LunarConsolePluginInternal.LunarConsoleLegacyActions>(lunar);
         var close = new LunarConsolePluginInternal.LunarConsoleLegacyAction("Close debug canvas");
         close.calls.AddPersistentListener(debug, "CloseCanvas");
-        typeof(LunarConsolePluginInternal.LunarConsoleLegacyActions)
-            .GetField("m_actions", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(actions, new List<LunarConsolePluginInternal.LunarConsoleLegacyAction> { close });
+        ViewKit.SetSerialized(actions, "m_actions", new List<LunarConsolePluginInternal.LunarConsoleLegacyAction> { close });
         return go;
     }
 

@@ -16,8 +16,8 @@ public static partial class Views
 
     /// <summary>
     /// The builders of the menu views. Screen Space-Overlay canvases are laid out in screen pixels
-    /// (the root at the screen centre, as the menu code positions them); Screen Space-Camera
-    /// canvases in world units of the orthographic camera.
+    /// (the engine puts the root at the screen centre); Screen Space-Camera canvases in world units
+    /// of the orthographic camera.
     /// </summary>
     static class MenuViews
     {
@@ -32,7 +32,7 @@ public static partial class Views
         public static void Register()
         {
             SceneRoot(Menu, "Main Camera", BuildMenuCamera);
-            SceneRoot(Menu, "background", BuildMenuBackground);
+            SceneRoot(Menu, "background", BuildBackground);
             SceneRoot(Menu, "CanvasMainMenu", BuildCanvasMainMenu);
 
             Prefab("Prefab/CanvasNewGame", BuildCanvasNewGame);
@@ -62,7 +62,6 @@ public static partial class Views
         static GameObject Overlay(string name, int sortingOrder)
         {
             var go = ViewKit.NewCanvas(name, RenderMode.ScreenSpaceOverlay, sortingOrder).gameObject;
-            go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
             ((RectTransform)go.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             return go;
         }
@@ -73,49 +72,6 @@ public static partial class Views
         static GameObject CameraCanvas(string name, int sortingOrder)
         {
             return ViewKit.NewCanvas(name, RenderMode.ScreenSpaceCamera, sortingOrder).gameObject;
-        }
-
-        /// <summary>
-        /// A UI panel of that size at a local position.
-        /// </summary>
-        static GameObject Panel(GameObject parent, string name, float width, float height, float x = 0f, float y = 0f)
-        {
-            var go = ViewKit.Child(parent, name, true);
-            ((RectTransform)go.transform).sizeDelta = new Vector2(width, height);
-            go.transform.localPosition = new Vector3(x, y);
-            return go;
-        }
-
-        /// <summary>
-        /// The full-screen dark Image behind a popup, transparent until the popup fades it in.
-        /// </summary>
-        static Image Backdrop(GameObject parent, string name, float alpha = 0f)
-        {
-            var image = ViewKit.AddImage(parent, name);
-            image.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
-            image.color = new Color(0f, 0f, 0f, alpha);
-            return image;
-        }
-
-        static T At<T>(T component, float x, float y) where T : Component
-        {
-            component.transform.localPosition = new Vector3(x, y);
-            return component;
-        }
-
-        /// <summary>
-        /// A star that flies to the hat counter (Star: the sprite and its particles). Created inside a
-        /// prefab builder it is an asset, instantiated by PanelReward.
-        /// </summary>
-        static GameObject RewardStar()
-        {
-            var go = ViewKit.Child(null, "Star");
-            var star = ViewKit.Add<Star>(go);
-            star.spriteStar = ViewKit.Blank("star");
-            star.sp = ViewKit.AddSprite(go, "star");
-            var particles = ViewKit.AddParticles(go, "ParticleStar");
-            star.particleStar = particles;
-            return go;
         }
 
         /// <summary>
@@ -137,27 +93,23 @@ public static partial class Views
         /// </summary>
         static PanelReward AddPanelReward(GameObject parent, GameObject starHolder, bool destroyAfterClaim)
         {
-            var go = Panel(parent, "PanelReward", 5f, 6f);
+            var go = ViewKit.Panel(parent, "PanelReward", 5f, 6f);
             var panel = ViewKit.Add<PanelReward>(go);
             panel.destroyAfterClaim = destroyAfterClaim;
             panel.starHolder = starHolder;
 
-            var canvasStar = Panel(go, "CanvasStar", 2f, 2f);
+            var canvasStar = ViewKit.Panel(go, "CanvasStar", 2f, 2f);
             panel.canvasStar = canvasStar;
             panel.imgStar = ViewKit.AddImage(canvasStar, "ImageStar");
-            panel.txtNumStar = At(ViewKit.AddText(canvasStar, "TextNumStar", "0"), 0f, -0.8f);
-            panel.txtLost = At(ViewKit.AddText(go, "TextLost", "No reward"), 0f, -0.8f);
+            panel.txtNumStar = ViewKit.At(ViewKit.AddText(canvasStar, "TextNumStar", "0"), 0f, -0.8f);
+            panel.txtLost = ViewKit.At(ViewKit.AddText(go, "TextLost", "No reward"), 0f, -0.8f);
             panel.txtLost.gameObject.SetActive(false);
             panel.particle = ViewKit.AddParticles(go, "ParticleStarHit");
             panel.prefabParticleHolder = RewardParticles();
-            panel.prefabStar = RewardStar();
-            panel.listStarSprites = new Sprite[4];
-            for (int i = 0; i < panel.listStarSprites.Length; i++)
-            {
-                panel.listStarSprites[i] = ViewKit.Blank("star_" + i);
-            }
+            panel.prefabStar = ViewKit.RewardStar();
+            panel.listStarSprites = ViewKit.Blanks("star", 4);
 
-            var claim = At(ViewKit.AddButton(go, "ButtonClaim", panel, "ClaimReward", "Claim"), 0f, -2.2f);
+            var claim = ViewKit.At(ViewKit.AddButton(go, "ButtonClaim", panel, "ClaimReward", "Claim"), 0f, -2.2f);
             claim.image.color = new Color(1f, 1f, 1f, 0f);
             claim.gameObject.SetActive(false);
             panel.btnClaim = claim;
@@ -169,21 +121,11 @@ public static partial class Views
         /// </summary>
         static GameObject AddHatCounter(GameObject parent, string name, float x, float y)
         {
-            var bar = Panel(parent, name, 5f, 1f, x, y);
+            var bar = ViewKit.Panel(parent, name, 5f, 1f, x, y);
             ViewKit.AddImage(bar, "ImageMagicHat");
-            var text = At(ViewKit.AddText(bar, "TextMagicHat", "0"), 0.8f, 0f);
+            var text = ViewKit.At(ViewKit.AddText(bar, "TextMagicHat", "0"), 0.8f, 0f);
             ViewKit.Add<TextMagicHat>(text.gameObject);
             return bar;
-        }
-
-        static Sprite[] Sprites(string name, int count)
-        {
-            var sprites = new Sprite[count];
-            for (int i = 0; i < count; i++)
-            {
-                sprites[i] = ViewKit.Blank(name + "_" + i);
-            }
-            return sprites;
         }
 
         // ----------------------------------------
@@ -197,14 +139,6 @@ public static partial class Views
             return go;
         }
 
-        static GameObject BuildMenuBackground()
-        {
-            // Found by name and hidden by CanvasMainMenu.Start when the colour background is used.
-            var go = ViewKit.Child(null, "background");
-            ViewKit.AddSprite(go);
-            return go;
-        }
-
         static GameObject BuildCanvasMainMenu()
         {
             var go = Overlay("CanvasMainMenu", 0);
@@ -213,36 +147,36 @@ public static partial class Views
             ViewKit.AddText(go, "TextTitle", "Block Puzzle").transform.localPosition = new Vector3(0f, 750f);
 
             // Play.
-            menu.buttonPlay = At(ViewKit.AddButton(go, "ButtonPlayNow", menu, "ButtonPlayNow", "Play Now"), 0f, 450f);
-            At(ViewKit.AddButton(go, "ButtonPlayHex", menu, "ButtonPlayHex", "Play Hex"), -250f, 250f);
-            At(ViewKit.AddButtonArg(go, "ButtonPlay1010", menu, "ButtonPlay1010WithSize", VersionConfig.DELTA_SIZE, "Play 1010"), 250f, 250f);
-            At(ViewKit.AddButtonArg(go, "ButtonPlay1010Size8", menu, "ButtonPlay1010WithSize", 8, "Play 1010 8x8"), 250f, 100f);
-            At(ViewKit.AddButtonArg(go, "ButtonPlay1010Size9", menu, "ButtonPlay1010WithSize", 9, "Play 1010 9x9"), 350f, -50f);
-            At(ViewKit.AddButton(go, "ButtonPlayDoubleCross", menu, "ButtonPlayDoubleCross", "Double Cross"), -250f, 100f);
+            menu.buttonPlay = ViewKit.At(ViewKit.AddButton(go, "ButtonPlayNow", menu, "ButtonPlayNow", "Play Now"), 0f, 450f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonPlayHex", menu, "ButtonPlayHex", "Play Hex"), -250f, 250f);
+            ViewKit.At(ViewKit.AddButtonArg(go, "ButtonPlay1010", menu, "ButtonPlay1010WithSize", VersionConfig.DELTA_SIZE, "Play 1010"), 250f, 250f);
+            ViewKit.At(ViewKit.AddButtonArg(go, "ButtonPlay1010Size8", menu, "ButtonPlay1010WithSize", 8, "Play 1010 8x8"), 250f, 100f);
+            ViewKit.At(ViewKit.AddButtonArg(go, "ButtonPlay1010Size9", menu, "ButtonPlay1010WithSize", 9, "Play 1010 9x9"), 350f, -50f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonPlayDoubleCross", menu, "ButtonPlayDoubleCross", "Double Cross"), -250f, 100f);
 
             menu.buttonDailyMode = AddDailyModeButton(go);
             AddGiftButton(go);
 
-            menu.buttonWatchAd = At(ViewKit.AddButton(go, "ButtonWatchAds", menu, "ButtonWatchAds", "Watch a video for hats"), 0f, -300f);
+            menu.buttonWatchAd = ViewKit.At(ViewKit.AddButton(go, "ButtonWatchAds", menu, "ButtonWatchAds", "Watch a video for hats"), 0f, -300f);
 
             // The wheel; its icon spins forever (SpinInfinity), the extra-spin panel shows only in the
             // cooldown (LoadTimeData).
-            var wheel = At(ViewKit.AddButton(go, "ButtonWheel", menu, "ButtonWheel"), 350f, -300f);
+            var wheel = ViewKit.At(ViewKit.AddButton(go, "ButtonWheel", menu, "ButtonWheel"), 350f, -300f);
             menu.buttonSpinWheel = wheel;
             menu.spinWheelIcon = ViewKit.AddImage(wheel.gameObject, "SpinWheelIcon").gameObject;
             menu.panelMoreSpin = ViewKit.AddImage(wheel.gameObject, "PanelMoreSpin").gameObject;
             menu.panelMoreSpin.SetActive(false);
 
-            At(ViewKit.AddButton(go, "ButtonShop", menu, "ButtonShop", "Shop"), -350f, -300f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonShop", menu, "ButtonShop", "Shop"), -350f, -300f);
 
             // Bottom row. "ButtonSettings" is found by name: the more-settings popup opens at its height.
-            At(ViewKit.AddButton(go, "ButtonLeaderboard", menu, "ButtonLeader", "Leaderboard"), -400f, -750f);
-            At(ViewKit.AddButton(go, "ButtonRate", menu, "ButtonRate", "Rate"), -240f, -750f);
-            At(ViewKit.AddButton(go, "ButtonNoAds", menu, "ButtonNoAds", "No Ads"), -80f, -750f);
-            At(ViewKit.AddButton(go, "ButtonSettings", menu, "ButtonSettings", "Skins"), 80f, -750f);
-            At(ViewKit.AddButton(go, "ButtonMoreSettings", menu, "ButtonMoreSettings", "Settings"), 240f, -750f);
-            At(ViewKit.AddButton(go, "ButtonDayNight", menu, "ButtonToogleDayNight", "Day/Night"), 400f, -750f);
-            At(ViewKit.AddButton(go, "ButtonTutorial", menu, "ButtonShowTutorial", "Tutorial"), 400f, 750f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonLeaderboard", menu, "ButtonLeader", "Leaderboard"), -400f, -750f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonRate", menu, "ButtonRate", "Rate"), -240f, -750f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonNoAds", menu, "ButtonNoAds", "No Ads"), -80f, -750f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonSettings", menu, "ButtonSettings", "Skins"), 80f, -750f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonMoreSettings", menu, "ButtonMoreSettings", "Settings"), 240f, -750f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonDayNight", menu, "ButtonToogleDayNight", "Day/Night"), 400f, -750f);
+            ViewKit.At(ViewKit.AddButton(go, "ButtonTutorial", menu, "ButtonShowTutorial", "Tutorial"), 400f, 750f);
 
             AddMoreGames(go);
 
@@ -250,7 +184,7 @@ public static partial class Views
             menu.canvasMoreSettings = ViewKit.LoadPrefab<Canvas>("Prefab/CanvasSetting");
 
             // Blocks the menu while the hat tutorial runs (TutorialNewController).
-            var disable = Backdrop(go, "PanelDisable", 0.5f);
+            var disable = ViewKit.Backdrop(go, "PanelDisable", 0.5f);
             disable.gameObject.SetActive(false);
             menu.panelDisable = disable.gameObject;
             return go;
@@ -262,13 +196,13 @@ public static partial class Views
         /// </summary>
         static Button AddDailyModeButton(GameObject menu)
         {
-            var button = At(ViewKit.AddButton(menu, "ButtonDailyMode", null, null, "Daily"), 0f, -50f);
+            var button = ViewKit.At(ViewKit.AddButton(menu, "ButtonDailyMode", null, null, "Daily"), 0f, -50f);
             var daily = ViewKit.Add<DailyModeButton>(button.gameObject);
             button.onClick.AddPersistentListener(daily, "ButtonDailyMode");
             daily.button = button;
             daily.spriteLocked = ViewKit.Blank("daily_mode_locked");
             daily.halo = ViewKit.AddImage(button.gameObject, "Halo").gameObject;
-            var countdownBgr = At(ViewKit.AddImage(button.gameObject, "TextDailyCountDownBgr"), 0f, -80f);
+            var countdownBgr = ViewKit.At(ViewKit.AddImage(button.gameObject, "TextDailyCountDownBgr"), 0f, -80f);
             daily.textDailyCountDownBgr = countdownBgr.gameObject;
             daily.textDailyCountDown = ViewKit.AddText(countdownBgr.gameObject, "TextDailyCountDown", "");
             daily.textDailyCountDown.gameObject.SetActive(false);
@@ -282,7 +216,7 @@ public static partial class Views
         /// </summary>
         static void AddGiftButton(GameObject menu)
         {
-            var button = At(ViewKit.AddButton(menu, "ButtonGift", null, null), -350f, -50f);
+            var button = ViewKit.At(ViewKit.AddButton(menu, "ButtonGift", null, null), -350f, -50f);
             var gift = ViewKit.Add<ButtonGift>(button.gameObject);
             button.onClick.AddPersistentListener(gift, "ReceiveGift");
             gift.button = button;
@@ -291,11 +225,11 @@ public static partial class Views
             gift.spriteButtonGiftDisable = ViewKit.Blank("gift_disable");
             button.image.sprite = gift.spriteButtonGiftNormal;
             gift.imageGift = ViewKit.AddImage(button.gameObject, "ImageGift");
-            gift.textCountdown = At(ViewKit.AddText(button.gameObject, "TextCountdown", ""), 0f, -80f);
+            gift.textCountdown = ViewKit.At(ViewKit.AddText(button.gameObject, "TextCountdown", ""), 0f, -80f);
             gift.textCountdown.gameObject.SetActive(false);
             gift.imageWatchVideo = ViewKit.AddImage(button.gameObject, "ImageWatchVideo");
             gift.imageWatchVideo.gameObject.SetActive(false);
-            gift.imageHaveGiftNoti = At(ViewKit.AddImage(button.gameObject, "ImageHaveGiftNoti"), 50f, 50f);
+            gift.imageHaveGiftNoti = ViewKit.At(ViewKit.AddImage(button.gameObject, "ImageHaveGiftNoti"), 50f, 50f);
         }
 
         /// <summary>
@@ -304,12 +238,12 @@ public static partial class Views
         /// </summary>
         static void AddMoreGames(GameObject menu)
         {
-            var go = Panel(menu, "MoreGamesContainer", 900f, 200f, 0f, -550f);
+            var go = ViewKit.Panel(menu, "MoreGamesContainer", 900f, 200f, 0f, -550f);
             var container = ViewKit.Add<MoreGamesContainer>(go);
             container.buttons = new ButtonMoreGames[MoreGamesSlots];
             for (int i = 0; i < MoreGamesSlots; i++)
             {
-                var button = At(ViewKit.AddButton(go, "ButtonMoreGames" + i, null, null), (i - (MoreGamesSlots - 1) / 2f) * 250f, 0f);
+                var button = ViewKit.At(ViewKit.AddButton(go, "ButtonMoreGames" + i, null, null), (i - (MoreGamesSlots - 1) / 2f) * 250f, 0f);
                 var more = ViewKit.Add<ButtonMoreGames>(button.gameObject);
                 button.onClick.AddPersistentListener(more, "ShowGame");
                 more.button = button;
@@ -329,18 +263,15 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasNewGame()
         {
-            var go = Overlay("CanvasNewGame", 10);
-            var canvas = ViewKit.Add<CanvasNewGame>(go);
-            canvas.panelBgr = Backdrop(go, "PanelBgr").gameObject;
-            var main = Panel(go, "PanelMain", 900f, 1200f);
-            canvas.panelMain = main;
+            var canvas = ViewKit.Popup<CanvasNewGame>("CanvasNewGame", RenderMode.ScreenSpaceOverlay, 10, 900f, 1200f);
+            var main = canvas.panelMain;
             ViewKit.AddText(main, "TextTitle", "Choose a mode").transform.localPosition = new Vector3(0f, 450f);
-            At(ViewKit.AddButton(main, "ButtonClassic", canvas, "ButtonClassic", "Classic"), 0f, 250f);
-            At(ViewKit.AddButton(main, "ButtonBombMode", canvas, "ButtonBombMode", "Bomb"), 0f, 100f);
-            canvas.buttonHard = At(ViewKit.AddButton(main, "ButtonHardMode", canvas, "ButtonHardMode", "Hard"), 0f, -50f);
-            At(ViewKit.AddButton(main, "ButtonRotateMode", canvas, "ButtonRotateMode", "Rotate"), 0f, -200f);
-            At(ViewKit.AddButton(main, "ButtonCloseNewGame", canvas, "HidePanelMain", "X"), 380f, 530f);
-            return go;
+            ViewKit.At(ViewKit.AddButton(main, "ButtonClassic", canvas, "ButtonClassic", "Classic"), 0f, 250f);
+            ViewKit.At(ViewKit.AddButton(main, "ButtonBombMode", canvas, "ButtonBombMode", "Bomb"), 0f, 100f);
+            canvas.buttonHard = ViewKit.At(ViewKit.AddButton(main, "ButtonHardMode", canvas, "ButtonHardMode", "Hard"), 0f, -50f);
+            ViewKit.At(ViewKit.AddButton(main, "ButtonRotateMode", canvas, "ButtonRotateMode", "Rotate"), 0f, -200f);
+            ViewKit.At(ViewKit.AddButton(main, "ButtonCloseNewGame", canvas, "HidePanelMain", "X"), 380f, 530f);
+            return canvas.gameObject;
         }
 
         /// <summary>
@@ -358,11 +289,11 @@ public static partial class Views
             canvas.buttons = new Button[SkinCount];
             for (int i = 0; i < SkinCount; i++)
             {
-                var button = At(ViewKit.AddButtonArg(main.gameObject, "ButtonSkin" + i, canvas, "ButtonSelect", i), (i - 1) * 250f, 100f);
+                var button = ViewKit.At(ViewKit.AddButtonArg(main.gameObject, "ButtonSkin" + i, canvas, "ButtonSelect", i), (i - 1) * 250f, 100f);
                 ViewKit.AddImage(button.gameObject, "Color");
                 canvas.buttons[i] = button;
             }
-            At(ViewKit.AddButton(main.gameObject, "ButtonBack", canvas, "ButtonBack", "Back"), 0f, -450f);
+            ViewKit.At(ViewKit.AddButton(main.gameObject, "ButtonBack", canvas, "ButtonBack", "Back"), 0f, -450f);
             return go;
         }
 
@@ -373,11 +304,8 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasSetting()
         {
-            var go = CameraCanvas("CanvasSetting", 10);
-            var canvas = ViewKit.Add<CanvasSetting>(go);
-            canvas.panelBgr = Backdrop(go, "PanelBgr").gameObject;
-            var main = Panel(go, "PanelMain", 900f, 1300f);
-            canvas.panelMain = main;
+            var canvas = ViewKit.Popup<CanvasSetting>("CanvasSetting", RenderMode.ScreenSpaceCamera, 10, 900f, 1300f);
+            var main = canvas.panelMain;
             canvas.particleTitle = ViewKit.AddParticles(main, "ParticleTitle").gameObject;
             ViewKit.AddText(main, "TextTitle", "Settings").transform.localPosition = new Vector3(0f, 4f);
 
@@ -387,10 +315,10 @@ public static partial class Views
             toggle.spriteSoundOff = ViewKit.Blank("sound_off");
             toggle.spriteMusicOn = ViewKit.Blank("music_on");
             toggle.spriteMusicOff = ViewKit.Blank("music_off");
-            toggle.buttonSound = At(ViewKit.AddButton(soundMusic, "ButtonSound", toggle, "ToggleSound", "Sound"), -1.2f, 2.5f);
-            toggle.buttonMusic = At(ViewKit.AddButton(soundMusic, "ButtonMusic", toggle, "ToggleMusic", "Music"), 0f, 2.5f);
+            toggle.buttonSound = ViewKit.At(ViewKit.AddButton(soundMusic, "ButtonSound", toggle, "ToggleSound", "Sound"), -1.2f, 2.5f);
+            toggle.buttonMusic = ViewKit.At(ViewKit.AddButton(soundMusic, "ButtonMusic", toggle, "ToggleMusic", "Music"), 0f, 2.5f);
 
-            var vibration = At(ViewKit.AddButton(main, "ButtonVibration", null, null, "Vibration"), 1.2f, 2.5f);
+            var vibration = ViewKit.At(ViewKit.AddButton(main, "ButtonVibration", null, null, "Vibration"), 1.2f, 2.5f);
             var vibrate = ViewKit.Add<ButtonVibration>(vibration.gameObject);
             vibration.onClick.AddPersistentListener(vibrate, "OnClick");
             vibrate.firebaseEventKey = "settings_click_vibration";
@@ -409,10 +337,10 @@ public static partial class Views
             AddFunctionButton<ButtonRate>(main, "ButtonRateSettings", "Rate", "settings_click_rate", 0f, 1f);
             AddFunctionButton<ButtonRemoveAds>(main, "ButtonRemoveAdsSettings", "Remove Ads", "settings_click_remove_ads", 1.2f, 1f);
             var watch = AddFunctionButton<ButtonWatchRewardAds>(main, "ButtonWatchRewardAds", "Watch a video", "settings_click_reward_ads", 0f, -0.5f);
-            watch.textNumHat = At(ViewKit.AddText(watch.gameObject, "TextNumHat", ""), 0.6f, 0f);
+            watch.textNumHat = ViewKit.At(ViewKit.AddText(watch.gameObject, "TextNumHat", ""), 0.6f, 0f);
 
-            At(ViewKit.AddButton(main, "ButtonCloseSetting", canvas, "HidePanelMain", "X"), 2f, 4f);
-            return go;
+            ViewKit.At(ViewKit.AddButton(main, "ButtonCloseSetting", canvas, "HidePanelMain", "X"), 2f, 4f);
+            return canvas.gameObject;
         }
 
         /// <summary>
@@ -420,7 +348,7 @@ public static partial class Views
         /// </summary>
         static T AddFunctionButton<T>(GameObject parent, string name, string label, string eventKey, float x, float y) where T : ButtonFunction
         {
-            var button = At(ViewKit.AddButton(parent, name, null, null, label), x, y);
+            var button = ViewKit.At(ViewKit.AddButton(parent, name, null, null, label), x, y);
             var function = ViewKit.Add<T>(button.gameObject);
             function.firebaseEventKey = eventKey;
             button.onClick.AddPersistentListener(function, "OnClick");
@@ -436,13 +364,13 @@ public static partial class Views
             var go = Overlay("CanvasMoreSettingsPopup", 10);
             var popup = ViewKit.Add<CanvasMainMenuPopUp>(go);
             ViewKit.AddButton(go, "PanelClose", popup, "ButtonClose").image.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
-            var panel = Panel(go, "PanelButtons", 700f, 200f);
+            var panel = ViewKit.Panel(go, "PanelButtons", 700f, 200f);
             panel.transform.localScale = Vector3.zero;
             popup.panelButtonsObj = panel;
-            At(ViewKit.AddButton(panel, "ButtonRemoveAdsPopup", popup, "ButtonRemoveAds", "Remove Ads"), -240f, 0f);
-            At(ViewKit.AddButton(panel, "ButtonFacebook", popup, "ButtonFacebook", "Facebook"), -80f, 0f);
-            At(ViewKit.AddButton(panel, "ButtonTwitter", popup, "ButtonTwitter", "Twitter"), 80f, 0f);
-            At(ViewKit.AddButton(panel, "ButtonFreeTips", popup, "ButtonFreeTips", "Tips"), 240f, 0f);
+            ViewKit.At(ViewKit.AddButton(panel, "ButtonRemoveAdsPopup", popup, "ButtonRemoveAds", "Remove Ads"), -240f, 0f);
+            ViewKit.At(ViewKit.AddButton(panel, "ButtonFacebook", popup, "ButtonFacebook", "Facebook"), -80f, 0f);
+            ViewKit.At(ViewKit.AddButton(panel, "ButtonTwitter", popup, "ButtonTwitter", "Twitter"), 80f, 0f);
+            ViewKit.At(ViewKit.AddButton(panel, "ButtonFreeTips", popup, "ButtonFreeTips", "Tips"), 240f, 0f);
             return go;
         }
 
@@ -450,11 +378,11 @@ public static partial class Views
         {
             var go = Overlay("CanvasAddMagicHat", 20);
             var canvas = ViewKit.Add<CanvasAddMagicHat>(go);
-            Backdrop(go, "PanelBgr", 0.8f);
-            var main = Panel(go, "PanelMain", 800f, 500f);
+            ViewKit.Backdrop(go, "PanelBgr", 0.8f);
+            var main = ViewKit.Panel(go, "PanelMain", 800f, 500f);
             ViewKit.AddImage(main, "ImageMagicHat").transform.localPosition = new Vector3(0f, 120f);
             canvas.textMessage = ViewKit.AddText(main, "TextMessage", "");
-            At(ViewKit.AddButton(main, "ButtonOKMagicHat", canvas, "DestroyMe", "OK"), 0f, -170f);
+            ViewKit.At(ViewKit.AddButton(main, "ButtonOKMagicHat", canvas, "DestroyMe", "OK"), 0f, -170f);
             return go;
         }
 
@@ -489,7 +417,7 @@ public static partial class Views
         {
             var go = Overlay("CanvasLoading", 80);
             ViewKit.Add<CanvasLoading>(go);
-            Backdrop(go, "ImageBgr", 0.6f);
+            ViewKit.Backdrop(go, "ImageBgr", 0.6f);
             ViewKit.AddText(go, "TextLoading", "Loading...");
             return go;
         }
@@ -503,7 +431,7 @@ public static partial class Views
         static GameObject BuildCanvasClaimReward()
         {
             var go = CameraCanvas("CanvasClaimReward", 20);
-            var bgr = Backdrop(go, "ImageBgr", 0.8f);
+            ViewKit.Backdrop(go, "ImageBgr", 0.8f);
             var counter = AddHatCounter(go, "PanelMagicHat", 0f, 4.2f);
             var holder = ViewKit.Child(counter, "StarHolder", true);
             AddPanelReward(go, holder, true);
@@ -530,11 +458,9 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasShop()
         {
-            var go = CameraCanvas("CanvasShop", 15);
-            var shop = ViewKit.Add<CanvasShop>(go);
-            shop.panelBgr = Backdrop(go, "PanelBgr", 0.9f).gameObject;
-            var main = Panel(go, "PanelMain", 900f, 1600f);
-            shop.panelMain = main;
+            var shop = ViewKit.Popup<CanvasShop>("CanvasShop", RenderMode.ScreenSpaceCamera, 15, 900f, 1600f);
+            shop.panelBgr.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.9f);
+            var main = shop.panelMain;
 
             var counter = AddHatCounter(main, "PanelMagicHat", 0f, 4.2f);
             var star = ViewKit.Child(counter, "TransformStar", true);
@@ -543,20 +469,20 @@ public static partial class Views
 
             string[] packs = { "3", "15", "30", "50" };
             shop.buyHatButtons = new ButtonShop[packs.Length];
-            shop.starSprites = Sprites("shop_star", packs.Length);
+            shop.starSprites = ViewKit.Blanks("shop_star", packs.Length);
             for (int i = 0; i < packs.Length; i++)
             {
-                var button = At(ViewKit.AddButton(main, "ButtonBuy" + packs[i] + "MagicHats", null, null, "$" + VersionConfig.listPrices[i]), 0f, 3f - i * 1.1f);
+                var button = ViewKit.At(ViewKit.AddButton(main, "ButtonBuy" + packs[i] + "MagicHats", null, null, "$" + VersionConfig.listPrices[i]), 0f, 3f - i * 1.1f);
                 ViewKit.AddText(button.gameObject, "TextNumHats", packs[i] + " Magic Hats").transform.localPosition = new Vector3(-1.5f, 0f);
                 shop.buyHatButtons[i] = ViewKit.Add<ButtonShop>(button.gameObject);
             }
 
-            var removeAds = At(ViewKit.AddButton(main, "ButtonBuyRemoveAds", null, null, "$" + VersionConfig.removeAdsPrice), 0f, -1.5f);
+            var removeAds = ViewKit.At(ViewKit.AddButton(main, "ButtonBuyRemoveAds", null, null, "$" + VersionConfig.removeAdsPrice), 0f, -1.5f);
             ViewKit.AddText(removeAds.gameObject, "TextRemoveAds", "Remove Ads").transform.localPosition = new Vector3(-1.5f, 0f);
             shop.removeAdsButton = ViewKit.Add<ButtonShop>(removeAds.gameObject);
-            shop.messageAdsRemoved = At(ViewKit.AddText(main, "MessageAdsRemoved", "Ads removed!"), 0f, -1.5f).gameObject;
+            shop.messageAdsRemoved = ViewKit.At(ViewKit.AddText(main, "MessageAdsRemoved", "Ads removed!"), 0f, -1.5f).gameObject;
 
-            var temp = Panel(main, "PanelRemoveAdsTemp", 800f, 150f, 0f, -2.6f);
+            var temp = ViewKit.Panel(main, "PanelRemoveAdsTemp", 800f, 150f, 0f, -2.6f);
             var removeTemp = ViewKit.Add<PanelRemoveAdsTemp>(temp);
             removeTemp.buttonWatchAds = ViewKit.AddButton(temp, "ButtonWatchAdsRemoveAds", removeTemp, "WatchAds", "Watch a video: no ads for a while");
             var messageBgr = ViewKit.AddImage(temp, "TextMessageBgr");
@@ -565,13 +491,13 @@ public static partial class Views
             removeTemp.textMessage = ViewKit.AddText(temp, "TextMessage", "");
             removeTemp.textMessage.gameObject.SetActive(false);
 
-            shop.btnRestorePurchase = At(ViewKit.AddButton(main, "ButtonRestorePurchase", shop, "ButtonRestorePurchase", "Restore"), -1.5f, -3.7f);
-            At(ViewKit.AddButton(main, "ButtonCloseShop", shop, "HidePanelMain", "X"), 2.3f, 4.2f);
+            shop.btnRestorePurchase = ViewKit.At(ViewKit.AddButton(main, "ButtonRestorePurchase", shop, "ButtonRestorePurchase", "Restore"), -1.5f, -3.7f);
+            ViewKit.At(ViewKit.AddButton(main, "ButtonCloseShop", shop, "HidePanelMain", "X"), 2.3f, 4.2f);
 
             var reward = AddPanelReward(main, star, false);
             reward.gameObject.SetActive(false);
             shop.panelReward = reward;
-            return go;
+            return shop.gameObject;
         }
 
         /// <summary>
@@ -580,16 +506,13 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasDailyIntro()
         {
-            var go = Overlay("CanvasGameOverDailyModeIntro", 20);
-            var canvas = ViewKit.Add<CanvasGameOverDailyModeIntro>(go);
-            canvas.panelBgr = Backdrop(go, "PanelBgr").gameObject;
-            var main = Panel(go, "PanelMain", 900f, 1000f);
-            canvas.panelMain = main;
+            var canvas = ViewKit.Popup<CanvasGameOverDailyModeIntro>("CanvasGameOverDailyModeIntro", RenderMode.ScreenSpaceOverlay, 20, 900f, 1000f);
+            var main = canvas.panelMain;
             ViewKit.AddText(main, "TextTitle", "Daily Challenge").transform.localPosition = new Vector3(0f, 350f);
             ViewKit.AddText(main, "TextMessage", "Finish today's board to win magic hats!");
-            At(ViewKit.AddButton(main, "ButtonOKDailyIntro", canvas, "ButtonOK", "Play"), 0f, -300f);
-            At(ViewKit.AddButton(main, "ButtonCloseDailyIntro", canvas, "HidePanelMain", "X"), 380f, 430f);
-            return go;
+            ViewKit.At(ViewKit.AddButton(main, "ButtonOKDailyIntro", canvas, "ButtonOK", "Play"), 0f, -300f);
+            ViewKit.At(ViewKit.AddButton(main, "ButtonCloseDailyIntro", canvas, "HidePanelMain", "X"), 380f, 430f);
+            return canvas.gameObject;
         }
 
         /// <summary>
@@ -598,14 +521,11 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasDailyGameOver()
         {
-            var go = Overlay("CanvasGameOverDailyMode", 20);
-            var canvas = ViewKit.Add<CanvasGameOverDailyMode>(go);
-            canvas.panelBgr = Backdrop(go, "PanelBgr").gameObject;
-            var main = Panel(go, "PanelMain", 900f, 800f);
-            canvas.panelMain = main;
+            var canvas = ViewKit.Popup<CanvasGameOverDailyMode>("CanvasGameOverDailyMode", RenderMode.ScreenSpaceOverlay, 20, 900f, 800f);
+            var main = canvas.panelMain;
             canvas.textMessage = ViewKit.AddText(main, "TextMessage", "GAME OVER");
-            At(ViewKit.AddButton(main, "ButtonOKDailyGameOver", canvas, "ButtonOK", "OK"), 0f, -250f);
-            return go;
+            ViewKit.At(ViewKit.AddButton(main, "ButtonOKDailyGameOver", canvas, "ButtonOK", "OK"), 0f, -250f);
+            return canvas.gameObject;
         }
 
         /// <summary>
@@ -615,31 +535,28 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasDailyWon()
         {
-            var go = Overlay("CanvasGameOverDailyModeWon", 20);
-            var canvas = ViewKit.Add<CanvasGameOverWonDailyMode>(go);
-            canvas.panelBgr = Backdrop(go, "PanelBgr").gameObject;
-            var main = Panel(go, "PanelMain", 900f, 1200f);
-            canvas.panelMain = main;
-            canvas.textMessage = At(ViewKit.AddText(main, "TextMessage", "You won! Pick a gift"), 0f, 350f);
+            var canvas = ViewKit.Popup<CanvasGameOverWonDailyMode>("CanvasGameOverDailyModeWon", RenderMode.ScreenSpaceOverlay, 20, 900f, 1200f);
+            var main = canvas.panelMain;
+            canvas.textMessage = ViewKit.At(ViewKit.AddText(main, "TextMessage", "You won! Pick a gift"), 0f, 350f);
 
-            var counter = Panel(main, "PanelMagicHat", 400f, 100f, 0f, 500f);
+            var counter = ViewKit.Panel(main, "PanelMagicHat", 400f, 100f, 0f, 500f);
             ViewKit.AddImage(counter, "ImageMagicHat");
-            canvas.textNumHatCurrent = At(ViewKit.AddText(counter, "TextNumHatCurrent", ""), 120f, 0f);
+            canvas.textNumHatCurrent = ViewKit.At(ViewKit.AddText(counter, "TextNumHatCurrent", ""), 120f, 0f);
 
             canvas.giftButtons = new Button[3];
             for (int i = 0; i < canvas.giftButtons.Length; i++)
             {
-                canvas.giftButtons[i] = At(ViewKit.AddButtonArg(main, "ButtonGift" + i, canvas, "ButtonClickReward", i), (i - 1) * 280f, 0f);
+                canvas.giftButtons[i] = ViewKit.At(ViewKit.AddButtonArg(main, "ButtonGift" + i, canvas, "ButtonClickReward", i), (i - 1) * 280f, 0f);
             }
 
-            var hat = At(ViewKit.AddImage(main, "HatGift"), 0f, 500f);
-            canvas.textNumHat = At(ViewKit.AddText(hat.gameObject, "TextNumHat", ""), 100f, 0f);
+            var hat = ViewKit.At(ViewKit.AddImage(main, "HatGift"), 0f, 500f);
+            canvas.textNumHat = ViewKit.At(ViewKit.AddText(hat.gameObject, "TextNumHat", ""), 100f, 0f);
             hat.gameObject.SetActive(false);
             canvas.hatGift = hat.gameObject;
 
-            canvas.buttonOK = At(ViewKit.AddButton(main, "ButtonOKDailyWon", canvas, "ButtonOK", "OK"), 0f, -400f);
+            canvas.buttonOK = ViewKit.At(ViewKit.AddButton(main, "ButtonOKDailyWon", canvas, "ButtonOK", "OK"), 0f, -400f);
             canvas.buttonOK.gameObject.SetActive(false);
-            return go;
+            return canvas.gameObject;
         }
     }
 }

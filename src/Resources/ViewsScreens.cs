@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using JALBEVIK;
 using UnityEngine;
 using UnityEngine.Events;
@@ -46,8 +45,6 @@ public static partial class Views
         // Slices of the wheel: Spinner reads one value per child, 45 degrees each.
         const int WheelPieces = 8;
         const int WheelLeds = 16;
-        // Orthographic size of the game cameras, which the camera canvases fill.
-        const float CameraCanvasViewSize = 5f;
 
         public static void Register()
         {
@@ -78,71 +75,17 @@ public static partial class Views
         // ----------------------------------------
 
         /// <summary>
-        /// A popup canvas: the root Canvas, a full-screen background "PanelBgr" (an Image, faded by
-        /// CanvasGame) and the moving "PanelMain" (a RectTransform of the given size in pixels).
+        /// ViewKit.Popup laid out in pixels: a Screen Space-Camera canvas is scaled as Unity scales
+        /// it, so that the screen height fills the camera's view.
         /// </summary>
-        static GameObject Popup(string name, RenderMode mode, int sortingOrder, float width, float height, out GameObject panelMain, out GameObject panelBgr)
+        static T Popup<T>(string name, RenderMode mode, int sortingOrder, float width, float height) where T : CanvasGame
         {
-            var canvas = ViewKit.NewCanvas(name, mode, sortingOrder);
-            var go = canvas.gameObject;
-            ((RectTransform)go.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-            if (mode == RenderMode.ScreenSpaceOverlay)
+            var popup = ViewKit.Popup<T>(name, mode, sortingOrder, width, height);
+            if (mode == RenderMode.ScreenSpaceCamera)
             {
-                go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+                popup.transform.localScale = Vector3.one * (2f * GameCameraSize / Screen.height);
             }
-            else
-            {
-                // As Unity scales a camera canvas: the screen height fills the camera's view.
-                go.transform.localScale = Vector3.one * (2f * CameraCanvasViewSize / Screen.height);
-            }
-            var bgr = ViewKit.AddImage(go, "PanelBgr");
-            bgr.color = new Color(0f, 0f, 0f, 0f);
-            ((RectTransform)bgr.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-            panelBgr = bgr.gameObject;
-            panelMain = ViewKit.Child(go, "PanelMain", true);
-            ((RectTransform)panelMain.transform).sizeDelta = new Vector2(width, height);
-            return go;
-        }
-
-        static GameObject Panel(GameObject parent, string name, float width, float height, float x = 0f, float y = 0f)
-        {
-            var go = ViewKit.Child(parent, name, true);
-            ((RectTransform)go.transform).sizeDelta = new Vector2(width, height);
-            go.transform.localPosition = new Vector3(x, y);
-            return go;
-        }
-
-        static T At<T>(T component, float x, float y) where T : Component
-        {
-            component.transform.localPosition = new Vector3(x, y);
-            return component;
-        }
-
-        static GameObject At(GameObject go, float x, float y)
-        {
-            go.transform.localPosition = new Vector3(x, y);
-            return go;
-        }
-
-        /// <summary>
-        /// A particle child that waits to be played by code (playOnAwake off).
-        /// </summary>
-        static ParticleSystem Particles(GameObject parent, string name)
-        {
-            var particles = ViewKit.AddParticles(parent, name);
-            var main = particles.main;
-            main.playOnAwake = false;
-            return particles;
-        }
-
-        static List<Sprite> Sprites(string prefix, int count)
-        {
-            var list = new List<Sprite>();
-            for (int i = 0; i < count; i++)
-            {
-                list.Add(ViewKit.Blank(prefix + i));
-            }
-            return list;
+            return popup;
         }
 
         /// <summary>
@@ -151,20 +94,8 @@ public static partial class Views
         static UnityEvent Event(Object target, string method)
         {
             var e = new UnityEvent();
-            if (target != null)
-            {
-                e.AddPersistentListener(target, method);
-            }
+            e.AddPersistentListener(target, method);
             return e;
-        }
-
-
-        /// <summary>
-        /// The square block (Block with its collider), registered by the square views.
-        /// </summary>
-        static GameObject BlockPrefab()
-        {
-            return ViewKit.LoadPrefab(SquareBlockPrefabPath);
         }
 
         /// <summary>
@@ -172,27 +103,13 @@ public static partial class Views
         /// </summary>
         static MiniProgressBar MiniBar(GameObject parent, string name, float x, float y)
         {
-            var go = Panel(parent, name, 300f, 40f, x, y);
+            var go = ViewKit.Panel(parent, name, 300f, 40f, x, y);
             var bar = ViewKit.Add<MiniProgressBar>(go);
             bar.imgBackground = ViewKit.AddImage(go, "ImgBackground");
             bar.imgForeground = ViewKit.AddImage(go, "ImgForeground");
             bar.imgForeground.type = Image.Type.Filled;
             bar.txtPercent = ViewKit.AddText(go, "TextPercent", "0%");
             return bar;
-        }
-
-        /// <summary>
-        /// A star that flies to a counter (Star: the sprite and its particles), as PanelReward
-        /// spawns it. Built inside a prefab builder it is an asset.
-        /// </summary>
-        static GameObject RewardStar()
-        {
-            var go = ViewKit.Child(null, "Star");
-            var star = ViewKit.Add<Star>(go);
-            star.spriteStar = ViewKit.Blank("star");
-            star.sp = ViewKit.AddSprite(go, "star");
-            star.particleStar = ViewKit.AddParticles(go, "ParticleStar");
-            return go;
         }
 
         // ----------------------------------------
@@ -206,28 +123,25 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasQuest()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasQuest", RenderMode.ScreenSpaceCamera, 30, 1000f, 1700f, out panelMain, out panelBgr);
-            var quest = ViewKit.Add<CanvasQuest>(go);
-            quest.panelMain = panelMain;
-            quest.panelBgr = panelBgr;
+            var quest = Popup<CanvasQuest>("CanvasQuest", RenderMode.ScreenSpaceCamera, 30, 1000f, 1700f);
+            var panelMain = quest.panelMain;
             quest.particleTitle = ViewKit.AddParticles(panelMain, "ParticleTitle").gameObject;
-            At(ViewKit.AddText(panelMain, "TextTitle", "Quests"), 0f, 780f);
-            quest.imgLight = At(ViewKit.AddImage(panelMain, "ImgLight"), 0f, 780f);
-            quest.content = Panel(panelMain, "Content", 1000f, 1500f, 0f, -50f).transform;
+            ViewKit.At(ViewKit.AddText(panelMain, "TextTitle", "Quests"), 0f, 780f);
+            quest.imgLight = ViewKit.At(ViewKit.AddImage(panelMain, "ImgLight"), 0f, 780f);
+            quest.content = ViewKit.Panel(panelMain, "Content", 1000f, 1500f, 0f, -50f).transform;
             ViewKit.Add<VerticalListLayout>(quest.content.gameObject);
-            quest.btnBack = At(ViewKit.AddButton(panelMain, "ButtonBack", quest, "ButtonCloseQuest", "Back"), -420f, 780f);
+            quest.btnBack = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonBack", quest, "ButtonCloseQuest", "Back"), -420f, 780f);
             quest.btnBack.interactable = false;
 
             quest.sprBGActive = ViewKit.Blank("quest_bg_active");
             quest.sprBGDeactive = ViewKit.Blank("quest_bg_deactive");
-            quest.prefabBlock = BlockPrefab();
+            quest.prefabBlock = ViewKit.LoadPrefab(SquareBlockPrefabPath);
             quest.prefabItemVideo = BuildItemQuestVideo();
             quest.prefabItemUpgradeBlock = BuildItemQuestUpgradeStar();
             quest.prefabItemNormal = BuildItemQuestNormal();
             quest.prefabItemSeprate = BuildItemSeparator();
             quest.listItems = new List<ItemQuest>();
-            return go;
+            return quest.gameObject;
         }
 
         /// <summary>
@@ -240,8 +154,8 @@ public static partial class Views
             ((RectTransform)go.transform).sizeDelta = new Vector2(950f, 220f);
             img = ViewKit.AddImage(go, "ImgBackground");
             ((RectTransform)img.transform).sizeDelta = new Vector2(950f, 220f);
-            imgBlock = At(ViewKit.AddImage(go, "ImgBlock"), -330f, 0f);
-            description = At(ViewKit.AddText(go, "TextDescription", ""), 0f, 40f);
+            imgBlock = ViewKit.At(ViewKit.AddImage(go, "ImgBlock"), -330f, 0f);
+            description = ViewKit.At(ViewKit.AddText(go, "TextDescription", ""), 0f, 40f);
             return go;
         }
 
@@ -258,9 +172,9 @@ public static partial class Views
             item.img = img;
             item.imgBlock = imgBlock;
             item.txtDescription = description;
-            item.btnWatchAds = At(ViewKit.AddButton(go, "ButtonWatchAds", item, "OnButtonClicked"), 330f, 0f);
+            item.btnWatchAds = ViewKit.At(ViewKit.AddButton(go, "ButtonWatchAds", item, "OnButtonClicked"), 330f, 0f);
             item.txtTitleOfButton = ViewKit.AddText(item.btnWatchAds.gameObject, "TextTitle", "Try!");
-            item.panelTimer = Panel(go, "PanelTimer", 250f, 80f, 330f, 0f);
+            item.panelTimer = ViewKit.Panel(go, "PanelTimer", 250f, 80f, 330f, 0f);
             item.txtTime = ViewKit.AddText(item.panelTimer, "TextTime", "00:00:00");
             item.panelTimer.SetActive(false);
             return go;
@@ -298,7 +212,7 @@ public static partial class Views
             item.txtDescription = description;
             item.progressBar = MiniBar(go, "MiniProgressBar", 150f, -50f);
 
-            var useButton = At(ViewKit.AddButton(go, "ButtonUse", null, null), 330f, 0f);
+            var useButton = ViewKit.At(ViewKit.AddButton(go, "ButtonUse", null, null), 330f, 0f);
             var use = ViewKit.Add<ButtonUseBlock>(useButton.gameObject);
             useButton.onClick.AddPersistentListener(use, "OnClick");
             use.spriteOn = ViewKit.Blank("use_on");
@@ -324,17 +238,14 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasQuestCompleted(string name)
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup(name, RenderMode.ScreenSpaceCamera, 35, 900f, 1000f, out panelMain, out panelBgr);
-            var completed = ViewKit.Add<CanvasQuestCompleted>(go);
-            completed.panelMain = panelMain;
-            completed.panelBgr = panelBgr;
-            At(ViewKit.AddText(panelMain, "TextTitle", "Quest completed!"), 0f, 400f);
-            completed.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, 250f);
-            completed.blockPos = Panel(panelMain, "BlockPos", 300f, 300f, 0f, 0f).transform;
-            completed.prefabBlock = BlockPrefab();
-            At(ViewKit.AddButton(panelMain, "ButtonOK", completed, "HidePanelMain", "OK"), 0f, -380f);
-            return go;
+            var completed = Popup<CanvasQuestCompleted>(name, RenderMode.ScreenSpaceCamera, 35, 900f, 1000f);
+            var panelMain = completed.panelMain;
+            ViewKit.At(ViewKit.AddText(panelMain, "TextTitle", "Quest completed!"), 0f, 400f);
+            completed.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, 250f);
+            completed.blockPos = ViewKit.Panel(panelMain, "BlockPos", 300f, 300f, 0f, 0f).transform;
+            completed.prefabBlock = ViewKit.LoadPrefab(SquareBlockPrefabPath);
+            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonOK", completed, "HidePanelMain", "OK"), 0f, -380f);
+            return completed.gameObject;
         }
 
         // ----------------------------------------
@@ -348,29 +259,26 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasSpinWheel()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasSpinWheel", RenderMode.ScreenSpaceCamera, 30, 1000f, 1800f, out panelMain, out panelBgr);
-            var wheel = ViewKit.Add<CanvasSpinWheel>(go);
-            wheel.panelMain = panelMain;
-            wheel.panelBgr = panelBgr;
+            var wheel = Popup<CanvasSpinWheel>("CanvasSpinWheel", RenderMode.ScreenSpaceCamera, 30, 1000f, 1800f);
+            var panelMain = wheel.panelMain;
 
-            var audio = ViewKit.Add<AudioSource>(go);
+            var audio = ViewKit.Add<AudioSource>(wheel.gameObject);
             audio.playOnAwake = false;
             audio.loop = true;
             wheel.audioSourceSpin = audio;
 
             // The hat counter the reward stars fly to.
-            var counter = Panel(panelMain, "StarCounter", 300f, 100f, 300f, 800f);
+            var counter = ViewKit.Panel(panelMain, "StarCounter", 300f, 100f, 300f, 800f);
             wheel.transformStar = ViewKit.AddImage(counter, "ImgStar").transform;
-            wheel.txtNumStar = At(ViewKit.AddText(counter, "TextNumStar", "0"), 80f, 0f);
-            wheel.particleStarHolder = Particles(counter, "ParticleStarHolder");
+            wheel.txtNumStar = ViewKit.At(ViewKit.AddText(counter, "TextNumStar", "0"), 80f, 0f);
+            wheel.particleStarHolder = ViewKit.AddParticles(counter, "ParticleStarHolder", false);
             wheel.listStarSprites = new[] { ViewKit.Blank("star_1"), ViewKit.Blank("star_2"), ViewKit.Blank("star_3") };
 
-            wheel.txtTimeToNextFreeSpin = At(ViewKit.AddText(panelMain, "TextTimeToNextFreeSpin", ""), 0f, -650f);
+            wheel.txtTimeToNextFreeSpin = ViewKit.At(ViewKit.AddText(panelMain, "TextTimeToNextFreeSpin", ""), 0f, -650f);
             wheel.txtTimeToNextFreeSpin.gameObject.SetActive(false);
 
             // The wheel and its rim of lights.
-            var wheelHolder = Panel(panelMain, "WheelHolder", 900f, 900f, 0f, 100f);
+            var wheelHolder = ViewKit.Panel(panelMain, "WheelHolder", 900f, 900f, 0f, 100f);
             ViewKit.AddImage(wheelHolder, "WheelBgr");
             var leds = ViewKit.Child(wheelHolder, "Leds", true);
             var ledList = new List<Led>();
@@ -412,20 +320,20 @@ public static partial class Views
             }
             wheel.spinner = spinner;
 
-            var needleGo = At(ViewKit.AddImage(wheelHolder, "Needle"), 0f, 470f).gameObject;
+            var needleGo = ViewKit.At(ViewKit.AddImage(wheelHolder, "Needle"), 0f, 470f).gameObject;
             wheel.needle = ViewKit.Add<Needle>(needleGo);
 
             // Buttons.
-            var stop = At(ViewKit.AddButton(panelMain, "ButtonStop", spinner, "ButtonStop", "Stop"), 0f, -500f);
+            var stop = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonStop", spinner, "ButtonStop", "Stop"), 0f, -500f);
             stop.gameObject.SetActive(false);
-            var claim = At(ViewKit.AddButton(panelMain, "ButtonClaim", wheel, "ClaimReward", "Claim"), 0f, -500f);
+            var claim = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaim", wheel, "ClaimReward", "Claim"), 0f, -500f);
             claim.gameObject.SetActive(false);
-            var spinAgain = At(ViewKit.AddButton(panelMain, "ButtonSpinAgain", wheel, "ShowRewardAds", "Spin again"), 0f, -500f);
+            var spinAgain = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonSpinAgain", wheel, "ShowRewardAds", "Spin again"), 0f, -500f);
             spinAgain.gameObject.SetActive(false);
-            var noThanks = At(ViewKit.AddButton(panelMain, "ButtonNoThanks", wheel, "HidePanelMain", "No thanks"), 0f, -700f);
+            var noThanks = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonNoThanks", wheel, "HidePanelMain", "No thanks"), 0f, -700f);
             noThanks.gameObject.SetActive(false);
-            var back = At(ViewKit.AddButton(panelMain, "ButtonBack", wheel, "HidePanelMain", "Back"), -400f, 800f);
-            At(ViewKit.AddButton(panelMain, "ButtonShop", wheel, "ButtonShop", "Shop"), 400f, 650f);
+            var back = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonBack", wheel, "HidePanelMain", "Back"), -400f, 800f);
+            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonShop", wheel, "ButtonShop", "Shop"), 400f, 650f);
             ViewKit.SetSerialized(wheel, "btnStop", stop);
             ViewKit.SetSerialized(wheel, "btnClaim", claim);
             ViewKit.SetSerialized(wheel, "btnWatchAds", spinAgain);
@@ -445,11 +353,11 @@ public static partial class Views
             spinner.OnSpinStart = Event(wheel, "OnSpinStart");
             spinner.OnSpinComplete = Event(wheel, "OnSpinComplete");
             spinner.OnStopSpin = Event(wheel, "OnButtonStopPressed");
-            spinner.OnSpinRotateInfinity = Event(null, null);
+            spinner.OnSpinRotateInfinity = new UnityEvent();
 
             // The prize: shown over the wheel when the spin ends (hidden until then).
             wheel.panelReward = BuildPanelReward(panelMain, counter);
-            return go;
+            return wheel.gameObject;
         }
 
         /// <summary>
@@ -459,17 +367,17 @@ public static partial class Views
         /// </summary>
         static PanelReward BuildPanelReward(GameObject parent, GameObject starHolder)
         {
-            var go = Panel(parent, "PanelReward", 600f, 600f, 0f, 100f);
+            var go = ViewKit.Panel(parent, "PanelReward", 600f, 600f, 0f, 100f);
             var reward = ViewKit.Add<PanelReward>(go);
-            var canvasStar = Panel(go, "CanvasStar", 400f, 400f);
+            var canvasStar = ViewKit.Panel(go, "CanvasStar", 400f, 400f);
             reward.canvasStar = canvasStar;
             reward.imgStar = ViewKit.AddImage(canvasStar, "ImgStar");
-            reward.txtNumStar = At(ViewKit.AddText(canvasStar, "TextNumStar", "0"), 0f, -120f);
-            reward.txtLost = At(ViewKit.AddText(go, "TextLost", "Lost turn"), 0f, -120f);
+            reward.txtNumStar = ViewKit.At(ViewKit.AddText(canvasStar, "TextNumStar", "0"), 0f, -120f);
+            reward.txtLost = ViewKit.At(ViewKit.AddText(go, "TextLost", "Lost turn"), 0f, -120f);
             reward.txtLost.gameObject.SetActive(false);
             reward.starHolder = starHolder;
-            reward.particle = Particles(go, "ParticleReward");
-            reward.prefabStar = RewardStar();
+            reward.particle = ViewKit.AddParticles(go, "ParticleReward", false);
+            reward.prefabStar = ViewKit.RewardStar();
             reward.listStarSprites = new[] { ViewKit.Blank("star_1"), ViewKit.Blank("star_2"), ViewKit.Blank("star_3") };
             var holder = ViewKit.Child(null, "ParticleHolder");
             ViewKit.AddParticles(holder, "Sparkles");
@@ -491,17 +399,14 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasUseItem()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasUseItem", RenderMode.ScreenSpaceCamera, 15, 1000f, 500f, out panelMain, out panelBgr);
-            var useItem = ViewKit.Add<CanvasUseItem>(go);
-            useItem.panelMain = panelMain;
-            useItem.panelBgr = panelBgr;
+            var useItem = Popup<CanvasUseItem>("CanvasUseItem", RenderMode.ScreenSpaceCamera, 15, 1000f, 500f);
+            var panelMain = useItem.panelMain;
             var content = ViewKit.Child(panelMain, "Content", true);
-            useItem.imgTitle = At(ViewKit.AddImage(content, "ImgTitle"), 0f, 150f);
-            useItem.imgItemIcon = At(ViewKit.AddImage(content, "ImgItemIcon"), -350f, 0f);
-            useItem.txtDescription = At(ViewKit.AddText(content, "TextDescription", ""), 80f, 0f);
+            useItem.imgTitle = ViewKit.At(ViewKit.AddImage(content, "ImgTitle"), 0f, 150f);
+            useItem.imgItemIcon = ViewKit.At(ViewKit.AddImage(content, "ImgItemIcon"), -350f, 0f);
+            useItem.txtDescription = ViewKit.At(ViewKit.AddText(content, "TextDescription", ""), 80f, 0f);
             useItem.particleStar = ViewKit.AddParticles(content, "ParticleStar").gameObject;
-            useItem.overlay = ViewKit.AddImage(go, "Overlay").gameObject;
+            useItem.overlay = ViewKit.AddImage(useItem.gameObject, "Overlay").gameObject;
 
             var names = new[] { "delete", "make_small", "rotate" };
             useItem.listAnimPrefab = new GameObject[names.Length];
@@ -515,7 +420,7 @@ public static partial class Views
                 useItem.listAnimPrefab[i] = anim;
                 useItem.listSprites[i] = ViewKit.Blank("title_" + names[i]);
             }
-            return go;
+            return useItem.gameObject;
         }
 
         /// <summary>
@@ -525,29 +430,26 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasLevelCompleted()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasLevelCompleted", RenderMode.ScreenSpaceCamera, 25, 900f, 1400f, out panelMain, out panelBgr);
-            var level = ViewKit.Add<CanvasLevelCompleted>(go);
-            level.panelMain = panelMain;
-            level.panelBgr = panelBgr;
+            var level = Popup<CanvasLevelCompleted>("CanvasLevelCompleted", RenderMode.ScreenSpaceCamera, 25, 900f, 1400f);
+            var panelMain = level.panelMain;
             // ShowPanelMain only places the panel at the show anchor: it stays in the middle.
             level.showAnchor = CanvasGame.PopUpAnchor.None;
             level.hideAnchor = CanvasGame.PopUpAnchor.None;
 
             // The gift box the gift comes out of and goes back to.
-            var giftBox = At(ViewKit.AddImage(go, "GiftBox"), 0f, -700f);
+            var giftBox = ViewKit.At(ViewKit.AddImage(level.gameObject, "GiftBox"), 0f, -700f);
             ViewKit.Add<AnimGift>(giftBox.gameObject);
 
             level.imgGlow = ViewKit.AddImage(panelMain, "ImgGlow");
-            level.imgLevelUp = At(ViewKit.AddImage(panelMain, "ImgLevelUp"), 0f, 500f);
-            level.txtLevel = At(ViewKit.AddText(panelMain, "TextLevel", ""), 0f, 400f);
-            level.imgYourReward = At(ViewKit.AddImage(panelMain, "ImgYourReward"), 0f, 250f);
+            level.imgLevelUp = ViewKit.At(ViewKit.AddImage(panelMain, "ImgLevelUp"), 0f, 500f);
+            level.txtLevel = ViewKit.At(ViewKit.AddText(panelMain, "TextLevel", ""), 0f, 400f);
+            level.imgYourReward = ViewKit.At(ViewKit.AddImage(panelMain, "ImgYourReward"), 0f, 250f);
             level.imgBigCircle = ViewKit.AddImage(panelMain, "ImgBigCircle");
             level.imgSmallCircle = ViewKit.AddImage(panelMain, "ImgSmallCircle");
-            level.middlePos = Panel(panelMain, "MiddlePos", 10f, 10f, 0f, 100f).transform;
-            level.panelText = Panel(panelMain, "PanelText", 800f, 200f, 0f, 400f);
+            level.middlePos = ViewKit.Panel(panelMain, "MiddlePos", 10f, 10f, 0f, 100f).transform;
+            level.panelText = ViewKit.Panel(panelMain, "PanelText", 800f, 200f, 0f, 400f);
 
-            var gift = Panel(panelMain, "Gift", 400f, 400f, 0f, -50f);
+            var gift = ViewKit.Panel(panelMain, "Gift", 400f, 400f, 0f, -50f);
             level.giftGO = gift;
             level.giftBack = ViewKit.AddImage(gift, "GiftBack");
             level.giftLight = ViewKit.AddImage(gift, "GiftLight");
@@ -559,7 +461,7 @@ public static partial class Views
             level.listPosition = new Transform[3];
             for (int i = 0; i < level.listPosition.Length; i++)
             {
-                level.listPosition[i] = Panel(reward, "StarPosition" + i, 10f, 10f, (i - 1) * 60f, 0f).transform;
+                level.listPosition[i] = ViewKit.Panel(reward, "StarPosition" + i, 10f, 10f, (i - 1) * 60f, 0f).transform;
             }
 
             level.particleStar = ViewKit.AddParticles(gift, "ParticleStar").gameObject;
@@ -572,10 +474,10 @@ public static partial class Views
             level.spriteClaimX2VideoHover = ViewKit.Blank("claim_x2_video_hover");
             level.spriteClaimX2NoVideo = ViewKit.Blank("claim_x2_no_video");
             level.spriteClaimX2NoVideoHover = ViewKit.Blank("claim_x2_no_video_hover");
-            level.btnClaim = At(ViewKit.AddButton(panelMain, "ButtonClaim", level, "ButtonClaim", "Claim"), -200f, -500f);
-            level.btnClaimX2 = At(ViewKit.AddButton(panelMain, "ButtonClaimX2", level, "ButtonClaimX2", "Claim x2"), 200f, -500f);
+            level.btnClaim = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaim", level, "ButtonClaim", "Claim"), -200f, -500f);
+            level.btnClaimX2 = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaimX2", level, "ButtonClaimX2", "Claim x2"), 200f, -500f);
             level.btnClaimX2.image.sprite = level.spriteClaimX2Video;
-            return go;
+            return level.gameObject;
         }
 
         // ----------------------------------------
@@ -600,23 +502,20 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasShowRanking()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasShowRanking", RenderMode.ScreenSpaceOverlay, 40, 900f, 1100f, out panelMain, out panelBgr);
-            var ranking = ViewKit.Add<CanvasShowRanking>(go);
-            ranking.panelMain = panelMain;
-            ranking.panelBgr = panelBgr;
-            ranking.txtCongrat = At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
-            ranking.txtBastOnBest = At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
+            var ranking = Popup<CanvasShowRanking>("CanvasShowRanking", RenderMode.ScreenSpaceOverlay, 40, 900f, 1100f);
+            var panelMain = ranking.panelMain;
+            ranking.txtCongrat = ViewKit.At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
+            ranking.txtBastOnBest = ViewKit.At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
             // Child 0 of Medals is its background, so the light goes in at index 1, behind the medals.
-            var medals = Panel(panelMain, "Medals", 900f, 400f, 0f, 50f);
+            var medals = ViewKit.Panel(panelMain, "Medals", 900f, 400f, 0f, 50f);
             ViewKit.AddImage(medals, "MedalsBgr");
-            ranking.imgPreviousMedal = At(ViewKit.AddImage(medals, "ImgPreviousMedal"), -280f, 0f);
+            ranking.imgPreviousMedal = ViewKit.At(ViewKit.AddImage(medals, "ImgPreviousMedal"), -280f, 0f);
             ranking.imgCurrentMedal = ViewKit.AddImage(medals, "ImgCurrentMedal");
-            ranking.imgNextMedal = At(ViewKit.AddImage(medals, "ImgNextMedal"), 280f, 0f);
-            ranking.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
+            ranking.imgNextMedal = ViewKit.At(ViewKit.AddImage(medals, "ImgNextMedal"), 280f, 0f);
+            ranking.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
             ranking.lightEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
-            At(ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK"), 0f, -430f);
-            return go;
+            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK"), 0f, -430f);
+            return ranking.gameObject;
         }
 
         /// <summary>
@@ -625,19 +524,16 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasShowNoti()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasShowNoti", RenderMode.ScreenSpaceOverlay, 40, 900f, 1000f, out panelMain, out panelBgr);
-            var noti = ViewKit.Add<CanvasShowNoti>(go);
-            noti.panelMain = panelMain;
-            noti.panelBgr = panelBgr;
-            noti.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", "See where your best score ranks among all players!"), 0f, 200f);
-            noti.txtThanks = At(ViewKit.AddText(panelMain, "TextThanks", "Thank you for playing!"), 0f, 0f);
-            noti.txtTeamName = At(ViewKit.AddText(panelMain, "TextTeamName", ""), 0f, -100f);
-            noti.listMedalEnable = Sprites("medal_enable_", MedalCount);
-            noti.listMedalDisable = Sprites("medal_disable_", MedalCount);
+            var noti = Popup<CanvasShowNoti>("CanvasShowNoti", RenderMode.ScreenSpaceOverlay, 40, 900f, 1000f);
+            var panelMain = noti.panelMain;
+            noti.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", "See where your best score ranks among all players!"), 0f, 200f);
+            noti.txtThanks = ViewKit.At(ViewKit.AddText(panelMain, "TextThanks", "Thank you for playing!"), 0f, 0f);
+            noti.txtTeamName = ViewKit.At(ViewKit.AddText(panelMain, "TextTeamName", ""), 0f, -100f);
+            noti.listMedalEnable = new List<Sprite>(ViewKit.Blanks("medal_enable", MedalCount));
+            noti.listMedalDisable = new List<Sprite>(ViewKit.Blanks("medal_disable", MedalCount));
             noti.prefabPanelYourRanking = ViewKit.LoadPrefab(CanvasYourRankingPath);
-            At(ViewKit.AddButton(panelMain, "ButtonCheckItNow", noti, "ButtonCheckItNow", "Check it now"), 0f, -350f);
-            return go;
+            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonCheckItNow", noti, "ButtonCheckItNow", "Check it now"), 0f, -350f);
+            return noti.gameObject;
         }
 
         /// <summary>
@@ -646,31 +542,28 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasYourRanking()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasYourRanking", RenderMode.ScreenSpaceOverlay, 41, 900f, 1100f, out panelMain, out panelBgr);
-            var ranking = ViewKit.Add<CanvasYourRanking>(go);
-            ranking.panelMain = panelMain;
-            ranking.panelBgr = panelBgr;
-            ranking.txtCongrat = At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
-            ranking.txtBastOnBest = At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
-            ranking.txtDescription = At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
-            ranking.listMedalEnable = Sprites("medal_enable_", MedalCount);
-            ranking.listMedalDisable = Sprites("medal_disable_", MedalCount);
+            var ranking = Popup<CanvasYourRanking>("CanvasYourRanking", RenderMode.ScreenSpaceOverlay, 41, 900f, 1100f);
+            var panelMain = ranking.panelMain;
+            ranking.txtCongrat = ViewKit.At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
+            ranking.txtBastOnBest = ViewKit.At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
+            ranking.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
+            ranking.listMedalEnable = new List<Sprite>(ViewKit.Blanks("medal_enable", MedalCount));
+            ranking.listMedalDisable = new List<Sprite>(ViewKit.Blanks("medal_disable", MedalCount));
             ranking.lightEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
 
             // The light is put under the center's parent, behind the strip.
-            var viewport = Panel(panelMain, "ScrollView", 900f, 400f, 0f, 50f);
+            var viewport = ViewKit.Panel(panelMain, "ScrollView", 900f, 400f, 0f, 50f);
             var scroll = ViewKit.Add<ScrollViewController>(viewport);
-            scroll.center = Panel(viewport, "Center", 250f, 250f);
-            scroll.content = Panel(viewport, "Content", 900f, 300f).transform;
+            scroll.center = ViewKit.Panel(viewport, "Center", 250f, 250f);
+            scroll.content = ViewKit.Panel(viewport, "Content", 900f, 300f).transform;
             var item = ViewKit.Child(null, "MedalItem", true);
             ((RectTransform)item.transform).sizeDelta = new Vector2(250f, 250f);
             item.AddComponent<Image>().sprite = ViewKit.Blank("medal");
             scroll.itemPrefab = item;
             ranking.scrollView = scroll;
 
-            At(ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK"), 0f, -430f);
-            return go;
+            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK"), 0f, -430f);
+            return ranking.gameObject;
         }
 
         // ----------------------------------------
@@ -682,17 +575,14 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasExitGame()
         {
-            GameObject panelMain, panelBgr;
-            var go = Popup("CanvasExitGame", RenderMode.ScreenSpaceOverlay, 60, 800f, 500f, out panelMain, out panelBgr);
-            var exit = ViewKit.Add<CanvasExitGame>(go);
-            exit.panelMain = panelMain;
-            exit.panelBgr = panelBgr;
-            panelBgr.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
+            var exit = Popup<CanvasExitGame>("CanvasExitGame", RenderMode.ScreenSpaceOverlay, 60, 800f, 500f);
+            var panelMain = exit.panelMain;
+            exit.panelBgr.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
             panelMain.transform.localPosition = Vector3.zero;
-            At(ViewKit.AddText(panelMain, "TextMessage", "Are you sure you want to exit?"), 0f, 100f);
-            At(ViewKit.AddButton(panelMain, "ButtonYes", exit, "ButtonYes", "Yes"), -180f, -120f);
-            At(ViewKit.AddButton(panelMain, "ButtonNo", exit, "ButtonNo", "No"), 180f, -120f);
-            return go;
+            ViewKit.At(ViewKit.AddText(panelMain, "TextMessage", "Are you sure you want to exit?"), 0f, 100f);
+            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonYes", exit, "ButtonYes", "Yes"), -180f, -120f);
+            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonNo", exit, "ButtonNo", "No"), 180f, -120f);
+            return exit.gameObject;
         }
 
         /// <summary>
@@ -760,7 +650,7 @@ public static partial class Views
             effect.textNew = ViewKit.Child(go, "TextNew");
             ViewKit.AddSprite(effect.textNew, "text_new");
             effect.textNew.SetActive(false);
-            effect.particle = Particles(go, "Particle");
+            effect.particle = ViewKit.AddParticles(go, "Particle", false);
 
             var finish = new AnimationEvent();
             finish.time = 1f;

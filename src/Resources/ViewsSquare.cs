@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,9 +10,6 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class Views
 {
-    // Orthographic camera: 10 world units high, 5.625 wide on 1080x1920.
-    const float SquareCameraSize = 5f;
-
     // Board: a square rect 5.2 wide; a 10x10 board gets tiles of 0.52 (Board sizes its tiles from
     // the rect's width, so the 7x7, 8x8 and 9x9 boards fill the same square).
     const float SquareBoardY = 0.9f;
@@ -64,8 +60,8 @@ public static partial class Views
         // Loaded by path by the square board and its controller.
         Prefab("Prefab/TileDots", () => BuildTileDots("TileDots"));
         Prefab("Prefab/TileDots2", () => BuildTileDots("TileDots2"));
-        Prefab("Prefab/Particle System Ice Explosion", BuildParticleIceExplosion);
-        Prefab("Prefab/Game Objects/ParticleNewBlock", BuildParticleNewBlock);
+        Prefab("Prefab/Particle System Ice Explosion", () => BuildParticleAsset("Particle System Ice Explosion"));
+        Prefab("Prefab/Game Objects/ParticleNewBlock", () => BuildParticleAsset("ParticleNewBlock"));
         Prefab("Prefab/CanvasGameOverContinue", BuildSquareCanvasGameOverContinue);
 
         // GlobalServices slots (ViewsLoader loads them from these paths; CanvasUseItem and
@@ -106,10 +102,8 @@ public static partial class Views
         ViewKit.AddBox2D(hatBounds, SquareHatBoundsSize);
         var magicWandParent = ViewKit.Child(magicHat, "MagicWandParent");
         ViewKit.AddSprite(ViewKit.Child(magicWandParent, "MagicWand"));
-        var particleApply = ViewKit.AddParticles(magicHat, "ParticleMagicHatApply");
-        NoAutoPlay(particleApply);
-        var particleAdd = ViewKit.AddParticles(magicHat, "ParticleMagicHatAdd");
-        NoAutoPlay(particleAdd);
+        var particleApply = ViewKit.AddParticles(magicHat, "ParticleMagicHatApply", false);
+        var particleAdd = ViewKit.AddParticles(magicHat, "ParticleMagicHatAdd", false);
         var halo = ViewKit.Child(magicHat, "Halo");
         ViewKit.AddSprite(halo);
         var haloAnimator = ViewKit.AddAnimator(halo, "ShowHalo", 1f, false);
@@ -118,16 +112,11 @@ public static partial class Views
         var starHolder = ViewKit.Child(root, "StarHolder");
         starHolder.transform.position = SquareStarPosition;
         ViewKit.AddSprite(starHolder);
-        var particleStarHolder = ViewKit.AddParticles(starHolder, "ParticleStarHolder");
-        NoAutoPlay(particleStarHolder);
+        var particleStarHolder = ViewKit.AddParticles(starHolder, "ParticleStarHolder", false);
 
-        // Hidden until a hint; child 0 is the hand sprite that fades.
-        var tutorialHand = ViewKit.Child(root, "TutorialHand");
-        ViewKit.AddSprite(ViewKit.Child(tutorialHand, "Hand"));
-        tutorialHand.SetActive(false);
+        var tutorialHand = TutorialHand(root);
 
-        var particleCombo = ViewKit.AddParticles(root, "ParticleCombo");
-        NoAutoPlay(particleCombo);
+        var particleCombo = ViewKit.AddParticles(root, "ParticleCombo", false);
 
         var hud = BuildCanvasMainGame(root);
         var canvasMainGame = hud.GetComponent<CanvasMainGame>();
@@ -162,20 +151,13 @@ public static partial class Views
         controller.textTapRotate = hudT.Find("TextTapRotate").GetComponent<Text>();
         controller.textTutorial = hudT.Find("TextTutorial").GetComponent<Text>();
         controller.comboMessage = hudT.Find("ComboMessage").GetComponent<Image>();
-        controller.combo2Images = SquareComboSprites(2);
-        controller.combo3Images = SquareComboSprites(3);
-        controller.combo4Images = SquareComboSprites(4);
-        controller.combo5Images = SquareComboSprites(5);
+        controller.combo2Images = ViewKit.Blanks("combo2", 2);
+        controller.combo3Images = ViewKit.Blanks("combo3", 2);
+        controller.combo4Images = ViewKit.Blanks("combo4", 2);
+        controller.combo5Images = ViewKit.Blanks("combo5", 2);
         controller.bombCanvas = hudT.Find("BombCanvas").gameObject;
 
-        // Rotate hints, moved over the tray slots by BlockList in the rotate mode (read there
-        // without a check, so all three exist).
-        var buttonRotates = new Button[3];
-        for (int i = 0; i < buttonRotates.Length; i++)
-        {
-            buttonRotates[i] = ViewKit.AddButton(hud, "ButtonRotate" + i, null, null);
-            buttonRotates[i].gameObject.SetActive(false);
-        }
+        var buttonRotates = RotateButtons(hud);
         controller.buttonRotates = buttonRotates;
         blockList.buttonRotates = buttonRotates;
 
@@ -221,7 +203,7 @@ public static partial class Views
     {
         var go = ViewKit.Child(root, "BlockList", true);
         go.transform.position = new Vector3(0f, SquareTrayY, 0f);
-        ((RectTransform)go.transform).sizeDelta = new Vector2(Screen.width / (float)Screen.height * SquareCameraSize * 2f, SquareTrayHeight);
+        ((RectTransform)go.transform).sizeDelta = new Vector2(GameViewWidth, SquareTrayHeight);
 
         var containers = new GameObject[3];
         var holders = new GameObject[3];
@@ -231,8 +213,8 @@ public static partial class Views
             var holder = ViewKit.Child(go, "BlockHolder" + i);
             ViewKit.Add<SpriteMask>(holder).enabled = false;
             ViewKit.AddSprite(ViewKit.Child(holder, "Light"));
-            NoAutoPlay(ViewKit.AddParticles(holder, "ParticleSystemBlockHolder"));
-            NoAutoPlay(ViewKit.AddParticles(holder, "ParticleInfinity"));
+            ViewKit.AddParticles(holder, "ParticleSystemBlockHolder", false);
+            ViewKit.AddParticles(holder, "ParticleInfinity", false);
             holders[i] = holder;
         }
 
@@ -245,7 +227,7 @@ public static partial class Views
     }
 
     /// <summary>
-    /// The HUD (screen-space overlay, at the screen centre in pixels as Unity places it):
+    /// The HUD (screen-space overlay, laid out in pixels from the screen centre):
     /// CanvasMainGame with the score texts, hat count, medal bar and medals in "TopPanel"; the
     /// items in "ItemsPanel"; the points popup, combo banner, rotate and tutorial texts, and the
     /// Bomb-mode banner.
@@ -254,7 +236,6 @@ public static partial class Views
     {
         var canvas = ViewKit.NewCanvas("CanvasMainGame", RenderMode.ScreenSpaceOverlay, 0);
         canvas.transform.SetParent(root.transform, false);
-        canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         var go = canvas.gameObject;
         var main = ViewKit.Add<CanvasMainGame>(go);
 
@@ -278,15 +259,10 @@ public static partial class Views
         main.medalCurrent = ViewKit.AddImage(medals, "MedalCurrent");
         main.medalNext = ViewKit.AddImage(medals, "MedalNext");
         main.medalHighest = ViewKit.AddImage(medals, "MedalHighest");
-        main.listMedalEnable = new System.Collections.Generic.List<Sprite>();
-        main.listMedalDisable = new System.Collections.Generic.List<Sprite>();
-        for (int i = 0; i < 7; i++)
-        {
-            main.listMedalEnable.Add(ViewKit.Blank("medal_" + i));
-            main.listMedalDisable.Add(ViewKit.Blank("medal_disabled_" + i));
-        }
-        main.lighEffectPrefab = ViewKit.LoadPrefab("Prefab/LightEffect");
-        main.canvasCongratulationsPrefab = ViewKit.LoadPrefab("Prefab/CanvasShowRanking");
+        main.listMedalEnable = new System.Collections.Generic.List<Sprite>(ViewKit.Blanks("medal", 7));
+        main.listMedalDisable = new System.Collections.Generic.List<Sprite>(ViewKit.Blanks("medal_disabled", 7));
+        main.lighEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
+        main.canvasCongratulationsPrefab = ViewKit.LoadPrefab(CanvasShowRankingPath);
 
         // Items, in the order ItemManager indexes them: Destroy, MakeBlockSmall, RotateBlock.
         var itemsPanel = ViewKit.Child(go, "ItemsPanel", true);
@@ -411,11 +387,7 @@ public static partial class Views
         var canvas = ViewKit.Child(go, "Canvas", true);
         ViewKit.Add<Canvas>(canvas).renderMode = RenderMode.WorldSpace;
         ViewKit.AddText(canvas, "TextBombCount", "9");
-        var warning = ViewKit.Child(go, "BombWarning");
-        ViewKit.AddSprite(warning);
-        var animator = ViewKit.AddAnimator(warning, "BombWarning", 1f, true);
-        animator.clips[0].loop = true;
-        warning.SetActive(false);
+        AddBombWarning(go);
         return go;
     }
 
@@ -463,21 +435,6 @@ public static partial class Views
         return go;
     }
 
-    static GameObject BuildParticleIceExplosion()
-    {
-        return BuildParticleAsset("Particle System Ice Explosion");
-    }
-
-    static GameObject BuildParticleNewBlock()
-    {
-        return BuildParticleAsset("ParticleNewBlock");
-    }
-
-    static Sprite[] SquareComboSprites(int combo)
-    {
-        return new[] { ViewKit.Blank("combo" + combo + "_0"), ViewKit.Blank("combo" + combo + "_1") };
-    }
-
     // ------------------------------------------------------------------------------------------
     //  Pools (ObjectPooler: an object is free again once it is inactive)
     // ------------------------------------------------------------------------------------------
@@ -495,8 +452,7 @@ public static partial class Views
         star.sp.sortingLayerName = "Block";
         star.sp.sortingOrder = 1;
         star.trail = ViewKit.Add<TrailRenderer>(go);
-        star.particleStar = ViewKit.AddParticles(go, "ParticleStar");
-        NoAutoPlay(star.particleStar);
+        star.particleStar = ViewKit.AddParticles(go, "ParticleStar", false);
         star.particleStar.gameObject.SetActive(false);
         return go;
     }
@@ -562,45 +518,15 @@ public static partial class Views
     /// </summary>
     static GameObject BuildSquareCanvasGameOverContinue()
     {
-        GameObject panelMain, panelBgr;
-        var go = SquarePopup("CanvasGameOverContinue", RenderMode.ScreenSpaceOverlay, 20, out panelMain, out panelBgr);
-        var canvas = ViewKit.Add<CanvasGameOverContinue>(go);
-        canvas.panelMain = panelMain;
-        canvas.panelBgr = panelBgr;
-        canvas.mainImage = ViewKit.AddImage(panelMain, "MainImage");
-        canvas.spriteBombExploded = ViewKit.Blank("BombExploded");
-        ViewKit.AddText(panelMain, "TextTitle", "No more moves!");
-        canvas.textFinalPoints = ViewKit.AddText(panelMain, "TextFinalPoints", "0");
-        canvas.textBest = ViewKit.AddText(panelMain, "TextBest", "0");
-        canvas.imageBest = ViewKit.AddImage(panelMain, "ImageBest");
-        canvas.panelGameOver = ViewKit.Child(panelMain, "PanelGameOver", true);
-
-        var countdown = ViewKit.Child(panelMain, "Countdown", true);
-        canvas.countdownNumbers = new GameObject[5];
-        for (int i = 0; i < canvas.countdownNumbers.Length; i++)
-        {
-            // Index 0 shows last, so number i reads i + 1.
-            var number = ViewKit.AddText(countdown, "Countdown" + (i + 1), (i + 1).ToString()).gameObject;
-            number.SetActive(false);
-            canvas.countdownNumbers[i] = number;
-        }
-        canvas.particleSystemCD1 = ViewKit.AddParticles(countdown, "ParticleCD1");
-        NoAutoPlay(canvas.particleSystemCD1);
-        canvas.particleSystemCD2 = ViewKit.AddParticles(countdown, "ParticleCD2");
-        NoAutoPlay(canvas.particleSystemCD2);
-
-        canvas.spriteContinueVideo = ViewKit.Blank("ContinueVideo");
-        canvas.spriteContinueVideoHover = ViewKit.Blank("ContinueVideoHover");
-        canvas.spriteContinueFree = ViewKit.Blank("ContinueFree");
-        canvas.spriteContinueFreeHover = ViewKit.Blank("ContinueFreeHover");
-
+        GameObject panelMain;
+        var canvas = ContinueCanvas("CanvasGameOverContinue", "No more moves!", out panelMain);
         var continueButton = ViewKit.AddButton(panelMain, "ButtonContinue", canvas, "ButtonWatchVideo", "Continue");
         canvas.btnContinue = continueButton;
         canvas.btnWatchAdsToContinue = continueButton;
         canvas.btnUseStarToContinue = ViewKit.AddButton(panelMain, "ButtonUseStar", canvas, "ButtonUseMagicHat", "Use stars");
         canvas.txtNumStar = ViewKit.AddText(canvas.btnUseStarToContinue.gameObject, "TextNumStar", "0");
         canvas.btnClose = ViewKit.AddButton(panelMain, "ButtonNo", canvas, "ButtonNo", "No thanks");
-        return go;
+        return canvas.gameObject;
     }
 
     /// <summary>
@@ -613,7 +539,6 @@ public static partial class Views
     {
         var canvas = ViewKit.NewCanvas(name, RenderMode.ScreenSpaceOverlay, 40);
         var go = canvas.gameObject;
-        go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         var controller = ViewKit.Add<TutorialNewController>(go);
         controller.showMagicHatOnly = hatOnly;
 
@@ -638,41 +563,4 @@ public static partial class Views
         controller.fadeBgrImage = fade;
         return go;
     }
-
-    // ------------------------------------------------------------------------------------------
-    //  Helpers
-    // ------------------------------------------------------------------------------------------
-
-    /// <summary>
-    /// A popup canvas: the root Canvas, a full-screen background "PanelBgr" (an Image, faded by
-    /// CanvasGame) and the moving "PanelMain" (a RectTransform of the given size in pixels).
-    /// </summary>
-    static GameObject SquarePopup(string name, RenderMode mode, int sortingOrder, out GameObject panelMain, out GameObject panelBgr)
-    {
-        var canvas = ViewKit.NewCanvas(name, mode, sortingOrder);
-        var go = canvas.gameObject;
-        if (mode == RenderMode.ScreenSpaceCamera)
-        {
-            // As Unity scales a camera canvas: one pixel of its layout is one screen pixel of the
-            // camera's view, so panels placed in world space keep their children near them.
-            go.transform.localScale = Vector3.one * (SquareCameraSize * 2f / Screen.height);
-        }
-        var bgr = ViewKit.AddImage(go, "PanelBgr");
-        bgr.color = new Color(0f, 0f, 0f, 0f);
-        ((RectTransform)bgr.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-        panelBgr = bgr.gameObject;
-        panelMain = ViewKit.Child(go, "PanelMain", true);
-        ((RectTransform)panelMain.transform).sizeDelta = new Vector2(900f, 1200f);
-        return go;
-    }
-
-    /// <summary>
-    /// A particle system that plays only when the code plays it.
-    /// </summary>
-    static void NoAutoPlay(ParticleSystem particles)
-    {
-        var main = particles.main;
-        main.playOnAwake = false;
-    }
-
 }

@@ -26,16 +26,14 @@ namespace DG.Tweening
         public static int Kill(object targetOrId, bool complete = false)
         {
             int n = 0;
-            if (runner == null) tweens.Clear();
-            foreach (var t in tweens.ToArray())
+            foreach (var t in Live().ToArray())
                 if (t.active && t.Matches(targetOrId)) { t.Kill(complete); n++; }
             return n;
         }
 
         public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
         {
-            if (runner == null) tweens.Clear();
-            foreach (var t in tweens) if (t.active && t.Matches(targetOrId)) return true;
+            foreach (var t in Live()) if (t.active && t.Matches(targetOrId)) return true;
             return false;
         }
 
@@ -46,16 +44,22 @@ namespace DG.Tweening
             return t;
         }
 
+        /// The running tweens; with the runner gone, the world they belonged to has been torn down and they go with it.
+        static List<Tween> Live()
+        {
+            if (runner == null) tweens.Clear();
+            return tweens;
+        }
+
         static void Add(Tween t)
         {
+            Live().Add(t);
             if (runner == null)
             {
-                tweens.Clear(); // left over from a world that has been torn down
                 var go = new GameObject("[DOTween]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 runner = go.AddComponent<DOTweenComponent>();
             }
-            tweens.Add(t);
         }
 
         internal static void Remove(Tween t) { tweens.Remove(t); }
@@ -64,20 +68,12 @@ namespace DG.Tweening
         {
             foreach (var t in tweens.ToArray()) if (!t.active || t.Update(dt)) tweens.Remove(t);
         }
-
-        internal static void Detach(DOTweenComponent c)
-        {
-            if (!ReferenceEquals(c, runner)) return;
-            runner = null;
-            tweens.Clear();
-        }
     }
 
     /// The hidden runner: advances every tween once a frame.
     public class DOTweenComponent : MonoBehaviour
     {
         void Update() { DOTween.Step(Time.deltaTime); }
-        void OnDestroy() { DOTween.Detach(this); }
     }
 
     public abstract class Tween
@@ -92,7 +88,7 @@ namespace DG.Tweening
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal AnimationCurve curve;
-        internal bool active = true, started, nested;
+        internal bool active = true, started;
 
         internal float FullDuration { get { return loops < 0 ? float.PositiveInfinity : duration * loops; } }
 
@@ -233,7 +229,6 @@ namespace DG.Tweening
             if (t != null)
             {
                 DOTween.Remove(t);
-                t.nested = true;
                 at += t.delay;
                 t.delay = 0;
                 if (t.loops < 0) t.loops = 1; // no infinite loops inside a sequence

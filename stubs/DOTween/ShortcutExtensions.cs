@@ -22,20 +22,12 @@ namespace DG.Tweening
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.To(target, duration, () =>
-            {
-                float a = target.position.y;
-                return k => { var p = target.position; p.y = Lerp(a, endValue, k); target.position = p; };
-            });
+            return AxisTo(target, () => target.position, v => target.position = v, 1, endValue, duration);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.To(target, duration, () =>
-            {
-                float a = target.localPosition.y;
-                return k => { var p = target.localPosition; p.y = Lerp(a, endValue, k); target.localPosition = p; };
-            });
+            return AxisTo(target, () => target.localPosition, v => target.localPosition = v, 1, endValue, duration);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -48,19 +40,27 @@ namespace DG.Tweening
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
-        public static Tweener DOScaleX(this Transform target, float endValue, float duration) { return ScaleAxis(target, 0, endValue, duration); }
-        public static Tweener DOScaleY(this Transform target, float endValue, float duration) { return ScaleAxis(target, 1, endValue, duration); }
+        public static Tweener DOScaleX(this Transform target, float endValue, float duration)
+        {
+            return AxisTo(target, () => target.localScale, v => target.localScale = v, 0, endValue, duration);
+        }
 
-        static Tweener ScaleAxis(Transform target, int axis, float endValue, float duration)
+        public static Tweener DOScaleY(this Transform target, float endValue, float duration)
+        {
+            return AxisTo(target, () => target.localScale, v => target.localScale = v, 1, endValue, duration);
+        }
+
+        /// One axis (0 x, 1 y) of a vector property; the other axes are left as they are each frame.
+        static Tweener AxisTo(Transform target, Func<Vector3> get, Action<Vector3> set, int axis, float endValue, float duration)
         {
             return DOTween.To(target, duration, () =>
             {
-                float a = axis == 0 ? target.localScale.x : target.localScale.y;
+                float a = axis == 0 ? get().x : get().y;
                 return k =>
                 {
-                    var s = target.localScale;
-                    if (axis == 0) s.x = Lerp(a, endValue, k); else s.y = Lerp(a, endValue, k);
-                    target.localScale = s;
+                    var v = get();
+                    if (axis == 0) v.x = Lerp(a, endValue, k); else v.y = Lerp(a, endValue, k);
+                    set(v);
                 };
             });
         }
@@ -92,7 +92,7 @@ namespace DG.Tweening
                 pts.AddRange(path);
                 if (pathType == PathType.CatmullRom && pts.Count > 2) pts = CatmullRom(pts, 10);
                 var at = new float[pts.Count]; // distance along the path, for constant speed
-                for (int i = 1; i < pts.Count; i++) at[i] = at[i - 1] + Length(pts[i] - pts[i - 1]);
+                for (int i = 1; i < pts.Count; i++) at[i] = at[i - 1] + (pts[i] - pts[i - 1]).magnitude;
                 return k =>
                 {
                     if (pts.Count == 1) { target.position = pts[0]; return; }
@@ -121,8 +121,6 @@ namespace DG.Tweening
             return r;
         }
 
-        static float Length(Vector3 v) { return (float)Math.Sqrt(v.x * v.x + v.y * v.y + v.z * v.z); }
-
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
         {
             return Punch(target, () => target.localScale, v => target.localScale = v, punch, duration, vibrato, elasticity);
@@ -136,8 +134,8 @@ namespace DG.Tweening
         /// Out to the punch, then back and forth with shrinking strength, ending at the start value.
         static Tweener Punch(object target, Func<Vector3> get, Action<Vector3> set, Vector3 direction, float duration, int vibrato, float elasticity)
         {
-            elasticity = Math.Max(0, Math.Min(1, elasticity));
-            float strength = Length(direction);
+            elasticity = Mathf.Clamp01(elasticity);
+            float strength = direction.magnitude;
             int n = Math.Max(2, (int)(vibrato * duration));
             float decay = strength / n;
             var tos = new Vector3[n];
@@ -167,7 +165,7 @@ namespace DG.Tweening
 
         static Vector3 Clamp(Vector3 v, float max)
         {
-            float m = Length(v);
+            float m = v.magnitude;
             return m > max && m > 0 ? v * (max / m) : v;
         }
 
@@ -209,31 +207,33 @@ namespace DG.Tweening
         // ---- UI, Sprite and Audio modules ----
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return DOTween.To(target, duration, () =>
-            {
-                float a = target.color.a;
-                return k => { var c = target.color; c.a = Lerp(a, endValue, k); target.color = c; };
-            });
+            return Fade(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
+            return Fade(target, () => target.color, c => target.color = c, endValue, duration);
+        }
+
+        /// The alpha of a colour property; the other channels are left as they are each frame.
+        static Tweener Fade(Component target, Func<Color> get, Action<Color> set, float endValue, float duration)
+        {
             return DOTween.To(target, duration, () =>
             {
-                float a = target.color.a;
-                return k => { var c = target.color; c.a = Lerp(a, endValue, k); target.color = c; };
+                float a = get().a;
+                return k => { var c = get(); c.a = Lerp(a, endValue, k); set(c); };
             });
         }
 
         public static Tweener DOFade(this AudioSource target, float endValue, float duration)
         {
-            endValue = Math.Max(0, Math.Min(1, endValue));
+            endValue = Mathf.Clamp01(endValue);
             return DOTween.To(target, duration, () => { float a = target.volume; return k => target.volume = Lerp(a, endValue, k); });
         }
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration)
         {
-            endValue = Math.Max(0, Math.Min(1, endValue));
+            endValue = Mathf.Clamp01(endValue);
             return DOTween.To(target, duration, () => { float a = target.fillAmount; return k => target.fillAmount = Lerp(a, endValue, k); });
         }
     }

@@ -40,9 +40,7 @@ namespace Firebase.RemoteConfig
 
         static string ToConfigString(object value)
         {
-            if (value == null) return "";
             if (value is string s) return s;
-            if (value is bool b) return b ? "true" : "false";
             if (value is IEnumerable list) // string[] and the like: comma-joined
             {
                 var parts = new List<string>();

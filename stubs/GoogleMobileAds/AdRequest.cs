@@ -6,8 +6,8 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        public static bool iOSAppPauseOnBackground { get; private set; }
-        public static void SetiOSAppPauseOnBackground(bool pause) { iOSAppPauseOnBackground = pause; }
+        /// iOS only: on Android (the stand-in's platform) it changes nothing.
+        public static void SetiOSAppPauseOnBackground(bool pause) { }
     }
 
     public class AdRequest
@@ -22,11 +22,9 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-        public static readonly AdSize SmartBanner = new AdSize(0, 0); // full width, height by screen
-        public int Width { get; private set; }
-        public int Height { get; private set; }
-        public AdSize(int width, int height) { Width = width; Height = height; }
+        public static readonly AdSize Banner = new AdSize();
+        public static readonly AdSize SmartBanner = new AdSize(); // full width, height by screen
+        AdSize() { }
     }
 
     public enum AdPosition { Bottom }
@@ -36,9 +34,5 @@ namespace GoogleMobileAds.Api
         public string Message { get; set; }
     }
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
+    public class Reward : EventArgs { }
 }

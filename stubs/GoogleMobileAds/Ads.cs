@@ -36,7 +36,7 @@ namespace GoogleMobileAds.Api
             });
         }
 
-        public bool IsLoaded() { return loaded && !destroyed; }
+        public bool IsLoaded() { return loaded; }
 
         public void Destroy() { destroyed = true; loaded = false; }
 
@@ -63,23 +63,14 @@ namespace GoogleMobileAds.Api
 
     public class BannerView : AdBase
     {
-        public string AdUnitId { get; private set; }
-        public AdSize Size { get; private set; }
-        public AdPosition Position { get; private set; }
-
-        public BannerView(string adUnitId, AdSize adSize, AdPosition position)
-        {
-            AdUnitId = adUnitId; Size = adSize; Position = position;
-        }
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
         public void LoadAd(AdRequest request) { StartLoad(); }
     }
 
     public class InterstitialAd : AdBase
     {
-        public string AdUnitId { get; private set; }
-
-        public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
 
         public void LoadAd(AdRequest request) { StartLoad(); }
 
@@ -103,19 +94,13 @@ namespace GoogleMobileAds.Api
 
         RewardBasedVideoAd() { }
 
-        public string AdUnitId { get; private set; }
-
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
         /// Never raised (nobody taps the ad), so its handlers are not kept.
         public event EventHandler<EventArgs> OnAdLeavingApplication { add { } remove { } }
 
-        public void LoadAd(AdRequest request, string adUnitId)
-        {
-            AdUnitId = adUnitId;
-            StartLoad();
-        }
+        public void LoadAd(AdRequest request, string adUnitId) { StartLoad(); }
 
         /// Opening, Started, Rewarded (unless AdsStandIn.CloseWithoutReward), then Closed.
         public void Show()
@@ -127,7 +112,7 @@ namespace GoogleMobileAds.Api
                 if (AdsStandIn.CloseWithoutReward)
                     AdsStandIn.Log("rewarded video closed before the reward");
                 else
-                    OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
+                    OnAdRewarded?.Invoke(this, new Reward());
             });
         }
     }

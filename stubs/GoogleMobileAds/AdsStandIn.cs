@@ -18,7 +18,6 @@ namespace GoogleMobileAds.Api
         public static bool CloseWithoutReward;
 
         static AdsRunner runner;
-        static bool hadRunner;
 
         /// Runs the action on the next frame.
         internal static void Later(Action action)
@@ -29,7 +28,6 @@ namespace GoogleMobileAds.Api
                 var go = new GameObject("[Ads]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 runner = go.AddComponent<AdsRunner>();
-                hadRunner = true;
             }
             runner.pending.Add(action);
         }
@@ -37,9 +35,8 @@ namespace GoogleMobileAds.Api
         /// A runner that existed and is now destroyed means a new world: forget the old one's ads.
         internal static void CheckWorld()
         {
-            if (hadRunner && runner == null)
+            if (!(runner is null) && runner == null)
             {
-                hadRunner = false;
                 runner = null;
                 RewardBasedVideoAd.Forget();
             }

@@ -13,15 +13,10 @@ namespace GooglePlayGames
         static PlayGamesPlatform instance;
 
         public static bool DebugLogEnabled { get; set; }
-        public static PlayGamesClientConfiguration Configuration { get; private set; }
 
         PlayGamesPlatform() { }
 
-        public static void InitializeInstance(PlayGamesClientConfiguration configuration)
-        {
-            Configuration = configuration;
-            Log("initialized");
-        }
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration) { Log("initialized"); }
 
         public static PlayGamesPlatform Activate()
         {

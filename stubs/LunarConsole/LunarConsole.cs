@@ -1,6 +1,7 @@
 // Stand-in for the Lunar Mobile Console plug-in (LunarConsolePlugin, LunarConsolePluginInternal):
-// the types that the game's copies of the plug-in's scripts use. There is no console overlay;
-// the registry keeps the registered actions (Actions) and prints each change.
+// the types that the game's copies of the plug-in's scripts use. There is no console overlay to
+// run an action from, so the registry keeps the registered actions' names (Actions) and prints
+// each change.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,21 +19,19 @@ namespace LunarConsolePlugin
     /// The console's registry of actions.
     public static class LunarConsole
     {
-        static readonly Dictionary<string, Action> actions = new Dictionary<string, Action>();
-        static readonly List<string> actionOrder = new List<string>();
+        static readonly List<string> actions = new List<string>();
 
-        public static IList<string> Actions { get { return actionOrder.AsReadOnly(); } }
+        public static IList<string> Actions { get { return actions.AsReadOnly(); } }
 
         public static void RegisterAction(string name, Action action)
         {
-            if (!actions.ContainsKey(name)) actionOrder.Add(name);
-            actions[name] = action;
+            if (!actions.Contains(name)) actions.Add(name);
             Debug.Log("[Lunar] action registered: " + name);
         }
 
         public static void UnregisterAction(string name)
         {
-            if (actions.Remove(name)) actionOrder.Remove(name);
+            actions.Remove(name);
             Debug.Log("[Lunar] action unregistered: " + name);
         }
     }

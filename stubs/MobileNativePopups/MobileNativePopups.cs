@@ -14,7 +14,6 @@ namespace TheNextFlow.UnityPlugins
         public class Dialog
         {
             public string Title { get; internal set; }
-            public string Message { get; internal set; }
             public string[] Buttons { get; internal set; }
             internal Action[] callbacks;
         }
@@ -36,7 +35,7 @@ namespace TheNextFlow.UnityPlugins
 
         static void Open(string title, string message, string[] buttons, Action[] callbacks)
         {
-            open.Add(new Dialog { Title = title, Message = message, Buttons = buttons, callbacks = callbacks });
+            open.Add(new Dialog { Title = title, Buttons = buttons, callbacks = callbacks });
             Debug.Log("[Dialog] " + title + ": " + message + "  [" + string.Join("] [", buttons) + "]");
         }
 

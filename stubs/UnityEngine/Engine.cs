@@ -24,7 +24,6 @@ namespace UnityEngine
         internal static int assetDepth, deferDepth;
         internal static bool inEndOfFrame;
         internal static string pendingScene, activeScene = "";
-        internal static double sceneLoadTime;
 
         internal sealed class InvokeEntry
         {
@@ -86,13 +85,8 @@ namespace UnityEngine
         {
             if (go.isAsset || !go.activeInHierarchy) return;
             foreach (var g in Subtree(go, true))
-                foreach (var c in g.components.ToArray())
-                {
-                    if (deferDepth > 0) deferred.Add(c);
-                    else if (g.activeInHierarchy) Wake(c);
-                }
+                foreach (var c in g.components.ToArray()) ComponentAdded(c);
         }
-        internal static void Awaken(GameObject root) => Activate(root);
 
         static void Wake(Component c)
         {
@@ -107,7 +101,7 @@ namespace UnityEngine
                 }
                 else c.EngineAwake();
             }
-            if (!c.destroyed && (!(c is Behaviour b) || b.enabled) && !c.enabledCalled && c.m_GameObject.activeInHierarchy) Enable(c);
+            if (!c.destroyed && (!(c is Behaviour b) || b.enabled) && c.m_GameObject.activeInHierarchy) Enable(c);
         }
 
         internal static void Enable(Component b)
@@ -124,13 +118,21 @@ namespace UnityEngine
             if (b is MonoBehaviour) Messages.Call(b, "OnDisable", null, false); else b.EngineDisable();
         }
 
+        /// <summary>After a change that may have (de)activated go in the hierarchy (was: active before it).</summary>
+        internal static void ActiveChanged(GameObject go, bool was)
+        {
+            bool now = go.activeInHierarchy;
+            if (go.destroyed || go.isAsset || was == now) return;
+            if (now) Activate(go); else Deactivate(go);
+        }
+
         internal static void Deactivate(GameObject go)
         {
             foreach (var g in Subtree(go, false))
                 foreach (var c in g.components.ToArray())
                 {
                     Disable(c);
-                    if (c is MonoBehaviour mb) foreach (var co in coroutines) if (co.owner == mb) co.Stop();
+                    if (c is MonoBehaviour mb) mb.StopAllCoroutines();
                 }
         }
 
@@ -192,8 +194,8 @@ namespace UnityEngine
             c.destroyed = true;
             if (c is MonoBehaviour mb)
             {
-                foreach (var co in coroutines) if (co.owner == mb) co.Stop();
-                invokes.RemoveAll(e => e.target == mb);
+                mb.StopAllCoroutines();
+                mb.CancelInvoke();
             }
         }
 
@@ -284,7 +286,6 @@ namespace UnityEngine
                 if (!go.destroyed && ReferenceEquals(go.transform.m_Parent, null) && !go.dontDestroyOnLoad) DestroyNow(go);
             pendingDestroy.RemoveAll(p => p.obj.destroyed);
             activeScene = name;
-            sceneLoadTime = Time.timeD;
             RunDeferred(build);
         }
 
@@ -294,7 +295,7 @@ namespace UnityEngine
             foreach (var p in prefabs.Values) if (p != null) p.destroyed = true;
             objects.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); invokes.Clear();
             pendingDestroy.Clear(); deferred.Clear(); scenes.Clear(); prefabBuilders.Clear(); prefabs.Clear(); animators.Clear();
-            assetDepth = deferDepth = 0; pendingScene = null; activeScene = ""; sceneLoadTime = 0;
+            assetDepth = deferDepth = 0; pendingScene = null; activeScene = "";
             Time.timeD = Time.unscaledTimeD = 0; Time.frameCount = 0; Time.timeScale = 1;
         }
     }

@@ -28,7 +28,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
-        public int layer { get; set; }
         public bool activeSelf => activeSelfRaw;
         public bool activeInHierarchy
         {
@@ -39,16 +38,13 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool CompareTag(string t) => m_Tag == t;
 
         public void SetActive(bool value)
         {
             if (value == activeSelfRaw) return;
             bool was = activeInHierarchy;
             activeSelfRaw = value;
-            bool now = activeInHierarchy;
-            if (destroyed || isAsset || was == now) return;
-            if (now) Engine.Activate(this); else Engine.Deactivate(this);
+            Engine.ActiveChanged(this, was);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -98,10 +94,9 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && c is T t) list.Add(t);
             return list.ToArray();
         }
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            var all = GetComponentsInChildren<T>(includeInactive);
+            var all = GetComponentsInChildren<T>(false);
             return all.Length > 0 ? all[0] : default;
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -172,7 +167,6 @@ namespace UnityEngine
 
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject.transform;
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
@@ -200,13 +194,11 @@ namespace UnityEngine
                 m_Enabled = value;
                 if (destroyed || ReferenceEquals(m_GameObject, null) || m_GameObject.isAsset) return;
                 if (value && awoken && m_GameObject.activeInHierarchy) Engine.Enable(this);
-                else if (!value && enabledCalled) Engine.Disable(this);
+                else if (!value) Engine.Disable(this);
             }
         }
         public bool isActiveAndEnabled => m_Enabled && !destroyed && m_GameObject.activeInHierarchy;
     }
-
-    public enum Space { Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -257,13 +249,7 @@ namespace UnityEngine
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
+        public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (!ReferenceEquals(t.m_Parent, null)) t = t.m_Parent; return t; } }
@@ -286,11 +272,7 @@ namespace UnityEngine
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
                 m_LocalScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
             }
-            bool now = m_GameObject.activeInHierarchy;
-            if (!m_GameObject.destroyed && !m_GameObject.isAsset && was != now)
-            {
-                if (now) Engine.Activate(m_GameObject); else Engine.Deactivate(m_GameObject);
-            }
+            Engine.ActiveChanged(m_GameObject, was);
         }
         internal void AttachTo(Transform p) { m_Parent = p; p.children.Add(this); }
 

@@ -69,11 +69,6 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public override bool keepWaiting => predicate();
-    }
     public class AsyncOperation : YieldInstruction
     {
     }
@@ -83,7 +78,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator Root;
         internal bool done;
         // what it waits for
         int frameYielded, endFrame;
@@ -92,7 +86,7 @@ namespace UnityEngine
         IEnumerator custom;
         Coroutine waitFor;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; Root = routine; stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
         internal void Stop() { done = true; stack.Clear(); }
 
         internal bool Ready(bool atEndOfFrame)

@@ -25,6 +25,8 @@ namespace UnityEngine
         public override int GetHashCode() => id;
 
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+        /// <summary>The object itself if a GameObject, a component's GameObject, else null.</summary>
+        internal static GameObject GameObjectOf(Object o) => o as GameObject ?? (o as Component)?.gameObject;
         public static bool operator ==(Object x, Object y)
         {
             bool xn = IsNull(x), yn = IsNull(y);
@@ -48,7 +50,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            GameObject go = GameObjectOf(target);
             if (IsNull(go)) return;
             go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
@@ -72,7 +74,7 @@ namespace UnityEngine
         internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3 pos, Quaternion rot, bool parentGiven = false, bool placed = false)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
+            GameObject srcGo = Object.GameObjectOf(original);
             if (srcGo == null)
             {
                 // assets (sprites, clips, materials): a shallow copy
@@ -95,7 +97,7 @@ namespace UnityEngine
                 t.position = pos; t.rotation = rot;
             }
             else if (parent != null) t.SetParent(parent, worldStays);
-            if (!asset) Engine.Awaken(root);
+            if (!asset) Engine.Activate(root);
             return map[original];
         }
 
@@ -104,7 +106,6 @@ namespace UnityEngine
             var go = new GameObject(src.name, src.transform is RectTransform, asset);
             go.activeSelfRaw = src.activeSelf;
             go.tag = src.tag;
-            go.layer = src.layer;
             map[src] = go;
             foreach (var c in src.components)
             {
@@ -158,7 +159,7 @@ namespace UnityEngine
             if (depth > 0 && (t.IsArray || IsList(t))) return false;
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), 1);
             if (IsList(t)) return Serializable(t.GetGenericArguments()[0], 1);
-            if (typeof(Events.UnityEventBase).IsAssignableFrom(t)) return true;
+            if (typeof(Events.UnityEvent).IsAssignableFrom(t)) return true;
             if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t.IsGenericType) return false;
             return t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System");
         }

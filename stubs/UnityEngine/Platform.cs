@@ -53,8 +53,7 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static string GetString(string key) => values.TryGetValue(key, out var v) && v is string s ? s : "";
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
     }
@@ -95,9 +94,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
     public enum KeyCode
     {
@@ -111,7 +108,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
         static Touch[] current = new Touch[0];
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        static readonly Dictionary<int, Vector2> lastPos = new Dictionary<int, Vector2>();
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static Touch[] touches => (Touch[])current.Clone();
@@ -122,11 +118,9 @@ namespace UnityEngine
         internal static void SetTouch(int fingerId, Vector2 pos, TouchPhase phase)
         {
             next.RemoveAll(t => t.fingerId == fingerId);
-            Vector2 delta = lastPos.TryGetValue(fingerId, out var last) && phase != TouchPhase.Began ? pos - last : Vector2.zero;
-            lastPos[fingerId] = pos;
-            next.Add(new Touch { fingerId = fingerId, position = pos, deltaPosition = delta, phase = phase, tapCount = 1 });
+            next.Add(new Touch { fingerId = fingerId, position = pos, phase = phase });
         }
-        internal static void ClearTouches() { next.Clear(); lastPos.Clear(); }
+        internal static void ClearTouches() => next.Clear();
         internal static void PressKey(KeyCode key) => nextKeys.Add(key);
         internal static void BeginFrame()
         {
@@ -148,11 +142,7 @@ namespace UnityEngine
         internal sealed class LocalUser : ILocalUser
         {
             public bool authenticated { get; internal set; }
-            public string userName => authenticated ? "Player" : "";
-            public string id => authenticated ? "local-player" : "";
-            public bool underage => false;
             public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
-            public void Authenticate(Action<bool, string> callback) { authenticated = true; callback?.Invoke(true, null); }
         }
         static LocalUser user = new LocalUser();
         static readonly SortedDictionary<string, long> best = new SortedDictionary<string, long>(StringComparer.Ordinal);
@@ -243,7 +233,7 @@ namespace UnityEngine
             }
             var p = Prefab(path);
             if (p == null) return null;
-            GameObject go = p as GameObject ?? (p as Component)?.gameObject;
+            GameObject go = Object.GameObjectOf(p);
             if (type == typeof(GameObject)) return go;
             if (typeof(Component).IsAssignableFrom(type)) return go?.GetComponent(type);
             return type.IsInstanceOfType(p) ? p : null;
@@ -268,13 +258,10 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile { string userName { get; } string id { get; } }
-    public interface ILocalUser : IUserProfile
+    public interface ILocalUser
     {
         bool authenticated { get; }
-        bool underage { get; }
         void Authenticate(Action<bool> callback);
-        void Authenticate(Action<bool, string> callback);
     }
 }
 
@@ -285,26 +272,20 @@ namespace UnityEngine.Networking
         public string text => "";
         public byte[] data => new byte[0];
     }
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
     /// <summary>No network: a request completes at once with a connection error.</summary>
     public class UnityWebRequest : IDisposable
     {
-        public string url { get; set; }
-        public bool isDone { get; private set; }
+        bool isDone;
         public bool isNetworkError => isDone;
         public bool isHttpError => false;
         public string error => isDone ? "Cannot connect to destination host" : null;
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest();
+        public AsyncOperation SendWebRequest()
         {
             isDone = true;
-            return new UnityWebRequestAsyncOperation { webRequest = this };
+            return new AsyncOperation();
         }
         public void Dispose() { }
     }

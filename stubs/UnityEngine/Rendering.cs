@@ -31,7 +31,7 @@ namespace UnityEngine
                     if (!go.activeInHierarchy) continue;
                     var cam = go.GetComponent<Camera>();
                     if (cam == null || !cam.enabled) continue;
-                    if (go.CompareTag("MainCamera")) return cam;
+                    if (go.tag == "MainCamera") return cam;
                     if (any == null) any = cam;
                 }
                 if (any != null) return any;
@@ -39,7 +39,7 @@ namespace UnityEngine
                 {
                     fallback = StandIn.Asset(() => new GameObject("Main Camera").AddComponent<Camera>());
                     fallback.transform.position = new Vector3(0, 0, -10);
-                    fallback.tag = "MainCamera";
+                    fallback.gameObject.tag = "MainCamera";
                 }
                 return fallback;
             }
@@ -184,29 +184,27 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A placeholder sprite: a name and a size in world units (1x1 unless given), 100 pixels per unit.</summary>
+    /// <summary>A placeholder sprite: a name and a size of 1x1 world units, 100 pixels per unit.</summary>
     public class Sprite : Object
     {
-        Vector2 worldSize = Vector2.one;
         Texture2D tex;
-        public static Sprite Create(string name) => Create(name, Vector2.one);
-        public static Sprite Create(string name, Vector2 worldSize) => new Sprite { name = name, worldSize = worldSize };
+        public static Sprite Create(string name) => new Sprite { name = name };
         public Texture2D texture
         {
             get
             {
-                if (tex == null) tex = new Texture2D((int)(worldSize.x * 100), (int)(worldSize.y * 100)) { name = name };
+                if (tex == null) tex = new Texture2D(100, 100) { name = name };
                 return tex;
             }
         }
-        public Rect rect => new Rect(0, 0, worldSize.x * 100, worldSize.y * 100);
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(worldSize.x, worldSize.y, 0));
+        public Rect rect => new Rect(0, 0, 100, 100);
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(1, 1, 0));
     }
 
     public class AudioClip : Object
     {
-        public float length { get; private set; } = 1f;
-        public static AudioClip Create(string name, float length = 1f) => new AudioClip { name = name, length = length };
+        public float length { get; } = 1f;
+        public static AudioClip Create(string name) => new AudioClip { name = name };
     }
 
     /// <summary>State only: Play sets isPlaying until the clip's length has passed.</summary>
@@ -226,11 +224,10 @@ namespace UnityEngine
     }
 
     /// <summary>State only. Plays when enabled if playOnAwake (Unity's default; placeholder duration and startLifetime 1 s, not looping).
-    /// IsAlive: while playing (looping, or within duration + startLifetime), and for startLifetime after Stop.</summary>
+    /// IsAlive: while playing (within duration + startLifetime), and for startLifetime after Stop.</summary>
     public class ParticleSystem : Component
     {
         [SerializeField] internal float duration = 1f, startLifetime = 1f, simulationSpeed = 1f;
-        [SerializeField] internal bool loop;
         [SerializeField] internal Color startColor = Color.white;
         [SerializeField] internal bool playOnAwake = true;
         double playedAt = double.NaN, stoppedAt = double.NaN;
@@ -262,12 +259,11 @@ namespace UnityEngine
         public void Play() { playedAt = Time.timeD; stoppedAt = double.NaN; }
         public void Stop() { if (!double.IsNaN(playedAt) && double.IsNaN(stoppedAt)) stoppedAt = Time.timeD; }
         public void Clear() { if (!double.IsNaN(stoppedAt) || double.IsNaN(playedAt)) playedAt = stoppedAt = double.NaN; }
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren)
+        public bool IsAlive()
         {
             if (double.IsNaN(playedAt)) return false;
             if (!double.IsNaN(stoppedAt)) return Elapsed(stoppedAt) < startLifetime;
-            return loop || Elapsed(playedAt) < duration + startLifetime;
+            return Elapsed(playedAt) < duration + startLifetime;
         }
         internal override void EngineEnable() { if (playOnAwake) Play(); }
     }
@@ -276,10 +272,6 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter;
-        public int intParameter;
-        public float floatParameter;
-        public Object objectReferenceParameter;
     }
 
     /// <summary>A named clip of a given length whose events are sent by SendMessage when it plays.</summary>
@@ -297,10 +289,8 @@ namespace UnityEngine
     {
         public List<AnimationClip> clips = new List<AnimationClip>();
         public string defaultClip;
-        public float speed = 1f;
         AnimationClip playing;
         double pos, fired;
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public void Play(string stateName) => Play(stateName, -1, 0f);
         public void Play(string stateName, int layer, float normalizedTime)
@@ -312,7 +302,7 @@ namespace UnityEngine
             fired = pos - 1e-9;
             if (!Engine.animators.Contains(this)) Engine.animators.Add(this);
         }
-        public void SetBool(string n, bool v) { parameters[n] = v; if (v && clips.Exists(c => c != null && c.name == n)) Play(n); }
+        public void SetBool(string n, bool v) { if (v && clips.Exists(c => c != null && c.name == n)) Play(n); }
         public void StopPlayback() => playing = null;
 
         internal override void EngineEnable() { if (!string.IsNullOrEmpty(defaultClip)) Play(defaultClip); }
@@ -322,15 +312,13 @@ namespace UnityEngine
         {
             if (playing == null || destroyed || !isActiveAndEnabled) return;
             var clip = playing;
-            double to = pos + Time.deltaTime * speed;
+            double to = pos + Time.deltaTime;
             foreach (var e in clip.evts.ToArray())
             {
                 if (e.time > fired && e.time <= to + Engine.Eps)
                 {
                     fired = e.time;
-                    object arg = e.objectReferenceParameter != null ? e.objectReferenceParameter
-                        : e.stringParameter != null ? e.stringParameter : e.intParameter != 0 ? e.intParameter : e.floatParameter != 0 ? (object)e.floatParameter : null;
-                    if (!Messages.SendToObject(gameObject, e.functionName, arg))
+                    if (!Messages.SendToObject(gameObject, e.functionName, null))
                         Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + clip.name + "' has no receiver!");
                     if (playing != clip || destroyed) return;
                 }
@@ -373,53 +361,36 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        [SerializeField] bool m_Enabled = true;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = Vector3.Scale(size, transform.lossyScale);
-                return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
-            }
-        }
     }
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, -1);
-        /// <summary>The nearest active, enabled BoxCollider on the ray (tested in the box's own space, so rotation and scale count).</summary>
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        /// <summary>The nearest active BoxCollider on the ray (tested in the box's own space, so rotation and scale count).</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = default;
-            double best = maxDistance;
+            double best = double.PositiveInfinity;
             bool hit = false;
             foreach (var go in Engine.LiveObjects())
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (var c in go.GetComponents<BoxCollider>())
                 {
-                    if (!c.enabled) continue;
                     Vector3 ls = c.transform.lossyScale;
                     if (ls.x == 0 || ls.y == 0 || ls.z == 0) continue;
                     Vector3 o = c.transform.InverseTransformPoint(ray.origin);
                     Vector3 d = c.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-                    if (Slab(o, d, c.center - c.size * 0.5f, c.center + c.size * 0.5f, out double t) && t <= best)
+                    if (Slab(o, d, c.size * -0.5f, c.size * 0.5f, out double t) && t <= best)
                     {
                         best = t; hit = true;
-                        hitInfo = new RaycastHit { collider = c, distance = (float)t, point = ray.GetPoint((float)t) };
+                        hitInfo = new RaycastHit { collider = c };
                     }
                 }
             }
@@ -443,36 +414,26 @@ namespace UnityEngine
         }
     }
 
-    public class Collider2D : Component
-    {
-        [SerializeField] bool m_Enabled = true;
-        public Vector2 offset;
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-    }
-    public class BoxCollider2D : Collider2D
+    public class BoxCollider2D : Component
     {
         public Vector2 size = Vector2.one;
         /// <summary>World box from the transform's position and lossy scale (z extent 0).</summary>
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
                 Vector3 s = Vector3.Scale(new Vector3(size.x, size.y, 0), transform.lossyScale);
-                Vector3 c = transform.TransformPoint(offset);
-                return new Bounds(c, new Vector3(Math.Abs(s.x), Math.Abs(s.y), 0));
+                return new Bounds(transform.position, new Vector3(Math.Abs(s.x), Math.Abs(s.y), 0));
             }
         }
     }
 
-    /// <summary>State only: forces are summed into velocity/angularVelocity; nothing moves.</summary>
+    /// <summary>State only: simulated is kept; forces move nothing.</summary>
     public class Rigidbody2D : Component
     {
         public bool simulated = true;
-        public float mass = 1f;
-        public Vector2 velocity;
-        public float angularVelocity;
-        public void AddForce(Vector2 force) => velocity += force / mass;
-        public void AddTorque(float torque) => angularVelocity += torque / mass;
+        public void AddForce(Vector2 force) { }
+        public void AddTorque(float torque) { }
     }
 
     public static class GUI

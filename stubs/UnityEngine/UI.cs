@@ -36,12 +36,11 @@ namespace UnityEngine.EventSystems
         public bool IsActive() => isActiveAndEnabled;
     }
 
-    public interface IEventSystemHandler { }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 
     public class BaseEventData
     {
@@ -50,62 +49,36 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject rawPointerPress { get; set; }
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
-
-    /// <summary>All pointer handlers are public virtual; the entries (if any) are invoked as in Unity.</summary>
+    /// <summary>All pointer handlers are public virtual.</summary>
     public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
-        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
-        [Serializable]
-        public class Entry
-        {
-            public EventTriggerType eventID;
-            public TriggerEvent callback = new TriggerEvent();
-        }
-        public List<Entry> triggers = new List<Entry>();
-
-        void Execute(EventTriggerType id, BaseEventData data)
-        {
-            foreach (var e in triggers.ToArray()) if (e.eventID == id) e.callback?.Invoke(data);
-        }
-        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
-        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
-        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
-        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerClick(PointerEventData eventData) { }
     }
 
     /// <summary>The stand-in's event system: a tap on an object (StandIn.Click).</summary>
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
-
         internal static bool Tap(GameObject go)
         {
             if (Object.IsNull(go) || !go.activeInHierarchy) return false;
-            var cam = Camera.main;
-            Vector3 sp = cam != null ? cam.WorldToScreenPoint(go.transform.position) : Vector3.zero;
-            var data = new PointerEventData(current) { position = sp, pressPosition = sp, pointerEnter = go, rawPointerPress = go };
-            bool handled = false;
-            Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data), ref handled);
-            var pressed = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data), ref handled);
-            data.pointerPress = pressed;
-            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data), ref handled);
+            var data = new PointerEventData(null);
+            Send<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             if (Object.IsNull(go) || !go.activeInHierarchy) return true;
-            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data), ref handled);
-            if (!Object.IsNull(go)) Send<IPointerExitHandler>(go, h => h.OnPointerExit(data), ref handled);
+            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            if (!Object.IsNull(go)) Send<IPointerExitHandler>(go, h => h.OnPointerExit(data));
             return true;
         }
 
         /// <summary>To the handlers of the nearest object (go or an ancestor) that has one, as ExecuteEvents.ExecuteHierarchy does.</summary>
-        static GameObject Send<T>(GameObject go, Action<T> call, ref bool handled) where T : class
+        static void Send<T>(GameObject go, Action<T> call) where T : class
         {
             for (Transform t = go.transform; t != null; t = t.parent)
             {
@@ -117,10 +90,8 @@ namespace UnityEngine.EventSystems
                     try { call(h); }
                     catch (Exception e) { Engine.Report(e); }
                 }
-                handled = true;
-                return t.gameObject;
+                return;
             }
-            return null;
         }
     }
 }
@@ -128,8 +99,6 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>A listener wired as the inspector wires it: target object, method name and an optional argument.</summary>
     [Serializable]
@@ -140,20 +109,17 @@ namespace UnityEngine.Events
         [SerializeField] internal object argument;
         [SerializeField] internal bool hasArgument;
 
-        internal void Invoke(object[] dynamicArgs)
+        internal void Invoke()
         {
             if (Object.IsNull(target)) return;
-            MethodInfo m = null;
-            int argc = hasArgument ? 1 : dynamicArgs.Length;
-            for (Type t = target.GetType(); t != null && m == null; t = t.BaseType)
-                foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (mi.Name == methodName && mi.GetParameters().Length == argc) { m = mi; break; }
+            int argc = hasArgument ? 1 : 0;
+            MethodInfo m = Messages.Find(target.GetType(), methodName, argc);
             if (m == null)
             {
                 Debug.LogError("Persistent listener: no method " + methodName + " with " + argc + " argument(s) on " + target.GetType().Name);
                 return;
             }
-            object[] args = hasArgument ? new[] { Messages.Convert(argument, m.GetParameters()[0].ParameterType) } : dynamicArgs.Length == 0 ? null : dynamicArgs;
+            object[] args = hasArgument ? new[] { Messages.Convert(argument, m.GetParameters()[0].ParameterType) } : null;
             try { m.Invoke(target, args); }
             catch (TargetInvocationException e) when (e.InnerException != null)
             {
@@ -163,9 +129,10 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public abstract class UnityEventBase
+    public class UnityEvent
     {
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
 
         /// <summary>Stand-in: wires target.methodName as the inspector does (copied and re-targeted by Instantiate).</summary>
         public void AddPersistentListener(Object target, string methodName) =>
@@ -173,35 +140,14 @@ namespace UnityEngine.Events
         /// <summary>Stand-in: as above, with the inspector's single argument (int, float, string, bool or Object).</summary>
         public void AddPersistentListener(Object target, string methodName, object argument) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
-        /// <summary>Removes the runtime (AddListener) listeners, as in Unity; persistent ones stay.</summary>
-        public abstract void RemoveAllListeners();
-
-        protected void InvokePersistent(object[] args) { foreach (var c in m_PersistentCalls.ToArray()) c.Invoke(args); }
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public override void RemoveAllListeners() => calls.Clear();
+        /// <summary>Removes the runtime (AddListener) listeners, as in Unity; persistent ones stay.</summary>
+        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
-            InvokePersistent(new object[0]);
+            foreach (var c in m_PersistentCalls.ToArray()) c.Invoke();
             foreach (var c in calls.ToArray()) c();
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(new object[] { arg0 });
-            foreach (var c in calls.ToArray()) c(arg0);
         }
     }
 }
@@ -224,9 +170,8 @@ namespace UnityEngine.UI
             if (sp != null && rectTransform != null) rectTransform.sizeDelta = sp.rect.size;
         }
     }
-    public class MaskableGraphic : Graphic { }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public enum Type { Filled }
         [SerializeField] Sprite m_Sprite;
@@ -236,13 +181,13 @@ namespace UnityEngine.UI
         public Type type;
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         [SerializeField] Texture m_Texture;
         public Texture texture { get => m_Texture; set => m_Texture = value; }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
@@ -253,12 +198,10 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
+        public Color normalColor, disabledColor;
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1), pressedColor = new Color(0.78f, 0.78f, 0.78f, 1),
-            selectedColor = new Color(0.96f, 0.96f, 0.96f, 1), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1, fadeDuration = 0.1f,
+            normalColor = Color.white, disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
         };
     }
 
@@ -290,13 +233,11 @@ namespace UnityEngine.UI
             set => m_TargetGraphic = value;
         }
         public bool IsInteractable() => m_Interactable;
-        internal bool pressed, hovered;
 
-        public virtual void OnPointerDown(PointerEventData eventData) { if (IsActive() && IsInteractable()) pressed = true; }
-        public virtual void OnPointerUp(PointerEventData eventData) { pressed = false; }
-        public virtual void OnPointerEnter(PointerEventData eventData) { hovered = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { hovered = false; }
-        public virtual void Select() { }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler

@@ -1,8 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the types of the usual "Purchaser" sample and
 // a billing stand-in behind them. No store is reached: initialization succeeds at once with the
 // products the builder lists (priced like Unity's fake editor store), every purchase answers
-// unpaid (OnPurchaseFailed, PaymentDeclined) and no product is ever owned. Only a test may make
-// it pay (BillingStandIn.PayForTests): then ProcessPurchase runs and a non-consumable is owned.
+// unpaid (OnPurchaseFailed, PaymentDeclined) and nothing is ever restored. Only a test may make
+// it pay (BillingStandIn.PayForTests): then ProcessPurchase runs.
 using System;
 using System.Collections.Generic;
 
@@ -22,23 +22,13 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public ProductType type { get; private set; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
-        public string isoCurrencyCode { get; private set; }
-        public decimal localizedPrice { get; private set; }
-
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal price)
-        {
-            localizedPriceString = priceString; localizedTitle = title; localizedDescription = description;
-            isoCurrencyCode = currencyCode; localizedPrice = price;
-        }
+        public ProductMetadata(string priceString) { localizedPriceString = priceString; }
     }
 
     public class Product
@@ -46,12 +36,11 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public bool hasReceipt { get; internal set; }
 
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            metadata = new ProductMetadata("$0.01", "Fake title for " + definition.id, "Fake description", "USD", 0.01m);
+            metadata = new ProductMetadata("$0.01");
             availableToPurchase = true;
         }
     }
@@ -81,7 +70,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreExtension { }
@@ -106,7 +94,7 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -116,7 +104,6 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.products.ConvertAll(d => new Product(d));
-            if (products.Count == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
             var store = new StandInStore(listener, new ProductCollection(products));
             Debug.Log("[Billing] store ready: " + products.Count + " products");
             listener.OnInitialized(store, store);
@@ -131,16 +118,8 @@ namespace UnityEngine.Purchasing
 
         public StandInStore(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
 
-        public void InitiatePurchase(string productId)
-        {
-            var product = products.WithID(productId);
-            if (product == null) { Debug.LogWarning("[Billing] unknown product " + productId); return; }
-            InitiatePurchase(product);
-        }
-
         public void InitiatePurchase(Product product)
         {
-            if (product == null) { Debug.LogWarning("[Billing] no product to purchase"); return; }
             if (!BillingStandIn.PayForTests)
             {
                 Debug.Log("[Billing] purchase of " + product.definition.id + ": unpaid");
@@ -148,7 +127,6 @@ namespace UnityEngine.Purchasing
                 return;
             }
             Debug.Log("[Billing] purchase of " + product.definition.id + ": paid (test)");
-            if (product.definition.type != ProductType.Consumable) product.hasReceipt = true;
             listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 

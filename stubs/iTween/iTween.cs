@@ -55,42 +55,46 @@ public class iTween : MonoBehaviour
     public static void RotateBy(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "rotate", "by"); }
     public static void ShakePosition(GameObject target, Vector3 amount, float time) { ShakePosition(target, Hash("amount", amount, "time", time)); }
     public static void ShakePosition(GameObject target, Hashtable args) { Launch(target, CleanArgs(args), "shake", "position"); }
-    public static void FadeTo(GameObject target, Hashtable args) { ColorTo(target, args); }
-    public static void FadeFrom(GameObject target, Hashtable args) { ColorFrom(target, args); }
 
     public static void Stop(GameObject target)
     {
         foreach (var item in target.GetComponents<iTween>()) item.Dispose();
     }
 
-    static void ColorTo(GameObject target, Hashtable args)
+    public static void FadeTo(GameObject target, Hashtable args)
     {
         args = CleanArgs(args);
-        ForChildren(target, args, ColorTo);
+        ForChildren(target, args, FadeTo);
         if (!args.Contains("easetype")) args["easetype"] = EaseType.linear;
         Launch(target, args, "color", "to");
     }
 
-    /// Sets the colour (alpha from "amount", else "alpha") now and tweens back to the current one.
-    static void ColorFrom(GameObject target, Hashtable args)
+    /// Sets the alpha ("amount", else "alpha") now and tweens back to the current colour (to "alpha"
+    /// when both are given).
+    public static void FadeFrom(GameObject target, Hashtable args)
     {
         args = CleanArgs(args);
-        ForChildren(target, args, ColorFrom);
+        ForChildren(target, args, FadeFrom);
         if (!args.Contains("easetype")) args["easetype"] = EaseType.linear;
         var r = target.GetComponent<Renderer>();
-        Color original = r != null ? r.material.color : new Color(), from = original;
-        if (args.Contains("color")) from = (Color)args["color"];
-        if (args.Contains("amount")) { from.a = (float)args["amount"]; args.Remove("amount"); }
-        else if (args.Contains("alpha")) { from.a = (float)args["alpha"]; args.Remove("alpha"); }
-        if (r != null) r.material.color = from;
+        Color original = r != null ? r.material.color : new Color();
+        if (r != null) r.material.color = WithAlpha(args, original);
+        args.Remove(args.Contains("amount") ? "amount" : "alpha");
         args["color"] = original;
         Launch(target, args, "color", "to");
+    }
+
+    /// The colour with its alpha from "amount", else "alpha", when given.
+    static Color WithAlpha(Hashtable args, Color c)
+    {
+        if (args.Contains("amount")) c.a = (float)args["amount"];
+        else if (args.Contains("alpha")) c.a = (float)args["alpha"];
+        return c;
     }
 
     /// Children get a copy marked "ischild": they tween too but send no callbacks.
     static void ForChildren(GameObject target, Hashtable args, Action<GameObject, Hashtable> launch)
     {
-        if (args.Contains("includechildren") && !(bool)args["includechildren"]) return;
         foreach (Transform child in target.transform)
         {
             var copy = (Hashtable)args.Clone();
@@ -114,8 +118,6 @@ public class iTween : MonoBehaviour
 
     static void Launch(GameObject target, Hashtable args, string type, string method)
     {
-        args["type"] = type;
-        args["method"] = method;
         var it = target.AddComponent<iTween>();
         it.args = args;
         it.type = type;
@@ -227,10 +229,8 @@ public class iTween : MonoBehaviour
             case "color":
                 rend = GetComponent<Renderer>();
                 if (rend == null) break;
-                c0 = c1 = rend.material.color;
-                if (args.Contains("color")) c1 = (Color)args["color"];
-                if (args.Contains("amount")) c1.a = (float)args["amount"];
-                else if (args.Contains("alpha")) c1.a = (float)args["alpha"];
+                c0 = rend.material.color;
+                c1 = WithAlpha(args, args.Contains("color") ? (Color)args["color"] : c0);
                 break;
         }
     }
@@ -275,8 +275,7 @@ public class iTween : MonoBehaviour
     {
         if (!args.Contains(cb) || args.Contains("ischild")) return;
         object to = args.Contains(cb + "target") ? args[cb + "target"] : gameObject;
-        var go = to as GameObject;
-        if (!(to is GameObject))
+        if (!(to is GameObject go))
         {
             // iTween casts the target to GameObject; anything else throws and the callback never runs.
             Debug.LogError("iTween: " + cb + "target is not a GameObject (InvalidCastException); " + args[cb] + " is not sent");
