@@ -311,10 +311,10 @@ public class ThemeModeController : MonoBehaviour {
 		} else if(GameController.gameMode == GameController.GameMode.Classic){
 			render.sprite = listSpriteTile[shapeIndex % listSpriteStar.Length];
 		} else {
-			// Uses the first sprite tinted with shapeIndex's colour, so shapeIndex must fit the
-			// colour list.
+			// Uses the first sprite tinted with one of the colours; an index past the colour
+			// list wraps round it.
 			render.sprite = listSpriteTile[0];
-			render.color = listColors[shapeIndex];
+			render.color = listColors[shapeIndex % listColors.Length];
 		}
 	}
 

@@ -109,6 +109,33 @@ namespace Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
+        // Job 1 in the modes whose quest rows are themed apart from Classic's (tile colours by quest
+        // index), and in the hex game: Pause → Quests lists every row, Back closes it, play goes on.
+        [Theory]
+        [InlineData("ButtonPlay1010", "ButtonBombMode")]
+        [InlineData("ButtonPlayHex", "ButtonClassic")]
+        public void Quests_PanelListsEveryRowAndBackClosesIt(string play, string mode)
+        {
+            var host = TestHost.Menu();
+            host.Click(play);
+            host.Wait(0.7f);
+            host.Click(mode);
+            host.Wait(2f);
+            host.Click("ButtonPause");
+            host.Wait(1f);
+            host.Click("ButtonQuest");
+            host.Wait(2f);
+            string panel = host.Dump("CanvasQuest(Clone)");
+            Assert.Equal(35, panel.Split("[ItemQuestNormal]").Length - 1);
+            host.Click("CanvasQuest(Clone)/PanelMain/ButtonBack");
+            host.Wait(1f);
+            Assert.False(Shown(host, "CanvasQuest(Clone)"));
+            host.Click("ButtonClose");
+            host.Wait(1f);
+            Assert.Equal(GameController.GameState.Playing, play == "ButtonPlayHex" ? GameControllerHex.gameState : GameController.gameState);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
         // Job 2, and its rule: within NEXT_SPIN a reopened wheel does not spin free.
         [Fact]
         public void SpinWheel_FreeSpinGrantsPrize_SpinAgainByVideo_ThenCountdown()

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 
 /// <summary>
 /// The loader scene: the camera that starts the game, the background, and the services that
-/// DontDestroyOnLoad keeps for the whole session. Also the square scene's ObjectPooler, whose
+/// DontDestroyOnLoad keeps for the whole session. Also the game scenes' ObjectPooler, whose
 /// pools come from the "Pool/tag" prefabs that the square views register.
 /// </summary>
 public static partial class Views
@@ -36,8 +36,10 @@ public static partial class Views
         SceneRoot(LoaderKey, "QuestTimeManager", BuildQuestTimeManager);
         SceneRoot(LoaderKey, "CanvasDebug", BuildCanvasDebug);
 
-        // ObjectPooler is not kept across scenes, and only the square game spawns from it.
+        // ObjectPooler is not kept across scenes; both games spawn from it (the hex game for its
+        // quest panel's tiles).
         SceneRoot(VersionConfig.SCENE_GAME_1010_NAME, "ObjectPooler", BuildObjectPooler);
+        SceneRoot(VersionConfig.SCENE_GAME_HEX_NAME, "ObjectPooler", BuildObjectPooler);
     }
 
     static GameObject Service<T>(string name) where T : Component
