@@ -1061,8 +1061,8 @@ public class Board : MonoBehaviour
                     RunRemoveTileEffect2(i, colIndex);
                 // Column tiles are nulled immediately, but cleared rows are nulled only after both
                 // loops, so a tile at a row/column crossing is still present when the column pass
-                // reads it. RunRemoveTileEffect2 returns early for a tile already marked removed,
-                // so that path does not run twice on it.
+                // reads it. RunRemoveTileEffect and RunRemoveTileEffect2 return early for a tile
+                // already marked removed, so neither runs twice on it.
                 matrixFill[i, colIndex] = null;
 
                 if (delytime + 1 > maxTime)
@@ -1126,20 +1126,23 @@ public class Board : MonoBehaviour
         // gets its own place in the star removal sequence.
         int currentDelayOrderStar = delayOrderStar;
         var tile = matrixFill[i, j];
-        // iTween.Stop runs before the null check, so it is handed the tile even when the cell is
-        // empty.
-        iTween.Stop(tile);
         if (tile == null)
         {
             return;
         }
 
+        var tileMono = tile.GetComponent<Tile>();
+        if (tileMono.isRemoved)
+        {
+            return;
+        }
+
+        iTween.Stop(tile);
         var hash = new Hashtable();
         hash.Add("i", i);
         hash.Add("j", j);
         hash.Add("Tile", tile);
 
-        var tileMono = tile.GetComponent<Tile>();
         tile.tag = "Destroyed";
         tileMono.SetRemoved();
         

@@ -214,6 +214,8 @@ public class CanvasPause : CanvasGame
         if (GameController.instance != null)
             GameController.instance.ReportBestScore();
         Utilities.ReportCurrentLevel();
+        // The saved game comes back with its level bar.
+        ProgressBarManager.instance.SaveProgressbarValue();
     }
 
     public void ButtonBuyMagicHat()

@@ -109,6 +109,8 @@ public class GameController : MonoBehaviour
     public GameObject canvasMagicHatTutorialPrefab;
     public GameObject canvasGameOverPrefab;
     public GameObject canvasGameOverContinuePrefab;
+    // The continue offer or game-over screen while it is open.
+    private GameObject canvasGameOver;
 
     public GameObject bombPrefab;
     public GameObject bombCanvas;
@@ -606,11 +608,12 @@ public class GameController : MonoBehaviour
             if (gameMode == GameMode.DailyMode)
             {
                 CanvasGameOverDailyMode.isTimeUp = false;
-                Instantiate(GlobalServices.shareInstance.canvasDailyGameOverPrefab);
+                canvasGameOver = Instantiate(GlobalServices.shareInstance.canvasDailyGameOverPrefab);
             }
             else
             {
-                var pop = Instantiate(canvasGameOverPrefab).GetComponent<CanvasGameOver>();
+                canvasGameOver = Instantiate(canvasGameOverPrefab);
+                var pop = canvasGameOver.GetComponent<CanvasGameOver>();
                 pop.isBombExplode = gameMode == GameMode.Bomb && bombExploded;
                 pop.showAds = showAds;
             }
@@ -639,9 +642,10 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        // Input is held off while paused, after the game, while a hat is awarded or a piece is
+        // Input is held off while paused, after the game, while a continue offer or game-over
+        // screen is open (a popup over it may set Playing), while a hat is awarded or a piece is
         // being changed; a drag cut off by it goes back to the tray.
-        if (gameState == GameState.GameOver || gameState == GameState.Pause ||
+        if (gameState == GameState.GameOver || gameState == GameState.Pause || canvasGameOver ||
             isRunningAddMagicHatEffect || isRunningEffect)
         {
             if (gameObjectToDrag)
@@ -1257,7 +1261,7 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        GameObject canvas = Instantiate(canvasGameOverContinuePrefab);
+        GameObject canvas = canvasGameOver = Instantiate(canvasGameOverContinuePrefab);
         CanvasGameOverContinue pop = canvas.GetComponent<CanvasGameOverContinue>();
         pop.useHat = gameData.numMagicHat >= FirebaseRemoteConfig.numStarToUse;
     }
@@ -1807,10 +1811,15 @@ public class GameController : MonoBehaviour
             GoogleMobileAdsDemoScript admob = GlobalServices.shareInstance.admob;
             admob.ShowInterstitial();
         }
+        // The board is saved after each move; the level bar's points are saved here.
+        if (ProgressBarManager.instance)
+            ProgressBarManager.instance.SaveProgressbarValue();
     }
 
     private void OnApplicationPause(bool pauseStatus)
     {
+        if (pauseStatus && ProgressBarManager.instance)
+            ProgressBarManager.instance.SaveProgressbarValue();
         // On resume, a drag cut off by the pause is undone so the block is not left floating.
         if (!pauseStatus && gameObjectToDrag)
             ReturnBlockToOriginal();

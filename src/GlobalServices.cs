@@ -282,9 +282,24 @@ public class GlobalServices : MonoBehaviour
 				if (SoundMusicToogle.currentSocialButton != null)
 				{
 					// Only a share started from a share button is rewarded; the stars fly from
-					// that button. Outside the menu (the game-over button) the hats are added at once.
-					if (SceneManager.GetActiveScene().name == "MainMenuScene") AddRewardedMagicHats(FirebaseRemoteConfig.shareSocialReward);
-					else AddMagicHats(FirebaseRemoteConfig.shareSocialReward);
+					// that button. Outside the menu (the game-over button) the hats are added at once
+					// and the game's counter shows them.
+					if (SceneManager.GetActiveScene().name == "MainMenuScene")
+					{
+						AddRewardedMagicHats(FirebaseRemoteConfig.shareSocialReward);
+					}
+					else
+					{
+						AddMagicHats(FirebaseRemoteConfig.shareSocialReward);
+						if (GameController.instance != null)
+						{
+							GameController.instance.UpdateNumMagicHatText();
+						}
+						else if (GameControllerHex.instance != null)
+						{
+							GameControllerHex.instance.UpdateNumMagicHatText();
+						}
+					}
 				}
 				SoundMusicToogle.didShareSocial = false;
 			}

@@ -136,6 +136,27 @@ namespace Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
+        // Game over: one continue offer and one game-over screen, whatever is tapped while they open or after a
+        // popup over them (the 750-points milestone, whose OK resumes the game) is closed.
+        [Fact]
+        public void GameOver_TapsWhileItsScreensOpenStartNoSecondOne()
+        {
+            var host = TestHost.Menu();
+            SaveGame(748, LastMove);
+            Sq.Play(host);
+            var left = Sq.Tray(1);
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            for (int i = 0; i < 40; i++) Sq.TapBlock(host, left);
+            Tap(host, "ButtonNo");
+            Tap(host, "CanvasQuestCompleted(Clone)/PanelMain/ButtonOK");
+            for (int i = 0; i < 5; i++) Sq.TapBlock(host, left);
+            host.Wait(10f);
+            var roots = host.Dump().Split('\n');
+            Assert.Single(roots, l => l.StartsWith("CanvasGameOver(Clone)"));
+            Assert.DoesNotContain(roots, l => l.StartsWith("CanvasGameOverContinue"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
         // Job 2, and its rule: within NEXT_SPIN a reopened wheel does not spin free.
         [Fact]
         public void SpinWheel_FreeSpinGrantsPrize_SpinAgainByVideo_ThenCountdown()
@@ -251,6 +272,7 @@ namespace Tests
             host.Pause();
             host.Resume();
             Assert.Equal(hats + FirebaseRemoteConfig.shareSocialReward, Data.numMagicHat);
+            Assert.Equal(Data.numMagicHat.ToString(), Sq.GC.textNumMagicHat.text);
             // Not due again within a day.
             host.Click("ButtonShareFacebook");
             host.Pause();

@@ -185,20 +185,23 @@ namespace Tests
             Assert.Null(Sq.Find<CanvasGameOverContinue>());
         }
 
-        // Job 7: a star in a cleared line flies to the counter and adds a hat (the board is not all cleared, no bonus hat).
+        // Job 7: a star in a cleared line flies to the counter and adds a hat (the board is not all cleared, no bonus hat);
+        // a star where a cleared row meets a cleared column counts once.
         [Fact]
         public void StarInClearedLineAddsHat()
         {
             var host = TestHost.Menu();
-            Sq.Save(Mode.Classic, Sq.Rows("#*#######./#"), 0, Sq.One, Sq.One, Sq.One);
+            Sq.Save(Mode.Classic, Sq.Rows("........#./##*#####*./........../........#./........#./........#./........#./........#./........#./........#."),
+                0, new[,] { { 0, 1 }, { 1, 1 } }, Sq.One, Sq.One);
             Sq.Play(host);
             int hats = Sq.Data.numMagicHat;
-            Assert.True(Sq.B.matrixFill[1, 0].GetComponent<Tile>().isHaveStar);
-            Sq.DragTo(host, Sq.Tray(0), 9, 0);
+            Assert.True(Sq.B.matrixFill[8, 1].GetComponent<Tile>().isHaveStar);
+            Sq.DragTo(host, Sq.Tray(0), 8, 1);
             host.Wait(3f);
             Assert.Equal(1, Sq.Filled());
-            Assert.Equal(hats + 1, Sq.Data.numMagicHat);
-            Assert.Equal((hats + 1).ToString(), Sq.GC.textNumMagicHat.text);
+            Assert.Equal(hats + 2, Sq.Data.numMagicHat);
+            Assert.Equal(2, Statistics.GetNumStarCollected());
+            Assert.Equal((hats + 2).ToString(), Sq.GC.textNumMagicHat.text);
         }
 
         // Job 8: items for their price; pressing again cancels; too few hats opens the shop.
@@ -346,7 +349,7 @@ namespace Tests
             Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
         }
 
-        // Job 12: quit and start again with the same data: board, tray, score and bombs of that mode come back.
+        // Job 12: quit and start again with the same data: board, tray, score, level bar and bombs of that mode come back.
         [Fact]
         public void QuitAndRestartRestoresBombGame()
         {
@@ -358,6 +361,7 @@ namespace Tests
             host.Wait(1f);
             string cells = Sq.Cells();
             int points = Sq.GC.pointsScored;
+            int toNextLevel = JALBEVIK.ProgressBarManager.instance.GetValueToReachNextLevel();
             var tray = Sq.GC.blockListMono.listBlocks.Cast<GameObject>().Select(b => b.GetComponent<Block>().matrix.Length).ToArray();
             host.Quit();
 
@@ -367,6 +371,7 @@ namespace Tests
             Sq.Play(host, "ButtonBombMode");
             Assert.Equal(cells, Sq.Cells());
             Assert.Equal(points, Sq.GC.pointsScored);
+            Assert.Equal(toNextLevel, JALBEVIK.ProgressBarManager.instance.GetValueToReachNextLevel());
             Assert.Equal(6, Bombs());
             Assert.Equal(tray, Sq.GC.blockListMono.listBlocks.Cast<GameObject>().Select(b => b.GetComponent<Block>().matrix.Length).ToArray());
         }
