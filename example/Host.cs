@@ -87,26 +87,53 @@ namespace Example
 
         public void Tap(float x, float y)
         {
-            var pos = new Vector2(x, y);
-            StandIn.SetTouch(0, pos, TouchPhase.Began);
-            Guard(StandIn.Frame);
-            StandIn.SetTouch(0, pos, TouchPhase.Ended);
-            Guard(StandIn.Frame);
-            StandIn.ClearTouches();
+            Press(x, y);
+            Release(x, y);
         }
 
         public void Drag(float x1, float y1, float x2, float y2)
         {
             const int steps = 10;
-            StandIn.SetTouch(0, new Vector2(x1, y1), TouchPhase.Began);
-            Guard(StandIn.Frame);
+            Press(x1, y1);
             for (int i = 1; i <= steps; i++)
             {
                 float t = i / (float)steps;
                 StandIn.SetTouch(0, new Vector2(x1 + (x2 - x1) * t, y1 + (y2 - y1) * t), TouchPhase.Moved);
                 Guard(StandIn.Frame);
             }
-            StandIn.SetTouch(0, new Vector2(x2, y2), TouchPhase.Ended);
+            Release(x2, y2);
+        }
+
+        /// <summary>The held finger (press): where it went down, and the UI event trigger it went down on.</summary>
+        Vector2? pressed;
+        GameObject pressedOn;
+
+        /// <summary>
+        /// A finger goes down at pixel X,Y for one frame and stays down until Release; a UI event trigger under it
+        /// gets its pointer-down, as the event system sends it.
+        /// </summary>
+        public void Press(float x, float y)
+        {
+            if (pressed != null)
+                throw new HostError("a finger is down already: release first");
+            pressed = new Vector2(x, y);
+            pressedOn = TriggerAt(pressed.Value);
+            if (pressedOn != null)
+                Guard(() => StandIn.Pointer(pressedOn, true));
+            StandIn.SetTouch(0, pressed.Value, TouchPhase.Began);
+            Guard(StandIn.Frame);
+        }
+
+        /// <summary>The held finger comes up (where it went down unless given) for one frame; the trigger it went down on gets its pointer-up.</summary>
+        public void Release(float? x = null, float? y = null)
+        {
+            if (pressed == null)
+                throw new HostError("no finger is down");
+            var pos = x.HasValue ? new Vector2(x.Value, y.Value) : pressed.Value;
+            pressed = null;
+            if (pressedOn != null)
+                Guard(() => StandIn.Pointer(pressedOn, false));
+            StandIn.SetTouch(0, pos, TouchPhase.Ended);
             Guard(StandIn.Frame);
             StandIn.ClearTouches();
         }
@@ -210,6 +237,8 @@ namespace Example
                 case "wait": Args(words, 1); Wait(Num(words[1])); break;
                 case "tap": Args(words, 2); Tap(Num(words[1]), Num(words[2])); break;
                 case "drag": Args(words, 4); Drag(Num(words[1]), Num(words[2]), Num(words[3]), Num(words[4])); break;
+                case "press": Args(words, 2); Press(Num(words[1]), Num(words[2])); break;
+                case "release": Args(words, 0); Release(); break;
                 case "click": Need(rest); Click(rest); break;
                 case "key": Args(words, 1); Key(words[1]); break;
                 case "pause": Pause(); break;
@@ -360,7 +389,10 @@ namespace Example
         /// local space (anchoredPosition is the local position in the stand-in) times the canvas's scaleFactor. A camera
         /// canvas lies in front of its camera, so it and anything else go through Camera.main.
         /// </summary>
-        static Vector3? ScreenPosition(GameObject go)
+        static Vector3? ScreenPosition(GameObject go) => ScreenPoint(go, go.transform.position);
+
+        /// <summary>A world point of the object's, in screen pixels, as ScreenPosition places the object.</summary>
+        static Vector3? ScreenPoint(GameObject go, Vector3 world)
         {
             Canvas root = null;
             for (Transform t = go.transform; t != null; t = t.parent)
@@ -368,11 +400,20 @@ namespace Example
                     root = c;
             if (root != null && root.renderMode == RenderMode.ScreenSpaceOverlay)
             {
-                Vector3 local = root.transform.InverseTransformPoint(go.transform.position);
+                Vector3 local = root.transform.InverseTransformPoint(world);
                 return new Vector3(Screen.width / 2f + local.x * root.scaleFactor, Screen.height / 2f + local.y * root.scaleFactor);
             }
             var cam = Camera.main;
-            return cam != null ? cam.WorldToScreenPoint(go.transform.position) : (Vector3?)null;
+            return cam != null ? cam.WorldToScreenPoint(world) : (Vector3?)null;
+        }
+
+        /// <summary>The active UI object with an event trigger whose rect holds the screen point; of several, the topmost (last in tree order).</summary>
+        static GameObject TriggerAt(Vector2 p)
+        {
+            return Active().LastOrDefault(go => go.GetComponent<EventTrigger>() != null && go.transform is RectTransform rt
+                && ScreenPoint(go, rt.TransformPoint(new Vector3(rt.rect.x, rt.rect.y))) is Vector3 a
+                && ScreenPoint(go, rt.TransformPoint(new Vector3(rt.rect.x + rt.rect.width, rt.rect.y + rt.rect.height))) is Vector3 b
+                && p.x >= Mathf.Min(a.x, b.x) && p.x <= Mathf.Max(a.x, b.x) && p.y >= Mathf.Min(a.y, b.y) && p.y <= Mathf.Max(a.y, b.y));
         }
 
         /// <summary>

@@ -213,6 +213,8 @@ namespace Tests
             var offer = Open<CanvasGameOverContinue>();
             Assert.NotNull(offer);
             Assert.True(offer.useHat);
+            // The square game's price sits on its use-stars button, hidden in hex.
+            Assert.False(offer.txtNumStar.gameObject.activeInHierarchy);
             host.Click("ButtonNo");
             host.Wait(2);
             var over = Object.FindObjectsOfType<CanvasGameOver>().Single(c => !(c is CanvasGameOverContinue));

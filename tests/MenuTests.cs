@@ -67,7 +67,9 @@ namespace Tests
             var host = TestHost.OnMenu();
             host.Click("ButtonDayNight");
             Assert.Equal(Color.white, Camera.main.backgroundColor);
+            // With the sound on a click plays the click sound; off (below), none.
             host.Click("ButtonMoreSettings");
+            Assert.Contains(AudioManager.Instance().GetComponentsInChildren<AudioSource>(), a => a.name == "buttonClicked_AudioSource");
             host.Wait(1f);
             host.Click("ButtonSound");
             host.Click("ButtonMusic");
@@ -265,6 +267,7 @@ namespace Tests
             string next = PlayerPrefs.GetString(ButtonGift.keyTime);
             int hats = Data.numMagicHat;
             Assert.StartsWith("01:59:", TextIn("ButtonGift", "TextCountdown"));
+            Assert.Equal("gift_disable", GameObject.Find("ButtonGift").GetComponent<Button>().image.sprite.name);
             // With a video loaded the tap offers it instead; unrewarded, it grants nothing.
             AdsStandIn.CloseWithoutReward = true;
             host.Click("ButtonGift");

@@ -55,12 +55,15 @@ namespace Tests
             Assert.Equal(GameController.GameState.GameOver, GameController.gameState);
         }
 
-        /// <summary>A spin of the open wheel: Stop once it shows, then the prize lands; returns the prize shown.</summary>
+        /// <summary>A spin of the open wheel: Stop once it shows, then the prize lands under the needle; returns the prize shown.</summary>
         static int Spin(Host host)
         {
             Tap(host, "ButtonStop");
             for (int i = 0; i < 600 && CanvasSpinWheel.instance.spinner.isRotating; i++) host.Frames(1);
             host.Wait(2f);
+            // The prize piece's centre stops under the needle (straight up).
+            float z = (CanvasSpinWheel.instance.spinner.resultPiece.transform.eulerAngles.z % 360f + 360f) % 360f;
+            Assert.True(z < 1f || z > 359f, "prize piece at " + z + "°");
             return Number(host, "PanelReward/CanvasStar/TextNumStar");
         }
 
@@ -253,6 +256,21 @@ namespace Tests
             WaitShown(host, "NewBestEffect(Clone)/TextNew");
             host.Wait(0.5f);
             Assert.False(Shown(host, "CanvasGameOver(Clone)/PanelDark"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        // Game over: while the review button is held the panel hides and the board shows; let go, it comes back.
+        [Fact]
+        public void GameOver_HeldReviewButtonShowsTheBoard()
+        {
+            var host = TestHost.Menu();
+            GameOverAfter(host, 10);
+            host.Press(540, 960);
+            host.Wait(0.5f);
+            Assert.False(Shown(host, "CanvasGameOver(Clone)/PanelMain"));
+            Assert.Contains("| ##########", host.Dump("Game1010/Board"));
+            host.Release();
+            Assert.True(Shown(host, "CanvasGameOver(Clone)/PanelMain/ButtonReview"));
             Assert.Empty(StandIn.Exceptions);
         }
 

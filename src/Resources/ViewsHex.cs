@@ -396,11 +396,12 @@ public static partial class Views
         GameObject panelMain;
         var canvas = ContinueCanvas(name, null, out panelMain);
         canvas.useHat = useHat;
-        canvas.txtNumStar = ViewKit.AddText(panelMain, "TextNumStar", "1");
         canvas.btnContinue = ViewKit.AddButton(panelMain, "ButtonContinue", canvas,
             useHat ? "ButtonUseMagicHat" : "ButtonWatchVideo", useHat ? "Use a hat" : "Watch a video");
         canvas.btnWatchAdsToContinue = ViewKit.AddButton(panelMain, "ButtonWatchVideo", canvas, "ButtonWatchVideo", "Watch a video");
         canvas.btnUseStarToContinue = ViewKit.AddButton(panelMain, "ButtonUseMagicHat", canvas, "ButtonUseMagicHat", "Use a hat");
+        // The square game's price in hats, on its use-stars button, which hex never shows.
+        canvas.txtNumStar = ViewKit.AddText(canvas.btnUseStarToContinue.gameObject, "TextNumStar", "0");
         canvas.btnClose = ViewKit.AddButton(panelMain, "ButtonNo", canvas, "ButtonNo", "No thanks");
         return canvas.gameObject;
     }
@@ -504,6 +505,9 @@ public static partial class Views
         var restart = ViewKit.AddButton(panelMain, "ButtonRestart", over, "RestartGame", "Restart");
         var home = ViewKit.AddButton(panelMain, "ButtonHome", over, "BackToHome", "Home");
         over.listButtons = new[] { restart, home };
+        // Held, it hides panelMain so that the board shows.
+        var review = ViewKit.AddButton(panelMain, "ButtonReview", null, null, "Review");
+        ViewKit.Add<ButtonReview>(review.gameObject);
         over.listUI = new[] { title.gameObject, over.textFinalPoints.gameObject, over.textBest.gameObject, restart.gameObject, home.gameObject };
         // Share: a picture of the board (GameOverShareSocial, square game) and the Facebook share
         // that earns hats ("+reward").

@@ -224,6 +224,10 @@ public static partial class Views
             gift.spriteButtonGiftNormalHover = ViewKit.Blank("gift_normal_hover");
             gift.spriteButtonGiftDisable = ViewKit.Blank("gift_disable");
             button.image.sprite = gift.spriteButtonGiftNormal;
+            button.transition = Selectable.Transition.SpriteSwap;
+            var pressed = button.spriteState;
+            pressed.pressedSprite = gift.spriteButtonGiftNormalHover;
+            button.spriteState = pressed;
             gift.imageGift = ViewKit.AddImage(button.gameObject, "ImageGift");
             gift.textCountdown = ViewKit.At(ViewKit.AddText(button.gameObject, "TextCountdown", ""), 0f, -80f);
             gift.textCountdown.gameObject.SetActive(false);

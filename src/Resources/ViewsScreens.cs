@@ -303,7 +303,9 @@ public static partial class Views
             for (int i = 0; i < WheelPieces; i++)
             {
                 var pieceGo = ViewKit.Child(spinnerGo, "Piece" + i);
-                pieceGo.transform.localEulerAngles = new Vector3(0f, 0f, -45f * i);
+                // Spinner.StopStep leaves the wheel at 22.5° + 45° times the prize's child index, so
+                // a piece centred at -45° * i - 22.5° stops with its centre under the needle.
+                pieceGo.transform.localEulerAngles = new Vector3(0f, 0f, -45f * i - 22.5f);
                 var piece = ViewKit.Add<Piece>(pieceGo);
                 var starGo = ViewKit.Child(pieceGo, "Star");
                 starGo.transform.localPosition = new Vector3(0f, 300f);
@@ -324,13 +326,13 @@ public static partial class Views
             wheel.needle = ViewKit.Add<Needle>(needleGo);
 
             // Buttons.
-            var stop = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonStop", spinner, "ButtonStop", "Stop"), 0f, -500f);
+            var stop = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonStop", spinner, "ButtonStop", "Stop", clickSound: false), 0f, -500f);
             stop.gameObject.SetActive(false);
-            var claim = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaim", wheel, "ClaimReward", "Claim"), 0f, -500f);
+            var claim = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaim", wheel, "ClaimReward", "Claim", clickSound: false), 0f, -500f);
             claim.gameObject.SetActive(false);
-            var spinAgain = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonSpinAgain", wheel, "ShowRewardAds", "Spin again"), 0f, -500f);
+            var spinAgain = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonSpinAgain", wheel, "ShowRewardAds", "Spin again", clickSound: false), 0f, -500f);
             spinAgain.gameObject.SetActive(false);
-            var noThanks = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonNoThanks", wheel, "HidePanelMain", "No thanks"), 0f, -700f);
+            var noThanks = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonNoThanks", wheel, "HidePanelMain", "No thanks", clickSound: false), 0f, -700f);
             noThanks.gameObject.SetActive(false);
             var back = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonBack", wheel, "HidePanelMain", "Back"), -400f, 800f);
             ViewKit.At(ViewKit.AddButton(panelMain, "ButtonShop", wheel, "ButtonShop", "Shop"), 400f, 650f);
@@ -474,8 +476,8 @@ public static partial class Views
             level.spriteClaimX2VideoHover = ViewKit.Blank("claim_x2_video_hover");
             level.spriteClaimX2NoVideo = ViewKit.Blank("claim_x2_no_video");
             level.spriteClaimX2NoVideoHover = ViewKit.Blank("claim_x2_no_video_hover");
-            level.btnClaim = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaim", level, "ButtonClaim", "Claim"), -200f, -500f);
-            level.btnClaimX2 = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaimX2", level, "ButtonClaimX2", "Claim x2"), 200f, -500f);
+            level.btnClaim = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaim", level, "ButtonClaim", "Claim", clickSound: false), -200f, -500f);
+            level.btnClaimX2 = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonClaimX2", level, "ButtonClaimX2", "Claim x2", clickSound: false), 200f, -500f);
             level.btnClaimX2.image.sprite = level.spriteClaimX2Video;
             return level.gameObject;
         }

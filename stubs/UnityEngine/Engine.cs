@@ -371,6 +371,9 @@ namespace UnityEngine
             return taken;
         }
 
+        /// <summary>A touch that went down on a UI object (down) or came up from it: as the event system sends them.</summary>
+        public static void Pointer(GameObject go, bool down) => MainThread.Run(() => EventSystems.EventSystem.Pointer(go, down));
+
         /// <summary>Root scene objects in creation order (DontDestroyOnLoad ones included).</summary>
         public static List<GameObject> RootObjects()
         {

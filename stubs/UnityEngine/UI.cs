@@ -77,6 +77,15 @@ namespace UnityEngine.EventSystems
             return true;
         }
 
+        /// <summary>A finger down on a UI object, or up from the one it went down on: its pointer-down or pointer-up handlers.</summary>
+        internal static void Pointer(GameObject go, bool down)
+        {
+            if (Object.IsNull(go)) return;
+            var data = new PointerEventData(null);
+            if (down) Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            else Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+        }
+
         /// <summary>To the handlers of the nearest object (go or an ancestor) that has one, as ExecuteEvents.ExecuteHierarchy does.</summary>
         static void Send<T>(GameObject go, Action<T> call) where T : class
         {
