@@ -20,7 +20,7 @@ namespace Example
     {
         const float FrameSeconds = 1f / 60f;
 
-        /// <summary>Where Host output and caught game exceptions go (Run points it at its writer).</summary>
+        /// <summary>Where Host output goes (Run points it at its writer). Game exceptions are logged as the engine logs them.</summary>
         TextWriter Out = Console.Out;
 
         static bool started;
@@ -280,7 +280,7 @@ namespace Example
 
         /// <summary>
         /// Runs game code. The engine already catches, logs and keeps (StandIn.Exceptions) what a message, coroutine or
-        /// UI event throws; what still escapes is printed, kept in the same list, and the host carries on.
+        /// UI event throws; what still escapes is logged the same way, kept in the same list, and the host carries on.
         /// </summary>
         void Guard(Action action)
         {
@@ -299,11 +299,7 @@ namespace Example
             while (e is TargetInvocationException && e.InnerException != null)
                 e = e.InnerException;
             StandIn.Exceptions.Add(e);
-            Out.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
-            var frames = (e.StackTrace ?? "").Split('\n');
-            foreach (var frame in frames.Take(4))
-                if (frame.Trim().Length > 0)
-                    Out.WriteLine("  " + frame.Trim());
+            Debug.LogException(e);
         }
 
         // ---- the object tree ----
@@ -386,7 +382,7 @@ namespace Example
         /// <summary>
         /// Where the object shows on the screen, in pixels. An overlay canvas covers the screen whatever its root's place
         /// in the world, so an object under one sits at the screen's centre plus its offset in the outermost canvas's
-        /// local space (anchoredPosition is the local position in the stand-in) times the canvas's scaleFactor. A camera
+        /// local space (anchoredPosition is the local position in the stand-in). A camera
         /// canvas lies in front of its camera, so it and anything else go through Camera.main.
         /// </summary>
         static Vector3? ScreenPosition(GameObject go) => ScreenPoint(go, go.transform.position);
@@ -401,7 +397,7 @@ namespace Example
             if (root != null && root.renderMode == RenderMode.ScreenSpaceOverlay)
             {
                 Vector3 local = root.transform.InverseTransformPoint(world);
-                return new Vector3(Screen.width / 2f + local.x * root.scaleFactor, Screen.height / 2f + local.y * root.scaleFactor);
+                return new Vector3(Screen.width / 2f + local.x, Screen.height / 2f + local.y);
             }
             var cam = Camera.main;
             return cam != null ? cam.WorldToScreenPoint(world) : (Vector3?)null;

@@ -13,8 +13,8 @@ public class BlockRandomData
 {
     private static BlockRandomData sharedInstance;
 
-    // Swatch colours of the tile colours (ThemeModeController.tileColors order).
-    public Color[] shapeColors;
+    // The tile colours, in the order shape colour indices use.
+    public Color[] shapeColors => ThemeModeController.tileColors;
 
     // The ten base shapes, index = shape index.
     public int[][,] shapeData;
@@ -42,17 +42,6 @@ public class BlockRandomData
 
     public BlockRandomData()
     {
-        shapeColors = new Color[] {
-            "6469D9".hexToColor(),
-            "CD5455".hexToColor(),
-            "56C2D2".hexToColor(),
-            "D75CAA".hexToColor(),
-            "D2C05A".hexToColor(),
-            "9D54E0".hexToColor(),
-            "FBA662".hexToColor(),
-            "51CF69".hexToColor()
-        };
-
         shapeData = new int[][,] {
             // 0: one tile
             new int[,] { { 1 } },

@@ -360,7 +360,10 @@ public class BoardHex : MonoBehaviour
                 {
                     bombGenerateCount = 0;
                     GameObject tile = RandomOneFilledTile();
-                    if (tile) tile.GetComponent<TileHex>().SetHaveBomb();
+                    if (tile)
+                    {
+                        tile.GetComponent<TileHex>().SetHaveBomb();
+                    }
                 }
             }
         }
@@ -377,7 +380,10 @@ public class BoardHex : MonoBehaviour
         List<GameObject> candidates = new List<GameObject>();
         foreach (GameObject go in hexMatrixFill)
         {
-            if (go && !go.GetComponent<TileHex>().isHaveBomb) candidates.Add(go);
+            if (go && !go.GetComponent<TileHex>().isHaveBomb)
+            {
+                candidates.Add(go);
+            }
         }
         return candidates.Count > 0 ? candidates[UnityEngine.Random.Range(0, candidates.Count)] : null;
     }

@@ -63,7 +63,8 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	}
 
 	/// <summary>
-	/// Null until the store has initialized or when it does not sell that id.
+	/// Null until the store has initialized, when it does not sell that id, or when it gives no
+	/// price for it (the shop then keeps the game's configured price).
 	/// </summary>
 	public Product GetProduct(string productId)
 	{
@@ -71,12 +72,13 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		{
 			return null;
 		}
-		return storeController.products.WithID(productId);
+		Product product = storeController.products.WithID(productId);
+		return product != null && !string.IsNullOrEmpty(product.metadata.localizedPriceString) ? product : null;
 	}
 
 	public void BuyProductID(string productId)
 	{
-		Product product = GetProduct(productId);
+		Product product = IsInitialized() ? storeController.products.WithID(productId) : null;
 		if (product != null && product.availableToPurchase)
 		{
 			Utilities.Log("Purchasing product: " + productId);

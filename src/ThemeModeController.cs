@@ -37,7 +37,7 @@ public class ThemeModeController : MonoBehaviour {
 		gameData = GameData.GetSharedGamedata();
 		
 		if (VersionConfig.CHANGE_SKIN) {
-			// Indexed directly by shapeIndex, so the order matters and only indices 0-7 are valid.
+			// Indexed by shapeIndex, so the order matters; GetTileObject wraps an index past the end.
 			tileColors = new[] {
 				"6469D9".hexToColor(),
 				"CD5455".hexToColor(),

@@ -9,8 +9,11 @@ using Mode = GameController.GameMode;
 namespace Tests
 {
     /// <summary>The hex game's jobs (issue 7), played from the menu through the start's host.</summary>
-    public class HexTests
+    public class HexTests : System.IDisposable
     {
+        // Every job runs without an exception thrown by the game.
+        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
+
         static readonly Dictionary<Mode, string> ModeButtons = new Dictionary<Mode, string>
         {
             { Mode.Classic, "ButtonClassic" }, { Mode.Bomb, "ButtonBombMode" },
@@ -128,7 +131,6 @@ namespace Tests
             Assert.Equal(home, next.transform.position);
             Assert.Equal(expected, Filled());
             Assert.Equal(expected.Count, Score);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -142,7 +144,6 @@ namespace Tests
             Assert.Equal(9, bomb.bombCount);
             PlaceAny(host);
             Assert.Equal(8, Assert.Single(Bombs()).bombCount);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -152,7 +153,6 @@ namespace Tests
             Assert.Equal(2, Tray.Count);
             PlaceAny(host);
             Assert.Equal(2, Tray.Count);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -178,7 +178,6 @@ namespace Tests
             Assert.True(block == null);
             Assert.Equal(shown, Filled());
             Assert.All(Board.hexMatrixFill.Cast<GameObject>().Where(t => t), t => Assert.Equal(0f, t.transform.eulerAngles.z, 2)); // placed tiles stand straight
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -200,7 +199,6 @@ namespace Tests
             Assert.Equal(block, Tray[0]);
             Assert.True(Vector3.Distance(block.GetComponent<BlockHex>().posInBlockList, block.transform.position) < 0.05f);
             Assert.NotNull(Open<CanvasBuyMagicHat>());
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -227,7 +225,6 @@ namespace Tests
             Assert.Empty(Filled());
             Assert.Equal(0, Score);
             Assert.Equal(GameController.GameState.Playing, GameControllerHex.gameState);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -267,7 +264,6 @@ namespace Tests
             Assert.Equal(bombs, Bombs());
             Assert.Equal(tray, TrayShapes());
             Assert.Equal(score, Score);
-            Assert.Empty(StandIn.Exceptions);
         }
     
         // ---------------------------------------------------------------- rules and branches
@@ -287,7 +283,6 @@ namespace Tests
             host.Wait(3);
             Assert.Equal(hats + 1, GameData.GetSharedGamedata().numMagicHat);
             Assert.Equal((hats + 1).ToString(), Game.textNumMagicHat.text);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         const int ClearScore = 1 + 60; // one tile, three lines
@@ -302,7 +297,6 @@ namespace Tests
             host.Wait(3);
             Assert.Equal(hats + 1, GameData.GetSharedGamedata().numMagicHat);
             Assert.Equal((hats + 1).ToString(), Game.textNumMagicHat.text);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -317,7 +311,6 @@ namespace Tests
             Assert.Equal(0, Board.bombGenerateCount);
             Assert.Equal(ClearScore + 5 * 10, Score);
             Assert.Equal(GameController.GameState.Playing, GameControllerHex.gameState);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -330,7 +323,6 @@ namespace Tests
             host.Wait(3);
             Assert.Equal(GameController.GameState.GameOver, GameControllerHex.gameState);
             Assert.True(Open<CanvasGameOver>().isBombExplode);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         /// <summary>Only (0,0,0) and (1,0,-1) are free; the tray pair lies the other way, so it fits
@@ -345,7 +337,6 @@ namespace Tests
             var host = StartHex(mode, saved: Saved(Cells().Where(h => !free.Contains(Key(h))), 10, pair, pair, pair));
             host.Wait(2);
             Assert.Equal(offer, Open<CanvasGameOverContinue>() != null);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         /// <summary>The continue offer's ways on: a hat, the free first continue, a rewarded video;
@@ -372,7 +363,6 @@ namespace Tests
             Assert.Equal(System.Math.Max(0, hats - 1), data.numMagicHat);
             Assert.Null(Open<CanvasGameOver>());
             Assert.Equal(GameController.GameState.Playing, GameControllerHex.gameState);
-            Assert.Empty(StandIn.Exceptions);
         }
 }
 }

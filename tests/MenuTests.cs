@@ -12,8 +12,11 @@ namespace Tests
     /// The main menu (issue 9): one test per job, from a launch that lands on the menu, then the
     /// rules those jobs rest on.
     /// </summary>
-    public class MenuTests
+    public class MenuTests : System.IDisposable
     {
+        // Every job runs without an exception thrown by the game.
+        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
+
         static GameData Data => GameData.GetSharedGamedata();
 
         static bool Active(string name) => GameObject.Find(name) != null;
@@ -23,7 +26,6 @@ namespace Tests
         static void AssertMenu(Host host)
         {
             Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         /// <summary>Grants through the claim panel: the stars fly in, Claim, the hats land.</summary>
@@ -56,22 +58,31 @@ namespace Tests
             Assert.Equal(hex ? VersionConfig.SCENE_GAME_HEX_NAME : VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
             Assert.Equal(hex, Data.isHex);
             Assert.Equal(expected, hex ? GameControllerHex.gameMode : GameController.gameMode);
-            if (!hex)
-                Assert.Equal(size, Board.matrixWidth);
-            Assert.Empty(StandIn.Exceptions);
+            if (hex)
+                return;
+            // A square board of that size takes a drop; Double Cross tops the tray up after each move.
+            Assert.Equal(new[] { size, size }, new[] { Sq.B.matrix.GetLength(0), Sq.B.matrix.GetLength(1) });
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(1f);
+            Assert.True(Sq.Filled() > 0);
+            Assert.Equal(expected == GameController.GameMode.DoubleCross ? 3 : 2, Sq.TrayCount);
         }
 
         [Fact]
         public void Job2_SettingsAreStoredAndObeyed()
         {
-            var host = TestHost.OnMenu();
+            string dir = TestHost.NewDir();
+            var host = TestHost.OnMenu(dir: dir);
             host.Click("ButtonDayNight");
             Assert.Equal(Color.white, Camera.main.backgroundColor);
             // With the sound on a click plays the click sound; off (below), none.
             host.Click("ButtonMoreSettings");
             Assert.Contains(AudioManager.Instance().GetComponentsInChildren<AudioSource>(), a => a.name == "buttonClicked_AudioSource");
             host.Wait(1f);
+            var sound = GameObject.Find("ButtonSound").GetComponent<Button>();
+            Assert.Equal("sound_on", sound.image.sprite.name);
             host.Click("ButtonSound");
+            Assert.Equal("sound_off", sound.image.sprite.name);
             host.Click("ButtonMusic");
             host.Click("ButtonVibration");
             host.Click("ButtonSaveBattery");
@@ -84,11 +95,16 @@ namespace Tests
             Assert.True(GlobalServices.isSavingBattery);
             Assert.False(GlobalServices.shareInstance.particleBackground.activeSelf);
             Assert.False(Active("ParticleTitle"));
-            host.Pause();
+            host.Pause(); // the game saves on pause
             host.Resume();
             foreach (var key in new[] { "isSoundOff", "isMusicOff", "isVibrationOff", "KEY_SAVE_BATTERY", "key_is_day_mode" })
                 Assert.Equal(1, PlayerPrefs.GetInt(key));
-            Assert.Empty(StandIn.Exceptions);
+            host.Quit();
+
+            TestHost.OnMenu(dir: dir);
+            Assert.True(Data.isSoundOff && Data.isMusicOff);
+            Assert.False(AudioManager.AudioSource().enabled);
+            Assert.False(AudioManager.AudioSourceBackground().enabled);
         }
 
         [Fact]
@@ -118,7 +134,6 @@ namespace Tests
             var sprites = UnityEngine.Object.FindObjectsOfType<TileHex>().Select(t => t.GetComponent<SpriteRenderer>().sprite.name).ToList();
             Assert.NotEmpty(sprites);
             Assert.All(sprites, n => Assert.StartsWith("2_", n));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -143,26 +158,38 @@ namespace Tests
             host.Wait(2f);
             Assert.False(Data.isAdmobEnableTemp);
             Assert.StartsWith("Ads will appear in", TextIn("PanelRemoveAdsTemp", "TextMessage"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
-        [Fact]
-        public void Job4_WatchAVideoForHats()
+        /// <summary>The button hides after use (CanvasMainMenu.ButtonWatchAds), so a video closed early is its own launch.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void Job4_WatchAVideoForHats(bool watchedToTheEnd)
         {
             var host = TestHost.OnMenu();
             int hats = Data.numMagicHat;
             var ads = GoogleMobileAdsDemoScript.instance;
-            host.Click("ButtonWatchAds");
-            Assert.False(Active("ButtonWatchAds"));
-            host.Frames(2);
+            AdsStandIn.CloseWithoutReward = !watchedToTheEnd;
+            try
+            {
+                host.Click("ButtonWatchAds");
+                Assert.False(Active("ButtonWatchAds"));
+                host.Frames(2);
+            }
+            finally { AdsStandIn.CloseWithoutReward = false; }
             // GlobalServices took the reward on resume and cleared the flags.
             Assert.False(ads.didViewRewardAd);
             Assert.False(ads.didReceiveReward);
+            if (!watchedToTheEnd)
+            {
+                host.Wait(4f);
+                Assert.Equal(hats, Data.numMagicHat);
+                return;
+            }
             Claim(host);
             int won = Data.numMagicHat - hats;
             Assert.InRange(won, FirebaseRemoteConfig.magicHatMinReward, FirebaseRemoteConfig.magicHatMaxReward);
             Assert.Equal(ads.numHatsRewarded, won);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -176,7 +203,6 @@ namespace Tests
             var next = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString(ButtonGift.keyTime)));
             Assert.InRange((next - DateTime.Now).TotalHours, FirebaseRemoteConfig.freeGiftTime - 0.1, FirebaseRemoteConfig.freeGiftTime);
             Assert.StartsWith("0" + (FirebaseRemoteConfig.freeGiftTime - 1) + ":59:", TextIn("ButtonGift", "TextCountdown"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -202,7 +228,6 @@ namespace Tests
             host.Wait(1f);
             Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
             Assert.Equal(GameController.GameMode.DailyMode, GameController.gameMode);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -230,7 +255,6 @@ namespace Tests
             host.Frames(3);
             host.Click("ButtonMoreGames0");
             Assert.Contains("market://details?id=com.example.other", StandIn.OpenedUrls);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -242,7 +266,6 @@ namespace Tests
             Assert.Equal(VersionConfig.SCENE_GAME_1010_NAME, host.SceneName);
             Assert.True(GameController.instance.isTutorial);
             Assert.True(Active("TutorialNewController(Clone)"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -275,7 +298,6 @@ namespace Tests
             Assert.Equal(hats, Data.numMagicHat);
             Assert.False(Active("CanvasClaimReward(Clone)"));
             Assert.Equal(next, PlayerPrefs.GetString(ButtonGift.keyTime));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
@@ -305,7 +327,6 @@ namespace Tests
             host.Click("ButtonClaim");
             host.Wait(3f);
             Assert.Equal(hats + 3, Data.numMagicHat);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]

@@ -8,8 +8,11 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Issue 10 through the host: quests, spin wheel, level reward, ranking notices, new best, share, debug.</summary>
-    public class ScreensTests
+    public class ScreensTests : System.IDisposable
     {
+        // Every job runs without an exception thrown by the game.
+        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
+
         static GameData Data => GameData.GetSharedGamedata();
 
         static bool Shown(Host host, string name)
@@ -38,6 +41,19 @@ namespace Tests
 
         static int Number(Host host, string path) => int.Parse(Text(host, path).Split('"')[1]);
 
+        /// <summary>The n-th row (from 1) of the open quest panel made from T's prefab, in list order.</summary>
+        static Transform Row<T>(int n) where T : ItemQuest => CanvasQuest.instance.listItems.OfType<T>().ElementAt(n - 1).transform;
+
+        /// <summary>The texts of a row's child and of what lies under it, as dump prints them.</summary>
+        static string RowText(Transform row, string child) => string.Concat(row.Find(child).GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => "\"" + t.text.Replace("\n", "\\n") + "\""));
+
+        /// <summary>Taps a row's button, as a click on it does.</summary>
+        static void RowClick(Host host, Transform row, string button)
+        {
+            Assert.True(StandIn.Click(row.Find(button).gameObject));
+            host.Frames(1);
+        }
+
         /// <summary>A classic game saved with that score, the board given as rows ('#' a tile), and three 2-wide bars.</summary>
         static void SaveGame(int points, string rows = "") => Sq.Save(GameController.GameMode.Classic, Sq.Rows(rows), points, Sq.Bar2, Sq.Bar2, Sq.Bar2);
 
@@ -45,7 +61,7 @@ namespace Tests
         const string LastMove = "..###.####/##########/##########/##########/##########/.#########/##########/#.########/##########/##########";
 
         /// <summary>From the menu: a saved game whose last move (+2 points) ends it; "No thanks" to the continue offer.</summary>
-        static void GameOverAfter(Host host, int points)
+        internal static void GameOverAfter(Host host, int points)
         {
             SaveGame(points, LastMove);
             Sq.Play(host);
@@ -87,29 +103,28 @@ namespace Tests
             host.Wait(1f);
             host.Click("ButtonQuest");
             host.Wait(3f);
-            Assert.Contains("Reach level\\n<color=white>30</color>", Text(host, "ItemQuestUpgradeStar1/TextDescription"));
-            Assert.Contains("\"3.3%\"", host.Dump("ItemQuestUpgradeStar1/MiniProgressBar"));
-            Assert.Contains("\"0%\"", host.Dump("ItemQuestNormal1/MiniProgressBar"));
+            Assert.Contains("Reach level\\n<color=white>30</color>", RowText(Row<ItemQuestUpgradeStar>(1), "TextDescription"));
+            Assert.Contains("\"3.3%\"", RowText(Row<ItemQuestUpgradeStar>(1), "MiniProgressBar"));
+            Assert.Contains("\"0%\"", RowText(Row<ItemQuestNormal>(1), "MiniProgressBar"));
             // Unlocked by the popup, the delete-50 block (row 28) is in use; the toggle takes it out.
-            host.Click("ItemQuestNormal28/ButtonUse");
+            RowClick(host, Row<ItemQuestNormal>(28), "ButtonUse");
             Assert.False(Quest2DataList.getSharedInstance().IsUsing(27));
             // 120 stars reach "collect 100" (row 16): claimed, its block comes into use; 300 is not reached.
-            Assert.False(Shown(host, "ItemQuestNormal17/ButtonUse"));
-            Assert.Contains("\"40%\"", host.Dump("ItemQuestNormal17/MiniProgressBar"));
-            host.Click("ItemQuestNormal16/ButtonUse");
+            Assert.False(Row<ItemQuestNormal>(17).Find("ButtonUse").gameObject.activeInHierarchy);
+            Assert.Contains("\"40%\"", RowText(Row<ItemQuestNormal>(17), "MiniProgressBar"));
+            RowClick(host, Row<ItemQuestNormal>(16), "ButtonUse");
             Assert.True(Quest2DataList.getSharedInstance().IsUsing(15));
 
             // Video quests: one video opens quest 1 for its time, quest 2 needs two.
-            host.Click("ItemQuestVideo1/ButtonWatchAds");
+            RowClick(host, Row<ItemQuestVideo>(1), "ButtonWatchAds");
             host.Wait(1f); // the next video loads
-            host.Click("ItemQuestVideo2/ButtonWatchAds");
+            RowClick(host, Row<ItemQuestVideo>(2), "ButtonWatchAds");
             host.Wait(2f);
             Assert.True(QuestTimeManager.instance.isQuest1Unlocked);
             Assert.Equal(2, PlayerPrefs.GetInt("KEY_UNLOCK_LIMIT"));
-            Assert.Contains("\"02:59:5", host.Dump("ItemQuestVideo1/PanelTimer"));
-            Assert.Contains("\"X1\"", host.Dump("ItemQuestVideo2/ButtonWatchAds"));
+            Assert.Contains("\"02:59:5", RowText(Row<ItemQuestVideo>(1), "PanelTimer"));
+            Assert.Contains("\"X1\"", RowText(Row<ItemQuestVideo>(2), "ButtonWatchAds"));
             Assert.False(QuestTimeManager.instance.isQuest2Unlocked);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 1 in the modes whose quest rows are themed apart from Classic's (tile colours by quest
@@ -136,7 +151,6 @@ namespace Tests
             host.Click("ButtonClose");
             host.Wait(1f);
             Assert.Equal(GameController.GameState.Playing, play == "ButtonPlayHex" ? GameControllerHex.gameState : GameController.gameState);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Game over: one continue offer and one game-over screen, whatever is tapped while they open or after a
@@ -157,7 +171,6 @@ namespace Tests
             var roots = host.Dump().Split('\n');
             Assert.Single(roots, l => l.StartsWith("CanvasGameOver(Clone)"));
             Assert.DoesNotContain(roots, l => l.StartsWith("CanvasGameOverContinue"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 2, and its rule: within NEXT_SPIN a reopened wheel does not spin free.
@@ -190,7 +203,6 @@ namespace Tests
             Assert.Contains("Next Turn:  00:59:5", Text(host, "TextTimeToNextFreeSpin"));
             Assert.False(CanvasSpinWheel.instance.spinner.isRotating);
             Assert.False(Shown(host, "ButtonStop"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 3: points raise the level; the level reward's x2 goes through a rewarded video (the free first x2 used).
@@ -213,7 +225,6 @@ namespace Tests
             Assert.Contains("Level 2", Text(host, "ProgressBarManager/ProgressBar/TextCurrentLevel"));
             int gained = Data.numMagicHat - hats;
             Assert.True(gained >= 20 && gained <= 60 && gained % 10 == 0, "gained " + gained);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 4: a best score in a higher ranking band: the notice, then the ranking with the player's medal.
@@ -239,7 +250,6 @@ namespace Tests
             host.Click("CanvasYourRanking(Clone)/PanelMain/ButtonOk");
             host.Wait(1f);
             Assert.False(Shown(host, "CanvasYourRanking(Clone)"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 5: the new-best effect plays on the game-over screen and ends (FinishEffect).
@@ -256,7 +266,6 @@ namespace Tests
             WaitShown(host, "NewBestEffect(Clone)/TextNew");
             host.Wait(0.5f);
             Assert.False(Shown(host, "CanvasGameOver(Clone)/PanelDark"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Game over: while the review button is held the panel hides and the board shows; let go, it comes back.
@@ -271,7 +280,6 @@ namespace Tests
             Assert.Contains("| ##########", host.Dump("Game1010/Board"));
             host.Release();
             Assert.True(Shown(host, "CanvasGameOver(Clone)/PanelMain/ButtonReview"));
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 6: the game-over share buttons: a screenshot to the share sheet; the Facebook share earns its hats once.
@@ -296,7 +304,6 @@ namespace Tests
             host.Pause();
             host.Resume();
             Assert.Equal(hats + FirebaseRemoteConfig.shareSocialReward, Data.numMagicHat);
-            Assert.Empty(StandIn.Exceptions);
         }
 
         // Job 7

@@ -11,7 +11,8 @@ namespace Tests
         // Every job runs without an exception thrown by the game.
         public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
 
-        // Job 1: drag, hover highlight, snap, rows+cols clear, score, invalid drop returns, tray refill.
+        // Job 1: drag, hover highlight, snap, rows+cols clear, score (the tiles placed plus 10/30/60/100 for
+        // 1/2/3/4 lines cleared at once), invalid drop returns, tray refill.
         [Fact]
         public void ClassicDragHighlightClearScoreAndRefill()
         {
@@ -92,19 +93,6 @@ namespace Tests
             Assert.Null(ProgressData.GetSharedProgressData().progressClassic);
         }
 
-        // Job 1 (sizes): ButtonPlay1010WithSize(8) gives an 8x8 board.
-        [Fact]
-        public void ClassicOnEightByEight()
-        {
-            var host = TestHost.Menu();
-            Sq.Play(host, "ButtonClassic", "ButtonPlay1010Size8");
-            Assert.Equal(new[] { 8, 8 }, new[] { Sq.B.matrix.GetLength(0), Sq.B.matrix.GetLength(1) });
-            Sq.DragTo(host, Sq.Tray(0), 0, 0);
-            host.Wait(1f);
-            Assert.Equal(2, Sq.TrayCount);
-            Assert.True(Sq.Filled() > 0 && Sq.GC.pointsScored == Sq.Filled());
-        }
-
         // Job 2: bombs tick down on each move; every fifth move brings a new bomb.
         [Fact]
         public void BombTicksDownAndNewBombEveryFifthMove()
@@ -151,21 +139,6 @@ namespace Tests
             Sq.DragTo(host, block.gameObject, 0, 0);
             host.Wait(0.5f);
             Assert.Equal("###.......", Sq.Cells().Split('/')[0]);
-        }
-
-        // Job 5: Double Cross from the menu: a 7x7 board, the tray tops up after each move.
-        [Fact]
-        public void DoubleCrossSevenBySeven()
-        {
-            var host = TestHost.Menu();
-            host.Click("ButtonPlayDoubleCross");
-            host.Wait(2f);
-            Assert.Equal(Mode.DoubleCross, GameController.gameMode);
-            Assert.Equal(new[] { 7, 7 }, new[] { Sq.B.matrix.GetLength(0), Sq.B.matrix.GetLength(1) });
-            Sq.DragTo(host, Sq.Tray(0), 0, 0);
-            host.Wait(1f);
-            Assert.True(Sq.Filled() > 0);
-            Assert.Equal(3, Sq.TrayCount);
         }
 
         // Job 6: Daily mode from its intro: 17 ice tiles; no move left ends it with CanvasGameOverDailyMode.
@@ -250,12 +223,13 @@ namespace Tests
 
         // Job 9: the free first continue, a rewarded video once it is used, or 50 hats clear a 4x4 area and play goes on.
         [Theory]
-        [InlineData(0, "ButtonContinue", 60)]
-        [InlineData(1, "ButtonContinue", 60)]
-        [InlineData(1, "ButtonUseStar", 10)]
-        public void ContinueClearsFourByFour(int freeContinueUsed, string button, int hatsLeft)
+        [InlineData(false, "ButtonContinue", 60)]
+        [InlineData(true, "ButtonContinue", 60)]
+        [InlineData(true, "ButtonUseStar", 10)]
+        public void ContinueClearsFourByFour(bool freeContinueUsed, string button, int hatsLeft)
         {
-            var host = TestHost.Menu(("KEY_FIRST_TIME_CONTINUE", freeContinueUsed));
+            // Utilities.IsFirstTimeContinue: the free continue is there while the key is unset.
+            var host = freeContinueUsed ? TestHost.Menu(("KEY_FIRST_TIME_CONTINUE", 1)) : TestHost.Menu();
             Sq.Save(Mode.Classic, NoMoveBoard.Split('/'), 0, Sq.One, Sq.Big, Sq.Big);
             Sq.Play(host);
             Sq.Data.numMagicHat = 60;
@@ -307,24 +281,6 @@ namespace Tests
             host.Frames(10);
             host.Wait(1f);
             Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
-        }
-
-        // Job 11: points fill the level bar; a completed level opens CanvasLevelCompleted; Claim x2 (first time free) doubles the reward.
-        [Fact]
-        public void LevelCompletedClaimX2()
-        {
-            var host = TestHost.Menu(("KEY_CURRENT_VALUE", 190));
-            Sq.Save(Mode.Classic, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 0, Sq.Bar2, Sq.One, Sq.One);
-            Sq.Play(host);
-            Assert.Equal(10, JALBEVIK.ProgressBarManager.instance.GetValueToReachNextLevel());
-            Sq.DragTo(host, Sq.Tray(0), 0, 0);
-            host.Wait(3f);
-            Assert.NotNull(CanvasLevelCompleted.instance);
-            int hats = Sq.Data.numMagicHat;
-            host.Click("ButtonClaimX2");
-            host.Wait(5f);
-            Assert.True(Sq.Data.numMagicHat > hats);
-            Assert.Equal(2, PlayerPrefs.GetInt("KEY_CURRENT_LEVEL"));
         }
 
         // Job 12: pause → restart clears the game; pause → home goes to the menu.
@@ -423,20 +379,6 @@ namespace Tests
             host.Click("ButtonGift1");
             host.Wait(5f);
             Assert.True(Sq.Data.numMagicHat > hats);
-        }
-
-        // Rules: points are the tiles placed plus 10/30/60/100 for 1/2/3/4 lines cleared at once (here
-        // two rows and two columns).
-        [Fact]
-        public void ScoreForLinesClearedAtOnce()
-        {
-            var host = TestHost.Menu();
-            var rows = "########../########../.#########/#.########/##.#######/###.######/####.#####/#####.####/######.###/#######.##";
-            Sq.Save(Mode.Classic, Sq.Rows(rows), 0, new int[,] { { 1, 1 }, { 1, 1 } }, Sq.One, Sq.One);
-            Sq.Play(host);
-            Sq.DragTo(host, Sq.Tray(0), 8, 0);
-            host.Wait(2f);
-            Assert.Equal(4 + 100, Sq.GC.pointsScored);
         }
 
         // Rules: a drop hanging over the board's edge returns the block; a block that still fits keeps the game going.

@@ -1,11 +1,15 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    public class StartTests
+    public class StartTests : System.IDisposable
     {
+        // Every job runs without an exception thrown by the game.
+        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
+
         /// <summary>The README's example session, typed into the start's command loop.</summary>
         [Fact]
         public void TypedSessionOnAFirstLaunchPrintsTheSquareGameAndItsObjects()
@@ -19,7 +23,6 @@ namespace Tests
             Assert.Contains(lines, l => l.StartsWith("Game1010 @540,960"));
             Assert.Contains(lines, l => l.StartsWith("  CanvasMainGame [Canvas, CanvasMainGame]"));
             Assert.DoesNotContain(lines, l => l.StartsWith("exception:") || l.StartsWith("error:"));
-            Assert.Empty(StandIn.Exceptions);
         }
     }
 }

@@ -53,7 +53,6 @@ public static partial class Views
         Prefab("Prefab/CanvasGameOverUseHat", () => BuildCanvasGameOverContinue("CanvasGameOverUseHat", true));
         Prefab("Prefab/CanvasGameOverWatchVideo", () => BuildCanvasGameOverContinue("CanvasGameOverWatchVideo", false));
         Prefab("Prefab/PopupMagicHatAdd", BuildPopupMagicHatAdd);
-        Prefab("Prefab/PopupBoardClearedBonus", BuildPopupBoardClearedBonus);
         // GlobalServices.canvasTutorialPrefab (ViewsLoader loads it from this path).
         Prefab("Prefab/CanvasTutorialPrefab", BuildCanvasTutorial);
     }
@@ -120,8 +119,8 @@ public static partial class Views
     static GameObject BuildGameHex()
     {
         var root = ViewKit.Child(null, "GameHex");
-        var tilePrefab = ViewKit.LoadPrefab(HexTilePrefabPath);
-        var blockPrefab = ViewKit.LoadPrefab(HexBlockPrefabPath);
+        var tilePrefab = Utilities.LoadPrefab(HexTilePrefabPath);
+        var blockPrefab = Utilities.LoadPrefab(HexBlockPrefabPath);
 
         // Board background art, hidden when the colour background is used.
         var boardUI = ViewKit.Child(root, "BoardUI");
@@ -174,7 +173,7 @@ public static partial class Views
         textTapRotate.gameObject.SetActive(false);
         var buttonRotates = RotateButtons(hud);
 
-        var bombPrefab = ViewKit.LoadPrefab(HexBombPrefabPath);
+        var bombPrefab = Utilities.LoadPrefab(HexBombPrefabPath);
 
         var controllerGo = ViewKit.Child(root, "GameControllerHex");
         var controller = ViewKit.Add<GameControllerHex>(controllerGo);
@@ -196,7 +195,7 @@ public static partial class Views
         controller.textBestScore = textBestScore;
         controller.mainCanvas = mainCanvas;
         controller.bombPrefab = bombPrefab;
-        controller.canvasGameOverPrefab = ViewKit.LoadPrefab("Prefab/Hex/CanvasGameOver");
+        controller.canvasGameOverPrefab = Utilities.LoadPrefab("Prefab/Hex/CanvasGameOver");
         controller.particleSystemCombo = particleCombo;
         controller.comboMessage = comboMessage;
         // ShowPointsScored picks index 0 or 1 of each row.
@@ -263,7 +262,7 @@ public static partial class Views
     {
         var go = ViewKit.Child(null, "BlockHex");
         var block = ViewKit.Add<BlockHex>(go);
-        block.tilePrefab = ViewKit.LoadPrefab(HexTilePrefabPath);
+        block.tilePrefab = Utilities.LoadPrefab(HexTilePrefabPath);
         ViewKit.AddBox(go, Vector3.one);
         return go;
     }
@@ -318,18 +317,6 @@ public static partial class Views
         ViewKit.AddAnimator(go, "PopupMagicHatAdd", 1f, true,
             new AnimationEvent { time = 0.1f, functionName = "AnimImageMain" },
             new AnimationEvent { time = 1f, functionName = "DidRunAnimation" });
-        return go;
-    }
-
-    /// <summary>
-    /// The board-cleared bonus banner (scaled in and out by iTween).
-    /// </summary>
-    static GameObject BuildPopupBoardClearedBonus()
-    {
-        var go = ViewKit.Child(null, "PopupBoardClearedBonus");
-        go.transform.position = new Vector3(0f, HexBoardY, 0f);
-        ViewKit.AddSprite(go).sortingLayerName = "TopMost";
-        ViewKit.AddText(go, "TextBonus", "Board cleared!");
         return go;
     }
 
@@ -515,7 +502,7 @@ public static partial class Views
         {
             var share = ViewKit.AddButton(panelMain, "ButtonShare", null, null, "Share");
             var screenshot = ViewKit.Add<ButtonShareScreenshot>(share.gameObject);
-            screenshot.shareSocialPrefab = ViewKit.LoadPrefab(GameOverShareSocialPath);
+            screenshot.shareSocialPrefab = Utilities.LoadPrefab(GameOverShareSocialPath);
             share.onClick.AddPersistentListener(screenshot, "OnClick");
         }
         var shareFb = ViewKit.AddButton(panelMain, "ButtonShareFacebook", null, null);

@@ -81,23 +81,20 @@ public static partial class Views
         services.rateManager = ViewKit.Add<RateManager>(go);
         services.particleBackground = ViewKit.AddParticles(go, "ParticleBackground").gameObject;
         services.animationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        services.animationCurve2 = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 
-        services.canvasTutorialPrefab = ViewKit.LoadPrefab("Prefab/CanvasTutorialPrefab");
-        services.canvasShop = ViewKit.LoadPrefab("Prefab/CanvasShop");
-        services.canvasQuest = ViewKit.LoadPrefab(CanvasQuestPath);
-        services.canvasSpinWheel = ViewKit.LoadPrefab(CanvasSpinWheelPath);
-        services.canvasQuestCompleted = ViewKit.LoadPrefab(CanvasQuestCompletedPath);
-        services.canvasQuestCompleted2 = ViewKit.LoadPrefab(CanvasQuestCompleted2Path);
-        services.canvasRankingNotification = ViewKit.LoadPrefab(CanvasRankingNotificationPath);
-        services.canvasExitGamePrefab = ViewKit.LoadPrefab(CanvasExitGamePrefabPath);
-        services.canvasUseItem = ViewKit.LoadPrefab(CanvasUseItemPath);
-        services.canvasLevelCompleted = ViewKit.LoadPrefab(CanvasLevelCompletedPath);
-        services.tutorialNewControllerPrefab = ViewKit.LoadPrefab<TutorialNewController>("Prefab/TutorialNewControllerPrefab");
-        services.tutorialNewControllerHatPrefab = ViewKit.LoadPrefab<TutorialNewController>("Prefab/TutorialNewControllerHatPrefab");
+        services.canvasTutorialPrefab = Utilities.LoadPrefab("Prefab/CanvasTutorialPrefab");
+        services.canvasShop = Utilities.LoadPrefab("Prefab/CanvasShop");
+        services.canvasQuest = Utilities.LoadPrefab(CanvasQuestPath);
+        services.canvasSpinWheel = Utilities.LoadPrefab(CanvasSpinWheelPath);
+        services.canvasQuestCompleted = Utilities.LoadPrefab(CanvasQuestCompletedPath);
+        services.canvasRankingNotification = Utilities.LoadPrefab(CanvasRankingNotificationPath);
+        services.canvasUseItem = Utilities.LoadPrefab(CanvasUseItemPath);
+        services.canvasLevelCompleted = Utilities.LoadPrefab(CanvasLevelCompletedPath);
+        services.tutorialNewControllerPrefab = Utilities.LoadPrefab("Prefab/TutorialNewControllerPrefab").GetComponent<TutorialNewController>();
         // canvasDailyIntroPrefab, canvasDailyGameOverPrefab and canvasDailyWonPrefab stay empty:
-        // GlobalServices.Start loads them from their own Resources paths. The slots no code reads
-        // (canvasLeaves, spriteAtlasSquare) stay empty too.
+        // GlobalServices.Start loads them from their own Resources paths. The slots that nothing
+        // reads or opens (canvasLeaves, spriteAtlasSquare, canvasQuestCompleted2, animationCurve2,
+        // canvasExitGamePrefab, tutorialNewControllerHatPrefab) stay empty too.
         return go;
     }
 
@@ -183,7 +180,7 @@ public static partial class Views
         pooler.pools = new List<ObjectPooler.Pool>();
         foreach (var tag in PoolTags)
         {
-            var prefab = ViewKit.LoadPrefab("Pool/" + tag);
+            var prefab = Utilities.LoadPrefab("Pool/" + tag);
             if (prefab == null)
             {
                 continue;

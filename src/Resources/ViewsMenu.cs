@@ -38,15 +38,12 @@ public static partial class Views
             Prefab("Prefab/CanvasNewGame", BuildCanvasNewGame);
             Prefab("Prefab/CanvasSelectSkin", BuildCanvasSelectSkin);
             Prefab("Prefab/CanvasSetting", BuildCanvasSetting);
-            Prefab("Prefab/CanvasMoreSettingsPopup", BuildCanvasMoreSettingsPopup);
-            Prefab("Prefab/CanvasAddMagicHat", BuildCanvasAddMagicHat);
             Prefab("Prefab/MessageDailyModeLocked", BuildMessageDailyModeLocked);
             Prefab("Prefab/MessageDailyModeUnlocked", BuildMessageDailyModeUnlocked);
             Prefab("Prefab/CanvasLoading", BuildCanvasLoading);
             Prefab("Prefab/CanvasClaimReward", BuildCanvasClaimReward);
             Prefab("Prefab/Game Objects/ImageOverlay", BuildImageOverlay);
             Prefab("Prefab/CanvasShop", BuildCanvasShop);
-            // "Prefab/CanvasExitGamePrefab" (GlobalServices.canvasExitGamePrefab) is built in ViewsScreens.
             Prefab("Prefab/CanvasGameOverDailyModeIntro", BuildCanvasDailyIntro);
             Prefab("Prefab/CanvasGameOverDailyMode", BuildCanvasDailyGameOver);
             Prefab("Prefab/CanvasGameOverDailyModeWon", BuildCanvasDailyWon);
@@ -57,63 +54,11 @@ public static partial class Views
         // ----------------------------------------
 
         /// <summary>
-        /// A Screen Space-Overlay canvas whose root covers the screen in pixels.
-        /// </summary>
-        static GameObject Overlay(string name, int sortingOrder)
-        {
-            var go = ViewKit.NewCanvas(name, RenderMode.ScreenSpaceOverlay, sortingOrder).gameObject;
-            ((RectTransform)go.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
-            return go;
-        }
-
-        /// <summary>
         /// A Screen Space-Camera canvas (the root has the Canvas; the code sets its worldCamera).
         /// </summary>
         static GameObject CameraCanvas(string name, int sortingOrder)
         {
             return ViewKit.NewCanvas(name, RenderMode.ScreenSpaceCamera, sortingOrder).gameObject;
-        }
-
-        /// <summary>
-        /// The particles shown around a reward once it has arrived (PanelReward.prefabParticleHolder,
-        /// activated by the panel).
-        /// </summary>
-        static GameObject RewardParticles()
-        {
-            var go = ViewKit.Child(null, "ParticleHolder");
-            ViewKit.AddParticles(go, "ParticleReward");
-            go.SetActive(false);
-            return go;
-        }
-
-        /// <summary>
-        /// A PanelReward under parent (world units): the reward (star image and amount) that flies in,
-        /// the lost text, and the claim button wired to ClaimReward, hidden until the reward arrives.
-        /// The stars fly to starHolder.
-        /// </summary>
-        static PanelReward AddPanelReward(GameObject parent, GameObject starHolder, bool destroyAfterClaim)
-        {
-            var go = ViewKit.Panel(parent, "PanelReward", 5f, 6f);
-            var panel = ViewKit.Add<PanelReward>(go);
-            panel.destroyAfterClaim = destroyAfterClaim;
-            panel.starHolder = starHolder;
-
-            var canvasStar = ViewKit.Panel(go, "CanvasStar", 2f, 2f);
-            panel.canvasStar = canvasStar;
-            panel.imgStar = ViewKit.AddImage(canvasStar, "ImageStar");
-            panel.txtNumStar = ViewKit.At(ViewKit.AddText(canvasStar, "TextNumStar", "0"), 0f, -0.8f);
-            panel.txtLost = ViewKit.At(ViewKit.AddText(go, "TextLost", "No reward"), 0f, -0.8f);
-            panel.txtLost.gameObject.SetActive(false);
-            panel.particle = ViewKit.AddParticles(go, "ParticleStarHit");
-            panel.prefabParticleHolder = RewardParticles();
-            panel.prefabStar = ViewKit.RewardStar();
-            panel.listStarSprites = ViewKit.Blanks("star", 4);
-
-            var claim = ViewKit.At(ViewKit.AddButton(go, "ButtonClaim", panel, "ClaimReward", "Claim"), 0f, -2.2f);
-            claim.image.color = new Color(1f, 1f, 1f, 0f);
-            claim.gameObject.SetActive(false);
-            panel.btnClaim = claim;
-            return panel;
         }
 
         /// <summary>
@@ -141,7 +86,7 @@ public static partial class Views
 
         static GameObject BuildCanvasMainMenu()
         {
-            var go = Overlay("CanvasMainMenu", 0);
+            var go = ViewKit.ScreenCanvas("CanvasMainMenu", RenderMode.ScreenSpaceOverlay, 0);
             var menu = ViewKit.Add<CanvasMainMenu>(go);
 
             ViewKit.AddText(go, "TextTitle", "Block Puzzle").transform.localPosition = new Vector3(0f, 750f);
@@ -181,7 +126,7 @@ public static partial class Views
             AddMoreGames(go);
 
             // Opened by ButtonMoreSettings (the popup prefab is only its fallback).
-            menu.canvasMoreSettings = ViewKit.LoadPrefab<Canvas>("Prefab/CanvasSetting");
+            menu.canvasMoreSettings = Utilities.LoadPrefab("Prefab/CanvasSetting").GetComponent<Canvas>();
 
             // Blocks the menu while the hat tutorial runs (TutorialNewController).
             var disable = ViewKit.Backdrop(go, "PanelDisable", 0.5f);
@@ -284,7 +229,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasSelectSkin()
         {
-            var go = Overlay("CanvasSelectSkin", 10);
+            var go = ViewKit.ScreenCanvas("CanvasSelectSkin", RenderMode.ScreenSpaceOverlay, 10);
             var canvas = ViewKit.Add<CanvasSelectSkin>(go);
             var main = ViewKit.AddImage(go, "MainPanel");
             main.rectTransform.sizeDelta = new Vector2(900f, 1200f);
@@ -360,37 +305,6 @@ public static partial class Views
         }
 
         /// <summary>
-        /// The more-settings popup of the Resources fallback: its button panel scales in at the
-        /// height of the menu's settings button.
-        /// </summary>
-        static GameObject BuildCanvasMoreSettingsPopup()
-        {
-            var go = Overlay("CanvasMoreSettingsPopup", 10);
-            var popup = ViewKit.Add<CanvasMainMenuPopUp>(go);
-            ViewKit.AddButton(go, "PanelClose", popup, "ButtonClose").image.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
-            var panel = ViewKit.Panel(go, "PanelButtons", 700f, 200f);
-            panel.transform.localScale = Vector3.zero;
-            popup.panelButtonsObj = panel;
-            ViewKit.At(ViewKit.AddButton(panel, "ButtonRemoveAdsPopup", popup, "ButtonRemoveAds", "Remove Ads"), -240f, 0f);
-            ViewKit.At(ViewKit.AddButton(panel, "ButtonFacebook", popup, "ButtonFacebook", "Facebook"), -80f, 0f);
-            ViewKit.At(ViewKit.AddButton(panel, "ButtonTwitter", popup, "ButtonTwitter", "Twitter"), 80f, 0f);
-            ViewKit.At(ViewKit.AddButton(panel, "ButtonFreeTips", popup, "ButtonFreeTips", "Tips"), 240f, 0f);
-            return go;
-        }
-
-        static GameObject BuildCanvasAddMagicHat()
-        {
-            var go = Overlay("CanvasAddMagicHat", 20);
-            var canvas = ViewKit.Add<CanvasAddMagicHat>(go);
-            ViewKit.Backdrop(go, "PanelBgr", 0.8f);
-            var main = ViewKit.Panel(go, "PanelMain", 800f, 500f);
-            ViewKit.AddImage(main, "ImageMagicHat").transform.localPosition = new Vector3(0f, 120f);
-            canvas.textMessage = ViewKit.AddText(main, "TextMessage", "");
-            ViewKit.At(ViewKit.AddButton(main, "ButtonOKMagicHat", canvas, "DestroyMe", "OK"), 0f, -170f);
-            return go;
-        }
-
-        /// <summary>
         /// The banner that slides in at the top of the menu (parented to it, in screen pixels).
         /// </summary>
         static GameObject BuildMessageDailyModeLocked()
@@ -419,7 +333,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasLoading()
         {
-            var go = Overlay("CanvasLoading", 80);
+            var go = ViewKit.ScreenCanvas("CanvasLoading", RenderMode.ScreenSpaceOverlay, 80);
             ViewKit.Add<CanvasLoading>(go);
             ViewKit.Backdrop(go, "ImageBgr", 0.6f);
             ViewKit.AddText(go, "TextLoading", "Loading...");
@@ -438,7 +352,7 @@ public static partial class Views
             ViewKit.Backdrop(go, "ImageBgr", 0.8f);
             var counter = AddHatCounter(go, "PanelMagicHat", 0f, 4.2f);
             var holder = ViewKit.Child(counter, "StarHolder", true);
-            AddPanelReward(go, holder, true);
+            ViewKit.AddPanelReward(go, holder, true, true);
             return go;
         }
 
@@ -447,7 +361,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildImageOverlay()
         {
-            var go = Overlay("ImageOverlay", 90);
+            var go = ViewKit.ScreenCanvas("ImageOverlay", RenderMode.ScreenSpaceOverlay, 90);
             var image = ViewKit.Add<Image>(go);
             image.sprite = ViewKit.Blank("ImageOverlay");
             image.color = new Color(0f, 0f, 0f, 0f);
@@ -498,7 +412,7 @@ public static partial class Views
             shop.btnRestorePurchase = ViewKit.At(ViewKit.AddButton(main, "ButtonRestorePurchase", shop, "ButtonRestorePurchase", "Restore"), -1.5f, -3.7f);
             ViewKit.At(ViewKit.AddButton(main, "ButtonCloseShop", shop, "HidePanelMain", "X"), 2.3f, 4.2f);
 
-            var reward = AddPanelReward(main, star, false);
+            var reward = ViewKit.AddPanelReward(main, star, false, true);
             reward.gameObject.SetActive(false);
             shop.panelReward = reward;
             return shop.gameObject;

@@ -16,11 +16,9 @@ public static partial class Views
     public const string CanvasQuestPath = "Prefab/CanvasQuest";
     public const string CanvasSpinWheelPath = "Prefab/CanvasSpinWheel";
     public const string CanvasQuestCompletedPath = "Prefab/CanvasQuestCompleted";
-    public const string CanvasQuestCompleted2Path = "Prefab/CanvasQuestCompleted2";
     public const string CanvasUseItemPath = "Prefab/CanvasUseItem";
     public const string CanvasLevelCompletedPath = "Prefab/CanvasLevelCompleted";
     public const string CanvasRankingNotificationPath = "Prefab/CanvasRankingNotification";
-    public const string CanvasExitGamePrefabPath = "Prefab/CanvasExitGamePrefab";
     public const string CanvasShowRankingPath = "Prefab/CanvasShowRanking";
     public const string CanvasYourRankingPath = "Prefab/CanvasYourRanking";
     public const string LightEffectPath = "Prefab/LightEffect";
@@ -51,12 +49,10 @@ public static partial class Views
             // GlobalServices slots (ViewsLoader loads "Prefab/FieldNameInPascal").
             Prefab(CanvasQuestPath, BuildCanvasQuest);
             Prefab(CanvasSpinWheelPath, BuildCanvasSpinWheel);
-            Prefab(CanvasQuestCompletedPath, () => BuildCanvasQuestCompleted("CanvasQuestCompleted"));
-            Prefab(CanvasQuestCompleted2Path, () => BuildCanvasQuestCompleted("CanvasQuestCompleted2"));
+            Prefab(CanvasQuestCompletedPath, BuildCanvasQuestCompleted);
             Prefab(CanvasUseItemPath, BuildCanvasUseItem);
             Prefab(CanvasLevelCompletedPath, BuildCanvasLevelCompleted);
             Prefab(CanvasRankingNotificationPath, BuildCanvasShowNoti);
-            Prefab(CanvasExitGamePrefabPath, BuildCanvasExitGame);
 
             // CanvasMainGame slots, CanvasShowNoti.prefabPanelYourRanking and
             // ButtonShareScreenshot.shareSocialPrefab.
@@ -73,20 +69,6 @@ public static partial class Views
         // ----------------------------------------
         // Pieces
         // ----------------------------------------
-
-        /// <summary>
-        /// ViewKit.Popup laid out in pixels: a Screen Space-Camera canvas is scaled as Unity scales
-        /// it, so that the screen height fills the camera's view.
-        /// </summary>
-        static T Popup<T>(string name, RenderMode mode, int sortingOrder, float width, float height) where T : CanvasGame
-        {
-            var popup = ViewKit.Popup<T>(name, mode, sortingOrder, width, height);
-            if (mode == RenderMode.ScreenSpaceCamera)
-            {
-                popup.transform.localScale = Vector3.one * (2f * GameCameraSize / Screen.height);
-            }
-            return popup;
-        }
 
         /// <summary>
         /// A UnityEvent whose persistent listener calls target.method (the inspector's wiring).
@@ -123,7 +105,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasQuest()
         {
-            var quest = Popup<CanvasQuest>("CanvasQuest", RenderMode.ScreenSpaceCamera, 30, 1000f, 1700f);
+            var quest = ViewKit.Popup<CanvasQuest>("CanvasQuest", RenderMode.ScreenSpaceCamera, 30, 1000f, 1700f, GameCameraSize);
             var panelMain = quest.panelMain;
             quest.particleTitle = ViewKit.AddParticles(panelMain, "ParticleTitle").gameObject;
             ViewKit.At(ViewKit.AddText(panelMain, "TextTitle", "Quests"), 0f, 780f);
@@ -135,7 +117,7 @@ public static partial class Views
 
             quest.sprBGActive = ViewKit.Blank("quest_bg_active");
             quest.sprBGDeactive = ViewKit.Blank("quest_bg_deactive");
-            quest.prefabBlock = ViewKit.LoadPrefab(SquareBlockPrefabPath);
+            quest.prefabBlock = Utilities.LoadPrefab(SquareBlockPrefabPath);
             quest.prefabItemVideo = BuildItemQuestVideo();
             quest.prefabItemUpgradeBlock = BuildItemQuestUpgradeStar();
             quest.prefabItemNormal = BuildItemQuestNormal();
@@ -233,17 +215,17 @@ public static partial class Views
         }
 
         /// <summary>
-        /// GlobalServices.canvasQuestCompleted (and canvasQuestCompleted2): the unlocked block with
-        /// its text (Screen Space-Camera, pauses the game); OK slides it away.
+        /// GlobalServices.canvasQuestCompleted: the unlocked block with its text (Screen
+        /// Space-Camera, pauses the game); OK slides it away.
         /// </summary>
-        static GameObject BuildCanvasQuestCompleted(string name)
+        static GameObject BuildCanvasQuestCompleted()
         {
-            var completed = Popup<CanvasQuestCompleted>(name, RenderMode.ScreenSpaceCamera, 35, 900f, 1000f);
+            var completed = ViewKit.Popup<CanvasQuestCompleted>("CanvasQuestCompleted", RenderMode.ScreenSpaceCamera, 35, 900f, 1000f, GameCameraSize);
             var panelMain = completed.panelMain;
             ViewKit.At(ViewKit.AddText(panelMain, "TextTitle", "Quest completed!"), 0f, 400f);
             completed.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, 250f);
             completed.blockPos = ViewKit.Panel(panelMain, "BlockPos", 300f, 300f, 0f, 0f).transform;
-            completed.prefabBlock = ViewKit.LoadPrefab(SquareBlockPrefabPath);
+            completed.prefabBlock = Utilities.LoadPrefab(SquareBlockPrefabPath);
             ViewKit.At(ViewKit.AddButton(panelMain, "ButtonOK", completed, "HidePanelMain", "OK"), 0f, -380f);
             return completed.gameObject;
         }
@@ -259,7 +241,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasSpinWheel()
         {
-            var wheel = Popup<CanvasSpinWheel>("CanvasSpinWheel", RenderMode.ScreenSpaceCamera, 30, 1000f, 1800f);
+            var wheel = ViewKit.Popup<CanvasSpinWheel>("CanvasSpinWheel", RenderMode.ScreenSpaceCamera, 30, 1000f, 1800f, GameCameraSize);
             var panelMain = wheel.panelMain;
 
             var audio = ViewKit.Add<AudioSource>(wheel.gameObject);
@@ -357,36 +339,12 @@ public static partial class Views
             spinner.OnStopSpin = Event(wheel, "OnButtonStopPressed");
             spinner.OnSpinRotateInfinity = new UnityEvent();
 
-            // The prize: shown over the wheel when the spin ends (hidden until then).
-            wheel.panelReward = BuildPanelReward(panelMain, counter);
+            // The prize: shown over the wheel when the spin ends (hidden until then). The wheel's
+            // own Claim button is used. Laid out in world units: the canvas's pixel scale is undone.
+            wheel.panelReward = ViewKit.AddPanelReward(panelMain, counter, false, false);
+            wheel.panelReward.transform.localScale = Vector3.one * (Screen.height / (2f * GameCameraSize));
+            wheel.panelReward.gameObject.SetActive(false);
             return wheel.gameObject;
-        }
-
-        /// <summary>
-        /// The prize panel of the wheel (PanelReward): the star and amount (inside CanvasStar,
-        /// which flies up from the winning piece), the lost text, and the stars that fly to the
-        /// counter. The wheel's own Claim button is used, so btnClaim stays empty.
-        /// </summary>
-        static PanelReward BuildPanelReward(GameObject parent, GameObject starHolder)
-        {
-            var go = ViewKit.Panel(parent, "PanelReward", 600f, 600f, 0f, 100f);
-            var reward = ViewKit.Add<PanelReward>(go);
-            var canvasStar = ViewKit.Panel(go, "CanvasStar", 400f, 400f);
-            reward.canvasStar = canvasStar;
-            reward.imgStar = ViewKit.AddImage(canvasStar, "ImgStar");
-            reward.txtNumStar = ViewKit.At(ViewKit.AddText(canvasStar, "TextNumStar", "0"), 0f, -120f);
-            reward.txtLost = ViewKit.At(ViewKit.AddText(go, "TextLost", "Lost turn"), 0f, -120f);
-            reward.txtLost.gameObject.SetActive(false);
-            reward.starHolder = starHolder;
-            reward.particle = ViewKit.AddParticles(go, "ParticleReward", false);
-            reward.prefabStar = ViewKit.RewardStar();
-            reward.listStarSprites = new[] { ViewKit.Blank("star_1"), ViewKit.Blank("star_2"), ViewKit.Blank("star_3") };
-            var holder = ViewKit.Child(null, "ParticleHolder");
-            ViewKit.AddParticles(holder, "Sparkles");
-            reward.prefabParticleHolder = holder;
-            reward.listStars = new GameObject[0];
-            go.SetActive(false);
-            return reward;
         }
 
         // ----------------------------------------
@@ -401,7 +359,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasUseItem()
         {
-            var useItem = Popup<CanvasUseItem>("CanvasUseItem", RenderMode.ScreenSpaceCamera, 15, 1000f, 500f);
+            var useItem = ViewKit.Popup<CanvasUseItem>("CanvasUseItem", RenderMode.ScreenSpaceCamera, 15, 1000f, 500f, GameCameraSize);
             var panelMain = useItem.panelMain;
             var content = ViewKit.Child(panelMain, "Content", true);
             useItem.imgTitle = ViewKit.At(ViewKit.AddImage(content, "ImgTitle"), 0f, 150f);
@@ -432,7 +390,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasLevelCompleted()
         {
-            var level = Popup<CanvasLevelCompleted>("CanvasLevelCompleted", RenderMode.ScreenSpaceCamera, 25, 900f, 1400f);
+            var level = ViewKit.Popup<CanvasLevelCompleted>("CanvasLevelCompleted", RenderMode.ScreenSpaceCamera, 25, 900f, 1400f, GameCameraSize);
             var panelMain = level.panelMain;
             // ShowPanelMain only places the panel at the show anchor: it stays in the middle.
             level.showAnchor = CanvasGame.PopUpAnchor.None;
@@ -504,7 +462,7 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasShowRanking()
         {
-            var ranking = Popup<CanvasShowRanking>("CanvasShowRanking", RenderMode.ScreenSpaceOverlay, 40, 900f, 1100f);
+            var ranking = ViewKit.Popup<CanvasShowRanking>("CanvasShowRanking", RenderMode.ScreenSpaceOverlay, 40, 900f, 1100f);
             var panelMain = ranking.panelMain;
             ranking.txtCongrat = ViewKit.At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
             ranking.txtBastOnBest = ViewKit.At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
@@ -515,7 +473,7 @@ public static partial class Views
             ranking.imgCurrentMedal = ViewKit.AddImage(medals, "ImgCurrentMedal");
             ranking.imgNextMedal = ViewKit.At(ViewKit.AddImage(medals, "ImgNextMedal"), 280f, 0f);
             ranking.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
-            ranking.lightEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
+            ranking.lightEffectPrefab = Utilities.LoadPrefab(LightEffectPath);
             ViewKit.At(ViewKit.AddButton(panelMain, "ButtonOk", ranking, "ButtonOk", "OK"), 0f, -430f);
             return ranking.gameObject;
         }
@@ -526,14 +484,14 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasShowNoti()
         {
-            var noti = Popup<CanvasShowNoti>("CanvasShowNoti", RenderMode.ScreenSpaceOverlay, 40, 900f, 1000f);
+            var noti = ViewKit.Popup<CanvasShowNoti>("CanvasShowNoti", RenderMode.ScreenSpaceOverlay, 40, 900f, 1000f);
             var panelMain = noti.panelMain;
             noti.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", "See where your best score ranks among all players!"), 0f, 200f);
             noti.txtThanks = ViewKit.At(ViewKit.AddText(panelMain, "TextThanks", "Thank you for playing!"), 0f, 0f);
             noti.txtTeamName = ViewKit.At(ViewKit.AddText(panelMain, "TextTeamName", ""), 0f, -100f);
             noti.listMedalEnable = new List<Sprite>(ViewKit.Blanks("medal_enable", MedalCount));
             noti.listMedalDisable = new List<Sprite>(ViewKit.Blanks("medal_disable", MedalCount));
-            noti.prefabPanelYourRanking = ViewKit.LoadPrefab(CanvasYourRankingPath);
+            noti.prefabPanelYourRanking = Utilities.LoadPrefab(CanvasYourRankingPath);
             ViewKit.At(ViewKit.AddButton(panelMain, "ButtonCheckItNow", noti, "ButtonCheckItNow", "Check it now"), 0f, -350f);
             return noti.gameObject;
         }
@@ -544,14 +502,14 @@ public static partial class Views
         /// </summary>
         static GameObject BuildCanvasYourRanking()
         {
-            var ranking = Popup<CanvasYourRanking>("CanvasYourRanking", RenderMode.ScreenSpaceOverlay, 41, 900f, 1100f);
+            var ranking = ViewKit.Popup<CanvasYourRanking>("CanvasYourRanking", RenderMode.ScreenSpaceOverlay, 41, 900f, 1100f);
             var panelMain = ranking.panelMain;
             ranking.txtCongrat = ViewKit.At(ViewKit.AddText(panelMain, "TextCongrat", ""), 0f, 450f);
             ranking.txtBastOnBest = ViewKit.At(ViewKit.AddText(panelMain, "TextBasedOnBest", ""), 0f, 370f);
             ranking.txtDescription = ViewKit.At(ViewKit.AddText(panelMain, "TextDescription", ""), 0f, -250f);
             ranking.listMedalEnable = new List<Sprite>(ViewKit.Blanks("medal_enable", MedalCount));
             ranking.listMedalDisable = new List<Sprite>(ViewKit.Blanks("medal_disable", MedalCount));
-            ranking.lightEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
+            ranking.lightEffectPrefab = Utilities.LoadPrefab(LightEffectPath);
 
             // The light is put under the center's parent, behind the strip.
             var viewport = ViewKit.Panel(panelMain, "ScrollView", 900f, 400f, 0f, 50f);
@@ -569,23 +527,8 @@ public static partial class Views
         }
 
         // ----------------------------------------
-        // Exit, share, new best score
+        // Share, new best score
         // ----------------------------------------
-
-        /// <summary>
-        /// GlobalServices.canvasExitGamePrefab: yes quits, no closes (no show animation).
-        /// </summary>
-        static GameObject BuildCanvasExitGame()
-        {
-            var exit = Popup<CanvasExitGame>("CanvasExitGame", RenderMode.ScreenSpaceOverlay, 60, 800f, 500f);
-            var panelMain = exit.panelMain;
-            exit.panelBgr.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.8f);
-            panelMain.transform.localPosition = Vector3.zero;
-            ViewKit.At(ViewKit.AddText(panelMain, "TextMessage", "Are you sure you want to exit?"), 0f, 100f);
-            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonYes", exit, "ButtonYes", "Yes"), -180f, -120f);
-            ViewKit.At(ViewKit.AddButton(panelMain, "ButtonNo", exit, "ButtonNo", "No"), 180f, -120f);
-            return exit.gameObject;
-        }
 
         /// <summary>
         /// ButtonShareScreenshot.shareSocialPrefab (GameOverShareSocial): a share layout with the
@@ -603,7 +546,6 @@ public static partial class Views
             var camera = ViewKit.Add<Camera>(cameraGo);
             camera.orthographic = true;
             camera.orthographicSize = 5f;
-            camera.targetTexture = texture;
             // Off, so that it is never Camera.main; Capture renders it by hand.
             camera.enabled = false;
             share.myCamera = camera;
@@ -675,9 +617,7 @@ public static partial class Views
 
 /// <summary>
 /// The vertical layout group of a scrolling list's Content (the quest rows): stacks the active
-/// children from the top by their heights, and names each instance after its prefab and its
-/// place among the rows of that prefab ("ItemQuestVideo(Clone)" becomes "ItemQuestVideo1"), so
-/// that rows made from one prefab can be told apart.
+/// children from the top by their heights.
 /// </summary>
 public class VerticalListLayout : MonoBehaviour
 {
@@ -685,16 +625,10 @@ public class VerticalListLayout : MonoBehaviour
 
     void Update()
     {
-        var counts = new Dictionary<string, int>();
         float top = ((RectTransform)transform).sizeDelta.y / 2f;
         for (int i = 0; i < transform.childCount; i++)
         {
             var child = transform.GetChild(i);
-            var name = child.name.Replace("(Clone)", "").TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
-            int n;
-            counts.TryGetValue(name, out n);
-            counts[name] = ++n;
-            child.name = name + n;
             if (!child.gameObject.activeSelf)
             {
                 continue;

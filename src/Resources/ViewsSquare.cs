@@ -66,8 +66,7 @@ public static partial class Views
 
         // GlobalServices slots (ViewsLoader loads them from these paths; CanvasUseItem and
         // CanvasLevelCompleted are built in ViewsScreens).
-        Prefab("Prefab/TutorialNewControllerPrefab", () => BuildTutorialNewController("TutorialNewController", false));
-        Prefab("Prefab/TutorialNewControllerHatPrefab", () => BuildTutorialNewController("TutorialNewControllerHat", true));
+        Prefab("Prefab/TutorialNewControllerPrefab", BuildTutorialNewController);
     }
 
     // ------------------------------------------------------------------------------------------
@@ -83,7 +82,7 @@ public static partial class Views
     static GameObject BuildGame1010()
     {
         var root = ViewKit.Child(null, "Game1010");
-        var tilePrefab = ViewKit.LoadPrefab(SquareTilePrefabPath);
+        var tilePrefab = Utilities.LoadPrefab(SquareTilePrefabPath);
 
         // Board background art, hidden when the colour background is used.
         var boardUI = ViewKit.Child(root, "BoardUI");
@@ -138,7 +137,7 @@ public static partial class Views
         controller.transformStar = starHolder.transform;
         controller.particleStarHolder = particleStarHolder;
         controller.particleSystemCombo = particleCombo;
-        controller.bombPrefab = ViewKit.LoadPrefab(SquareBombPrefabPath);
+        controller.bombPrefab = Utilities.LoadPrefab(SquareBombPrefabPath);
         controller.particleNewBestPrefab = BuildParticleAsset("ParticleNewBest");
         controller.square4x4Prefab = BuildSquare4x4Asset();
         controller.listUIHideInTutorial = new[] { magicHat, starHolder, topPanel };
@@ -187,7 +186,7 @@ public static partial class Views
         board.rectBoardBgr = (RectTransform)bgr.transform;
         board.testTile = testTile;
         board.tilePrefab = tilePrefab;
-        board.tileIcePrefab = ViewKit.LoadPrefab(SquareTileIcePrefabPath);
+        board.tileIcePrefab = Utilities.LoadPrefab(SquareTileIcePrefabPath);
         board.lineHozPrefab = BuildLineAsset("LineHoz", new Vector3(SquareBoardSize, 1f, 1f));
         board.lineVerPrefab = BuildLineAsset("LineVer", new Vector3(1f, SquareBoardSize, 1f));
         board.spriteHint = ViewKit.Blank("hint");
@@ -219,7 +218,7 @@ public static partial class Views
         }
 
         var blockList = ViewKit.Add<BlockList>(go);
-        blockList.blockPrefab = ViewKit.LoadPrefab(SquareBlockPrefabPath);
+        blockList.blockPrefab = Utilities.LoadPrefab(SquareBlockPrefabPath);
         blockList.tilePrefab = tilePrefab;
         blockList.blockContainers = containers;
         blockList.blockHolders = holders;
@@ -261,8 +260,8 @@ public static partial class Views
         main.medalHighest = ViewKit.AddImage(medals, "MedalHighest");
         main.listMedalEnable = new System.Collections.Generic.List<Sprite>(ViewKit.Blanks("medal", 7));
         main.listMedalDisable = new System.Collections.Generic.List<Sprite>(ViewKit.Blanks("medal_disabled", 7));
-        main.lighEffectPrefab = ViewKit.LoadPrefab(LightEffectPath);
-        main.canvasCongratulationsPrefab = ViewKit.LoadPrefab(CanvasShowRankingPath);
+        main.lighEffectPrefab = Utilities.LoadPrefab(LightEffectPath);
+        main.canvasCongratulationsPrefab = Utilities.LoadPrefab(CanvasShowRankingPath);
 
         // Items, in the order ItemManager indexes them: Destroy, MakeBlockSmall, RotateBlock.
         var itemsPanel = ViewKit.Child(go, "ItemsPanel", true);
@@ -296,11 +295,10 @@ public static partial class Views
     /// </summary>
     static ButtonItem BuildButtonItem(GameObject parent, string name, ItemType type, float x)
     {
-        var button = ViewKit.AddButton(parent, name, null, null);
+        var button = ViewKit.AddButton(parent, name, null, null, clickSound: false);
         var go = button.gameObject;
         go.transform.localPosition = new Vector3(x, 0f, 0f);
         var canvas = ViewKit.Add<Canvas>(go);
-        canvas.overrideSorting = true;
         canvas.sortingLayerName = "UI";
 
         var item = ViewKit.Add<ButtonItem>(go);
@@ -371,7 +369,7 @@ public static partial class Views
     {
         var go = ViewKit.Child(null, "Block");
         var block = ViewKit.Add<Block>(go);
-        block.tilePrefab = ViewKit.LoadPrefab(SquareTilePrefabPath);
+        block.tilePrefab = Utilities.LoadPrefab(SquareTilePrefabPath);
         ViewKit.AddBox(go, Vector3.one);
         return go;
     }
@@ -535,12 +533,11 @@ public static partial class Views
     /// the ones shown; their buttons call the controller (FinishCurrentTutorial, BackToTutorial1).
     /// GameController starts the guided steps when the controller calls ShowAll.
     /// </summary>
-    static GameObject BuildTutorialNewController(string name, bool hatOnly)
+    static GameObject BuildTutorialNewController()
     {
-        var canvas = ViewKit.NewCanvas(name, RenderMode.ScreenSpaceOverlay, 40);
+        var canvas = ViewKit.NewCanvas("TutorialNewController", RenderMode.ScreenSpaceOverlay, 40);
         var go = canvas.gameObject;
         var controller = ViewKit.Add<TutorialNewController>(go);
-        controller.showMagicHatOnly = hatOnly;
 
         var pages = ViewKit.Child(go, "Pages", true);
         var page1 = ViewKit.Child(pages, "Tutorial1", true);

@@ -1,6 +1,5 @@
 // Stand-in for the Google Mobile Ads Unity plug-in (GoogleMobileAds.Api, old v3 API): banner,
-// interstitial and rewarded video. Every ad loads on the next frame (OnAdLoaded), or fails there
-// when AdsStandIn.FailToLoad is set. A shown full-screen ad is spent: it is not loaded again until
+// interstitial and rewarded video. Every ad loads on the next frame (OnAdLoaded). A shown full-screen ad is spent: it is not loaded again until
 // the next LoadAd. Showing it pauses the app (OnApplicationPause(true) through the engine), raises
 // its events and then resumes the app, so a rewarded video's reward is known before the resume.
 using System;
@@ -26,13 +25,8 @@ namespace GoogleMobileAds.Api
             AdsStandIn.Later(() =>
             {
                 if (destroyed || id != loadId) return; // destroyed or superseded by a newer load
-                if (AdsStandIn.FailToLoad)
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
-                else
-                {
-                    loaded = true;
-                    OnAdLoaded?.Invoke(this, EventArgs.Empty);
-                }
+                loaded = true;
+                OnAdLoaded?.Invoke(this, EventArgs.Empty);
             });
         }
 

@@ -12,8 +12,6 @@ namespace GoogleMobileAds.Api
 {
     public static class AdsStandIn
     {
-        /// Tests only: every ad load fails (OnAdFailedToLoad) instead of loading.
-        public static bool FailToLoad;
         /// Tests only: a rewarded video closes without raising OnAdRewarded.
         public static bool CloseWithoutReward;
 

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Debug, PlayerPrefs, Application, Screen, Input, Handheld, Social, JsonUtility,
 // Resources and SceneManager.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -18,7 +19,13 @@ namespace UnityEngine
         public static void Log(object message) => Console.Out.WriteLine(message?.ToString() ?? "Null");
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
-        public static void LogException(Exception e) => Console.Out.WriteLine("Exception: " + e);
+        /// <summary>"exception: Type: message", then the top frames of its stack, one a line.</summary>
+        public static void LogException(Exception e)
+        {
+            Console.Out.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
+            foreach (var frame in (e.StackTrace ?? "").Split('\n').Take(4))
+                if (frame.Trim().Length > 0) Console.Out.WriteLine("  " + frame.Trim());
+        }
     }
 
     /// <summary>Kept in a file under Application.persistentDataPath, written through on every change.</summary>

@@ -17,7 +17,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public RenderTexture targetTexture;
 
         internal static void ResetDefault() { fallback = null; }
 

@@ -16,8 +16,6 @@ namespace UnityEngine
         public Camera worldCamera;
         public string sortingLayerName = "Default";
         public int sortingOrder;
-        public bool overrideSorting;
-        public float scaleFactor = 1f;
 
         // An overlay canvas with no canvas above it covers the screen: it sits at the screen's centre, so world positions
         // under it are pixels.
@@ -169,7 +167,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
-        [SerializeField] Material m_Material;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform;

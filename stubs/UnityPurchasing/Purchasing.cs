@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the types of the usual "Purchaser" sample and
 // a billing stand-in behind them. No store is reached: initialization succeeds at once with the
-// products the builder lists (priced like Unity's fake editor store), every purchase answers
+// products the builder lists (with no price, as no store tells one), every purchase answers
 // unpaid (OnPurchaseFailed, PaymentDeclined) and nothing is ever restored. Only a test may make
 // it pay (BillingStandIn.PayForTests): then ProcessPurchase runs.
 using System;
@@ -40,7 +40,7 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            metadata = new ProductMetadata("$0.01");
+            metadata = new ProductMetadata("");
             availableToPurchase = true;
         }
     }
