@@ -88,7 +88,7 @@ namespace Example
         public void Tap(float x, float y)
         {
             Press(x, y);
-            Release(x, y);
+            Release();
         }
 
         public void Drag(float x1, float y1, float x2, float y2)

@@ -1261,8 +1261,8 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        GameObject canvas = canvasGameOver = Instantiate(canvasGameOverContinuePrefab);
-        CanvasGameOverContinue pop = canvas.GetComponent<CanvasGameOverContinue>();
+        canvasGameOver = Instantiate(canvasGameOverContinuePrefab);
+        CanvasGameOverContinue pop = canvasGameOver.GetComponent<CanvasGameOverContinue>();
         pop.useHat = gameData.numMagicHat >= FirebaseRemoteConfig.numStarToUse;
     }
 

@@ -9,11 +9,8 @@ using Mode = GameController.GameMode;
 namespace Tests
 {
     /// <summary>The hex game's jobs (issue 7), played from the menu through the start's host.</summary>
-    public class HexTests : System.IDisposable
+    public class HexTests : GameTests
     {
-        // Every job runs without an exception thrown by the game.
-        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
-
         static readonly Dictionary<Mode, string> ModeButtons = new Dictionary<Mode, string>
         {
             { Mode.Classic, "ButtonClassic" }, { Mode.Bomb, "ButtonBombMode" },

@@ -10,6 +10,12 @@ using Mode = GameController.GameMode;
 
 namespace Tests
 {
+    /// <summary>Every test class: at its end, each job has run without an exception thrown by the game.</summary>
+    public abstract class GameTests : System.IDisposable
+    {
+        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
+    }
+
     public static class TestHost
     {
         /// <summary>A fresh, empty data directory.</summary>

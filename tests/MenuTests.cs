@@ -12,11 +12,8 @@ namespace Tests
     /// The main menu (issue 9): one test per job, from a launch that lands on the menu, then the
     /// rules those jobs rest on.
     /// </summary>
-    public class MenuTests : System.IDisposable
+    public class MenuTests : GameTests
     {
-        // Every job runs without an exception thrown by the game.
-        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
-
         static GameData Data => GameData.GetSharedGamedata();
 
         static bool Active(string name) => GameObject.Find(name) != null;

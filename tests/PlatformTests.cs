@@ -1,4 +1,3 @@
-using System.Linq;
 using Example;
 using GooglePlayGames;
 using TheNextFlow.UnityPlugins;
@@ -11,12 +10,9 @@ namespace Tests
     /// The jobs that rest on the engine stand-in, the tween replacements, the service stand-ins and the game's support
     /// classes, driven from the start's host: alerts, cloud save.
     /// </summary>
-    public class PlatformTests : System.IDisposable
+    public class PlatformTests : GameTests
     {
         static GameData Data => GameData.GetSharedGamedata();
-
-        // Every job runs without an exception thrown by the game.
-        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
 
         [Fact]
         public void RateWithoutInternetShowsTheAlertAndOpensNothing()

@@ -8,11 +8,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Issue 10 through the host: quests, spin wheel, level reward, ranking notices, new best, share, debug.</summary>
-    public class ScreensTests : System.IDisposable
+    public class ScreensTests : GameTests
     {
-        // Every job runs without an exception thrown by the game.
-        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
-
         static GameData Data => GameData.GetSharedGamedata();
 
         static bool Shown(Host host, string name)

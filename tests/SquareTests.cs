@@ -6,11 +6,8 @@ using Mode = GameController.GameMode;
 
 namespace Tests
 {
-    public class SquareTests : System.IDisposable
+    public class SquareTests : GameTests
     {
-        // Every job runs without an exception thrown by the game.
-        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
-
         // Job 1: drag, hover highlight, snap, rows+cols clear, score (the tiles placed plus 10/30/60/100 for
         // 1/2/3/4 lines cleared at once), invalid drop returns, tray refill.
         [Fact]

@@ -1,15 +1,11 @@
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    public class StartTests : System.IDisposable
+    public class StartTests : GameTests
     {
-        // Every job runs without an exception thrown by the game.
-        public void Dispose() => Assert.Empty(StandIn.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace));
-
         /// <summary>The README's example session, typed into the start's command loop.</summary>
         [Fact]
         public void TypedSessionOnAFirstLaunchPrintsTheSquareGameAndItsObjects()

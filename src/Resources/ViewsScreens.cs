@@ -342,7 +342,7 @@ public static partial class Views
             // The prize: shown over the wheel when the spin ends (hidden until then). The wheel's
             // own Claim button is used. Laid out in world units: the canvas's pixel scale is undone.
             wheel.panelReward = ViewKit.AddPanelReward(panelMain, counter, false, false);
-            wheel.panelReward.transform.localScale = Vector3.one * (Screen.height / (2f * GameCameraSize));
+            wheel.panelReward.transform.localScale = Vector3.one / wheel.transform.localScale.x;
             wheel.panelReward.gameObject.SetActive(false);
             return wheel.gameObject;
         }
