@@ -202,7 +202,7 @@ namespace Example
             string line;
             while ((line = input.ReadLine()) != null)
             {
-                int hash = line.IndexOf('#');
+                int hash = line.StartsWith("#") ? 0 : line.IndexOf(" #");
                 if (hash >= 0)
                     line = line.Substring(0, hash);
                 line = line.Trim();
@@ -327,12 +327,30 @@ namespace Example
         /// <summary>
         /// The active object named <paramref name="nameOrPath"/>, or whose path ends with it ("A/B/C"). Of several, the
         /// last in tree order wins: a popup opened later lies above the menu. For a click, objects that take pointer
-        /// events (Selectable, EventTrigger) are preferred.
+        /// events (Selectable, EventTrigger) are preferred. A part ending in "#N" picks the Nth (1 = the first) in tree
+        /// order of the objects that the path up to it matches; the parts after it lie under that one.
         /// </summary>
         static GameObject Find(string nameOrPath, bool clickable)
         {
-            var parts = nameOrPath.Split('/');
-            var matches = Active().Where(go => PathEndsWith(go, parts)).ToList();
+            GameObject under = null;
+            var parts = new List<string>();
+            foreach (var part in nameOrPath.Split('/'))
+            {
+                int hash = part.LastIndexOf('#');
+                if (hash < 0 || !int.TryParse(part.Substring(hash + 1), out int n))
+                {
+                    parts.Add(part);
+                    continue;
+                }
+                parts.Add(part.Substring(0, hash));
+                under = Active().Where(go => PathEndsWith(go, parts, under)).ElementAtOrDefault(n - 1);
+                if (under == null)
+                    return null;
+                parts.Clear();
+            }
+            if (parts.Count == 0)
+                return under;
+            var matches = Active().Where(go => PathEndsWith(go, parts, under)).ToList();
             if (clickable)
             {
                 var takers = matches.Where(go => go.GetComponent<Selectable>() != null || go.GetComponent<EventTrigger>() != null).ToList();
@@ -342,16 +360,17 @@ namespace Example
             return matches.LastOrDefault();
         }
 
-        static bool PathEndsWith(GameObject go, string[] parts)
+        /// <summary>Whether the object's path ends with the parts, and (if given) the first part's parent is <paramref name="under"/>.</summary>
+        static bool PathEndsWith(GameObject go, List<string> parts, GameObject under)
         {
             Transform t = go.transform;
-            for (int i = parts.Length - 1; i >= 0; i--)
+            for (int i = parts.Count - 1; i >= 0; i--)
             {
                 if (t == null || t.gameObject.name != parts[i])
                     return false;
                 t = t.parent;
             }
-            return true;
+            return under == null || (t != null && t.gameObject == under);
         }
 
         static void DumpObject(StringBuilder sb, GameObject go, int depth)
