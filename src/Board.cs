@@ -759,8 +759,11 @@ public class Board : MonoBehaviour
             {
                 bombGenerateCount = 0;
                 var randTile = RandomOneFilledTile();
-                var randTileScript = randTile.GetComponent<Tile>();
-                randTileScript.SetHaveBomb();
+                if (randTile)
+                {
+                    var randTileScript = randTile.GetComponent<Tile>();
+                    randTileScript.SetHaveBomb();
+                }
             }
         }
 
@@ -768,13 +771,16 @@ public class Board : MonoBehaviour
     }
 
     /// <summary>
-    /// Retries until it finds a filled tile without a bomb; if there is none, the loop never ends.
+    /// Retries until it finds a filled tile without a bomb; returns null when there is none (after
+    /// a clear emptied the board, or when every tile left holds a bomb).
     /// </summary>
     public GameObject RandomOneFilledTile()
     {
         int i = 0;
         int j = 0;
         GameObject tile = null;
+        if (!matrixFill.Cast<GameObject>().Any(t => t && !t.GetComponent<Tile>().isHaveBomb))
+            return null;
         do
         {
             i = Random.Range(0, matrixFill.GetLength(0));

@@ -106,6 +106,20 @@ namespace Tests
             Assert.Equal(4 + 9, Bombs());
         }
 
+        // Job 2: a fifth move that empties the board leaves no tile to hold the new bomb; none is planted and play goes on.
+        [Fact]
+        public void BombFifthMoveClearingTheBoardPlantsNone()
+        {
+            var host = TestHost.Menu();
+            Sq.Save(Mode.Bomb, Sq.Rows(".#########"), 0, Sq.One, Sq.One, Sq.One);
+            ProgressData.GetSharedProgressData().progressBomb.bombGenerateCount = 4;
+            Sq.Play(host, "ButtonBombMode");
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(1f);
+            Assert.Equal(0, Sq.Filled());
+            Assert.Equal(0, Sq.B.bombGenerateCount);
+        }
+
         // Job 3: Hard tops the tray up after every move.
         [Fact]
         public void HardRefillsTrayAfterEachMove()
