@@ -1396,6 +1396,8 @@ public class GameController : MonoBehaviour
     private IEnumerator RunAnimationAddMagicHat(int numHat, float delayTime)
     {
         yield return new WaitForSeconds(delayTime);
+        // A popup still on its way to the hat lands first, as panelNumHatAdd holds one at a time.
+        while (panelNumHatAdd) yield return null;
         GameObject panelNumHatAddPrefab = Resources.Load<GameObject>("Prefab/PopupMagicHatAdd");
         // Input is held until the hat has flown to the counter.
         isRunningAddMagicHatEffect = true;

@@ -781,6 +781,8 @@ public class GameControllerHex : MonoBehaviour
     {
         // The flag is set only after the delay, so input stays live until the popup appears.
         yield return new WaitForSeconds(delayTime);
+        // A popup still on its way to the hat lands first, as panelNumHatAdd holds one at a time.
+        while (panelNumHatAdd) yield return null;
         isRunningAddMagicHatEffect = true;
         AudioManager.PlaySound(AudioManager.Instance().collapseLevel3_2[0], 1f);
         GameObject panelNumHatAddPrefab = Resources.Load<GameObject>("Prefab/PopupMagicHatAdd");

@@ -297,6 +297,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ClearingTheBoardPastAThousandWinsTwoHats_BothPopupsLand()
+        {
+            var host = StartHex(Mode.Classic, saved: Saved(CrossLines(), 940, One, One, One));
+            int hats = GameData.GetSharedGamedata().numMagicHat;
+            DragTo(host, Tray[0], CellPos(new Hex(0, 0, 0)));
+            host.Wait(5);
+            Assert.Equal(hats + 2, GameData.GetSharedGamedata().numMagicHat);
+            Assert.Null(Open<MagicHatAdd>());
+        }
+
+        [Fact]
         public void Bomb_FifthPlacementClearingTheBoardPlantsNone_AClearedBombScoresItsCount()
         {
             var saved = Saved(CrossLines(), 0, One, One, One);

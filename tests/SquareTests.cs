@@ -188,6 +188,20 @@ namespace Tests
             Assert.Equal((hats + 2).ToString(), Sq.GC.textNumMagicHat.text);
         }
 
+        // Job 7: a move that clears the whole board and passes a thousand points wins a hat for each; both popups land.
+        [Fact]
+        public void BoardClearedPastAThousandAddsTwoHats()
+        {
+            var host = TestHost.Menu();
+            Sq.Save(Mode.Classic, Sq.Rows("..########/#/#/#/#/#/#/#/#/#"), 970, Sq.Bar2, Sq.One, Sq.One);
+            Sq.Play(host);
+            int hats = Sq.Data.numMagicHat;
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(6f);
+            Assert.Equal(hats + 2, Sq.Data.numMagicHat);
+            Assert.Null(Sq.Find<MagicHatAdd>());
+        }
+
         // Job 8: items for their price; pressing again cancels; too few hats opens the shop.
         [Fact]
         public void ItemsDeleteMakeSmallRotate()
