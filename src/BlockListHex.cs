@@ -260,6 +260,7 @@ public class BlockListHex : MonoBehaviour
 			seq.Append(rotateButton.image.DOFade(0f, 0.5f));
 			seq.AppendInterval(5);
 			seq.SetLoops(-1);
+			seq.SetId("RotateHint");
 			seq.Play();
 			
 		}
@@ -271,7 +272,7 @@ public class BlockListHex : MonoBehaviour
 			BlockHex blockHex = ((GameObject)block).GetComponent<BlockHex> ();
 			Button rotateButton = blockHex.rotateButton;
 			rotateButton.gameObject.SetActive(false);
-			Utilities.Log ("kill " + DOTween.Kill(rotateButton, false));
+			Utilities.Log ("kill " + DOTween.Kill("RotateHint", false));
 		}
 	}
 

@@ -177,6 +177,22 @@ namespace Tests
             Assert.All(Board.hexMatrixFill.Cast<GameObject>().Where(t => t), t => Assert.Equal(0f, t.transform.eulerAngles.z, 2)); // placed tiles stand straight
         }
 
+        /// <summary>Idle in Rotate, the rotate hint spins the buttons; touching a block hides it and stops the spin.</summary>
+        [Fact]
+        public void Rotate_IdleHintStopsWhenABlockIsTouched()
+        {
+            var host = StartHex(Mode.Rotate);
+            host.Wait(11);
+            var button = Game.buttonRotates[0];
+            Assert.True(button.gameObject.activeSelf);
+            var at = ScreenAt(Tray[1].transform.position);
+            host.Tap(at.x, at.y);
+            host.Wait(1);
+            float z = button.transform.eulerAngles.z;
+            host.Wait(1);
+            Assert.Equal(z, button.transform.eulerAngles.z);
+        }
+
         [Fact]
         public void MagicHat_MakesOneCellAndSpendsAHat_NoHatsOpensTheShop()
         {
