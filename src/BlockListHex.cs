@@ -235,7 +235,7 @@ public class BlockListHex : MonoBehaviour
 		float space = blockAreaWidth / (numRandomBlocks * 1f);
 		blockHex.posInBlockList = mainPos;
 		blockHex.rotateButton = oldBlockHex.rotateButton;
-		if (VersionConfig.NEW_ROTATE && oldBlockHex.rotateButtonAction != null) {
+		if (!VersionConfig.NEW_ROTATE && oldBlockHex.rotateButtonAction != null) {
 			oldBlockHex.rotateButton.onClick.RemoveListener (oldBlockHex.rotateButtonAction);
 			blockHex.rotateButtonAction = () => {
 				RotateBlock (newBlock);
