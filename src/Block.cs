@@ -351,10 +351,10 @@ public class Block : MonoBehaviour
                 }
                 rotateMatrix[row, col] = tileComponent;
                 newRenderMatrix[row, col] = this.renderMatrix[col, width - 1 - row];
-                // renderMatrixStar is set to null in tutorial mode by RandomBlock, so reading it
-                // there would throw; in tutorial the star copy is skipped and the star matrix
-                // stays all zeros.
-                if(GameController.instance.isTutorial == false)
+                // renderMatrixStar is null in tutorial mode and for a block built without a star
+                // matrix (RandomBlockOld, or RandomBlock given none), so reading it there would
+                // throw; then the star copy is skipped and the star matrix stays all zeros.
+                if(GameController.instance.isTutorial == false && this.renderMatrixStar != null)
                     newRenderMatrixStar[row, col] = this.renderMatrixStar[col, width - 1 - row];
             }
         }
@@ -402,9 +402,9 @@ public class Block : MonoBehaviour
         this.matrix = rotateMatrix;
         this.renderMatrix = newRenderMatrix;
         this.GetComponent<BoxCollider>().size = new Vector3(Mathf.Max(blockWidth, Board.tileWidth * 5), Mathf.Max(blockHeight, Board.tileWidth * 5), 0f);
-        // The tutorial variant also turns the whole transform by the accumulated angle. The tile
-        // cells are reordered as well, so the visual result stacks both effects.
-        this.transform.eulerAngles -= Vector3.back * rotateDegree;
+        // The tutorial variant also turns the whole transform by a quarter turn. The tile cells
+        // are reordered as well, so the visual result stacks both effects.
+        this.transform.eulerAngles -= Vector3.back * 90;
         return rotateDegree;
     }
 
