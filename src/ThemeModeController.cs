@@ -309,7 +309,7 @@ public class ThemeModeController : MonoBehaviour {
 				render.color = Color.white;
 			}
 		} else if(GameController.gameMode == GameController.GameMode.Classic){
-			render.sprite = listSpriteTile[shapeIndex % listSpriteStar.Length];
+			render.sprite = listSpriteTile[shapeIndex % listSpriteTile.Length];
 		} else {
 			// Uses the first sprite tinted with one of the colours; an index past the colour
 			// list wraps round it.
