@@ -1869,7 +1869,7 @@ public class Board : MonoBehaviour
                     if (ThemeModeController.IsDayMode())
                     {
                         clone.GetComponent<SpriteRenderer>().color = new Color(0.78431374f, 0.78431374f, 0.78431374f,
-                            1f);
+                            0.39215687f);
                     }
                     else
                     {
@@ -2255,7 +2255,7 @@ public class Board : MonoBehaviour
             // The random walk moves up to four steps in one direction, steps back when it leaves
             // the area or revisits a cell, and gives up after 1000 tries; the outer loop restarts
             // until a full path is found.
-            while (pathLength >= 0 && count < 1000)
+            while (pathLength > 0 && count < 1000)
             {
                 if (q >= 4)
                 {
