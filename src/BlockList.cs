@@ -584,7 +584,9 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
     public void RemoveBlock(GameObject block)
     {
         var index = GetBlockHolderIndex2(block);
-        blockHolderParticlesInfinity[index].Stop();
+        // A piece already swapped out (ReplaceBlockWithSmallBlock) left no holder of its own.
+        if (listBlocks.Contains(block))
+            blockHolderParticlesInfinity[index].Stop();
         Utilities.Log("RemoveBlock at index: " + index);
         listBlocks.Remove(block);
 
@@ -593,7 +595,8 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
             if (GameController.gameMode == GameController.GameMode.Normal)
             {
                 Block blockMono = block.GetComponent<Block>();
-                if (blockMono.rotateButton)
+                // A swapped-out piece handed its button and action to the new piece.
+                if (blockMono.rotateButton && blockMono.rotateButtonAction != null)
                 {
                     blockMono.rotateButton.enabled = false;
                     blockMono.rotateButton.onClick.RemoveListener(blockMono.rotateButtonAction);
