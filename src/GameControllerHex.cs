@@ -487,6 +487,10 @@ public class GameControllerHex : MonoBehaviour
                         currentHandSequence.Kill(false);
                 }
             }
+            else
+            {
+                gameObjectToDrag = null;
+            }
         }
     }
 
