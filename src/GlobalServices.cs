@@ -353,15 +353,16 @@ public class GlobalServices : MonoBehaviour
 							switch (googleManager.typeOfRewardAds)
 							{
 								case TypeOfRewardAds.Quest1:
-									// Quest1 to Quest3 map to list items 0 to 2; any other reward
-									// type opens no chest.
-									CanvasQuest.instance.listItems[0].CallbackAfterRewardAds();
+									// Quest1 to Quest3 go to that quest's video row (a row with no
+									// block is left out of the list); any other reward type opens
+									// no chest.
+									CanvasQuest.instance.listItems.Find(item => item is JALBEVIK.ItemQuestVideo video && video.questType == QuestData.Quest.Quest1).CallbackAfterRewardAds();
 									break;
 								case TypeOfRewardAds.Quest2:
-									CanvasQuest.instance.listItems[1].CallbackAfterRewardAds();
+									CanvasQuest.instance.listItems.Find(item => item is JALBEVIK.ItemQuestVideo video && video.questType == QuestData.Quest.Quest2).CallbackAfterRewardAds();
 									break;
 								case TypeOfRewardAds.Quest3:
-									CanvasQuest.instance.listItems[2].CallbackAfterRewardAds();
+									CanvasQuest.instance.listItems.Find(item => item is JALBEVIK.ItemQuestVideo video && video.questType == QuestData.Quest.Quest3).CallbackAfterRewardAds();
 									break;
 								
 							}

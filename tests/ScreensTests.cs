@@ -51,6 +51,17 @@ namespace Tests
             host.Frames(1);
         }
 
+        /// <summary>From the menu: a classic game, Pause, Quests; the rows built.</summary>
+        static void OpenQuests(Host host)
+        {
+            host.Click("ButtonPlayNow");
+            host.Wait(2f);
+            host.Click("ButtonPause");
+            host.Wait(1f);
+            host.Click("ButtonQuest");
+            host.Wait(3f);
+        }
+
         /// <summary>A classic game saved with that score, the board given as rows ('#' a tile), and three 2-wide bars.</summary>
         static void SaveGame(int points, string rows = "") => Sq.Save(GameController.GameMode.Classic, Sq.Rows(rows), points, Sq.Bar2, Sq.Bar2, Sq.Bar2);
 
@@ -148,6 +159,26 @@ namespace Tests
             host.Click("ButtonClose");
             host.Wait(1f);
             Assert.Equal(GameController.GameState.Playing, play == "ButtonPlayHex" ? GameControllerHex.gameState : GameController.gameState);
+        }
+
+        // Every shape has two stars: quest 1, running, has no row; its timer goes on, and the next
+        // row's video counts for that row's quest.
+        [Fact]
+        public void Quests_RunningQuestWithoutARow_NextRowsVideoCountsForItsQuest()
+        {
+            var host = TestHost.OnMenu(() =>
+            {
+                for (int i = 1; i <= 10; i++) PlayerPrefs.SetInt("KEY_LIMIT_STAR_COUNT_SHAPE" + i, i == 1 ? 1 : 2);
+                PlayerPrefs.SetInt("KEY_QUEST1_CURRENT_PROGRESS", 1);
+                PlayerPrefs.SetString("KEY_QUEST1_START_TIME", System.DateTime.Now.ToBinary().ToString());
+            });
+            OpenQuests(host);
+            Assert.Empty(StandIn.Exceptions);
+            Assert.Equal(QuestData.Quest.Quest2, CanvasQuest.instance.listItems.OfType<ItemQuestVideo>().First().questType);
+            RowClick(host, Row<ItemQuestVideo>(1), "ButtonWatchAds");
+            host.Wait(2f);
+            Assert.Equal(1, PlayerPrefs.GetInt("KEY_QUEST2_CURRENT_PROGRESS"));
+            Assert.Equal(0, PlayerPrefs.GetInt("KEY_QUEST3_CURRENT_PROGRESS"));
         }
 
         // Game over: one continue offer and one game-over screen, whatever is tapped while they open or after a

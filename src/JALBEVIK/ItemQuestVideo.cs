@@ -413,7 +413,10 @@ namespace JALBEVIK {
 
             txtTime.text = Utilities.FormatTime(timeRemaining);
             img.sprite = CanvasQuest.instance.sprBGActive;
-            block.UpdateCanFillStatus2(true);
+            if (block)
+            {
+                block.UpdateCanFillStatus2(true);
+            }
         }
 
         /// <summary>
@@ -473,7 +476,10 @@ namespace JALBEVIK {
                     {
                         PlayerPrefs.SetInt("KEY_UNLOCK_LIMIT", 4);
                     }
-                    block.UpdateCanFillStatus2(false);
+                    if (block)
+                    {
+                        block.UpdateCanFillStatus2(false);
+                    }
 
                     
                     break;
@@ -493,7 +499,10 @@ namespace JALBEVIK {
                     {
                         PlayerPrefs.SetInt("KEY_UNLOCK_LIMIT", 4);
                     }
-                    block.UpdateCanFillStatus2(false);
+                    if (block)
+                    {
+                        block.UpdateCanFillStatus2(false);
+                    }
                     break;
                 case QuestData.Quest.Quest3:
                     currentProgress = 0;
@@ -511,7 +520,10 @@ namespace JALBEVIK {
                     {
                         PlayerPrefs.SetInt("KEY_UNLOCK_LIMIT", 3);
                     }
-                    block.UpdateCanFillStatus2(false);
+                    if (block)
+                    {
+                        block.UpdateCanFillStatus2(false);
+                    }
                     break;
                 default:
                     break;
