@@ -272,7 +272,8 @@ public class GlobalServices : MonoBehaviour
 	{
 		Utilities.Log("OnApplicationPause shouldShowAds:" + shouldShowAds);
 		// On resume the branches are checked in order and only the first match runs: social share
-		// reward, remove-ads reward, main menu, classic game, hex game, then the interstitial.
+		// reward, remove-ads reward, main menu, classic game (or a quest panel in either game), hex
+		// game, then the interstitial.
 		if (!pauseStatus) // didResume
 		{
 			GoogleMobileAdsDemoScript googleManager = GoogleMobileAdsDemoScript.instance;
@@ -340,11 +341,12 @@ public class GlobalServices : MonoBehaviour
 				googleManager.didViewRewardAd = false;
 				googleManager.didReceiveReward = false;
 			}
-			else if (GameController.instance != null && googleManager.didViewRewardAd)
+			else if ((GameController.instance != null || CanvasQuest.instance) && googleManager.didViewRewardAd)
 			{
-				// While a game runs, the first open panel takes the ad: quest chest, spin wheel,
-				// level complete, then continue. After game over the ad grants hats.
-				if (GameController.gameState != GameController.GameState.GameOver)
+				// While a game runs, the first open panel takes the ad: quest chest (in either
+				// game), spin wheel, level complete, then continue. After game over the ad grants
+				// hats.
+				if (CanvasQuest.instance || GameController.gameState != GameController.GameState.GameOver)
 				{
 					if (CanvasQuest.instance)
 					{

@@ -153,6 +153,10 @@ namespace Tests
             host.Wait(2f);
             string panel = host.Dump("CanvasQuest(Clone)");
             Assert.Equal(35, panel.Split("[ItemQuestNormal]").Length - 1);
+            // A quest video watched here counts for its quest, in either game.
+            RowClick(host, Row<ItemQuestVideo>(1), "ButtonWatchAds");
+            host.Wait(2f);
+            Assert.Equal(1, PlayerPrefs.GetInt("KEY_QUEST1_CURRENT_PROGRESS"));
             host.Click("CanvasQuest(Clone)/PanelMain/ButtonBack");
             host.Wait(1f);
             Assert.False(Shown(host, "CanvasQuest(Clone)"));
