@@ -979,11 +979,10 @@ public static class QuestData{
                                 // excludes its upper bound, which is why 1 is added.
                                 listAvailableBlock.Add(new Vector2(i - 1, Random.Range(4, listQuest1LimitStar[i - 1] + 1)));
                             }
-                            else if (limitStar <= listQuest1LimitStar[i - 1])
+                            else if (limitStar < listQuest1LimitStar[i - 1])
                             {
-                                // If the limit is already at the cap, this range becomes (cap + 1,
-                                // cap + 1), and Unity returns the minimum for an empty range.
-                                // Shape 8 at 9 therefore yields 10.
+                                // A star count above the limit, up to the cap; a shape at its cap
+                                // is not offered.
                                 listAvailableBlock.Add(new Vector2(i - 1, Random.Range(limitStar + 1, listQuest1LimitStar[i - 1] + 1)));
                             }
                         }

@@ -165,6 +165,18 @@ namespace Tests
             Assert.Equal(GameController.GameState.Playing, play == "ButtonPlayHex" ? GameControllerHex.gameState : GameController.gameState);
         }
 
+        // Video quests: the stars offered are ones the shape can still gain (every shape that could
+        // take a fourth is full, so quest 3 has nothing to offer).
+        [Fact]
+        public void Quests_VideoRowsOfferNoMoreStarsThanTheShapeHasTiles()
+        {
+            var host = TestHost.Menu(("KEY_LIMIT_STAR_COUNT_SHAPE4", 4), ("KEY_LIMIT_STAR_COUNT_SHAPE5", 5), ("KEY_LIMIT_STAR_COUNT_SHAPE7", 5),
+                ("KEY_LIMIT_STAR_COUNT_SHAPE8", 9), ("KEY_LIMIT_STAR_COUNT_SHAPE9", 4), ("KEY_LIMIT_STAR_COUNT_SHAPE10", 4));
+            OpenQuests(host);
+            Assert.All(CanvasQuest.instance.listItems.OfType<ItemQuestVideo>(),
+                r => Assert.True(r.block.starCount <= r.block.renderMatrix.Cast<int>().Count(c => c >= 1), r.questType + ": " + r.block.starCount + " stars"));
+        }
+
         // Every shape has two stars: quest 1, running, has no row; its timer goes on, and the next
         // row's video counts for that row's quest.
         [Fact]
