@@ -32,11 +32,11 @@ public class QuestTimeManager : MonoBehaviour
 
     private void Awake()
     {
-        // When the build has quests turned off the object is destroyed, but the rest of Awake
-        // still runs this frame, so it can still claim the instance slot.
+        // When the build has quests turned off the object is destroyed and claims nothing.
         if (!VersionConfig.QUEST)
         {
             Destroy(gameObject);
+            return;
         }
 
         // The first copy wins and survives scene loads; later copies destroy themselves.
@@ -76,6 +76,12 @@ public class QuestTimeManager : MonoBehaviour
         int quest3TimeToNextQuest = QuestData.quest3TimeToNextQuest;
 
         var isUnlocked = false;
+
+        // The timers are set again below from the saved start times, so a quest still running from
+        // before a pause whose window has since run out ends on the next Update.
+        quest1TimeRemaining = 0f;
+        quest2TimeRemaining = 0f;
+        quest3TimeRemaining = 0f;
 
         // A quest counts as unlocked only once its watched-ad count has reached the required
         // number and its saved window still has time left.

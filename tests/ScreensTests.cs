@@ -197,6 +197,24 @@ namespace Tests
             Assert.Equal(0, PlayerPrefs.GetInt("KEY_QUEST3_CURRENT_PROGRESS"));
         }
 
+        // A video quest whose time ran out while the app was in the background ends on resume.
+        [Fact]
+        public void Quests_TimeRunOutInTheBackgroundEndsTheQuestOnResume()
+        {
+            var host = TestHost.OnMenu(() =>
+            {
+                PlayerPrefs.SetInt("KEY_QUEST1_CURRENT_PROGRESS", 1);
+                PlayerPrefs.SetString("KEY_QUEST1_START_TIME", System.DateTime.Now.AddHours(-2).ToBinary().ToString());
+            });
+            Assert.True(QuestTimeManager.instance.isQuest1Unlocked);
+            host.Pause();
+            // Two more hours pass: the start time lies three hours and more back.
+            PlayerPrefs.SetString("KEY_QUEST1_START_TIME", System.DateTime.Now.AddHours(-4).ToBinary().ToString());
+            host.Resume();
+            host.Frames(1);
+            Assert.False(QuestTimeManager.instance.isQuest1Unlocked);
+        }
+
         // Game over: one continue offer and one game-over screen, whatever is tapped while they open or after a
         // popup over them (the 750-points milestone, whose OK resumes the game) is closed.
         [Fact]
