@@ -571,10 +571,9 @@ namespace JALBEVIK {
                         long temp = System.Convert.ToInt64(PlayerPrefs.GetString("KEY_QUEST2_START_TIME"));
                         System.DateTime oldDate = System.DateTime.FromBinary(temp);
                         System.TimeSpan difference = currentDateTime.Subtract(oldDate);
-                        // All three quests compute against quest1TimeToNextQuest.
-                        remainingTime = QuestData.quest1TimeToNextQuest - difference.TotalSeconds;
+                        remainingTime = QuestData.quest2TimeToNextQuest - difference.TotalSeconds;
 
-                        if (remainingTime > 0 && remainingTime <= QuestData.quest1TimeToNextQuest)
+                        if (remainingTime > 0 && remainingTime <= QuestData.quest2TimeToNextQuest)
                         {
                             return (float)remainingTime;
                         }
@@ -593,9 +592,9 @@ namespace JALBEVIK {
                         long temp = System.Convert.ToInt64(PlayerPrefs.GetString("KEY_QUEST3_START_TIME"));
                         System.DateTime oldDate = System.DateTime.FromBinary(temp);
                         System.TimeSpan difference = currentDateTime.Subtract(oldDate);
-                        remainingTime = QuestData.quest1TimeToNextQuest - difference.TotalSeconds;
+                        remainingTime = QuestData.quest3TimeToNextQuest - difference.TotalSeconds;
 
-                        if (remainingTime > 0 && remainingTime <= QuestData.quest1TimeToNextQuest)
+                        if (remainingTime > 0 && remainingTime <= QuestData.quest3TimeToNextQuest)
                         {
                             return (float)remainingTime;
                         }
