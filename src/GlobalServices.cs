@@ -435,7 +435,7 @@ public class GlobalServices : MonoBehaviour
 				{
 					if (googleManager.didReceiveReward) // View ads success
 					{
-						AddRewardedMagicHats(googleManager.numHatsRewarded);
+						AddMagicHats(googleManager.numHatsRewarded);
 						GameController.instance.UpdateNumMagicHatText(false);
 					}
 				}
@@ -530,9 +530,6 @@ public class GlobalServices : MonoBehaviour
 		if (SceneManager.GetActiveScene().name == "MainMenuScene")
 		{
 			GameData gameData = GameData.GetSharedGamedata();
-			// The cloud save runs before the hats are added in the animation callback, so this
-			// save does not hold the new hats.
-			GPG_CloudSaveSystem.Instance.SaveToCloud();
 			var prefab = Resources.Load("Prefab/CanvasClaimReward") as GameObject;
 			GameObject effect = GameObject.Instantiate(prefab);
 			effect.GetComponent<Canvas>().worldCamera = Camera.main;
@@ -543,6 +540,7 @@ public class GlobalServices : MonoBehaviour
 			panelReward.PlayAnimationShowReward(SoundMusicToogle.currentSocialButton != null ? SoundMusicToogle.currentSocialButton.transform.position : Vector3.zero, () =>
 			{
 				gameData.numMagicHat += numHat;
+				GPG_CloudSaveSystem.Instance.SaveToCloud();
 			});
 		}
 	}
