@@ -67,7 +67,7 @@ public class AudioManager : MonoBehaviour
 	public AudioClip panelPauseTransistionIn;
 	public AudioClip panelPauseTransistionOut;
 
-	private static bool playingWow = false;
+	private static int playingWow = 0;
 
 	/// <summary>
 	/// Finds the scene object named "AudioManager" on first use and caches its component, so that
@@ -138,7 +138,7 @@ public class AudioManager : MonoBehaviour
 	public static void PlaySound(AudioClip clip, float volume = 1.0f)
 	{
 		// This uses sharedInstance directly, so Instance() must already have run (Start calls it).
-		if ((clip == sharedInstance.wow) && playingWow)
+		if ((clip == sharedInstance.wow) && playingWow > 0)
 		{
 			return;
 		}
@@ -167,16 +167,16 @@ public class AudioManager : MonoBehaviour
 		ads.volume = volume;
 		ads.Play();
 
-		// This flag is set for every clip played here, not only wow, so wow is skipped while any
-		// clip started here is playing.
-		playingWow = true;
+		// This counts every clip played here, not only wow, so wow is skipped while any clip
+		// started here is playing.
+		playingWow++;
 
 		while (ads.isPlaying)
 		{
 			yield return new WaitForEndOfFrame();
 		}
 
-		playingWow = false;
+		playingWow--;
 		Destroy(ads.gameObject);
 	}
 

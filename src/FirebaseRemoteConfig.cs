@@ -199,7 +199,8 @@ public class FirebaseRemoteConfig : MonoBehaviour {
 
         string json = null;
         // On a network or HTTP error, falls back to the response cached under the bundle ID.
-        // PlayerPrefs.GetString returns an empty string when nothing was cached.
+        // PlayerPrefs.GetString returns an empty string when nothing was cached, and nothing is
+        // decoded then.
         if (www.isNetworkError || www.isHttpError)
             {
             
@@ -212,7 +213,8 @@ public class FirebaseRemoteConfig : MonoBehaviour {
             // Caches the successful response per bundle ID for later failed requests.
             PlayerPrefs.SetString(bundleID, json);
         }
-        if (json != null)
+        www.Dispose();
+        if (!string.IsNullOrEmpty(json))
         {
             Utilities.Log(json);
             if (idx < 0)

@@ -108,7 +108,7 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 			if (bannerView != null)
 				bannerView.LoadAd (createAdRequest ());
 			else
-				RequestInterstitial ();
+				RequestBanner ();
 		}
 	}
 
