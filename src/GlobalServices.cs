@@ -272,7 +272,8 @@ public class GlobalServices : MonoBehaviour
 	{
 		Utilities.Log("OnApplicationPause shouldShowAds:" + shouldShowAds);
 		// On resume the branches are checked in order and only the first match runs: social share
-		// reward, remove-ads reward, main menu, classic game, hex game, then the interstitial.
+		// reward, remove-ads reward, main menu, classic game (or a quest panel in either game), hex
+		// game, then the interstitial.
 		if (!pauseStatus) // didResume
 		{
 			GoogleMobileAdsDemoScript googleManager = GoogleMobileAdsDemoScript.instance;
@@ -340,11 +341,12 @@ public class GlobalServices : MonoBehaviour
 				googleManager.didViewRewardAd = false;
 				googleManager.didReceiveReward = false;
 			}
-			else if (GameController.instance != null && googleManager.didViewRewardAd)
+			else if ((GameController.instance != null || CanvasQuest.instance) && googleManager.didViewRewardAd)
 			{
-				// While a game runs, the first open panel takes the ad: quest chest, spin wheel,
-				// level complete, then continue. After game over the ad grants hats.
-				if (GameController.gameState != GameController.GameState.GameOver)
+				// While a game runs, the first open panel takes the ad: quest chest (in either
+				// game), spin wheel, level complete, then continue. After game over the ad grants
+				// hats.
+				if (CanvasQuest.instance || GameController.gameState != GameController.GameState.GameOver)
 				{
 					if (CanvasQuest.instance)
 					{
@@ -353,15 +355,16 @@ public class GlobalServices : MonoBehaviour
 							switch (googleManager.typeOfRewardAds)
 							{
 								case TypeOfRewardAds.Quest1:
-									// Quest1 to Quest3 map to list items 0 to 2; any other reward
-									// type opens no chest.
-									CanvasQuest.instance.listItems[0].CallbackAfterRewardAds();
+									// Quest1 to Quest3 go to that quest's video row (a row with no
+									// block is left out of the list); any other reward type opens
+									// no chest.
+									CanvasQuest.instance.listItems.Find(item => item is JALBEVIK.ItemQuestVideo video && video.questType == QuestData.Quest.Quest1).CallbackAfterRewardAds();
 									break;
 								case TypeOfRewardAds.Quest2:
-									CanvasQuest.instance.listItems[1].CallbackAfterRewardAds();
+									CanvasQuest.instance.listItems.Find(item => item is JALBEVIK.ItemQuestVideo video && video.questType == QuestData.Quest.Quest2).CallbackAfterRewardAds();
 									break;
 								case TypeOfRewardAds.Quest3:
-									CanvasQuest.instance.listItems[2].CallbackAfterRewardAds();
+									CanvasQuest.instance.listItems.Find(item => item is JALBEVIK.ItemQuestVideo video && video.questType == QuestData.Quest.Quest3).CallbackAfterRewardAds();
 									break;
 								
 							}
@@ -432,7 +435,7 @@ public class GlobalServices : MonoBehaviour
 				{
 					if (googleManager.didReceiveReward) // View ads success
 					{
-						AddRewardedMagicHats(googleManager.numHatsRewarded);
+						AddMagicHats(googleManager.numHatsRewarded);
 						GameController.instance.UpdateNumMagicHatText(false);
 					}
 				}
@@ -527,9 +530,6 @@ public class GlobalServices : MonoBehaviour
 		if (SceneManager.GetActiveScene().name == "MainMenuScene")
 		{
 			GameData gameData = GameData.GetSharedGamedata();
-			// The cloud save runs before the hats are added in the animation callback, so this
-			// save does not hold the new hats.
-			GPG_CloudSaveSystem.Instance.SaveToCloud();
 			var prefab = Resources.Load("Prefab/CanvasClaimReward") as GameObject;
 			GameObject effect = GameObject.Instantiate(prefab);
 			effect.GetComponent<Canvas>().worldCamera = Camera.main;
@@ -540,6 +540,7 @@ public class GlobalServices : MonoBehaviour
 			panelReward.PlayAnimationShowReward(SoundMusicToogle.currentSocialButton != null ? SoundMusicToogle.currentSocialButton.transform.position : Vector3.zero, () =>
 			{
 				gameData.numMagicHat += numHat;
+				GPG_CloudSaveSystem.Instance.SaveToCloud();
 			});
 		}
 	}

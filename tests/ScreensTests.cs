@@ -51,6 +51,17 @@ namespace Tests
             host.Frames(1);
         }
 
+        /// <summary>From the menu: a classic game, Pause, Quests; the rows built.</summary>
+        static void OpenQuests(Host host)
+        {
+            host.Click("ButtonPlayNow");
+            host.Wait(2f);
+            host.Click("ButtonPause");
+            host.Wait(1f);
+            host.Click("ButtonQuest");
+            host.Wait(3f);
+        }
+
         /// <summary>A classic game saved with that score, the board given as rows ('#' a tile), and three 2-wide bars.</summary>
         static void SaveGame(int points, string rows = "") => Sq.Save(GameController.GameMode.Classic, Sq.Rows(rows), points, Sq.Bar2, Sq.Bar2, Sq.Bar2);
 
@@ -142,12 +153,66 @@ namespace Tests
             host.Wait(2f);
             string panel = host.Dump("CanvasQuest(Clone)");
             Assert.Equal(35, panel.Split("[ItemQuestNormal]").Length - 1);
+            // A quest video watched here counts for its quest, in either game.
+            RowClick(host, Row<ItemQuestVideo>(1), "ButtonWatchAds");
+            host.Wait(2f);
+            Assert.Equal(1, PlayerPrefs.GetInt("KEY_QUEST1_CURRENT_PROGRESS"));
             host.Click("CanvasQuest(Clone)/PanelMain/ButtonBack");
             host.Wait(1f);
             Assert.False(Shown(host, "CanvasQuest(Clone)"));
             host.Click("ButtonClose");
             host.Wait(1f);
             Assert.Equal(GameController.GameState.Playing, play == "ButtonPlayHex" ? GameControllerHex.gameState : GameController.gameState);
+        }
+
+        // Video quests: the stars offered are ones the shape can still gain (every shape that could
+        // take a fourth is full, so quest 3 has nothing to offer).
+        [Fact]
+        public void Quests_VideoRowsOfferNoMoreStarsThanTheShapeHasTiles()
+        {
+            var host = TestHost.Menu(("KEY_LIMIT_STAR_COUNT_SHAPE4", 4), ("KEY_LIMIT_STAR_COUNT_SHAPE5", 5), ("KEY_LIMIT_STAR_COUNT_SHAPE7", 5),
+                ("KEY_LIMIT_STAR_COUNT_SHAPE8", 9), ("KEY_LIMIT_STAR_COUNT_SHAPE9", 4), ("KEY_LIMIT_STAR_COUNT_SHAPE10", 4));
+            OpenQuests(host);
+            Assert.All(CanvasQuest.instance.listItems.OfType<ItemQuestVideo>(),
+                r => Assert.True(r.block.starCount <= r.block.renderMatrix.Cast<int>().Count(c => c >= 1), r.questType + ": " + r.block.starCount + " stars"));
+        }
+
+        // Every shape has two stars: quest 1, running, has no row; its timer goes on, and the next
+        // row's video counts for that row's quest.
+        [Fact]
+        public void Quests_RunningQuestWithoutARow_NextRowsVideoCountsForItsQuest()
+        {
+            var host = TestHost.OnMenu(() =>
+            {
+                for (int i = 1; i <= 10; i++) PlayerPrefs.SetInt("KEY_LIMIT_STAR_COUNT_SHAPE" + i, i == 1 ? 1 : 2);
+                PlayerPrefs.SetInt("KEY_QUEST1_CURRENT_PROGRESS", 1);
+                PlayerPrefs.SetString("KEY_QUEST1_START_TIME", System.DateTime.Now.ToBinary().ToString());
+            });
+            OpenQuests(host);
+            Assert.Empty(StandIn.Exceptions);
+            Assert.Equal(QuestData.Quest.Quest2, CanvasQuest.instance.listItems.OfType<ItemQuestVideo>().First().questType);
+            RowClick(host, Row<ItemQuestVideo>(1), "ButtonWatchAds");
+            host.Wait(2f);
+            Assert.Equal(1, PlayerPrefs.GetInt("KEY_QUEST2_CURRENT_PROGRESS"));
+            Assert.Equal(0, PlayerPrefs.GetInt("KEY_QUEST3_CURRENT_PROGRESS"));
+        }
+
+        // A video quest whose time ran out while the app was in the background ends on resume.
+        [Fact]
+        public void Quests_TimeRunOutInTheBackgroundEndsTheQuestOnResume()
+        {
+            var host = TestHost.OnMenu(() =>
+            {
+                PlayerPrefs.SetInt("KEY_QUEST1_CURRENT_PROGRESS", 1);
+                PlayerPrefs.SetString("KEY_QUEST1_START_TIME", System.DateTime.Now.AddHours(-2).ToBinary().ToString());
+            });
+            Assert.True(QuestTimeManager.instance.isQuest1Unlocked);
+            host.Pause();
+            // Two more hours pass: the start time lies three hours and more back.
+            PlayerPrefs.SetString("KEY_QUEST1_START_TIME", System.DateTime.Now.AddHours(-4).ToBinary().ToString());
+            host.Resume();
+            host.Frames(1);
+            Assert.False(QuestTimeManager.instance.isQuest1Unlocked);
         }
 
         // Game over: one continue offer and one game-over screen, whatever is tapped while they open or after a

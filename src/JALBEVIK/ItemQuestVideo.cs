@@ -413,7 +413,10 @@ namespace JALBEVIK {
 
             txtTime.text = Utilities.FormatTime(timeRemaining);
             img.sprite = CanvasQuest.instance.sprBGActive;
-            block.UpdateCanFillStatus2(true);
+            if (block)
+            {
+                block.UpdateCanFillStatus2(true);
+            }
         }
 
         /// <summary>
@@ -473,7 +476,10 @@ namespace JALBEVIK {
                     {
                         PlayerPrefs.SetInt("KEY_UNLOCK_LIMIT", 4);
                     }
-                    block.UpdateCanFillStatus2(false);
+                    if (block)
+                    {
+                        block.UpdateCanFillStatus2(false);
+                    }
 
                     
                     break;
@@ -493,7 +499,10 @@ namespace JALBEVIK {
                     {
                         PlayerPrefs.SetInt("KEY_UNLOCK_LIMIT", 4);
                     }
-                    block.UpdateCanFillStatus2(false);
+                    if (block)
+                    {
+                        block.UpdateCanFillStatus2(false);
+                    }
                     break;
                 case QuestData.Quest.Quest3:
                     currentProgress = 0;
@@ -511,7 +520,10 @@ namespace JALBEVIK {
                     {
                         PlayerPrefs.SetInt("KEY_UNLOCK_LIMIT", 3);
                     }
-                    block.UpdateCanFillStatus2(false);
+                    if (block)
+                    {
+                        block.UpdateCanFillStatus2(false);
+                    }
                     break;
                 default:
                     break;
@@ -559,10 +571,9 @@ namespace JALBEVIK {
                         long temp = System.Convert.ToInt64(PlayerPrefs.GetString("KEY_QUEST2_START_TIME"));
                         System.DateTime oldDate = System.DateTime.FromBinary(temp);
                         System.TimeSpan difference = currentDateTime.Subtract(oldDate);
-                        // All three quests compute against quest1TimeToNextQuest.
-                        remainingTime = QuestData.quest1TimeToNextQuest - difference.TotalSeconds;
+                        remainingTime = QuestData.quest2TimeToNextQuest - difference.TotalSeconds;
 
-                        if (remainingTime > 0 && remainingTime <= QuestData.quest1TimeToNextQuest)
+                        if (remainingTime > 0 && remainingTime <= QuestData.quest2TimeToNextQuest)
                         {
                             return (float)remainingTime;
                         }
@@ -581,9 +592,9 @@ namespace JALBEVIK {
                         long temp = System.Convert.ToInt64(PlayerPrefs.GetString("KEY_QUEST3_START_TIME"));
                         System.DateTime oldDate = System.DateTime.FromBinary(temp);
                         System.TimeSpan difference = currentDateTime.Subtract(oldDate);
-                        remainingTime = QuestData.quest1TimeToNextQuest - difference.TotalSeconds;
+                        remainingTime = QuestData.quest3TimeToNextQuest - difference.TotalSeconds;
 
-                        if (remainingTime > 0 && remainingTime <= QuestData.quest1TimeToNextQuest)
+                        if (remainingTime > 0 && remainingTime <= QuestData.quest3TimeToNextQuest)
                         {
                             return (float)remainingTime;
                         }
