@@ -374,9 +374,9 @@ public class CanvasLevelCompleted : CanvasGame
 		imgStars.transform.DOScale(1.05f, t).SetEase(Ease.InOutQuad).SetLoops(-1, LoopType.Yoyo).SetDelay(delay);
 		txtNumStar.transform.DOScale(1.05f, t).SetEase(Ease.InOutQuad).SetLoops(-1, LoopType.Yoyo).SetDelay(delay);
 
-		// Here the x2 button is scaled in only when a rewarded ad is loaded; on the free first
-		// claim with no ad it stays at zero scale.
-		if (admob.IsRewardAdsLoaded())
+		// The x2 button is scaled in when Start offered it: on the free first claim, or when a
+		// rewarded ad is loaded.
+		if (Utilities.IsFirstTimeClaimX2() || admob.IsRewardAdsLoaded())
 		{
 			// Show btnClaimX2
 			btnClaimX2.transform.DOScale(1f, 0.4f).SetEase(Ease.OutBack).OnComplete(() =>

@@ -224,6 +224,23 @@ namespace Tests
             Assert.True(gained >= 20 && gained <= 60 && gained % 10 == 0, "gained " + gained);
         }
 
+        // Job 3: the first x2 is free, so it is offered (scaled in) with no rewarded video loaded, and doubles the reward.
+        [Fact]
+        public void LevelUp_FreeFirstClaimX2ShowsWithNoVideoLoaded()
+        {
+            var host = TestHost.Menu(("KEY_CURRENT_VALUE", 199));
+            SaveGame(0);
+            Sq.Play(host);
+            GoogleMobileAds.Api.RewardBasedVideoAd.Instance.Destroy(); // no video loads
+            Sq.DragTo(host, Sq.Tray(0), 0, 0);
+            host.Wait(4f);
+            var level = CanvasLevelCompleted.instance;
+            Assert.Equal(Vector3.one, level.btnClaimX2.transform.localScale);
+            int hats = Data.numMagicHat;
+            host.Click("ButtonClaimX2");
+            Assert.Equal(hats + 2 * level.currentReward, Data.numMagicHat);
+        }
+
         // Job 4: a best score in a higher ranking band: the notice, then the ranking with the player's medal.
         [Fact]
         public void Ranking_NewBandBestShowsNoticeThenYourRanking()
