@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DG.Tweening;
 using Firebase.Analytics;
@@ -38,7 +39,7 @@ public class CanvasYourRanking : CanvasGame
         {
             float rank = GetCurrentTopUser();
             strDescription = string.Format("You are in top {0}%", rank);
-            var appEvent = string.Format("ranking_top_{0}", rank).Replace('.', '_');
+            var appEvent = string.Format(CultureInfo.InvariantCulture, "ranking_top_{0}", rank).Replace('.', '_');
             FirebaseAnalytics.LogEvent(appEvent);
             return strDescription;
 
@@ -62,28 +63,28 @@ public class CanvasYourRanking : CanvasGame
         }
         else if (score > (int.Parse((listRank[0][1]))) && score <= (int.Parse((listRank[1][1]))))
         {
-           return float.Parse(listRank[0][0]);
+           return float.Parse(listRank[0][0], CultureInfo.InvariantCulture);
 
         }
         else if (score > (int.Parse((listRank[1][1]))) && score <= (int.Parse((listRank[2][1]))))
         {
-           return float.Parse(listRank[1][0]);
+           return float.Parse(listRank[1][0], CultureInfo.InvariantCulture);
 
         }
         else if (score > (int.Parse((listRank[2][1]))) && score <= (int.Parse((listRank[3][1]))))
         {
-            return float.Parse(listRank[2][0]);
+            return float.Parse(listRank[2][0], CultureInfo.InvariantCulture);
 
         }
         else if (score > (int.Parse((listRank[3][1]))) && score <= int.Parse((listRank[4][1])))
         {
-            return float.Parse(listRank[3][0]);
+            return float.Parse(listRank[3][0], CultureInfo.InvariantCulture);
         }
         else if (score > (int.Parse((listRank[4][1]))) && score <= int.Parse((listRank[5][1])))
         {
-            return float.Parse(listRank[4][0]);
+            return float.Parse(listRank[4][0], CultureInfo.InvariantCulture);
         }
-        return float.Parse(listRank[5][0]);
+        return float.Parse(listRank[5][0], CultureInfo.InvariantCulture);
     }
 
     public List<List<string>> GetRankingsInfo()

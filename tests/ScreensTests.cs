@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Example;
@@ -264,6 +265,25 @@ namespace Tests
             host.Click("CanvasYourRanking(Clone)/PanelMain/ButtonOk");
             host.Wait(1f);
             Assert.False(Shown(host, "CanvasYourRanking(Clone)"));
+        }
+
+        // Job 4 on a device whose locale writes decimal commas: the top band's "0.1" percent of the remote config still reads as 0.1.
+        [Fact]
+        public void Ranking_TopBandPercentUnderACommaLocale()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var host = TestHost.Menu();
+                SaveGame(202999, LastMove);
+                Sq.Play(host);
+                Sq.DragTo(host, Sq.Tray(0), 0, 0);
+                WaitShown(host, "CanvasShowRanking(Clone)");
+                host.Wait(0.5f);
+                Assert.Contains("You are in top 0,1%", host.Dump("CanvasShowRanking(Clone)"));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         // Job 5: the new-best effect plays on the game-over screen and ends (FinishEffect).
