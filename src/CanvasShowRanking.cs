@@ -41,7 +41,8 @@ public class CanvasShowRanking : CanvasGame
     }
 
     /// <summary>
-    /// Uses the current run's score while a GameController instance exists.
+    /// Uses the current run's score while a GameController instance exists, otherwise the saved
+    /// best score.
     /// </summary>
     public float GetCurrentTopUser()
     {
@@ -53,7 +54,7 @@ public class CanvasShowRanking : CanvasGame
         }
         else
         {
-            score = GameController.instance.GetBestScore();
+            score = GameData.GetSharedGamedata().bestScored;
         }
 
         if (score <= (int.Parse((listRank[0][1]))))
