@@ -108,6 +108,16 @@ namespace Tests
 
         static T Open<T>() where T : Object => Object.FindObjectOfType<T>();
 
+        /// <summary>Runs the steps and says whether a tween callback threw (DOTween takes care of it and prints a warning).</summary>
+        static bool TweenCallbackThrew(System.Action steps)
+        {
+            var was = System.Console.Out;
+            var printed = new System.IO.StringWriter();
+            System.Console.SetOut(printed);
+            try { steps(); } finally { System.Console.SetOut(was); }
+            return printed.ToString().Contains("an error inside a tween callback");
+        }
+
         // ---------------------------------------------------------------- the seven jobs
 
         [Fact]
@@ -217,8 +227,7 @@ namespace Tests
             Assert.Equal("120", over.textFinalPoints.text);
             Assert.Equal("120", over.textBest.text.Trim());
 
-            host.Click("ButtonRestart");
-            host.Wait(2);
+            Assert.False(TweenCallbackThrew(() => { host.Click("ButtonRestart"); host.Wait(2); }));
             Assert.Empty(Filled());
             Assert.Equal(0, Score);
             Assert.Equal(GameController.GameState.Playing, GameControllerHex.gameState);
@@ -229,8 +238,7 @@ namespace Tests
         {
             var dir = TestHost.NewDir();
             var host = StartHex(Mode.Bomb, dir);
-            host.Click("ButtonPause");
-            host.Wait(1);
+            Assert.False(TweenCallbackThrew(() => { host.Click("ButtonPause"); host.Wait(1); }));
             Assert.NotNull(Open<CanvasPause>());
             Assert.Equal(GameController.GameState.Pause, GameControllerHex.gameState);
             host.Click("ButtonClose");
@@ -263,6 +271,28 @@ namespace Tests
             Assert.Equal(score, Score);
         }
     
+        [Fact]
+        public void GameOverHomeAndPauseHome_GoBackToTheMenu()
+        {
+            var full = Cells().Where(h => !(h.q == 0 && h.r == 0));
+            var host = StartHex(Mode.Classic, saved: Saved(full, 120, Bar, Bar, Bar));
+            host.Wait(2);
+            host.Click("ButtonNo");
+            host.Wait(2);
+            host.Click("ButtonHome");
+            host.Wait(1);
+            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
+            host.Click("ButtonPlayHex");
+            host.Wait(1);
+            host.Click("ButtonClassic");
+            host.Wait(1.5f);
+            host.Click("ButtonPause");
+            host.Wait(1);
+            host.Click("ButtonHome");
+            host.Wait(1);
+            Assert.Equal(VersionConfig.SCENE_MAIN_MENU_NAME, host.SceneName);
+        }
+
         // ---------------------------------------------------------------- rules and branches
 
         /// <summary>One tile closes one line (10 points) or all three axes (60 points and the combo banner).</summary>
