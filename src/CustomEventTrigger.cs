@@ -87,5 +87,7 @@ public class CustomEventTrigger : EventTrigger {
         button.interactable = false;
         yield return new WaitForSeconds(0.3f);
         button.interactable = true;
+        // A touch's exit comes right after its click, while blocked: the button shrinks back here.
+        OnPointerExit(null);
     }
 }
