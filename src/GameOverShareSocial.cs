@@ -92,6 +92,7 @@ public class GameOverShareSocial : MonoBehaviour
         // Each capture overwrites the same file.
         string path = Path.Combine(Application.persistentDataPath, string.Format("{0}{1}", "screenshot", ".png"));
         SaveTextureAsPNG(image,path);
+        Destroy(image);
         return path;
     }
     

@@ -43,6 +43,7 @@ namespace JALBEVIK
             string fullPath = Path.Combine(Application.persistentDataPath,
                 $"{gameName}" + ".png");
             SaveTextureAsPNG(image, fullPath);
+            Destroy(image);
         }
 
         private Texture2D Texture2DGetRenderTexture(RenderTexture rt)
