@@ -412,12 +412,6 @@ public class CanvasGameOver : CanvasGame
 			GameController.instance.RestartGame();
 		}
 
-		// show rate us
-		GlobalServices.shareInstance.ShowRateUs();
-
-		// LOG EVENT BUTTON RESTART CLICKED
-		Firebase.Analytics.FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "game_over_click_restart");
-
 		Destroy(gameObject);
 	}
 }
