@@ -251,8 +251,6 @@ public class CanvasPause : CanvasGame
 			GameController.instance.RestartGame ();
 		}
 
-		FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "pause_click_restart");
-
 		// The base hide is called instead of this class's override, skipping ResumeGame because
 		// the game restarts.
 		base.DidHidePanelMain ();// Destroy gameObject
