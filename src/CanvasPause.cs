@@ -94,7 +94,8 @@ public class CanvasPause : CanvasGame
 
     public void ButtonClose()
     {
-        if (isBackButtonClicked)
+        // Ignored once a restart has begun too: its hide is already running.
+        if (isBackButtonClicked || isRestart)
         {
             return;
         }
