@@ -39,6 +39,14 @@ namespace Tests
 
         static int Number(Host host, string path) => int.Parse(Text(host, path).Split('"')[1]);
 
+        /// <summary>The device's locale (the thread's culture) until disposed.</summary>
+        sealed class Locale : System.IDisposable
+        {
+            readonly CultureInfo was = CultureInfo.CurrentCulture;
+            public Locale(string name) { CultureInfo.CurrentCulture = new CultureInfo(name); }
+            public void Dispose() { CultureInfo.CurrentCulture = was; }
+        }
+
         /// <summary>The n-th row (from 1) of the open quest panel made from T's prefab, in list order.</summary>
         static Transform Row<T>(int n) where T : ItemQuest => CanvasQuest.instance.listItems.OfType<T>().ElementAt(n - 1).transform;
 
@@ -242,48 +250,31 @@ namespace Tests
             Assert.Equal(hats + 2 * level.currentReward, Data.numMagicHat);
         }
 
-        // Job 4: a best score in a higher ranking band: the notice, then the ranking with the player's medal.
+        // Job 4: a best score in a higher ranking band: the notice, then the ranking with the player's medal. On a device
+        // whose locale writes decimal commas, the top band's percent "0.1" of the remote config still reads as 0.1.
         [Fact]
         public void Ranking_NewBandBestShowsNoticeThenYourRanking()
         {
+            using var locale = new Locale("de-DE");
             var host = TestHost.Menu();
-            SaveGame(249, LastMove);
+            SaveGame(202999, LastMove);
             Sq.Play(host);
             Sq.DragTo(host, Sq.Tray(0), 0, 0);
-            // 251 points pass the band of the best score (250) in play: the congratulation.
+            // 203001 points pass the top band's threshold (203000) in play: the congratulation.
             WaitShown(host, "CanvasShowRanking(Clone)");
             host.Wait(0.5f);
-            Assert.Contains("You are in top 70%", host.Dump("CanvasShowRanking(Clone)"));
+            Assert.Contains("You are in top 0,1%", host.Dump("CanvasShowRanking(Clone)"));
             Tap(host, "CanvasShowRanking(Clone)/PanelMain/ButtonOk");
             host.Wait(1f);
             Tap(host, "ButtonNo");
             host.Wait(2f);
-            Assert.Equal(251, Data.bestScored);
+            Assert.Equal(203001, Data.bestScored);
             Tap(host, "ButtonCheckItNow");
             host.Wait(3f);
-            Assert.Contains("You are in top 70%", Text(host, "CanvasYourRanking(Clone)/PanelMain/TextDescription"));
+            Assert.Contains("You are in top 0,1%", Text(host, "CanvasYourRanking(Clone)/PanelMain/TextDescription"));
             host.Click("CanvasYourRanking(Clone)/PanelMain/ButtonOk");
             host.Wait(1f);
             Assert.False(Shown(host, "CanvasYourRanking(Clone)"));
-        }
-
-        // Job 4 on a device whose locale writes decimal commas: the top band's "0.1" percent of the remote config still reads as 0.1.
-        [Fact]
-        public void Ranking_TopBandPercentUnderACommaLocale()
-        {
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                var host = TestHost.Menu();
-                SaveGame(202999, LastMove);
-                Sq.Play(host);
-                Sq.DragTo(host, Sq.Tray(0), 0, 0);
-                WaitShown(host, "CanvasShowRanking(Clone)");
-                host.Wait(0.5f);
-                Assert.Contains("You are in top 0,1%", host.Dump("CanvasShowRanking(Clone)"));
-            }
-            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         // Job 5: the new-best effect plays on the game-over screen and ends (FinishEffect).
