@@ -94,7 +94,8 @@ public class CanvasPause : CanvasGame
 
     public void ButtonClose()
     {
-        if (isBackButtonClicked)
+        // Ignored once a restart has begun too: its hide is already running.
+        if (isBackButtonClicked || isRestart)
         {
             return;
         }
@@ -250,8 +251,6 @@ public class CanvasPause : CanvasGame
 		} else {
 			GameController.instance.RestartGame ();
 		}
-
-		FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "pause_click_restart");
 
 		// The base hide is called instead of this class's override, skipping ResumeGame because
 		// the game restarts.
