@@ -108,16 +108,6 @@ namespace Tests
 
         static T Open<T>() where T : Object => Object.FindObjectOfType<T>();
 
-        /// <summary>Runs the steps and says whether a tween callback threw (DOTween takes care of it and prints a warning).</summary>
-        static bool TweenCallbackThrew(System.Action steps)
-        {
-            var was = System.Console.Out;
-            var printed = new System.IO.StringWriter();
-            System.Console.SetOut(printed);
-            try { steps(); } finally { System.Console.SetOut(was); }
-            return printed.ToString().Contains("an error inside a tween callback");
-        }
-
         // ---------------------------------------------------------------- the seven jobs
 
         [Fact]
@@ -243,7 +233,8 @@ namespace Tests
             Assert.Equal("120", over.textFinalPoints.text);
             Assert.Equal("120", over.textBest.text.Trim());
 
-            Assert.False(TweenCallbackThrew(() => { host.Click("ButtonRestart"); host.Wait(2); }));
+            host.Click("ButtonRestart");
+            host.Wait(2);
             Assert.Empty(Filled());
             Assert.Equal(0, Score);
             Assert.Equal(GameController.GameState.Playing, GameControllerHex.gameState);
@@ -254,7 +245,8 @@ namespace Tests
         {
             var dir = TestHost.NewDir();
             var host = StartHex(Mode.Bomb, dir);
-            Assert.False(TweenCallbackThrew(() => { host.Click("ButtonPause"); host.Wait(1); }));
+            host.Click("ButtonPause");
+            host.Wait(1);
             Assert.NotNull(Open<CanvasPause>());
             Assert.Equal(GameController.GameState.Pause, GameControllerHex.gameState);
             host.Click("ButtonClose");

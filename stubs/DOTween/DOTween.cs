@@ -2,7 +2,7 @@
 // kill/query by target or id, advanced on the engine's frame clock (scaled Time.deltaTime) by a
 // hidden "[DOTween]" object kept across scenes. Only what the game uses. Like DOTween's safe mode,
 // a tween whose target has been destroyed stops silently, and an exception thrown by a callback is
-// logged and swallowed.
+// logged, kept in StandIn.Exceptions (as the engine keeps a game exception) and swallowed.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -182,7 +182,7 @@ namespace DG.Tweening
         {
             if (cb == null) return;
             try { cb(); }
-            catch (Exception e) { Debug.LogWarning("DOTween: an error inside a tween callback was taken care of > " + e); }
+            catch (Exception e) { StandIn.Exceptions.Add(e); Debug.LogWarning("DOTween: an error inside a tween callback was taken care of > " + e); }
         }
     }
 
