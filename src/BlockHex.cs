@@ -69,7 +69,7 @@ public class BlockHex : MonoBehaviour
 		foreach (Hex point in blockInfo.points) {
 			Hex pointCenter = point;
 			Vector3 pos = Layout.HexToPixel (hexLayout, pointCenter);
-			GameObject block = (GameObject)Instantiate (tilePrefab, pos, base.gameObject.transform.rotation);
+			GameObject block = Instantiate (tilePrefab, pos, base.gameObject.transform.rotation);
 			block.name = "Block Tile " + pointCenter.q + "\t" + pointCenter.r + "\t" + pointCenter.s;
 			ThemeModeController.GetTileObject (block, blockInfo.shapeIndex);
 			TileHex th = block.GetComponent<TileHex> ();
@@ -110,7 +110,7 @@ public class BlockHex : MonoBehaviour
 		}
 
 		//add center tile for rotation
-		GameObject blockCenter = (GameObject)Instantiate (tilePrefab, Vector3.zero, base.gameObject.transform.rotation);
+		GameObject blockCenter = Instantiate (tilePrefab, Vector3.zero, base.gameObject.transform.rotation);
 		blockCenter.GetComponent<SpriteRenderer>().sortingOrder = 99;
 		ThemeModeController.GetTileObject (blockCenter, 0);
 		blockCenter.transform.parent = base.gameObject.transform;

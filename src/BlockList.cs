@@ -634,7 +634,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         Vector3 posInBound = block.transform.position;
 
         int index = listBlocks.IndexOf(block);
-        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation) as GameObject;
+        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation);
         Block newBlockMono = block_.GetComponent<Block>();
         if (GameController.instance.isTutorial)
         {
@@ -709,7 +709,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         Vector3 posInBound = block.transform.position;
 
         int index = listBlocks.IndexOf(block);
-        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation) as GameObject;
+        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation);
         Block newBlockMono = block_.GetComponent<Block>();
         if (GameController.instance.isTutorial)
         {

@@ -89,7 +89,7 @@ public class BlockListHex : MonoBehaviour
 				blockPos = new Vector3 ();
 				blockPos.x = blockAreaWidth * 1.5f;
 				blockPos.y = 0;
-				GameObject block = (GameObject)Instantiate (blockPrefab);
+				GameObject block = Instantiate (blockPrefab);
 				BlockHex blockHex = block.GetComponent<BlockHex> ();
 				BlockInfo newblockInfo = new BlockInfo ();
 				newblockInfo.N = listBlockData [i].N;
@@ -113,7 +113,7 @@ public class BlockListHex : MonoBehaviour
 				blockPos.x = blockAreaWidth * 1.5f;
 				blockPos.y = 0;
 				//create block
-				GameObject block = (GameObject)Instantiate (blockPrefab);
+				GameObject block = Instantiate (blockPrefab);
 				BlockHex blockHex = block.GetComponent<BlockHex> ();
 
 				blockHex.RandomBlock (false, null);
@@ -218,7 +218,7 @@ public class BlockListHex : MonoBehaviour
 		//reset destroyed container to new random blocks
 		Vector3 pos = block.transform.position;
 		int indexBlock = listBlocks.IndexOf (block);
-		GameObject newBlock = (GameObject)Instantiate (blockPrefab);
+		GameObject newBlock = Instantiate (blockPrefab);
 		BlockHex blockHex = newBlock.GetComponent<BlockHex> ();
 		blockHex.RandomBlock (true, null);
 		

@@ -43,10 +43,10 @@ public class BoardHex : MonoBehaviour
 
     void Start()
     {
-        audioSourceFill1 = gameObject.AddComponent<AudioSource>() as AudioSource;
+        audioSourceFill1 = gameObject.AddComponent<AudioSource>();
         audioSourceFill1.playOnAwake = false;
 
-        audioSourceFill2 = gameObject.AddComponent<AudioSource>() as AudioSource;
+        audioSourceFill2 = gameObject.AddComponent<AudioSource>();
         audioSourceFill2.playOnAwake = false;
     }
 
@@ -91,7 +91,7 @@ public class BoardHex : MonoBehaviour
                 Hex h = new Hex(q, r, s);
                 Vector3 pos = Layout.HexToPixel(hexLayout, h);
 
-                GameObject go = Instantiate(tilePrefab) as GameObject;
+                GameObject go = Instantiate(tilePrefab);
                 go.transform.SetParent(this.transform);
                 go.transform.localPosition = pos;
                 go.name = "Tile Bgr " + h.q + "\t" + h.r + "\t" + h.s;
@@ -114,7 +114,7 @@ public class BoardHex : MonoBehaviour
                     TileData tileData = Utilities.GetHexMatrixValue(initMatrix, N, h);
                     if (tileData != null)
                     {
-                        go = Instantiate(tilePrefab) as GameObject;
+                        go = Instantiate(tilePrefab);
                         ThemeModeController.GetTileObject(go, tileData.shapeColorName);
 
                         go.transform.SetParent(this.transform);
@@ -748,7 +748,7 @@ public class BoardHex : MonoBehaviour
         }
         // With timeScale 0.8 each step is about 0.133 s, so d = 2 takes 0.4 s.
         float totalTime = BoardHex.timeScale / 6;
-        iTween.ScaleTo(tile, iTween.Hash("scale", Vector3.zero, "time", (float)(d + 1) * totalTime, "onComplete", "TileScaleToComplete", "onCompleteParams", param, "onCompleteTarget", this.gameObject, "easeType", iTween.EaseType.easeInOutBounce));
+        iTween.ScaleTo(tile, iTween.Hash("scale", Vector3.zero, "time", (d + 1) * totalTime, "onComplete", "TileScaleToComplete", "onCompleteParams", param, "onCompleteTarget", this.gameObject, "easeType", iTween.EaseType.easeInOutBounce));
 
         return bombCount;
     }
