@@ -433,7 +433,7 @@ public class Block : MonoBehaviour
     /// The score equals the number of occupied cells, since Unity's bool conversion of GameObject
     /// is false for null.
     /// </summary>
-    public int getPointScrored()
+    public int getPointScored()
     {
         int count = 0;
 

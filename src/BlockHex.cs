@@ -135,15 +135,15 @@ public class BlockHex : MonoBehaviour
 		if (rotateDegree == 360) {
 			rotateDegree = 0;
 		}
-		ArrayList listCellMaxtrix = new ArrayList ();
+		ArrayList listCellMatrix = new ArrayList ();
 		foreach (Hex point in blockInfo.points) {
-			listCellMaxtrix.Add (Utilities.GetHexMatrixValue (hexMatrix, blockInfo.N, point));
+			listCellMatrix.Add (Utilities.GetHexMatrixValue (hexMatrix, blockInfo.N, point));
 			Utilities.SetHexMatrixValue (hexMatrix, blockInfo.N, point, null);
 		}
 		blockInfo.Rotate60 ();
 		int index = 0;
 		foreach (Hex point in blockInfo.points) {
-			Utilities.SetHexMatrixValue (hexMatrix, blockInfo.N, point, (GameObject)listCellMaxtrix [index]);
+			Utilities.SetHexMatrixValue (hexMatrix, blockInfo.N, point, (GameObject)listCellMatrix [index]);
 			index++;
 		}
 
@@ -156,7 +156,7 @@ public class BlockHex : MonoBehaviour
 		return tileCenter.transform.position;
 	}
 
-	public int getPointScrored ()
+	public int getPointScored ()
 	{
 		return blockInfo.points.Length;
 	}

@@ -38,11 +38,11 @@ public class BlockList : MonoBehaviour
     void Awake()
     {
         var _data = BlockRandomData.getSharedInstance();
-        var qtDtlist = Quest2DataList.getSharedInstance();
-        qtDtlist.LoadData();
+        var questDataList = Quest2DataList.getSharedInstance();
+        questDataList.LoadData();
         for (var i = 0; i < QuestData.numOfQuest2; i++)
         {
-            if (qtDtlist.IsUnlocked(i) && qtDtlist.IsUsing(i))
+            if (questDataList.IsUnlocked(i) && questDataList.IsUsing(i))
             {
                 _data.usingBlockQuest2.Add(i);
             }
@@ -149,7 +149,7 @@ public class BlockList : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the piece with the highest getPointScrored value, keeping the first one on ties. It
+    /// Returns the piece with the highest getPointScored value, keeping the first one on ties. It
     /// returns null when the list is empty or every score is zero or less.
     /// </summary>
     public GameObject GetBiggestBlockObj()
@@ -160,7 +160,7 @@ public class BlockList : MonoBehaviour
         foreach (GameObject obj in listBlocks)
         {
             var blockMono = obj.GetComponent<Block>();
-            var score = blockMono.getPointScrored();
+            var score = blockMono.getPointScored();
 
             if (maxScore < score)
             {
@@ -311,12 +311,12 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
 
         // Pieces are placed by their order in listBlocks, so slot i is the i-th list entry. After
         // a removal, the remaining pieces shift left one column.
-        var indexxx = 0;
+        var index = 0;
         foreach (GameObject blockObj in listBlocks)
         {
             Block blockMono = blockObj.GetComponent<Block>();
             Vector3 vector3 = new Vector3();
-            vector3.x = (gapPerBlock * (indexxx + 0.5f) - width / 2);
+            vector3.x = (gapPerBlock * (index + 0.5f) - width / 2);
             vector3.y = 0;
 
             // Only Normal mode has rotate buttons. The button is moved to the slot's screen
@@ -326,7 +326,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
                 Vector3 buttonPos = vector3;
                 buttonPos.y = 0;
                 buttonPos = Camera.main.WorldToScreenPoint(transform.TransformPoint(buttonPos));
-				Button button = GameController.instance.buttonRotates [indexxx];
+				Button button = GameController.instance.buttonRotates [index];
 				button.enabled = true;
 				button.transform.position = buttonPos;
 
@@ -362,18 +362,18 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
             // In the tutorial only the middle holder plays its spawn particles.
             if (GameController.instance.isTutorial)
             {
-                if (indexxx == 1)
+                if (index == 1)
                 {
-					blockHolderParticles [indexxx].Play ();
+					blockHolderParticles [index].Play ();
                 }
             }
             else
             {
-				blockHolderParticles [indexxx].Play ();
+				blockHolderParticles [index].Play ();
             }
 				
 
-			SpriteMask mask = blockHolderMasks[indexxx];
+			SpriteMask mask = blockHolderMasks[index];
 			mask.enabled = true;
 			blockObj.transform.position = blockMono.posInBlockList - new Vector3(0f, 1f);
 			blockObj.transform.DOMove(blockMono.posInBlockList, 0.25f);
@@ -383,10 +383,10 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
 			});
 			if (!GlobalServices.isSavingBattery)
 			{
-				blockHolderParticlesInfinity [indexxx].Play ();
+				blockHolderParticlesInfinity [index].Play ();
 			}
 
-            indexxx++;
+            index++;
         }
 
         if (!renderedButton)
@@ -615,7 +615,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
     /// BlockDisappear destroys the piece only when its tween completes, so the piece is still valid
     /// when its holder index is computed here.
     /// </summary>
-    public void Deleteblock(GameObject block)
+    public void DeleteBlock(GameObject block)
     {
         Block blockMono = block.GetComponent<Block>();
         BlockDisappear(blockMono);
@@ -679,7 +679,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
             GameController.instance.tutorialBlock = block_;
         }
 
-        StartCoroutine(ReplaceBlockReplaceBlockWithSmallBlockEffect(blockMono, newBlockMono));
+        StartCoroutine(ReplaceBlockWithSmallBlockEffect(blockMono, newBlockMono));
     }
 
     /// <summary>
@@ -751,10 +751,10 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         }
 
         newBlockMono.hintItem = blockMono.hintItem;
-        StartCoroutine(ReplaceBlockReplaceBlockWithSmallBlockEffectV2(blockMono, newBlockMono));
+        StartCoroutine(ReplaceBlockWithSmallBlockEffectV2(blockMono, newBlockMono));
     }
 
-    IEnumerator ReplaceBlockReplaceBlockWithSmallBlockEffect(Block blockMono, Block newBlockMono)
+    IEnumerator ReplaceBlockWithSmallBlockEffect(Block blockMono, Block newBlockMono)
     {
         newBlockMono.hintItem = ObjectPooler.instance.SpawnFromPool("hint_make_small");
         var hintItem = newBlockMono.hintItem;
@@ -787,7 +787,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         }
     }
 
-    IEnumerator ReplaceBlockReplaceBlockWithSmallBlockEffectV2(Block blockMono, Block newBlockMono)
+    IEnumerator ReplaceBlockWithSmallBlockEffectV2(Block blockMono, Block newBlockMono)
     {
         BlockDisappearV2(blockMono);
 

@@ -51,7 +51,7 @@ public class BlockListHex : MonoBehaviour
 		GameObject biggestBlockObj = null;
 		foreach (GameObject blockObj in listBlocks) {
 			BlockHex block = blockObj.GetComponent<BlockHex> ();
-			int score = block.getPointScrored ();
+			int score = block.getPointScored ();
 			if (score > biggestScore) {
 				biggestBlockObj = blockObj;
 				biggestScore = score;

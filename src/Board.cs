@@ -999,14 +999,14 @@ public class Board : MonoBehaviour
             {
                 var tile = matrixFill[rowIndex, j];
 
-                var delytime = 0;
+                var delayTime = 0;
                 if (j >= indexNearest)
                 {
-                    delytime = j - indexNearest;
+                    delayTime = j - indexNearest;
                 }
                 else
                 {
-                    delytime = indexNearest - j;
+                    delayTime = indexNearest - j;
                 }
 
                 var tileMono = tile.GetComponent<Tile>();
@@ -1023,9 +1023,9 @@ public class Board : MonoBehaviour
                 else
                     RunRemoveTileEffect2(rowIndex, j);
 
-                if (delytime + 1 > maxTime)
+                if (delayTime + 1 > maxTime)
                 {
-                    maxTime = delytime + 1;
+                    maxTime = delayTime + 1;
                 }
             }
         }
@@ -1042,14 +1042,14 @@ public class Board : MonoBehaviour
             {
                 var tile = matrixFill[i, colIndex];
 
-                var delytime = 0;
+                var delayTime = 0;
                 if (i >= indexNearest)
                 {
-                    delytime = i - indexNearest;
+                    delayTime = i - indexNearest;
                 }
                 else
                 {
-                    delytime = indexNearest - i;
+                    delayTime = indexNearest - i;
                 }
 
                 var tileMono = tile.GetComponent<Tile>();
@@ -1071,9 +1071,9 @@ public class Board : MonoBehaviour
                 // already marked removed, so neither runs twice on it.
                 matrixFill[i, colIndex] = null;
 
-                if (delytime + 1 > maxTime)
+                if (delayTime + 1 > maxTime)
                 {
-                    maxTime = delytime + 1;
+                    maxTime = delayTime + 1;
                 }
             }
 
@@ -1651,7 +1651,7 @@ public class Board : MonoBehaviour
         highlightedTiles.Clear();
     }
 
-    public void Explose()
+    public void Explode()
     {
         AudioManager.PlaySound(AudioManager.Instance().bombExploded);
         gameController.bombCanvas.gameObject.SetActive(false);

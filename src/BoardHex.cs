@@ -339,7 +339,7 @@ public class BoardHex : MonoBehaviour
             PlaceSelectedBlockInPosition(block);
 
             BlockHex blockHex = block.GetComponent<BlockHex>();
-            points += blockHex.getPointScrored();
+            points += blockHex.getPointScored();
 
             // Lines are checked after placing, so the new tiles count toward full lines.
             clearedPoints = CheckFillRowsAndColumns(block);
@@ -903,7 +903,7 @@ public class BoardHex : MonoBehaviour
         highlightedTiles.Clear();
     }
 
-    public void Explose()
+    public void Explode()
     {
         AudioManager.PlaySound(AudioManager.Instance().bombExploded, 1.0f);
         iTween.ShakePosition(this.gameObject, iTween.Hash("amount", new Vector3(1f, 1f), "time", 1.5f, "onComplete", "GameOverByBombExplode", "onCompleteTarget", this.gameObject));

@@ -982,7 +982,7 @@ public class GameController : MonoBehaviour
         iTween.Stop(go);
         blockMono.SetChildNormalState();
 
-        int tilePoints = blockMono.getPointScrored();
+        int tilePoints = blockMono.getPointScored();
         boardMono.PlaceSelectedBlockInPosition(go);
         int cleared;
         boardMono.SetSelectedBlock(go, out cleared);
@@ -1109,7 +1109,7 @@ public class GameController : MonoBehaviour
         if (canDeleteBlock)
         {
             blockListMono.HideHintItem(ItemType.Destroy, 0.2f);
-            blockListMono.Deleteblock(go);
+            blockListMono.DeleteBlock(go);
             // BlockList holds input while the piece spins away (0.75 s) and does not release it.
             StartCoroutine(EndEffectWhenRemoved(go));
             if (!isTutorial)

@@ -321,7 +321,7 @@ public class Tile : MonoBehaviour
             GameController.gameState = GameController.GameState.GameOver;
             GameObject bombWarning = bombObject.transform.Find("BombWarning").gameObject;
             bombWarning.GetComponent<Animator>().SetBool("isExploded", true);
-            GameController.instance.board.GetComponent<Board>().Explose();
+            GameController.instance.board.GetComponent<Board>().Explode();
         }
     }
 

@@ -104,7 +104,7 @@ public class TileHex : MonoBehaviour
             GameControllerHex.gameState = GameController.GameState.GameOver;
             GameObject explodeWarning = bombObject.transform.Find("BombWarning").gameObject;
             explodeWarning.GetComponent<Animator>().SetBool("isExploded", true);
-            GameControllerHex.instance.board.GetComponent<BoardHex>().Explose();
+            GameControllerHex.instance.board.GetComponent<BoardHex>().Explode();
         }
     }
 
