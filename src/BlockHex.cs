@@ -28,8 +28,8 @@ public class BlockHex : MonoBehaviour
 	public Button rotateButton;
 	public UnityEngine.Events.UnityAction rotateButtonAction;
 
-	float xDiv2;
-	float yDiv2;
+	float boundsCenterX;
+	float boundsCenterY;
 
 	public Vector2 getMatrixSize ()
 	{
@@ -69,16 +69,16 @@ public class BlockHex : MonoBehaviour
 		foreach (Hex point in blockInfo.points) {
 			Hex pointCenter = point;
 			Vector3 pos = Layout.HexToPixel (hexLayout, pointCenter);
-			GameObject block = Instantiate (tilePrefab, pos, base.gameObject.transform.rotation);
-			block.name = "Block Tile " + pointCenter.q + "\t" + pointCenter.r + "\t" + pointCenter.s;
-			ThemeModeController.GetTileObject (block, blockInfo.shapeIndex);
-			TileHex th = block.GetComponent<TileHex> ();
+			GameObject tile = Instantiate (tilePrefab, pos, base.gameObject.transform.rotation);
+			tile.name = "Block Tile " + pointCenter.q + "\t" + pointCenter.r + "\t" + pointCenter.s;
+			ThemeModeController.GetTileObject (tile, blockInfo.shapeIndex);
+			TileHex th = tile.GetComponent<TileHex> ();
 			th.shapeIndex = blockInfo.shapeIndex;
-			block.transform.parent = base.gameObject.transform;
-			block.transform.localScale = Vector3.one * BoardHex.tileScale;
-			block.transform.localPosition = pos;
+			tile.transform.parent = base.gameObject.transform;
+			tile.transform.localScale = Vector3.one * BoardHex.tileScale;
+			tile.transform.localPosition = pos;
 
-			Utilities.SetHexMatrixValue (hexMatrix, N, pointCenter, block);
+			Utilities.SetHexMatrixValue (hexMatrix, N, pointCenter, tile);
 
 			//calculate size
 			Vector3 topLeft = new Vector3 (pos.x - tileWidth / 2f, pos.y - tileHeight / 2f);
@@ -95,17 +95,17 @@ public class BlockHex : MonoBehaviour
 				topY = bottomRight.y;
 		}
 
-		xDiv2 = bottomX + Mathf.Abs(bottomX - topX) / 2;
-		yDiv2 = bottomY + Mathf.Abs(bottomY - topY) / 2;
+		boundsCenterX = bottomX + Mathf.Abs(bottomX - topX) / 2;
+		boundsCenterY = bottomY + Mathf.Abs(bottomY - topY) / 2;
 
 		realBlockWidth = Mathf.Abs (topX - bottomX);
 		realBlockHeight = Mathf.Abs (topY - bottomY);
 
 		foreach (Hex p1 in blockInfo.points) {
 			Hex pointCenter = p1;
-			GameObject block = Utilities.GetHexMatrixValue (hexMatrix, N, pointCenter);
+			GameObject tile = Utilities.GetHexMatrixValue (hexMatrix, N, pointCenter);
 
-			block.transform.position -= new Vector3(xDiv2, yDiv2, 0);
+			tile.transform.position -= new Vector3(boundsCenterX, boundsCenterY, 0);
 
 		}
 
@@ -114,7 +114,7 @@ public class BlockHex : MonoBehaviour
 		blockCenter.GetComponent<SpriteRenderer>().sortingOrder = 99;
 		ThemeModeController.GetTileObject (blockCenter, 0);
 		blockCenter.transform.parent = base.gameObject.transform;
-		blockCenter.transform.position -= new Vector3(xDiv2, yDiv2, 0);
+		blockCenter.transform.position -= new Vector3(boundsCenterX, boundsCenterY, 0);
 
 		blockCenter.GetComponent<SpriteRenderer>().color = Color.clear;
 		blockCenter.transform.localScale = new Vector3 (BoardHex.tileScale, BoardHex.tileScale, BoardHex.tileScale);
@@ -129,7 +129,7 @@ public class BlockHex : MonoBehaviour
 		boxColl.size = new Vector3(Mathf.Max (realBlockWidth, width1), Mathf.Max (realBlockHeight, height1), 0f);
 	}
 
-	public int RotateBy90 ()
+	public int RotateBy60 ()
 	{
 		rotateDegree += 60;
 		if (rotateDegree == 360) {
@@ -164,9 +164,9 @@ public class BlockHex : MonoBehaviour
 	public void UpdateSkin ()
 	{
 		foreach (Hex point in blockInfo.points) {
-			GameObject block = Utilities.GetHexMatrixValue (hexMatrix, blockInfo.N, point);
-			if (block) {
-				ThemeModeController.GetTileObject (block, block.GetComponent<TileHex> ().shapeIndex);
+			GameObject tile = Utilities.GetHexMatrixValue (hexMatrix, blockInfo.N, point);
+			if (tile) {
+				ThemeModeController.GetTileObject (tile, tile.GetComponent<TileHex> ().shapeIndex);
 			}
 		}
 	}
@@ -225,9 +225,9 @@ public class BlockHex : MonoBehaviour
 		foreach (var point in points) {
 			Hex pointCenter = point;
 
-			GameObject block = Utilities.GetHexMatrixValue (hexMatrix, N, pointCenter);
-			if (block != null) {
-				SpriteRenderer render = block.GetComponent<SpriteRenderer> ();
+			GameObject tile = Utilities.GetHexMatrixValue (hexMatrix, N, pointCenter);
+			if (tile != null) {
+				SpriteRenderer render = tile.GetComponent<SpriteRenderer> ();
 				float alpha = canFill ? 1f : 0.5f;
 				render.color = new Color (1, 1, 1, alpha);
 			}

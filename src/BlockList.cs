@@ -226,7 +226,7 @@ public class BlockList : MonoBehaviour
         int totalBlock = numRandomBlocks - listBlocks.Count;
         // Picks one slot to get a piece that is checked to fit the board. It applies only outside
         // Hard and DoubleCross, and only while CheckGameOver returns null.
-        int cannotPutBlockToBoardIndex = UnityEngine.Random.Range(0, numRandomBlocks);
+        int fittingBlockIndex = UnityEngine.Random.Range(0, numRandomBlocks);
 
         if (listBlockData != null)
         {
@@ -276,7 +276,7 @@ public class BlockList : MonoBehaviour
                 GameObject blockObj = Instantiate(blockPrefab);
                 Block blockMono = blockObj.GetComponent<Block>();
                 if (GameController.gameMode != GameController.GameMode.Hard &&
-GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPutBlockToBoardIndex && _board.CheckGameOver() == null)
+GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBlockIndex && _board.CheckGameOver() == null)
                 {
                     // Tries up to ten random shapes that fit the board. On the eleventh attempt it
                     // calls getRandomShapeData with true and takes that result without checking it

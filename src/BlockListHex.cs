@@ -187,7 +187,7 @@ public class BlockListHex : MonoBehaviour
 			AudioManager.PlaySound (AudioManager.Instance ().buttonClicked, 1);
 			GameControllerHex.instance.DisableBlockHint ();
 			//animate rotate and check fillable
-			blockHex.RotateBy90 ();
+			blockHex.RotateBy60 ();
 		}
 	}
 

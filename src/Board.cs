@@ -58,7 +58,7 @@ public class Board : MonoBehaviour
     private AudioClip clipWoodFall;
     private int[] clearedRows = new int[] { };
     private int[] clearedCols = new int[] { };
-    List<GameObject> listScaleButton = new List<GameObject>();
+    List<GameObject> listScaledTiles = new List<GameObject>();
 
     private void Awake()
     {
@@ -2344,9 +2344,9 @@ public class Board : MonoBehaviour
 
     public void ScaleDownAllScaled()
     {
-        if (listScaleButton != null)
+        if (listScaledTiles != null)
         {
-            foreach (var tile in listScaleButton)
+            foreach (var tile in listScaledTiles)
             {
                 tile.transform.DOScale(tileScale * 1f, 0.1f);
             }
@@ -2355,7 +2355,7 @@ public class Board : MonoBehaviour
 
     public void ScaleUp(int i,int j,float delay = 0)
     {
-        var _listScaleButton = new List<GameObject>();
+        var squareTiles = new List<GameObject>();
         Debug.Log("Coordinate: " +  new Vector2(i, j));
         for (int x = i; x < i + 4; x++)
         {
@@ -2367,17 +2367,17 @@ public class Board : MonoBehaviour
                     var tile = matrixFill[x, y];
                     if (tile != null)
                     {
-                        _listScaleButton.Add(tile);
-                        listScaleButton.Add(tile);
+                        squareTiles.Add(tile);
+                        listScaledTiles.Add(tile);
                     }
                 }
             }
         }
         // Tiles scaled by an earlier call but outside this square are shrunk back; only those
         // still inside are kept in the list.
-        var differenceSet = listScaleButton.Where(X => !_listScaleButton.Contains(X)).ToList();
-        var intersection = listScaleButton.Where(X => _listScaleButton.Contains(X)).ToList();
-        listScaleButton = intersection;
+        var differenceSet = listScaledTiles.Where(X => !squareTiles.Contains(X)).ToList();
+        var intersection = listScaledTiles.Where(X => squareTiles.Contains(X)).ToList();
+        listScaledTiles = intersection;
         foreach(var tile in differenceSet)
         {
             tile.transform.DOScale(tileScale * 1f, 0.1f).SetDelay(delay);

@@ -747,8 +747,8 @@ public class BoardHex : MonoBehaviour
             isHaveBomb = true;
         }
         // With timeScale 0.8 each step is about 0.133 s, so d = 2 takes 0.4 s.
-        float totalTime = BoardHex.timeScale / 6;
-        iTween.ScaleTo(tile, iTween.Hash("scale", Vector3.zero, "time", (d + 1) * totalTime, "onComplete", "TileScaleToComplete", "onCompleteParams", param, "onCompleteTarget", this.gameObject, "easeType", iTween.EaseType.easeInOutBounce));
+        float stepTime = BoardHex.timeScale / 6;
+        iTween.ScaleTo(tile, iTween.Hash("scale", Vector3.zero, "time", (d + 1) * stepTime, "onComplete", "TileScaleToComplete", "onCompleteParams", param, "onCompleteTarget", this.gameObject, "easeType", iTween.EaseType.easeInOutBounce));
 
         return bombCount;
     }
