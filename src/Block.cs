@@ -234,11 +234,11 @@ public class Block : MonoBehaviour
 
     }
 
-    public void _GenerateBlockBy(int shapeIndex, int _starCount = 0)
+    public void GenerateBlockWithRandomStars(int shapeIndex, int _starCount = 0)
     {
         int[,] matrix = null;
         int[,] starMatrix = null;
-        matrix = BlockRandomData.getShapeData2(shapeIndex, _starCount, out starMatrix);
+        matrix = BlockRandomData.getShapeDataWithRandomStars(shapeIndex, _starCount, out starMatrix);
         starCount = _starCount;
         this.renderMatrixStar = starMatrix;
         this.renderMatrix = matrix;

@@ -120,7 +120,7 @@ public class BlockList : MonoBehaviour
 	/// Maps a piece about to be removed to its holder slot. In the tutorial only the middle slot is
 	/// used, so it always returns 1.
 	/// </summary>
-	int GetBlockHolderIndex2(GameObject block)
+	int TakeBlockHolderIndex(GameObject block)
 	{
         if (GameController.instance.isTutorial)
         {
@@ -145,7 +145,7 @@ public class BlockList : MonoBehaviour
 
         var forIndex = listIndex[blockIndex];
         listIndex.RemoveAt(blockIndex);
-        return _listIndex[forIndex];
+        return holderIndexOfSlot[forIndex];
     }
 
     /// <summary>
@@ -235,10 +235,10 @@ public class BlockList : MonoBehaviour
 
             for (int i = 0; i < listBlockData.Length; i++)
             {
-                Vector3 vector3 = new Vector3();
+                Vector3 blockPos = new Vector3();
                 // New pieces start one and a half widths to the right. The placement loop below
                 // moves them into their slots.
-                vector3.x = width * 1.5f;
+                blockPos.x = width * 1.5f;
                 GameObject blockObj = Instantiate(blockPrefab);
                 Block blockMono = blockObj.GetComponent<Block>();
                 blockMono.RandomBlock(false, listBlockData[i].matrix, listBlockData[i].blockColor, listBlockData[i].starCount, listBlockData[i].matrixStar);
@@ -255,8 +255,8 @@ public class BlockList : MonoBehaviour
                     }
                 }
                 blockObj.transform.parent = gameObject.transform;
-                vector3.y = 0;
-                blockObj.transform.localPosition = vector3;
+                blockPos.y = 0;
+                blockObj.transform.localPosition = blockPos;
 
                 listBlocks.Add(blockObj);
 
@@ -271,8 +271,8 @@ public class BlockList : MonoBehaviour
 
             for (int i = 0; i < totalBlock; i++)
             {
-                Vector3 vector3 = new Vector3();
-                vector3.x = width * 1.5f;
+                Vector3 blockPos = new Vector3();
+                blockPos.x = width * 1.5f;
                 GameObject blockObj = Instantiate(blockPrefab);
                 Block blockMono = blockObj.GetComponent<Block>();
                 if (GameController.gameMode != GameController.GameMode.Hard &&
@@ -303,8 +303,8 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
                     blockMono.RandomBlock(false, null, 0, 1, null);
                 }
                 blockObj.transform.parent = gameObject.transform;
-                vector3.y = 0;
-                blockObj.transform.localPosition = vector3;
+                blockPos.y = 0;
+                blockObj.transform.localPosition = blockPos;
                 listBlocks.Add(blockObj);
             }
         }
@@ -315,15 +315,15 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
         foreach (GameObject blockObj in listBlocks)
         {
             Block blockMono = blockObj.GetComponent<Block>();
-            Vector3 vector3 = new Vector3();
-            vector3.x = (gapPerBlock * (index + 0.5f) - width / 2);
-            vector3.y = 0;
+            Vector3 blockPos = new Vector3();
+            blockPos.x = (gapPerBlock * (index + 0.5f) - width / 2);
+            blockPos.y = 0;
 
             // Only Normal mode has rotate buttons. The button is moved to the slot's screen
             // position via the main camera, so it follows the piece column.
             if (GameController.gameMode == GameController.GameMode.Normal)
             {
-                Vector3 buttonPos = vector3;
+                Vector3 buttonPos = blockPos;
                 buttonPos.y = 0;
                 buttonPos = Camera.main.WorldToScreenPoint(transform.TransformPoint(buttonPos));
 				Button button = GameController.instance.buttonRotates [index];
@@ -352,7 +352,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
 				blockMono.rotateButton = button;
             }
 
-            blockMono.posInBlockList = transform.TransformPoint(vector3);
+            blockMono.posInBlockList = transform.TransformPoint(blockPos);
 
             // The piece starts at 40% of the final scale and one unit below its slot, then rises
             // over 0.25s and grows to full scale over 0.5s. The holder mask is on only while it
@@ -579,11 +579,11 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
 
     /// <summary>
     /// The holder index must be looked up before the piece leaves listBlocks, because
-    /// GetBlockHolderIndex2 uses the piece's list position.
+    /// TakeBlockHolderIndex uses the piece's list position.
     /// </summary>
     public void RemoveBlock(GameObject block)
     {
-        var index = GetBlockHolderIndex2(block);
+        var index = TakeBlockHolderIndex(block);
         // A piece already swapped out (ReplaceBlockWithSmallBlock) left no holder of its own.
         if (listBlocks.Contains(block))
             blockHolderParticlesInfinity[index].Stop();
@@ -981,5 +981,5 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
     /// Maps a slot-map entry to a holder index. It is currently the identity mapping for the three
     /// holders.
     /// </summary>
-    static int[] _listIndex = new int[] { 0, 1, 2 };
+    static int[] holderIndexOfSlot = new int[] { 0, 1, 2 };
 }

@@ -241,7 +241,7 @@ public class BlockRandomData
     /// Base shape shapeIndex with starCount stars on tiles chosen at random (at most one per
     /// tile); used for the preview pieces of the quest and level-reward panels.
     /// </summary>
-    public static int[,] getShapeData2(int shapeIndex, int starCount, out int[,] starMatrix)
+    public static int[,] getShapeDataWithRandomStars(int shapeIndex, int starCount, out int[,] starMatrix)
     {
         BlockRandomData data = getSharedInstance();
         shapeIndex = Mathf.Clamp(shapeIndex, 0, data.shapeData.Length - 1);

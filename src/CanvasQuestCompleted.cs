@@ -155,7 +155,7 @@ public class CanvasQuestCompleted : CanvasGame
 
         // Level-reward variant; the description shows the current level instead of a quest
         // threshold.
-        block._GenerateBlockBy(shapeIdx, sCount);
+        block.GenerateBlockWithRandomStars(shapeIdx, sCount);
         
         block.transform.localScale = Vector3.one * 150.0f;
         txtDescription.text = string.Format("You have reached level <color=white>{0}</color>", JALBEVIK.ProgressBarManager.instance.GetCurrentLevel());

@@ -140,7 +140,7 @@ namespace JALBEVIK {
                     if (shape1Idx != null)
                     {
                         block = Instantiate(blockPrefab, imgBlock.transform.position, Quaternion.identity, this.transform).GetComponent<Block>();
-                        block._GenerateBlockBy((int)shape1Idx.Value.x, (int)shape1Idx.Value.y);
+                        block.GenerateBlockWithRandomStars((int)shape1Idx.Value.x, (int)shape1Idx.Value.y);
                         block.transform.localScale = Vector3.one * 40;
                     }
 
@@ -210,7 +210,7 @@ namespace JALBEVIK {
                     if (shape2Idx != null)
                     {
                         block = Instantiate(blockPrefab, imgBlock.transform.position, Quaternion.identity, this.transform).GetComponent<Block>();
-                        block._GenerateBlockBy((int)shape2Idx.Value.x, (int)shape2Idx.Value.y);
+                        block.GenerateBlockWithRandomStars((int)shape2Idx.Value.x, (int)shape2Idx.Value.y);
                         block.transform.localScale = Vector3.one * 40;
                     }
 
@@ -267,7 +267,7 @@ namespace JALBEVIK {
                     if (shape3Idx != null)
                     {
                         block = Instantiate(blockPrefab, imgBlock.transform.position, Quaternion.identity, this.transform).GetComponent<Block>();
-                        block._GenerateBlockBy((int)shape3Idx.Value.x, (int)shape3Idx.Value.y);
+                        block.GenerateBlockWithRandomStars((int)shape3Idx.Value.x, (int)shape3Idx.Value.y);
                         block.transform.localScale = Vector3.one * 40;
                     }
 
