@@ -51,9 +51,8 @@ public class BlockHex : MonoBehaviour
 		int N = blockInfo.N;
 		hexMatrix = new GameObject[2 * N + 1, 2 * N + 1];
 
-		float diameterWithPadding = BoardHex.tileHeight / 2.3f;
-		float hexsize = diameterWithPadding;
-		hexLayout = new Layout (Layout.pointy, new Vector3 (hexsize, hexsize), new Vector3 (0, 0));
+		float hexSize = BoardHex.tileHeight / 2.3f;
+		hexLayout = new Layout (Layout.pointy, new Vector3 (hexSize, hexSize), new Vector3 (0, 0));
 
 		//calculate block size
 		float tileHeight = BoardHex.tileHeight;
@@ -67,10 +66,9 @@ public class BlockHex : MonoBehaviour
 		float bottomY = float.MaxValue;
 		
 		foreach (Hex point in blockInfo.points) {
-			Hex pointCenter = point;
-			Vector3 pos = Layout.HexToPixel (hexLayout, pointCenter);
+			Vector3 pos = Layout.HexToPixel (hexLayout, point);
 			GameObject tile = Instantiate (tilePrefab, pos, base.gameObject.transform.rotation);
-			tile.name = "Block Tile " + pointCenter.q + "\t" + pointCenter.r + "\t" + pointCenter.s;
+			tile.name = "Block Tile " + point.q + "\t" + point.r + "\t" + point.s;
 			ThemeModeController.GetTileObject (tile, blockInfo.shapeIndex);
 			TileHex th = tile.GetComponent<TileHex> ();
 			th.shapeIndex = blockInfo.shapeIndex;
@@ -78,7 +76,7 @@ public class BlockHex : MonoBehaviour
 			tile.transform.localScale = Vector3.one * BoardHex.tileScale;
 			tile.transform.localPosition = pos;
 
-			Utilities.SetHexMatrixValue (hexMatrix, N, pointCenter, tile);
+			Utilities.SetHexMatrixValue (hexMatrix, N, point, tile);
 
 			//calculate size
 			Vector3 topLeft = new Vector3 (pos.x - tileWidth / 2f, pos.y - tileHeight / 2f);
@@ -101,9 +99,8 @@ public class BlockHex : MonoBehaviour
 		realBlockWidth = Mathf.Abs (topX - bottomX);
 		realBlockHeight = Mathf.Abs (topY - bottomY);
 
-		foreach (Hex p1 in blockInfo.points) {
-			Hex pointCenter = p1;
-			GameObject tile = Utilities.GetHexMatrixValue (hexMatrix, N, pointCenter);
+		foreach (Hex point in blockInfo.points) {
+			GameObject tile = Utilities.GetHexMatrixValue (hexMatrix, N, point);
 
 			tile.transform.position -= new Vector3(boundsCenterX, boundsCenterY, 0);
 
@@ -223,9 +220,7 @@ public class BlockHex : MonoBehaviour
 		Hex[] points = blockInfo.points;
 		int N = blockInfo.N;
 		foreach (var point in points) {
-			Hex pointCenter = point;
-
-			GameObject tile = Utilities.GetHexMatrixValue (hexMatrix, N, pointCenter);
+			GameObject tile = Utilities.GetHexMatrixValue (hexMatrix, N, point);
 			if (tile != null) {
 				SpriteRenderer render = tile.GetComponent<SpriteRenderer> ();
 				float alpha = canFill ? 1f : 0.5f;

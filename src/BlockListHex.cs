@@ -85,8 +85,7 @@ public class BlockListHex : MonoBehaviour
 
 		if (listBlockData != null) {
 			for (int i=0; i < listBlockData.Length; i++) {
-				Vector3 blockPos;
-				blockPos = new Vector3 ();
+				Vector3 blockPos = new Vector3 ();
 				blockPos.x = blockAreaWidth * 1.5f;
 				blockPos.y = 0;
 				GameObject block = Instantiate (blockPrefab);
@@ -108,8 +107,7 @@ public class BlockListHex : MonoBehaviour
 			for (int i = 0; i < numberNewBlocks; i++) {
 				//calculate block position
 
-				Vector3 blockPos;
-				blockPos = new Vector3 ();
+				Vector3 blockPos = new Vector3 ();
 				blockPos.x = blockAreaWidth * 1.5f;
 				blockPos.y = 0;
 				//create block
@@ -130,8 +128,7 @@ public class BlockListHex : MonoBehaviour
 			//animate moving
 			BlockHex block = newblock.GetComponent<BlockHex> ();
 			
-			Vector3 toPos;
-			toPos = new Vector3 ();
+			Vector3 toPos = new Vector3 ();
 			toPos.x = space * (index + 0.5f) - blockAreaWidth / 2;
 			toPos.y = 0;
 

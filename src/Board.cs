@@ -450,7 +450,6 @@ public class Board : MonoBehaviour
             {
                 for (int j = 0; j < matrixFill.GetLength(1); j++)
                 {
-                    var cloneTile = matrixFill[i, j];
                     RunRemoveTileEffect2(i, j);
 
                     matrixFill[i, j] = null;

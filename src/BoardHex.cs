@@ -239,9 +239,7 @@ public class BoardHex : MonoBehaviour
         // so board moves or scaling do not shift the result.
         FractionalHex fh = Layout.PixelToHex(hexLayout, localBlockCenterPosition);
 
-        Hex h = FractionalHex.HexRound(fh);
-
-        return h;
+        return FractionalHex.HexRound(fh);
     }
 
     public bool CheckBlockIsValid(GameObject block, bool highlight)
@@ -433,14 +431,14 @@ public class BoardHex : MonoBehaviour
                             newIndexHex.s < -N || newIndexHex.s > N)
                             {
                                 canFillIn = false;
-                                break; ;
+                                break;
                             }
 
                             GameObject tile = Utilities.GetHexMatrixValue(hexMatrixFill, N, newIndexHex);
                             if (tile) //if exists tile -> invalid
                             {
                                 canFillIn = false;
-                                break; ;
+                                break;
                             }
                         }
 
@@ -896,8 +894,7 @@ public class BoardHex : MonoBehaviour
     {
         foreach (GameObject tile in highlightedTiles)
         {
-            GameObject goShadow = tile;
-            ThemeModeController.GetTileBgrObject(goShadow);
+            ThemeModeController.GetTileBgrObject(tile);
         }
 
         highlightedTiles.Clear();

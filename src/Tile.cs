@@ -269,13 +269,11 @@ public class Tile : MonoBehaviour
         // Face and star draw one order above the tile so they stay on top of it.
         if (smileFace)
         {
-            var sp = smileFace.sp;
-            sp.sortingOrder = this.sp.sortingOrder + 1;
+            smileFace.sp.sortingOrder = sp.sortingOrder + 1;
         }
         if (star)
         {
-            var sp = star.sp;
-            sp.sortingOrder = this.sp.sortingOrder + 1;
+            star.sp.sortingOrder = sp.sortingOrder + 1;
         }
     }
 
@@ -284,8 +282,7 @@ public class Tile : MonoBehaviour
         sp.sortingLayerName = layerName;
         if (smileFace)
         {
-            var sp = smileFace.sp;
-            sp.sortingLayerName = this.sp.sortingLayerName;
+            smileFace.sp.sortingLayerName = sp.sortingLayerName;
         }
     }
 
@@ -363,9 +360,7 @@ public class Tile : MonoBehaviour
         if (numDots == 0)
             return;
 
-        bool usingTile2 = false;
-
-        usingTile2 = true;
+        bool usingTile2 = true;
         if (tileDots == null)
         {
             GameObject prefab = usingTile2 ? Resources.Load<GameObject>("Prefab/TileDots2") : Resources.Load<GameObject>("Prefab/TileDots");
