@@ -634,8 +634,8 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
         Vector3 posInBound = block.transform.position;
 
         int index = listBlocks.IndexOf(block);
-        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation);
-        Block newBlockMono = block_.GetComponent<Block>();
+        GameObject newBlock = Instantiate(blockPrefab, posInBound, transform.rotation);
+        Block newBlockMono = newBlock.GetComponent<Block>();
         if (GameController.instance.isTutorial)
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
@@ -644,12 +644,12 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
         }
-        block_.transform.parent = gameObject.transform;
-        block_.transform.localScale = Vector3.one * scale;
+        newBlock.transform.parent = gameObject.transform;
+        newBlock.transform.localScale = Vector3.one * scale;
 
         // The new piece takes the old one's list slot right away, so the old piece's later
         // RemoveBlock no longer finds it there.
-        listBlocks[index] = block_;
+        listBlocks[index] = newBlock;
         
         Block blockMono = block.GetComponent<Block>();
 
@@ -666,7 +666,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
             if (blockMono.rotateButtonAction != null)
             {
                 blockMono.rotateButton.onClick.RemoveListener(blockMono.rotateButtonAction);
-                UnityAction action = delegate { RotateBlock(block_); };
+                UnityAction action = delegate { RotateBlock(newBlock); };
                 newBlockMono.rotateButtonAction = action;
                 newBlockMono.rotateButton.onClick.AddListener(action);
 
@@ -676,7 +676,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
 
         if (GameController.instance.isTutorial)
         {
-            GameController.instance.tutorialBlock = block_;
+            GameController.instance.tutorialBlock = newBlock;
         }
 
         StartCoroutine(ReplaceBlockWithSmallBlockEffect(blockMono, newBlockMono));
@@ -709,8 +709,8 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
         Vector3 posInBound = block.transform.position;
 
         int index = listBlocks.IndexOf(block);
-        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation);
-        Block newBlockMono = block_.GetComponent<Block>();
+        GameObject newBlock = Instantiate(blockPrefab, posInBound, transform.rotation);
+        Block newBlockMono = newBlock.GetComponent<Block>();
         if (GameController.instance.isTutorial)
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
@@ -719,10 +719,10 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
         }
-        block_.transform.parent = gameObject.transform;
-        block_.transform.localScale = Vector3.one * scale;
+        newBlock.transform.parent = gameObject.transform;
+        newBlock.transform.localScale = Vector3.one * scale;
 
-        listBlocks[index] = block_;
+        listBlocks[index] = newBlock;
         
         Block blockMono = block.GetComponent<Block>();
 
@@ -737,7 +737,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
             if (blockMono.rotateButtonAction != null)
             {
                 blockMono.rotateButton.onClick.RemoveListener(blockMono.rotateButtonAction);
-                UnityAction action = delegate { RotateBlock(block_); };
+                UnityAction action = delegate { RotateBlock(newBlock); };
                 newBlockMono.rotateButtonAction = action;
                 newBlockMono.rotateButton.onClick.AddListener(action);
 
@@ -747,7 +747,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBl
 
         if (GameController.instance.isTutorial)
         {
-            GameController.instance.tutorialBlock = block_;
+            GameController.instance.tutorialBlock = newBlock;
         }
 
         newBlockMono.hintItem = blockMono.hintItem;

@@ -450,7 +450,7 @@ public class Board : MonoBehaviour
             {
                 for (int j = 0; j < matrixFill.GetLength(1); j++)
                 {
-                    RunRemoveTileEffect2(i, j);
+                    RunWoodFallTileEffect(i, j);
 
                     matrixFill[i, j] = null;
                 }
@@ -943,11 +943,11 @@ public class Board : MonoBehaviour
             {
                 if (matrixFill[i, j])
                 {
-                    var tilMono = matrixFill[i, j].GetComponent<Tile>();
-                    tilMono.sp.color = Color.white;
-                    if (tilMono.isHaveStar)
+                    var tileMono = matrixFill[i, j].GetComponent<Tile>();
+                    tileMono.sp.color = Color.white;
+                    if (tileMono.isHaveStar)
                     {
-                        tilMono.star.sp.color = Color.white;
+                        tileMono.star.sp.color = Color.white;
                     }
 
                     var cloneSpRend = matrixFill[i, j].GetComponent<SpriteRenderer>();
@@ -1020,7 +1020,7 @@ public class Board : MonoBehaviour
                 if (!VersionConfig.WOOD_FALL)
                     RunRemoveTileEffect(rowIndex, j, lenY - 1 - j, ref numStarInColumn);
                 else
-                    RunRemoveTileEffect2(rowIndex, j);
+                    RunWoodFallTileEffect(rowIndex, j);
 
                 if (delayTime + 1 > maxTime)
                 {
@@ -1063,10 +1063,10 @@ public class Board : MonoBehaviour
                 if (!VersionConfig.WOOD_FALL)
                     RunRemoveTileEffect(i, colIndex, i, ref numStarInRow);
                 else
-                    RunRemoveTileEffect2(i, colIndex);
+                    RunWoodFallTileEffect(i, colIndex);
                 // Column tiles are nulled immediately, but cleared rows are nulled only after both
                 // loops, so a tile at a row/column crossing is still present when the column pass
-                // reads it. RunRemoveTileEffect and RunRemoveTileEffect2 return early for a tile
+                // reads it. RunRemoveTileEffect and RunWoodFallTileEffect return early for a tile
                 // already marked removed, so neither runs twice on it.
                 matrixFill[i, colIndex] = null;
 
@@ -1194,7 +1194,7 @@ public class Board : MonoBehaviour
             .SetDelay(deltaDelay);
     }
 
-    private void RunRemoveTileEffect2(int i, int j)
+    private void RunWoodFallTileEffect(int i, int j)
     {
         var tile = matrixFill[i, j];
         if (tile == null)

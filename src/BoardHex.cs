@@ -162,7 +162,7 @@ public class BoardHex : MonoBehaviour
 
                 if (VersionConfig.WOOD_FALL)
                 {
-                    RemoveTile2(go, 0);
+                    RemoveTileWoodFall(go, 0);
                 }
                 else
                 {
@@ -504,8 +504,8 @@ public class BoardHex : MonoBehaviour
 
             bool isDataInLine = false;
 
-            ArrayList breakCells = new ArrayList();
             ArrayList breakCellsR = new ArrayList();
+            ArrayList breakCellsQ = new ArrayList();
             ArrayList breakCellsS = new ArrayList();
             //check cho kiem tra dong break
             int q = newIndexHex.q;
@@ -524,7 +524,7 @@ public class BoardHex : MonoBehaviour
                     GameObject tile = Utilities.GetHexMatrixValue(hexMatrixFill, N, hex);
                     if (tile) //if exists tile -> valid
                     {
-                        breakCells.Add(hex);
+                        breakCellsR.Add(hex);
                     }
                     else
                     {
@@ -541,9 +541,9 @@ public class BoardHex : MonoBehaviour
                     breakIndexR.Add(q);
                     numLines++;
 
-                    listBreakR.Add(breakCells);
+                    listBreakR.Add(breakCellsR);
 
-                    foreach (Hex destroyHex in breakCells)
+                    foreach (Hex destroyHex in breakCellsR)
                     {
                         // The farther from the placed cell, the later the tile vanishes, giving a
                         // ripple outward.
@@ -552,7 +552,7 @@ public class BoardHex : MonoBehaviour
                         GameObject tileBreak = Utilities.GetHexMatrixValue(hexMatrixFill, N, destroyHex);
                         if (VersionConfig.WOOD_FALL)
                         {
-                            bonus += RemoveTile2(tileBreak, distanceToCenter);
+                            bonus += RemoveTileWoodFall(tileBreak, distanceToCenter);
                         }
                         else
                         {
@@ -577,7 +577,7 @@ public class BoardHex : MonoBehaviour
                     GameObject tile = Utilities.GetHexMatrixValue(hexMatrixFill, N, hex);
                     if (tile) //if exists tile -> valid
                     {
-                        breakCellsR.Add(hex);
+                        breakCellsQ.Add(hex);
                     }
                     else
                     {
@@ -591,16 +591,16 @@ public class BoardHex : MonoBehaviour
                     breakIndexQ.Add(r);
                     numLines++;
 
-                    listBreakQ.Add(breakCellsR);
+                    listBreakQ.Add(breakCellsQ);
 
-                    foreach (Hex destroyHex in breakCellsR)
+                    foreach (Hex destroyHex in breakCellsQ)
                     {
                         int distanceToCenter = Mathf.Abs(newIndexHex.q - destroyHex.q);
 
                         GameObject tileBreak = Utilities.GetHexMatrixValue(hexMatrixFill, N, destroyHex);
                         if (VersionConfig.WOOD_FALL)
                         {
-                            bonus += RemoveTile2(tileBreak, distanceToCenter);
+                            bonus += RemoveTileWoodFall(tileBreak, distanceToCenter);
                         }
                         else
                         {
@@ -647,7 +647,7 @@ public class BoardHex : MonoBehaviour
                         GameObject tileBreak = Utilities.GetHexMatrixValue(hexMatrixFill, N, destroyHex);
                         if (VersionConfig.WOOD_FALL)
                         {
-                            bonus += RemoveTile2(tileBreak, distanceToCenter);
+                            bonus += RemoveTileWoodFall(tileBreak, distanceToCenter);
                         }
                         else
                         {
@@ -755,7 +755,7 @@ public class BoardHex : MonoBehaviour
     /// Throws the tile upward with random force and spin, then fades and destroys it; bomb tiles
     /// are not faded here.
     /// </summary>
-    public int RemoveTile2(GameObject tile, int d)
+    public int RemoveTileWoodFall(GameObject tile, int d)
     {
         int bombCount = 0;
         Hashtable param = new Hashtable();
