@@ -234,11 +234,11 @@ public class Block : MonoBehaviour
 
     }
 
-    public void _GenerateBlockBy(int shapeIndex, int _starCount = 0)
+    public void GenerateBlockWithRandomStars(int shapeIndex, int _starCount = 0)
     {
         int[,] matrix = null;
         int[,] starMatrix = null;
-        matrix = BlockRandomData.getShapeData2(shapeIndex, _starCount, out starMatrix);
+        matrix = BlockRandomData.getShapeDataWithRandomStars(shapeIndex, _starCount, out starMatrix);
         starCount = _starCount;
         this.renderMatrixStar = starMatrix;
         this.renderMatrix = matrix;
@@ -433,7 +433,7 @@ public class Block : MonoBehaviour
     /// The score equals the number of occupied cells, since Unity's bool conversion of GameObject
     /// is false for null.
     /// </summary>
-    public int getPointScrored()
+    public int getPointScored()
     {
         int count = 0;
 

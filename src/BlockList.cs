@@ -38,11 +38,11 @@ public class BlockList : MonoBehaviour
     void Awake()
     {
         var _data = BlockRandomData.getSharedInstance();
-        var qtDtlist = Quest2DataList.getSharedInstance();
-        qtDtlist.LoadData();
+        var questDataList = Quest2DataList.getSharedInstance();
+        questDataList.LoadData();
         for (var i = 0; i < QuestData.numOfQuest2; i++)
         {
-            if (qtDtlist.IsUnlocked(i) && qtDtlist.IsUsing(i))
+            if (questDataList.IsUnlocked(i) && questDataList.IsUsing(i))
             {
                 _data.usingBlockQuest2.Add(i);
             }
@@ -120,7 +120,7 @@ public class BlockList : MonoBehaviour
 	/// Maps a piece about to be removed to its holder slot. In the tutorial only the middle slot is
 	/// used, so it always returns 1.
 	/// </summary>
-	int GetBlockHolderIndex2(GameObject block)
+	int TakeBlockHolderIndex(GameObject block)
 	{
         if (GameController.instance.isTutorial)
         {
@@ -145,11 +145,11 @@ public class BlockList : MonoBehaviour
 
         var forIndex = listIndex[blockIndex];
         listIndex.RemoveAt(blockIndex);
-        return _listIndex[forIndex];
+        return holderIndexOfSlot[forIndex];
     }
 
     /// <summary>
-    /// Returns the piece with the highest getPointScrored value, keeping the first one on ties. It
+    /// Returns the piece with the highest getPointScored value, keeping the first one on ties. It
     /// returns null when the list is empty or every score is zero or less.
     /// </summary>
     public GameObject GetBiggestBlockObj()
@@ -160,7 +160,7 @@ public class BlockList : MonoBehaviour
         foreach (GameObject obj in listBlocks)
         {
             var blockMono = obj.GetComponent<Block>();
-            var score = blockMono.getPointScrored();
+            var score = blockMono.getPointScored();
 
             if (maxScore < score)
             {
@@ -226,7 +226,7 @@ public class BlockList : MonoBehaviour
         int totalBlock = numRandomBlocks - listBlocks.Count;
         // Picks one slot to get a piece that is checked to fit the board. It applies only outside
         // Hard and DoubleCross, and only while CheckGameOver returns null.
-        int cannotPutBlockToBoardIndex = UnityEngine.Random.Range(0, numRandomBlocks);
+        int fittingBlockIndex = UnityEngine.Random.Range(0, numRandomBlocks);
 
         if (listBlockData != null)
         {
@@ -235,10 +235,10 @@ public class BlockList : MonoBehaviour
 
             for (int i = 0; i < listBlockData.Length; i++)
             {
-                Vector3 vector3 = new Vector3();
+                Vector3 blockPos = new Vector3();
                 // New pieces start one and a half widths to the right. The placement loop below
                 // moves them into their slots.
-                vector3.x = width * 1.5f;
+                blockPos.x = width * 1.5f;
                 GameObject blockObj = Instantiate(blockPrefab);
                 Block blockMono = blockObj.GetComponent<Block>();
                 blockMono.RandomBlock(false, listBlockData[i].matrix, listBlockData[i].blockColor, listBlockData[i].starCount, listBlockData[i].matrixStar);
@@ -255,8 +255,8 @@ public class BlockList : MonoBehaviour
                     }
                 }
                 blockObj.transform.parent = gameObject.transform;
-                vector3.y = 0;
-                blockObj.transform.localPosition = vector3;
+                blockPos.y = 0;
+                blockObj.transform.localPosition = blockPos;
 
                 listBlocks.Add(blockObj);
 
@@ -271,12 +271,12 @@ public class BlockList : MonoBehaviour
 
             for (int i = 0; i < totalBlock; i++)
             {
-                Vector3 vector3 = new Vector3();
-                vector3.x = width * 1.5f;
+                Vector3 blockPos = new Vector3();
+                blockPos.x = width * 1.5f;
                 GameObject blockObj = Instantiate(blockPrefab);
                 Block blockMono = blockObj.GetComponent<Block>();
                 if (GameController.gameMode != GameController.GameMode.Hard &&
-GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPutBlockToBoardIndex && _board.CheckGameOver() == null)
+GameController.gameMode != GameController.GameMode.DoubleCross && i == fittingBlockIndex && _board.CheckGameOver() == null)
                 {
                     // Tries up to ten random shapes that fit the board. On the eleventh attempt it
                     // calls getRandomShapeData with true and takes that result without checking it
@@ -303,30 +303,30 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
                     blockMono.RandomBlock(false, null, 0, 1, null);
                 }
                 blockObj.transform.parent = gameObject.transform;
-                vector3.y = 0;
-                blockObj.transform.localPosition = vector3;
+                blockPos.y = 0;
+                blockObj.transform.localPosition = blockPos;
                 listBlocks.Add(blockObj);
             }
         }
 
         // Pieces are placed by their order in listBlocks, so slot i is the i-th list entry. After
         // a removal, the remaining pieces shift left one column.
-        var indexxx = 0;
+        var index = 0;
         foreach (GameObject blockObj in listBlocks)
         {
             Block blockMono = blockObj.GetComponent<Block>();
-            Vector3 vector3 = new Vector3();
-            vector3.x = (gapPerBlock * (indexxx + 0.5f) - width / 2);
-            vector3.y = 0;
+            Vector3 blockPos = new Vector3();
+            blockPos.x = (gapPerBlock * (index + 0.5f) - width / 2);
+            blockPos.y = 0;
 
             // Only Normal mode has rotate buttons. The button is moved to the slot's screen
             // position via the main camera, so it follows the piece column.
             if (GameController.gameMode == GameController.GameMode.Normal)
             {
-                Vector3 buttonPos = vector3;
+                Vector3 buttonPos = blockPos;
                 buttonPos.y = 0;
                 buttonPos = Camera.main.WorldToScreenPoint(transform.TransformPoint(buttonPos));
-				Button button = GameController.instance.buttonRotates [indexxx];
+				Button button = GameController.instance.buttonRotates [index];
 				button.enabled = true;
 				button.transform.position = buttonPos;
 
@@ -352,7 +352,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
 				blockMono.rotateButton = button;
             }
 
-            blockMono.posInBlockList = transform.TransformPoint(vector3);
+            blockMono.posInBlockList = transform.TransformPoint(blockPos);
 
             // The piece starts at 40% of the final scale and one unit below its slot, then rises
             // over 0.25s and grows to full scale over 0.5s. The holder mask is on only while it
@@ -362,18 +362,18 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
             // In the tutorial only the middle holder plays its spawn particles.
             if (GameController.instance.isTutorial)
             {
-                if (indexxx == 1)
+                if (index == 1)
                 {
-					blockHolderParticles [indexxx].Play ();
+					blockHolderParticles [index].Play ();
                 }
             }
             else
             {
-				blockHolderParticles [indexxx].Play ();
+				blockHolderParticles [index].Play ();
             }
 				
 
-			SpriteMask mask = blockHolderMasks[indexxx];
+			SpriteMask mask = blockHolderMasks[index];
 			mask.enabled = true;
 			blockObj.transform.position = blockMono.posInBlockList - new Vector3(0f, 1f);
 			blockObj.transform.DOMove(blockMono.posInBlockList, 0.25f);
@@ -383,10 +383,10 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
 			});
 			if (!GlobalServices.isSavingBattery)
 			{
-				blockHolderParticlesInfinity [indexxx].Play ();
+				blockHolderParticlesInfinity [index].Play ();
 			}
 
-            indexxx++;
+            index++;
         }
 
         if (!renderedButton)
@@ -579,11 +579,11 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
 
     /// <summary>
     /// The holder index must be looked up before the piece leaves listBlocks, because
-    /// GetBlockHolderIndex2 uses the piece's list position.
+    /// TakeBlockHolderIndex uses the piece's list position.
     /// </summary>
     public void RemoveBlock(GameObject block)
     {
-        var index = GetBlockHolderIndex2(block);
+        var index = TakeBlockHolderIndex(block);
         // A piece already swapped out (ReplaceBlockWithSmallBlock) left no holder of its own.
         if (listBlocks.Contains(block))
             blockHolderParticlesInfinity[index].Stop();
@@ -615,7 +615,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
     /// BlockDisappear destroys the piece only when its tween completes, so the piece is still valid
     /// when its holder index is computed here.
     /// </summary>
-    public void Deleteblock(GameObject block)
+    public void DeleteBlock(GameObject block)
     {
         Block blockMono = block.GetComponent<Block>();
         BlockDisappear(blockMono);
@@ -634,8 +634,8 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         Vector3 posInBound = block.transform.position;
 
         int index = listBlocks.IndexOf(block);
-        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation) as GameObject;
-        Block newBlockMono = block_.GetComponent<Block>();
+        GameObject newBlock = Instantiate(blockPrefab, posInBound, transform.rotation);
+        Block newBlockMono = newBlock.GetComponent<Block>();
         if (GameController.instance.isTutorial)
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
@@ -644,12 +644,12 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
         }
-        block_.transform.parent = gameObject.transform;
-        block_.transform.localScale = Vector3.one * scale;
+        newBlock.transform.parent = gameObject.transform;
+        newBlock.transform.localScale = Vector3.one * scale;
 
         // The new piece takes the old one's list slot right away, so the old piece's later
         // RemoveBlock no longer finds it there.
-        listBlocks[index] = block_;
+        listBlocks[index] = newBlock;
         
         Block blockMono = block.GetComponent<Block>();
 
@@ -666,7 +666,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
             if (blockMono.rotateButtonAction != null)
             {
                 blockMono.rotateButton.onClick.RemoveListener(blockMono.rotateButtonAction);
-                UnityAction action = delegate { RotateBlock(block_); };
+                UnityAction action = delegate { RotateBlock(newBlock); };
                 newBlockMono.rotateButtonAction = action;
                 newBlockMono.rotateButton.onClick.AddListener(action);
 
@@ -676,10 +676,10 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
 
         if (GameController.instance.isTutorial)
         {
-            GameController.instance.tutorialBlock = block_;
+            GameController.instance.tutorialBlock = newBlock;
         }
 
-        StartCoroutine(ReplaceBlockReplaceBlockWithSmallBlockEffect(blockMono, newBlockMono));
+        StartCoroutine(ReplaceBlockWithSmallBlockEffect(blockMono, newBlockMono));
     }
 
     /// <summary>
@@ -709,8 +709,8 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         Vector3 posInBound = block.transform.position;
 
         int index = listBlocks.IndexOf(block);
-        GameObject block_ = Instantiate(blockPrefab, posInBound, transform.rotation) as GameObject;
-        Block newBlockMono = block_.GetComponent<Block>();
+        GameObject newBlock = Instantiate(blockPrefab, posInBound, transform.rotation);
+        Block newBlockMono = newBlock.GetComponent<Block>();
         if (GameController.instance.isTutorial)
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
@@ -719,10 +719,10 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         {
             newBlockMono.RandomBlock(true, null, 0, 0, null);
         }
-        block_.transform.parent = gameObject.transform;
-        block_.transform.localScale = Vector3.one * scale;
+        newBlock.transform.parent = gameObject.transform;
+        newBlock.transform.localScale = Vector3.one * scale;
 
-        listBlocks[index] = block_;
+        listBlocks[index] = newBlock;
         
         Block blockMono = block.GetComponent<Block>();
 
@@ -737,7 +737,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
             if (blockMono.rotateButtonAction != null)
             {
                 blockMono.rotateButton.onClick.RemoveListener(blockMono.rotateButtonAction);
-                UnityAction action = delegate { RotateBlock(block_); };
+                UnityAction action = delegate { RotateBlock(newBlock); };
                 newBlockMono.rotateButtonAction = action;
                 newBlockMono.rotateButton.onClick.AddListener(action);
 
@@ -747,14 +747,14 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
 
         if (GameController.instance.isTutorial)
         {
-            GameController.instance.tutorialBlock = block_;
+            GameController.instance.tutorialBlock = newBlock;
         }
 
         newBlockMono.hintItem = blockMono.hintItem;
-        StartCoroutine(ReplaceBlockReplaceBlockWithSmallBlockEffectV2(blockMono, newBlockMono));
+        StartCoroutine(ReplaceBlockWithSmallBlockEffectV2(blockMono, newBlockMono));
     }
 
-    IEnumerator ReplaceBlockReplaceBlockWithSmallBlockEffect(Block blockMono, Block newBlockMono)
+    IEnumerator ReplaceBlockWithSmallBlockEffect(Block blockMono, Block newBlockMono)
     {
         newBlockMono.hintItem = ObjectPooler.instance.SpawnFromPool("hint_make_small");
         var hintItem = newBlockMono.hintItem;
@@ -787,7 +787,7 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
         }
     }
 
-    IEnumerator ReplaceBlockReplaceBlockWithSmallBlockEffectV2(Block blockMono, Block newBlockMono)
+    IEnumerator ReplaceBlockWithSmallBlockEffectV2(Block blockMono, Block newBlockMono)
     {
         BlockDisappearV2(blockMono);
 
@@ -981,5 +981,5 @@ GameController.gameMode != GameController.GameMode.DoubleCross && i == cannotPut
     /// Maps a slot-map entry to a holder index. It is currently the identity mapping for the three
     /// holders.
     /// </summary>
-    static int[] _listIndex = new int[] { 0, 1, 2 };
+    static int[] holderIndexOfSlot = new int[] { 0, 1, 2 };
 }

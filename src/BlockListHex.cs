@@ -51,7 +51,7 @@ public class BlockListHex : MonoBehaviour
 		GameObject biggestBlockObj = null;
 		foreach (GameObject blockObj in listBlocks) {
 			BlockHex block = blockObj.GetComponent<BlockHex> ();
-			int score = block.getPointScrored ();
+			int score = block.getPointScored ();
 			if (score > biggestScore) {
 				biggestBlockObj = blockObj;
 				biggestScore = score;
@@ -85,11 +85,10 @@ public class BlockListHex : MonoBehaviour
 
 		if (listBlockData != null) {
 			for (int i=0; i < listBlockData.Length; i++) {
-				Vector3 blockPos;
-				blockPos = new Vector3 ();
+				Vector3 blockPos = new Vector3 ();
 				blockPos.x = blockAreaWidth * 1.5f;
 				blockPos.y = 0;
-				GameObject block = (GameObject)Instantiate (blockPrefab);
+				GameObject block = Instantiate (blockPrefab);
 				BlockHex blockHex = block.GetComponent<BlockHex> ();
 				BlockInfo newblockInfo = new BlockInfo ();
 				newblockInfo.N = listBlockData [i].N;
@@ -108,12 +107,11 @@ public class BlockListHex : MonoBehaviour
 			for (int i = 0; i < numberNewBlocks; i++) {
 				//calculate block position
 
-				Vector3 blockPos;
-				blockPos = new Vector3 ();
+				Vector3 blockPos = new Vector3 ();
 				blockPos.x = blockAreaWidth * 1.5f;
 				blockPos.y = 0;
 				//create block
-				GameObject block = (GameObject)Instantiate (blockPrefab);
+				GameObject block = Instantiate (blockPrefab);
 				BlockHex blockHex = block.GetComponent<BlockHex> ();
 
 				blockHex.RandomBlock (false, null);
@@ -130,8 +128,7 @@ public class BlockListHex : MonoBehaviour
 			//animate moving
 			BlockHex block = newblock.GetComponent<BlockHex> ();
 			
-			Vector3 toPos;
-			toPos = new Vector3 ();
+			Vector3 toPos = new Vector3 ();
 			toPos.x = space * (index + 0.5f) - blockAreaWidth / 2;
 			toPos.y = 0;
 
@@ -187,7 +184,7 @@ public class BlockListHex : MonoBehaviour
 			AudioManager.PlaySound (AudioManager.Instance ().buttonClicked, 1);
 			GameControllerHex.instance.DisableBlockHint ();
 			//animate rotate and check fillable
-			blockHex.RotateBy90 ();
+			blockHex.RotateBy60 ();
 		}
 	}
 
@@ -218,7 +215,7 @@ public class BlockListHex : MonoBehaviour
 		//reset destroyed container to new random blocks
 		Vector3 pos = block.transform.position;
 		int indexBlock = listBlocks.IndexOf (block);
-		GameObject newBlock = (GameObject)Instantiate (blockPrefab);
+		GameObject newBlock = Instantiate (blockPrefab);
 		BlockHex blockHex = newBlock.GetComponent<BlockHex> ();
 		blockHex.RandomBlock (true, null);
 		

@@ -58,7 +58,7 @@ public class Board : MonoBehaviour
     private AudioClip clipWoodFall;
     private int[] clearedRows = new int[] { };
     private int[] clearedCols = new int[] { };
-    List<GameObject> listScaleButton = new List<GameObject>();
+    List<GameObject> listScaledTiles = new List<GameObject>();
 
     private void Awake()
     {
@@ -450,8 +450,7 @@ public class Board : MonoBehaviour
             {
                 for (int j = 0; j < matrixFill.GetLength(1); j++)
                 {
-                    var cloneTile = matrixFill[i, j];
-                    RunRemoveTileEffect2(i, j);
+                    RunWoodFallTileEffect(i, j);
 
                     matrixFill[i, j] = null;
                 }
@@ -944,11 +943,11 @@ public class Board : MonoBehaviour
             {
                 if (matrixFill[i, j])
                 {
-                    var tilMono = matrixFill[i, j].GetComponent<Tile>();
-                    tilMono.sp.color = Color.white;
-                    if (tilMono.isHaveStar)
+                    var tileMono = matrixFill[i, j].GetComponent<Tile>();
+                    tileMono.sp.color = Color.white;
+                    if (tileMono.isHaveStar)
                     {
-                        tilMono.star.sp.color = Color.white;
+                        tileMono.star.sp.color = Color.white;
                     }
 
                     var cloneSpRend = matrixFill[i, j].GetComponent<SpriteRenderer>();
@@ -999,14 +998,14 @@ public class Board : MonoBehaviour
             {
                 var tile = matrixFill[rowIndex, j];
 
-                var delytime = 0;
+                var delayTime = 0;
                 if (j >= indexNearest)
                 {
-                    delytime = j - indexNearest;
+                    delayTime = j - indexNearest;
                 }
                 else
                 {
-                    delytime = indexNearest - j;
+                    delayTime = indexNearest - j;
                 }
 
                 var tileMono = tile.GetComponent<Tile>();
@@ -1021,11 +1020,11 @@ public class Board : MonoBehaviour
                 if (!VersionConfig.WOOD_FALL)
                     RunRemoveTileEffect(rowIndex, j, lenY - 1 - j, ref numStarInColumn);
                 else
-                    RunRemoveTileEffect2(rowIndex, j);
+                    RunWoodFallTileEffect(rowIndex, j);
 
-                if (delytime + 1 > maxTime)
+                if (delayTime + 1 > maxTime)
                 {
-                    maxTime = delytime + 1;
+                    maxTime = delayTime + 1;
                 }
             }
         }
@@ -1042,14 +1041,14 @@ public class Board : MonoBehaviour
             {
                 var tile = matrixFill[i, colIndex];
 
-                var delytime = 0;
+                var delayTime = 0;
                 if (i >= indexNearest)
                 {
-                    delytime = i - indexNearest;
+                    delayTime = i - indexNearest;
                 }
                 else
                 {
-                    delytime = indexNearest - i;
+                    delayTime = indexNearest - i;
                 }
 
                 var tileMono = tile.GetComponent<Tile>();
@@ -1064,16 +1063,16 @@ public class Board : MonoBehaviour
                 if (!VersionConfig.WOOD_FALL)
                     RunRemoveTileEffect(i, colIndex, i, ref numStarInRow);
                 else
-                    RunRemoveTileEffect2(i, colIndex);
+                    RunWoodFallTileEffect(i, colIndex);
                 // Column tiles are nulled immediately, but cleared rows are nulled only after both
                 // loops, so a tile at a row/column crossing is still present when the column pass
-                // reads it. RunRemoveTileEffect and RunRemoveTileEffect2 return early for a tile
+                // reads it. RunRemoveTileEffect and RunWoodFallTileEffect return early for a tile
                 // already marked removed, so neither runs twice on it.
                 matrixFill[i, colIndex] = null;
 
-                if (delytime + 1 > maxTime)
+                if (delayTime + 1 > maxTime)
                 {
-                    maxTime = delytime + 1;
+                    maxTime = delayTime + 1;
                 }
             }
 
@@ -1195,7 +1194,7 @@ public class Board : MonoBehaviour
             .SetDelay(deltaDelay);
     }
 
-    private void RunRemoveTileEffect2(int i, int j)
+    private void RunWoodFallTileEffect(int i, int j)
     {
         var tile = matrixFill[i, j];
         if (tile == null)
@@ -1651,7 +1650,7 @@ public class Board : MonoBehaviour
         highlightedTiles.Clear();
     }
 
-    public void Explose()
+    public void Explode()
     {
         AudioManager.PlaySound(AudioManager.Instance().bombExploded);
         gameController.bombCanvas.gameObject.SetActive(false);
@@ -2344,9 +2343,9 @@ public class Board : MonoBehaviour
 
     public void ScaleDownAllScaled()
     {
-        if (listScaleButton != null)
+        if (listScaledTiles != null)
         {
-            foreach (var tile in listScaleButton)
+            foreach (var tile in listScaledTiles)
             {
                 tile.transform.DOScale(tileScale * 1f, 0.1f);
             }
@@ -2355,7 +2354,7 @@ public class Board : MonoBehaviour
 
     public void ScaleUp(int i,int j,float delay = 0)
     {
-        var _listScaleButton = new List<GameObject>();
+        var squareTiles = new List<GameObject>();
         Debug.Log("Coordinate: " +  new Vector2(i, j));
         for (int x = i; x < i + 4; x++)
         {
@@ -2367,17 +2366,17 @@ public class Board : MonoBehaviour
                     var tile = matrixFill[x, y];
                     if (tile != null)
                     {
-                        _listScaleButton.Add(tile);
-                        listScaleButton.Add(tile);
+                        squareTiles.Add(tile);
+                        listScaledTiles.Add(tile);
                     }
                 }
             }
         }
         // Tiles scaled by an earlier call but outside this square are shrunk back; only those
         // still inside are kept in the list.
-        var differenceSet = listScaleButton.Where(X => !_listScaleButton.Contains(X)).ToList();
-        var intersection = listScaleButton.Where(X => _listScaleButton.Contains(X)).ToList();
-        listScaleButton = intersection;
+        var differenceSet = listScaledTiles.Where(X => !squareTiles.Contains(X)).ToList();
+        var intersection = listScaledTiles.Where(X => squareTiles.Contains(X)).ToList();
+        listScaledTiles = intersection;
         foreach(var tile in differenceSet)
         {
             tile.transform.DOScale(tileScale * 1f, 0.1f).SetDelay(delay);

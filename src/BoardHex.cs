@@ -43,10 +43,10 @@ public class BoardHex : MonoBehaviour
 
     void Start()
     {
-        audioSourceFill1 = gameObject.AddComponent<AudioSource>() as AudioSource;
+        audioSourceFill1 = gameObject.AddComponent<AudioSource>();
         audioSourceFill1.playOnAwake = false;
 
-        audioSourceFill2 = gameObject.AddComponent<AudioSource>() as AudioSource;
+        audioSourceFill2 = gameObject.AddComponent<AudioSource>();
         audioSourceFill2.playOnAwake = false;
     }
 
@@ -91,7 +91,7 @@ public class BoardHex : MonoBehaviour
                 Hex h = new Hex(q, r, s);
                 Vector3 pos = Layout.HexToPixel(hexLayout, h);
 
-                GameObject go = Instantiate(tilePrefab) as GameObject;
+                GameObject go = Instantiate(tilePrefab);
                 go.transform.SetParent(this.transform);
                 go.transform.localPosition = pos;
                 go.name = "Tile Bgr " + h.q + "\t" + h.r + "\t" + h.s;
@@ -114,7 +114,7 @@ public class BoardHex : MonoBehaviour
                     TileData tileData = Utilities.GetHexMatrixValue(initMatrix, N, h);
                     if (tileData != null)
                     {
-                        go = Instantiate(tilePrefab) as GameObject;
+                        go = Instantiate(tilePrefab);
                         ThemeModeController.GetTileObject(go, tileData.shapeColorName);
 
                         go.transform.SetParent(this.transform);
@@ -162,7 +162,7 @@ public class BoardHex : MonoBehaviour
 
                 if (VersionConfig.WOOD_FALL)
                 {
-                    RemoveTile2(go, 0);
+                    RemoveTileWoodFall(go, 0);
                 }
                 else
                 {
@@ -239,9 +239,7 @@ public class BoardHex : MonoBehaviour
         // so board moves or scaling do not shift the result.
         FractionalHex fh = Layout.PixelToHex(hexLayout, localBlockCenterPosition);
 
-        Hex h = FractionalHex.HexRound(fh);
-
-        return h;
+        return FractionalHex.HexRound(fh);
     }
 
     public bool CheckBlockIsValid(GameObject block, bool highlight)
@@ -339,7 +337,7 @@ public class BoardHex : MonoBehaviour
             PlaceSelectedBlockInPosition(block);
 
             BlockHex blockHex = block.GetComponent<BlockHex>();
-            points += blockHex.getPointScrored();
+            points += blockHex.getPointScored();
 
             // Lines are checked after placing, so the new tiles count toward full lines.
             clearedPoints = CheckFillRowsAndColumns(block);
@@ -433,14 +431,14 @@ public class BoardHex : MonoBehaviour
                             newIndexHex.s < -N || newIndexHex.s > N)
                             {
                                 canFillIn = false;
-                                break; ;
+                                break;
                             }
 
                             GameObject tile = Utilities.GetHexMatrixValue(hexMatrixFill, N, newIndexHex);
                             if (tile) //if exists tile -> invalid
                             {
                                 canFillIn = false;
-                                break; ;
+                                break;
                             }
                         }
 
@@ -506,8 +504,8 @@ public class BoardHex : MonoBehaviour
 
             bool isDataInLine = false;
 
-            ArrayList breakCells = new ArrayList();
             ArrayList breakCellsR = new ArrayList();
+            ArrayList breakCellsQ = new ArrayList();
             ArrayList breakCellsS = new ArrayList();
             //check cho kiem tra dong break
             int q = newIndexHex.q;
@@ -526,7 +524,7 @@ public class BoardHex : MonoBehaviour
                     GameObject tile = Utilities.GetHexMatrixValue(hexMatrixFill, N, hex);
                     if (tile) //if exists tile -> valid
                     {
-                        breakCells.Add(hex);
+                        breakCellsR.Add(hex);
                     }
                     else
                     {
@@ -543,9 +541,9 @@ public class BoardHex : MonoBehaviour
                     breakIndexR.Add(q);
                     numLines++;
 
-                    listBreakR.Add(breakCells);
+                    listBreakR.Add(breakCellsR);
 
-                    foreach (Hex destroyHex in breakCells)
+                    foreach (Hex destroyHex in breakCellsR)
                     {
                         // The farther from the placed cell, the later the tile vanishes, giving a
                         // ripple outward.
@@ -554,7 +552,7 @@ public class BoardHex : MonoBehaviour
                         GameObject tileBreak = Utilities.GetHexMatrixValue(hexMatrixFill, N, destroyHex);
                         if (VersionConfig.WOOD_FALL)
                         {
-                            bonus += RemoveTile2(tileBreak, distanceToCenter);
+                            bonus += RemoveTileWoodFall(tileBreak, distanceToCenter);
                         }
                         else
                         {
@@ -579,7 +577,7 @@ public class BoardHex : MonoBehaviour
                     GameObject tile = Utilities.GetHexMatrixValue(hexMatrixFill, N, hex);
                     if (tile) //if exists tile -> valid
                     {
-                        breakCellsR.Add(hex);
+                        breakCellsQ.Add(hex);
                     }
                     else
                     {
@@ -593,16 +591,16 @@ public class BoardHex : MonoBehaviour
                     breakIndexQ.Add(r);
                     numLines++;
 
-                    listBreakQ.Add(breakCellsR);
+                    listBreakQ.Add(breakCellsQ);
 
-                    foreach (Hex destroyHex in breakCellsR)
+                    foreach (Hex destroyHex in breakCellsQ)
                     {
                         int distanceToCenter = Mathf.Abs(newIndexHex.q - destroyHex.q);
 
                         GameObject tileBreak = Utilities.GetHexMatrixValue(hexMatrixFill, N, destroyHex);
                         if (VersionConfig.WOOD_FALL)
                         {
-                            bonus += RemoveTile2(tileBreak, distanceToCenter);
+                            bonus += RemoveTileWoodFall(tileBreak, distanceToCenter);
                         }
                         else
                         {
@@ -649,7 +647,7 @@ public class BoardHex : MonoBehaviour
                         GameObject tileBreak = Utilities.GetHexMatrixValue(hexMatrixFill, N, destroyHex);
                         if (VersionConfig.WOOD_FALL)
                         {
-                            bonus += RemoveTile2(tileBreak, distanceToCenter);
+                            bonus += RemoveTileWoodFall(tileBreak, distanceToCenter);
                         }
                         else
                         {
@@ -747,8 +745,8 @@ public class BoardHex : MonoBehaviour
             isHaveBomb = true;
         }
         // With timeScale 0.8 each step is about 0.133 s, so d = 2 takes 0.4 s.
-        float totalTime = BoardHex.timeScale / 6;
-        iTween.ScaleTo(tile, iTween.Hash("scale", Vector3.zero, "time", (float)(d + 1) * totalTime, "onComplete", "TileScaleToComplete", "onCompleteParams", param, "onCompleteTarget", this.gameObject, "easeType", iTween.EaseType.easeInOutBounce));
+        float stepTime = BoardHex.timeScale / 6;
+        iTween.ScaleTo(tile, iTween.Hash("scale", Vector3.zero, "time", (d + 1) * stepTime, "onComplete", "TileScaleToComplete", "onCompleteParams", param, "onCompleteTarget", this.gameObject, "easeType", iTween.EaseType.easeInOutBounce));
 
         return bombCount;
     }
@@ -757,7 +755,7 @@ public class BoardHex : MonoBehaviour
     /// Throws the tile upward with random force and spin, then fades and destroys it; bomb tiles
     /// are not faded here.
     /// </summary>
-    public int RemoveTile2(GameObject tile, int d)
+    public int RemoveTileWoodFall(GameObject tile, int d)
     {
         int bombCount = 0;
         Hashtable param = new Hashtable();
@@ -896,14 +894,13 @@ public class BoardHex : MonoBehaviour
     {
         foreach (GameObject tile in highlightedTiles)
         {
-            GameObject goShadow = tile;
-            ThemeModeController.GetTileBgrObject(goShadow);
+            ThemeModeController.GetTileBgrObject(tile);
         }
 
         highlightedTiles.Clear();
     }
 
-    public void Explose()
+    public void Explode()
     {
         AudioManager.PlaySound(AudioManager.Instance().bombExploded, 1.0f);
         iTween.ShakePosition(this.gameObject, iTween.Hash("amount", new Vector3(1f, 1f), "time", 1.5f, "onComplete", "GameOverByBombExplode", "onCompleteTarget", this.gameObject));
