@@ -43,7 +43,7 @@ public class CanvasMainMenu : CanvasGame
         {
             GameObject background = GameObject.Find("background");
             background.SetActive(false);
-            ThemeModeController.UpdateThemMode();
+            ThemeModeController.UpdateThemeMode();
         }
         if (buttonWatchAd != null)
         {
@@ -318,7 +318,7 @@ public class CanvasMainMenu : CanvasGame
 
 	public void ButtonToogleDayNight()
 	{
-		bool isDay = ThemeModeController.ToogleThemeMode();
+		bool isDay = ThemeModeController.ToggleThemeMode();
 
 		FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_select_day_mode_" + isDay);
 	}

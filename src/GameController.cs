@@ -147,7 +147,7 @@ public class GameController : MonoBehaviour
         {
             var bg = GameObject.Find("background");
             if (bg) bg.SetActive(false);
-            ThemeModeController.UpdateThemMode();
+            ThemeModeController.UpdateThemeMode();
             if (boardUI) boardUI.SetActive(false);
         }
 

@@ -98,7 +98,7 @@ public class GameControllerHex : MonoBehaviour
         {
             var bg = GameObject.Find("background");
             if (bg) bg.SetActive(false);
-            ThemeModeController.UpdateThemMode();
+            ThemeModeController.UpdateThemeMode();
             boardUI.SetActive(false);
         }
 

@@ -89,7 +89,7 @@ public class GlobalServices : MonoBehaviour
 		GameData.GetSharedGamedata(); //get local game data
 		ProgressData.GetSharedProgressData(); //get local progess data
 		SaveLoadProgress.SaveGame();
-		ThemeModeController.UpdateThemMode();
+		ThemeModeController.UpdateThemeMode();
 		
 		// Only players who signed in before are signed in again at startup, and without the
 		// leaderboard UI.
@@ -150,7 +150,7 @@ public class GlobalServices : MonoBehaviour
 		});
 		ProgressData.GetSharedProgressData(); //get local progess data
 		SaveLoadProgress.SaveGame();
-		ThemeModeController.UpdateThemMode();
+		ThemeModeController.UpdateThemeMode();
 	}
 	
 	/// <summary>
@@ -200,7 +200,7 @@ public class GlobalServices : MonoBehaviour
 		});
 		ProgressData.GetSharedProgressData(); //get local progess data
 		SaveLoadProgress.SaveGame();
-		ThemeModeController.UpdateThemMode();
+		ThemeModeController.UpdateThemeMode();
 	}
 
 	public void onSoomlaStoreInitialized()

@@ -11,7 +11,7 @@ public class MainCameraLoadScene : MonoBehaviour {
 		if (VersionConfig.USING_COLOR_BACKGROUND) {
 			var bg = GameObject.Find("background");
 			bg.SetActive(false);
-			ThemeModeController.UpdateThemMode();
+			ThemeModeController.UpdateThemeMode();
 		}
 		
 		if(PlayerPrefs.HasKey("ShowTutorial")) {

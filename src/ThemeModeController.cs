@@ -231,20 +231,20 @@ public class ThemeModeController : MonoBehaviour {
 		}
 	}
 
-	public static bool ToogleThemeMode() {
+	public static bool ToggleThemeMode() {
 		ThemeModeController.ToggleIsDayMode ();
 
 
-		UpdateThemMode();
+		UpdateThemeMode();
 
 		return (ThemeModeController.IsDayMode ());
 	}
 
-	public static void UpdateThemMode() {
-		UpdateThemMode(IsDayMode());
+	public static void UpdateThemeMode() {
+		UpdateThemeMode(IsDayMode());
 	}
 
-	public static void UpdateThemMode(bool isDay) {
+	public static void UpdateThemeMode(bool isDay) {
 		if (isDay) {
 			Camera.main.backgroundColor = Color.white;
 		}else {

@@ -17,7 +17,7 @@ public class TutorialController : MonoBehaviour {
             {
                 bgr.SetActive(false);
             }
-            ThemeModeController.UpdateThemMode(false);
+            ThemeModeController.UpdateThemeMode(false);
         }
 
         GameObject[] bgrObjs = GameObject.FindGameObjectsWithTag("TileBgr");
