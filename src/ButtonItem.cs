@@ -80,7 +80,7 @@ public class ButtonItem : MonoBehaviour
 		// Too few stars opens the shop instead. In the tutorial the item is used regardless of
 		// balance.
 		if (price > GameData.GetSharedGamedata ().numMagicHat && !GameController.instance.isTutorial) {
-			FadeInOutOverlay.StartTransistion (() => {
+			FadeInOutOverlay.StartTransition (() => {
 				Instantiate (GameController.instance.canvasMagicHatShopPrefab);
 			}, 0.15f, true);
 			Firebase.Analytics.FirebaseAnalytics.LogEvent (VersionConfig.PREFIX + "button_item_open_shop");

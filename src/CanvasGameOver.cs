@@ -319,7 +319,7 @@ public class CanvasGameOver : CanvasGame
 		GoogleMobileAdsDemoScript ggAdsInstance = GoogleMobileAdsDemoScript.instance;
 		// The scene load runs in the transition callback, so the ad, analytics and cloud report
 		// below run before the scene changes.
-		FadeInOutOverlay.StartTransistion(() =>
+		FadeInOutOverlay.StartTransition(() =>
 		{
 			SceneManager.LoadScene(VersionConfig.SCENE_MAIN_MENU_NAME);
 		}, 0.3f, false);

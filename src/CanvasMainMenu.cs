@@ -341,7 +341,7 @@ public class CanvasMainMenu : CanvasGame
     public void ButtonShop()
     {
         // The shop is created mid-fade so it appears behind the overlay.
-        FadeInOutOverlay.StartTransistion(() => {
+        FadeInOutOverlay.StartTransition(() => {
             Instantiate(GlobalServices.shareInstance.canvasShop);
         }, 0.3f, true);
         FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_shop");
@@ -349,7 +349,7 @@ public class CanvasMainMenu : CanvasGame
 
     public void ButtonWheel()
     {
-        FadeInOutOverlay.StartTransistion(() => {
+        FadeInOutOverlay.StartTransition(() => {
             Instantiate(GlobalServices.shareInstance.canvasSpinWheel);
         }, 0.3f, true);
         FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_wheel");

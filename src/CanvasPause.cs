@@ -193,7 +193,7 @@ public class CanvasPause : CanvasGame
 
         // Init instance
         GoogleMobileAdsDemoScript mAd = GlobalServices.shareInstance.admob;
-        FadeInOutOverlay.StartTransistion(() =>
+        FadeInOutOverlay.StartTransition(() =>
         {
             SceneManager.LoadScene(VersionConfig.SCENE_MAIN_MENU_NAME);
         }, 0.3f, false);

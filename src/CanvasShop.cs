@@ -132,7 +132,7 @@ public class CanvasShop : CanvasGame
         DestroyAllStar(panelReward.listStars);
         // The panel is moved off screen under cover of the 0.3 s fade overlay, then the game
         // resumes.
-        FadeInOutOverlay.StartTransistion(() =>
+        FadeInOutOverlay.StartTransition(() =>
         {
             panelMain.transform.position = targetPos;
             DidHidePanelMain();

@@ -212,7 +212,7 @@ public class CanvasSpinWheel : CanvasGame
 
 		Vector3 targetPos = Camera.main.ScreenToWorldPoint(GetAnchorPos(hideAnchor));
 		targetPos.z = 0;
-		FadeInOutOverlay.StartTransistion(delegate ()
+		FadeInOutOverlay.StartTransition(delegate ()
 		{
 			panelMain.transform.position = targetPos;
 			DidHidePanelMain();

@@ -9,7 +9,7 @@ public static class FadeInOutOverlay
     /// Fades a full-screen overlay in over fadeTime and runs callback once it is opaque. With
     /// isFadeOut false the overlay stays opaque and is never destroyed.
     /// </summary>
-    public static void StartTransistion(Action callback, float fadeTime = 0.3f, bool isFadeOut = true)
+    public static void StartTransition(Action callback, float fadeTime = 0.3f, bool isFadeOut = true)
     {
         
         var prefabOverlay = Utilities.LoadPrefab("Prefab/Game Objects/ImageOverlay");
