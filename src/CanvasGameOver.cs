@@ -135,11 +135,11 @@ public class CanvasGameOver : CanvasGame
 	{
 		if (GameData.GetSharedGamedata().isHex)
 		{
-			GameControllerHex.instance.CheckGameOVer();
+			GameControllerHex.instance.CheckGameOver();
 		}
 		else
 		{
-			GameController.instance.CheckGameOVer();
+			GameController.instance.CheckGameOver();
 		}
 	}
 

@@ -248,7 +248,7 @@ public class GameController : MonoBehaviour
             CanvasMainGame.instance.InitProgressBarValue(pointsScored);
 
         if (savedData != null)
-            CheckGameOVer();
+            CheckGameOver();
         else
             boardMono.UpdateCanFill();
     }
@@ -946,7 +946,7 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        CheckGameOVer();
+        CheckGameOver();
     }
 
     private void ReturnBlock(GameObject go)
@@ -1154,7 +1154,7 @@ public class GameController : MonoBehaviour
             yield return null;
         isRunningEffect = false;
         if (!isTutorial)
-            CheckGameOVer();
+            CheckGameOver();
     }
 
     private void FinishItem()
@@ -1361,7 +1361,7 @@ public class GameController : MonoBehaviour
         boardMono.RemoveRandom4x4Square(x, y);
 
         yield return new WaitForSeconds(1.3f);
-        CheckGameOVer();
+        CheckGameOver();
     }
 
     private void UsingMagicHat(GameObject blockObj)
@@ -1497,7 +1497,7 @@ public class GameController : MonoBehaviour
         draggingMode = false;
     }
 
-    public void CheckGameOVer()
+    public void CheckGameOver()
     {
         if (isTutorial) return;
         // Only while playing, so a second GameOverEffect cannot start while one runs.

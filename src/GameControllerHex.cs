@@ -144,7 +144,7 @@ public class GameControllerHex : MonoBehaviour
             // next hat comes at 3000.
             currentNumHatAdded = pointsScored / 1000;
             UpdatePointsScoredText();
-            CheckGameOVer();
+            CheckGameOver();
         }
         else
         {
@@ -403,7 +403,7 @@ public class GameControllerHex : MonoBehaviour
             // isShowHint stops this from repeating until DisableBlockHint resets the timer.
             if (hintTime >= 10f)
             {
-                // A block already found by CheckGameOVer is reused rather than searching the board
+                // A block already found by CheckGameOver is reused rather than searching the board
                 // again.
                 if (!blockHint) blockHint = board.GetComponent<BoardHex>().CheckGameOver();
                 if (blockHint)
@@ -627,7 +627,7 @@ public class GameControllerHex : MonoBehaviour
         }
 
         // This runs after every touch end, including touches that hit no block.
-        CheckGameOVer();
+        CheckGameOver();
     }
 
     // ---------- Points / combo effects ----------
@@ -851,7 +851,7 @@ public class GameControllerHex : MonoBehaviour
         Destroy(panelBoardCleared);
     }
 
-    public void CheckGameOVer()
+    public void CheckGameOver()
     {
         // Running only in Playing keeps a second GameOverEffect from starting while one is already
         // running.
