@@ -1013,11 +1013,11 @@ public class GameController : MonoBehaviour
                 Statistics.AddTotalPoint(points);
 
                 // +1000 điểm -> cộng hat
-                int currentNumer = pointsScored / 1000;
-                if (currentNumer > 0 && currentNumer > currentNumHatAdded)
+                int currentNumber = pointsScored / 1000;
+                if (currentNumber > 0 && currentNumber > currentNumHatAdded)
                 {
-                    int diff = currentNumer - currentNumHatAdded;
-                    currentNumHatAdded = currentNumer;
+                    int diff = currentNumber - currentNumHatAdded;
+                    currentNumHatAdded = currentNumber;
                     StartCoroutine(RunAnimationAddMagicHat(diff, .5f));
                 }
 

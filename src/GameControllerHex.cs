@@ -597,13 +597,13 @@ public class GameControllerHex : MonoBehaviour
                         ShowPointsScored(points, bonus);
 
                         // +1000 điểm -> cộng hat
-                        int currentNumer = pointsScored / 1000;
+                        int currentNumber = pointsScored / 1000;
                         // Testing against currentNumHatAdded keeps each thousand from being
                         // awarded twice. RestartGame resets it to zero along with the score.
-                        if (currentNumer > 0 && currentNumer > currentNumHatAdded)
+                        if (currentNumber > 0 && currentNumber > currentNumHatAdded)
                         {
-                            int diff = currentNumer - currentNumHatAdded;
-                            currentNumHatAdded = currentNumer;
+                            int diff = currentNumber - currentNumHatAdded;
+                            currentNumHatAdded = currentNumber;
                             StartCoroutine(RunAnimationAddMagicHat(diff, delay + .5f));
                         }
 
