@@ -107,7 +107,7 @@ public class ItemManager : MonoBehaviour
 	/// </summary>
 	public void CancelUseItem ()
 	{
-		SetAllButonLayerToDefault ();
+		SetAllButtonLayerToDefault ();
 		gameController.blockListMono.HideHintItem (currentItem, 0.2f);
 
 		gameController.canDeleteBlock = false;
@@ -170,7 +170,7 @@ public class ItemManager : MonoBehaviour
 	/// </summary>
 	public void SubtractStarAndResetToDefault ()
 	{
-		SetAllButonLayerToDefault ();
+		SetAllButtonLayerToDefault ();
 		currentItem = ItemType.None;
 
 		if (gameController.isTutorial) {
@@ -225,7 +225,7 @@ public class ItemManager : MonoBehaviour
 		}
 	}
 
-	public void SetAllButonLayerToDefault ()
+	public void SetAllButtonLayerToDefault ()
 	{
 		switch (currentItem) {
 		case ItemType.Destroy:
