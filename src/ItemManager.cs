@@ -202,7 +202,7 @@ public class ItemManager : MonoBehaviour
 	{
 		// items must be ordered Destroy, MakeBlockSmall, RotateBlock at indices 0, 1 and 2. This
 		// switch and the ones below rely on that order.
-		canvasUseItem = ((GameObject)Instantiate (GlobalServices.shareInstance.canvasUseItem)).GetComponent<CanvasUseItem> ();
+		canvasUseItem = Instantiate (GlobalServices.shareInstance.canvasUseItem).GetComponent<CanvasUseItem> ();
 
 		switch (currentItem) {
 		case ItemType.Destroy:
