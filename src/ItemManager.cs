@@ -183,10 +183,10 @@ public class ItemManager : MonoBehaviour
 			ProgressData.SaveGameProgress1010 (gameProgress);
 			GPG_CloudSaveSystem.Instance.SaveToCloud ();
 
-			GameObject gotGeneralPoint = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
-			gotGeneralPoint.transform.position = gameController.textNumMagicHat.transform.position;
+			GameObject goTextSubtractStar = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
+			goTextSubtractStar.transform.position = gameController.textNumMagicHat.transform.position;
 
-			TextSubtractStar textSubtractStar = gotGeneralPoint.GetComponent<TextSubtractStar> ();
+			TextSubtractStar textSubtractStar = goTextSubtractStar.GetComponent<TextSubtractStar> ();
 			textSubtractStar.txtStarSubtracted.text = string.Format ("-{0}", (currentPrice));
 			textSubtractStar.StartAnim ();
 		}
@@ -316,10 +316,10 @@ public class ItemManager : MonoBehaviour
 			GlobalServices.shareInstance.SubtractMagicHats (currentPrice);
 			gameController.UpdateNumMagicHatText (false);
 			numOfRotated = 0;
-			GameObject gotGeneralPoint = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
-			gotGeneralPoint.transform.position = gameController.textNumMagicHat.transform.position;
+			GameObject goTextSubtractStar = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
+			goTextSubtractStar.transform.position = gameController.textNumMagicHat.transform.position;
 
-			TextSubtractStar textSubtractStar = gotGeneralPoint.GetComponent<TextSubtractStar> ();
+			TextSubtractStar textSubtractStar = goTextSubtractStar.GetComponent<TextSubtractStar> ();
 			textSubtractStar.txtStarSubtracted.text = string.Format ("-{0}", (currentPrice));
 			textSubtractStar.StartAnim ();
 		}
