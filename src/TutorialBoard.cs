@@ -36,8 +36,7 @@ public class TutorialBoard : MonoBehaviour {
 
     public bool CheckBlockIsValid(GameObject block, bool highlight)
     {
-        bool result = CheckBlockCanFillInBoard(block);        
-        return result;
+        return CheckBlockCanFillInBoard(block);
     }
 
     public bool CheckBlockCanFillInBoard(GameObject block)

@@ -30,8 +30,7 @@ public class TutorialController : MonoBehaviour {
             GameObject[] themeObj = GameObject.FindGameObjectsWithTag("Tile" + i);
             foreach (GameObject obj in themeObj)
             {
-                int v = 0;
-                ThemeModeController.GetTileObject(obj, v);
+                ThemeModeController.GetTileObject(obj, 0);
             }
         }
 
