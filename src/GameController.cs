@@ -1661,10 +1661,10 @@ public class GameController : MonoBehaviour
                 ((GameObject)blockListMono.listBlocks[i]).GetComponent<Block>().UpdateCanFillStatus(false);
         }
 
-        Vector2[] hintPos = step == 0 ? TutorialData.listhintPostTut1
-            : step == 1 ? TutorialData.listhintPostTut2
-            : step == 2 ? TutorialData.listhintPostTut3
-            : TutorialData.listhintPostTut4;
+        Vector2[] hintPos = step == 0 ? TutorialData.listHintPosTut1
+            : step == 1 ? TutorialData.listHintPosTut2
+            : step == 2 ? TutorialData.listHintPosTut3
+            : TutorialData.listHintPosTut4;
         tutorialHintTiles = boardMono.RunHint2(tutorialBlock, hintPos);
 
         if (textTutorial)

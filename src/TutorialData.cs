@@ -13,27 +13,27 @@ public static class TutorialData {
 	};
 
 	//tut 1 : horizontal
-	public static Vector2[] listhintPostTut1 = new Vector2[]{
+	public static Vector2[] listHintPosTut1 = new Vector2[]{
 		new Vector2(4, 4),
 		new Vector2(4, 5)
 	};
 
 	//tut 2: vertical
-	public static Vector2[] listhintPostTut2 = new Vector2[]{
+	public static Vector2[] listHintPosTut2 = new Vector2[]{
 		new Vector2(4, 3),
 		new Vector2(4, 4),
 		new Vector2(4, 5)
 	};
 
 	//tut 3: small blocks
-	public static Vector2[] listhintPostTut3 = new Vector2[]{
+	public static Vector2[] listHintPosTut3 = new Vector2[]{
 		new Vector2(3, 3),
 		new Vector2(4, 3),
 		new Vector2(4, 4)
 	};
 
 	//tut 4: rotate block
-	public static Vector2[] listhintPostTut4 = new Vector2[]{
+	public static Vector2[] listHintPosTut4 = new Vector2[]{
 		new Vector2(4, 4)
 	};
 }
