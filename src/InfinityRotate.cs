@@ -32,7 +32,7 @@ public class InfinityRotate : MonoBehaviour
     
     public void RotateWithReverse()
     {
-        direction = Random();
+        direction = RandomSign();
         // Adds a relative turn of 90 to 419 degrees times 1 to 4, with a random sign.
         transform.transform.DORotate(direction * rotateDirection * UnityEngine.Random.Range(90, 420)*UnityEngine.Random.Range(1,5), 1.5f, RotateMode.WorldAxisAdd)
             .SetEase(Ease.InOutQuad)
@@ -40,7 +40,7 @@ public class InfinityRotate : MonoBehaviour
             .OnComplete(RotateWithReverse);
     }
 
-    public int Random()
+    public int RandomSign()
     {
         int randomNumber = UnityEngine.Random.Range(0, 2);
         return randomNumber == 0 ? -1 : 1;
