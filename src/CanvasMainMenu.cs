@@ -43,7 +43,7 @@ public class CanvasMainMenu : CanvasGame
         {
             GameObject background = GameObject.Find("background");
             background.SetActive(false);
-            ThemeModeController.UpdateThemMode();
+            ThemeModeController.UpdateThemeMode();
         }
         if (buttonWatchAd != null)
         {
@@ -318,7 +318,7 @@ public class CanvasMainMenu : CanvasGame
 
 	public void ButtonToogleDayNight()
 	{
-		bool isDay = ThemeModeController.ToogleThemeMode();
+		bool isDay = ThemeModeController.ToggleThemeMode();
 
 		FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_select_day_mode_" + isDay);
 	}
@@ -341,7 +341,7 @@ public class CanvasMainMenu : CanvasGame
     public void ButtonShop()
     {
         // The shop is created mid-fade so it appears behind the overlay.
-        FadeInOutOverlay.StartTransistion(() => {
+        FadeInOutOverlay.StartTransition(() => {
             Instantiate(GlobalServices.shareInstance.canvasShop);
         }, 0.3f, true);
         FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_shop");
@@ -349,7 +349,7 @@ public class CanvasMainMenu : CanvasGame
 
     public void ButtonWheel()
     {
-        FadeInOutOverlay.StartTransistion(() => {
+        FadeInOutOverlay.StartTransition(() => {
             Instantiate(GlobalServices.shareInstance.canvasSpinWheel);
         }, 0.3f, true);
         FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_wheel");

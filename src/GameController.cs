@@ -147,7 +147,7 @@ public class GameController : MonoBehaviour
         {
             var bg = GameObject.Find("background");
             if (bg) bg.SetActive(false);
-            ThemeModeController.UpdateThemMode();
+            ThemeModeController.UpdateThemeMode();
             if (boardUI) boardUI.SetActive(false);
         }
 
@@ -248,7 +248,7 @@ public class GameController : MonoBehaviour
             CanvasMainGame.instance.InitProgressBarValue(pointsScored);
 
         if (savedData != null)
-            CheckGameOVer();
+            CheckGameOver();
         else
             boardMono.UpdateCanFill();
     }
@@ -946,7 +946,7 @@ public class GameController : MonoBehaviour
             return;
         }
 
-        CheckGameOVer();
+        CheckGameOver();
     }
 
     private void ReturnBlock(GameObject go)
@@ -1013,11 +1013,11 @@ public class GameController : MonoBehaviour
                 Statistics.AddTotalPoint(points);
 
                 // +1000 điểm -> cộng hat
-                int currentNumer = pointsScored / 1000;
-                if (currentNumer > 0 && currentNumer > currentNumHatAdded)
+                int currentNumber = pointsScored / 1000;
+                if (currentNumber > 0 && currentNumber > currentNumHatAdded)
                 {
-                    int diff = currentNumer - currentNumHatAdded;
-                    currentNumHatAdded = currentNumer;
+                    int diff = currentNumber - currentNumHatAdded;
+                    currentNumHatAdded = currentNumber;
                     StartCoroutine(RunAnimationAddMagicHat(diff, .5f));
                 }
 
@@ -1154,7 +1154,7 @@ public class GameController : MonoBehaviour
             yield return null;
         isRunningEffect = false;
         if (!isTutorial)
-            CheckGameOVer();
+            CheckGameOver();
     }
 
     private void FinishItem()
@@ -1361,7 +1361,7 @@ public class GameController : MonoBehaviour
         boardMono.RemoveRandom4x4Square(x, y);
 
         yield return new WaitForSeconds(1.3f);
-        CheckGameOVer();
+        CheckGameOver();
     }
 
     private void UsingMagicHat(GameObject blockObj)
@@ -1497,7 +1497,7 @@ public class GameController : MonoBehaviour
         draggingMode = false;
     }
 
-    public void CheckGameOVer()
+    public void CheckGameOver()
     {
         if (isTutorial) return;
         // Only while playing, so a second GameOverEffect cannot start while one runs.
@@ -1661,10 +1661,10 @@ public class GameController : MonoBehaviour
                 ((GameObject)blockListMono.listBlocks[i]).GetComponent<Block>().UpdateCanFillStatus(false);
         }
 
-        Vector2[] hintPos = step == 0 ? TutorialData.listhintPostTut1
-            : step == 1 ? TutorialData.listhintPostTut2
-            : step == 2 ? TutorialData.listhintPostTut3
-            : TutorialData.listhintPostTut4;
+        Vector2[] hintPos = step == 0 ? TutorialData.listHintPosTut1
+            : step == 1 ? TutorialData.listHintPosTut2
+            : step == 2 ? TutorialData.listHintPosTut3
+            : TutorialData.listHintPosTut4;
         tutorialHintTiles = boardMono.RunHint2(tutorialBlock, hintPos);
 
         if (textTutorial)

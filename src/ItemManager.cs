@@ -107,7 +107,7 @@ public class ItemManager : MonoBehaviour
 	/// </summary>
 	public void CancelUseItem ()
 	{
-		SetAllButonLayerToDefault ();
+		SetAllButtonLayerToDefault ();
 		gameController.blockListMono.HideHintItem (currentItem, 0.2f);
 
 		gameController.canDeleteBlock = false;
@@ -170,7 +170,7 @@ public class ItemManager : MonoBehaviour
 	/// </summary>
 	public void SubtractStarAndResetToDefault ()
 	{
-		SetAllButonLayerToDefault ();
+		SetAllButtonLayerToDefault ();
 		currentItem = ItemType.None;
 
 		if (gameController.isTutorial) {
@@ -183,10 +183,10 @@ public class ItemManager : MonoBehaviour
 			ProgressData.SaveGameProgress1010 (gameProgress);
 			GPG_CloudSaveSystem.Instance.SaveToCloud ();
 
-			GameObject gotGeneralPoint = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
-			gotGeneralPoint.transform.position = gameController.textNumMagicHat.transform.position;
+			GameObject goTextSubtractStar = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
+			goTextSubtractStar.transform.position = gameController.textNumMagicHat.transform.position;
 
-			TextSubtractStar textSubtractStar = gotGeneralPoint.GetComponent<TextSubtractStar> ();
+			TextSubtractStar textSubtractStar = goTextSubtractStar.GetComponent<TextSubtractStar> ();
 			textSubtractStar.txtStarSubtracted.text = string.Format ("-{0}", (currentPrice));
 			textSubtractStar.StartAnim ();
 		}
@@ -202,7 +202,7 @@ public class ItemManager : MonoBehaviour
 	{
 		// items must be ordered Destroy, MakeBlockSmall, RotateBlock at indices 0, 1 and 2. This
 		// switch and the ones below rely on that order.
-		canvasUseItem = ((GameObject)Instantiate (GlobalServices.shareInstance.canvasUseItem)).GetComponent<CanvasUseItem> ();
+		canvasUseItem = Instantiate (GlobalServices.shareInstance.canvasUseItem).GetComponent<CanvasUseItem> ();
 
 		switch (currentItem) {
 		case ItemType.Destroy:
@@ -225,7 +225,7 @@ public class ItemManager : MonoBehaviour
 		}
 	}
 
-	public void SetAllButonLayerToDefault ()
+	public void SetAllButtonLayerToDefault ()
 	{
 		switch (currentItem) {
 		case ItemType.Destroy:
@@ -316,10 +316,10 @@ public class ItemManager : MonoBehaviour
 			GlobalServices.shareInstance.SubtractMagicHats (currentPrice);
 			gameController.UpdateNumMagicHatText (false);
 			numOfRotated = 0;
-			GameObject gotGeneralPoint = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
-			gotGeneralPoint.transform.position = gameController.textNumMagicHat.transform.position;
+			GameObject goTextSubtractStar = ObjectPooler.instance.SpawnFromPool ("text_subtract_star");
+			goTextSubtractStar.transform.position = gameController.textNumMagicHat.transform.position;
 
-			TextSubtractStar textSubtractStar = gotGeneralPoint.GetComponent<TextSubtractStar> ();
+			TextSubtractStar textSubtractStar = goTextSubtractStar.GetComponent<TextSubtractStar> ();
 			textSubtractStar.txtStarSubtracted.text = string.Format ("-{0}", (currentPrice));
 			textSubtractStar.StartAnim ();
 		}
