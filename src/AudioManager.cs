@@ -4,9 +4,9 @@ using UnityEngine;
 public class AudioManager : MonoBehaviour
 {
 	private static AudioManager sharedInstance = null;
-	private static AudioSource sharedAudioSouce = null;
-	private static AudioSource sharedAudioSouceBirdSing = null;
-	private static AudioSource sharedAudioSouceBackground = null;
+	private static AudioSource sharedAudioSource = null;
+	private static AudioSource sharedAudioSourceBirdSing = null;
+	private static AudioSource sharedAudioSourceBackground = null;
 
 	public AudioSource audioSource;
 	public AudioSource audioBirdSing;
@@ -67,7 +67,7 @@ public class AudioManager : MonoBehaviour
 	public AudioClip panelPauseTransistionIn;
 	public AudioClip panelPauseTransistionOut;
 
-	private static int playingWow = 0;
+	private static int playingSoundCount = 0;
 
 	/// <summary>
 	/// Finds the scene object named "AudioManager" on first use and caches its component, so that
@@ -90,7 +90,7 @@ public class AudioManager : MonoBehaviour
 	/// </summary>
 	public static AudioSource AudioSource()
 	{
-		if (sharedAudioSouce == null)
+		if (sharedAudioSource == null)
 		{
 			var ob = GameObject.Find("AudioManager");
 			var audios = ob.GetComponents<AudioSource>();
@@ -98,13 +98,13 @@ public class AudioManager : MonoBehaviour
 			{
 				if (audio.playOnAwake == false)
 				{
-					sharedAudioSouce = audio;
+					sharedAudioSource = audio;
 					break;
 				}
 			}
 		}
 		
-		return sharedAudioSouce; 
+		return sharedAudioSource; 
 	}
 
 	/// <summary>
@@ -113,7 +113,7 @@ public class AudioManager : MonoBehaviour
 	/// </summary>
 	public static AudioSource AudioSourceBackground()
 	{
-		if (sharedAudioSouceBackground == null)
+		if (sharedAudioSourceBackground == null)
 		{
 			var ob = GameObject.Find("AudioManager");
 			var audios = ob.GetComponents<AudioSource>();
@@ -121,13 +121,13 @@ public class AudioManager : MonoBehaviour
 			{
 				if (audio.playOnAwake == true)
 				{
-					sharedAudioSouceBackground = audio;
+					sharedAudioSourceBackground = audio;
 					break;
 				}
 			}
 		}
 		
-		return sharedAudioSouceBackground; 
+		return sharedAudioSourceBackground; 
 	}
 
 	/// <summary>
@@ -138,7 +138,7 @@ public class AudioManager : MonoBehaviour
 	public static void PlaySound(AudioClip clip, float volume = 1.0f)
 	{
 		// This uses sharedInstance directly, so Instance() must already have run (Start calls it).
-		if ((clip == sharedInstance.wow) && playingWow > 0)
+		if ((clip == sharedInstance.wow) && playingSoundCount > 0)
 		{
 			return;
 		}
@@ -169,14 +169,14 @@ public class AudioManager : MonoBehaviour
 
 		// This counts every clip played here, not only wow, so wow is skipped while any clip
 		// started here is playing.
-		playingWow++;
+		playingSoundCount++;
 
 		while (ads.isPlaying)
 		{
 			yield return new WaitForEndOfFrame();
 		}
 
-		playingWow--;
+		playingSoundCount--;
 		Destroy(ads.gameObject);
 	}
 
