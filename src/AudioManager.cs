@@ -160,7 +160,7 @@ public class AudioManager : MonoBehaviour
 	{
 		// Each clip gets its own child source so clips can overlap; the object is destroyed once
 		// playback stops.
-		AudioSource ads = new GameObject().AddComponent<AudioSource>() as AudioSource;
+		AudioSource ads = new GameObject().AddComponent<AudioSource>();
 		ads.transform.SetParent(this.transform);
         ads.name = clip.name + "_AudioSource";
         ads.clip = clip;

@@ -757,8 +757,7 @@ public class GlobalServices : MonoBehaviour
 	public static int GetNumGames()
 	{
 		// A missing key reads as 0 games.
-		int numGames = PlayerPrefs.GetInt(KEY_NUM_GAMES);
-		return numGames;
+		return PlayerPrefs.GetInt(KEY_NUM_GAMES);
 	}
 
 	public static void AddNumGames(int num)

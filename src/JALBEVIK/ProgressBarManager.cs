@@ -271,8 +271,7 @@ namespace JALBEVIK
         public static int _GetCurrentLevel()
         {
             // Reads the saved level from PlayerPrefs, defaulting to 1. Instance state is not used.
-            int value = PlayerPrefs.GetInt("KEY_CURRENT_LEVEL", 1);
-            return value;
+            return PlayerPrefs.GetInt("KEY_CURRENT_LEVEL", 1);
         }
 
         public void ShowGlow()
@@ -299,7 +298,7 @@ namespace JALBEVIK
             imgGlow.DOKill();
             progressBar.imgFiller.GetComponent<Coffee.UIExtensions.UIShiny>().Stop();
             // This fade starts after DOKill, so it survives the kill of the pulse loop.
-            Tweener t2 = imgGlow.DOFade(0f, .2f);
+            imgGlow.DOFade(0f, .2f);
         }
     }
 }
