@@ -89,15 +89,15 @@ namespace JALBEVIK
 
             if(rate > 0.04f)
             {
-                var dotTransform = particleDot.main;
-                dotTransform.startLifetime = 2.4f * rate;
-                dotTransform.simulationSpeed = 0.5f * rate;
+                var dotMain = particleDot.main;
+                dotMain.startLifetime = 2.4f * rate;
+                dotMain.simulationSpeed = 0.5f * rate;
             }
             else
             {
                 // At 4% or less, a zero lifetime hides the dot.
-                var dotTransform = particleDot.main;
-                dotTransform.startLifetime = 0f;
+                var dotMain = particleDot.main;
+                dotMain.startLifetime = 0f;
             }
         }
 
@@ -138,14 +138,14 @@ namespace JALBEVIK
             progressBar.SetLevel(currentProgressbarLevel);
             if (rate > 0.04f)
             {
-                var dotTransform = particleDot.main;
-                dotTransform.startLifetime = 2.4f * rate;
-                dotTransform.simulationSpeed = 0.5f * rate;
+                var dotMain = particleDot.main;
+                dotMain.startLifetime = 2.4f * rate;
+                dotMain.simulationSpeed = 0.5f * rate;
             }
             else
             {
-                var dotTransform = particleDot.main;
-                dotTransform.startLifetime = 0f;
+                var dotMain = particleDot.main;
+                dotMain.startLifetime = 0f;
             }
             // Levels 1 to 50 get their own event name, e.g. prefix + "play_level_7". Higher levels
             // share one name.
@@ -185,8 +185,8 @@ namespace JALBEVIK
                     }
                 });
             }
-            var dotTransform = particleDot.main;
-            dotTransform.startLifetime = 0f;
+            var dotMain = particleDot.main;
+            dotMain.startLifetime = 0f;
             particleDot.Clear();
         }
 
@@ -252,8 +252,8 @@ namespace JALBEVIK
             progressBar.SetFillerAsPercentage(0f);
             SaveProgressbarValue();
 
-            var dotTransform = particleDot.main;
-            dotTransform.startLifetime = 0f;
+            var dotMain = particleDot.main;
+            dotMain.startLifetime = 0f;
             particleDot.Clear();
         }
 
