@@ -96,13 +96,13 @@ namespace JALBEVIK
         public void StartStep()
         {
             // Three full turns plus 45° per slice index; idx 2 gives 1170°.
-            float idx = 1080 + 45 * randomPieceIdx;
+            float totalAngle = 1080 + 45 * randomPieceIdx;
             CanvasSpinWheel.instance.PlayLoopSpinning(1.5f);
-            rotateSpeed = idx * speed;
+            rotateSpeed = totalAngle * speed;
             iTween.EaseType easeType = iTween.EaseType.easeInQuad;
             // iTween's amount is in revolutions, hence / 360, and direction -1 makes it negative
             // on z. 1170° becomes -3.25 turns over 8/1.76 ≈ 4.55 s.
-            var hash = iTween.Hash("amount", new Vector3(0, 0, (idx * direction) / 360f),
+            var hash = iTween.Hash("amount", new Vector3(0, 0, (totalAngle * direction) / 360f),
                 "time", 8/(1.76f),
                 "easetype", easeType,
                 "oncomplete", "RotateInfinityStep",
@@ -162,18 +162,17 @@ namespace JALBEVIK
             if (spinStep >= 2)
             {
                 iTween.Stop(this.gameObject);
-                var an = transform.localEulerAngles.z;
-                float st = an;
+                float angleZ = transform.localEulerAngles.z;
                 // Degrees still to turn: three turns, the current z, 45° per slice index, less
                 // half a slice. With z 90 and idx 2: 1080 + 90 + 90 - 22.5 = 1237.5°.
-                var totalTime = 3f * 360f + st + (45f * randomPieceIdx) - 22.5f;
-                Debug.Log(an);
-                Debug.Log(st);
+                var totalAngle = 3f * 360f + angleZ + (45f * randomPieceIdx) - 22.5f;
+                Debug.Log(angleZ);
+                Debug.Log(angleZ);
                 iTween.EaseType easeType = iTween.EaseType.easeOutQuad;
                 // Duration grows with the current angle: z 0 gives about 4.09 s, z 360 about 4.77
                 // s.
-                var time = (0.9f + (0.15f * st / 360f)) * 1 / 0.22f;
-                var hash = iTween.Hash("amount", new Vector3(0, 0, (totalTime * direction) / 360f),
+                var time = (0.9f + (0.15f * angleZ / 360f)) * 1 / 0.22f;
+                var hash = iTween.Hash("amount", new Vector3(0, 0, (totalAngle * direction) / 360f),
                     "time", time,
                     "easetype", easeType,
                     "oncomplete", "CallBackAfterSpin",
