@@ -73,13 +73,13 @@ public class CanvasQuest : CanvasGame
 	
 	public override void ShowPanelMain()
 	{		//calculate anchor points
-		Vector3 wordPosBefore = Camera.main.ScreenToWorldPoint (GetAnchorPos (showAnchor));
-		Vector3 wordPosAfter = Camera.main.ScreenToWorldPoint (originalPos);
-		wordPosBefore.z = wordPosAfter.z = 0f;
-		panelMain.transform.position = wordPosBefore;
+		Vector3 worldPosBefore = Camera.main.ScreenToWorldPoint (GetAnchorPos (showAnchor));
+		Vector3 worldPosAfter = Camera.main.ScreenToWorldPoint (originalPos);
+		worldPosBefore.z = worldPosAfter.z = 0f;
+		panelMain.transform.position = worldPosBefore;
 		
 		Sequence sequence = DOTween.Sequence ();
-		sequence.Append (panelMain.transform.DOMove (wordPosAfter, this.transitionDurationTime).SetEase (this.easeOutType)
+		sequence.Append (panelMain.transform.DOMove (worldPosAfter, this.transitionDurationTime).SetEase (this.easeOutType)
 			.OnStart (delegate {
 				panelBgr.GetComponent<Image> ().DOFade (0.9f, this.transitionDurationTime);
 			}));
@@ -93,11 +93,11 @@ public class CanvasQuest : CanvasGame
 	{
 		imgLight.gameObject.SetActive(false);
 		//calculate anchor points
-		Vector3 wordPosAfter = Camera.main.ScreenToWorldPoint(GetAnchorPos(hideAnchor));
-		wordPosAfter.z = 0f;
+		Vector3 worldPosAfter = Camera.main.ScreenToWorldPoint(GetAnchorPos(hideAnchor));
+		worldPosAfter.z = 0f;
 		
 		Sequence sequence = DOTween.Sequence ();
-		sequence.Append (panelMain.transform.DOMove (wordPosAfter, this.transitionDurationTime).SetEase (this.easeInType)
+		sequence.Append (panelMain.transform.DOMove (worldPosAfter, this.transitionDurationTime).SetEase (this.easeInType)
 			.OnStart (delegate {
 				panelBgr.GetComponent<Image> ().DOFade (0f, this.transitionDurationTime).SetEase (easeInType);
 			}));
