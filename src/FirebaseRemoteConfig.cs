@@ -34,7 +34,7 @@ public class FirebaseRemoteConfig : MonoBehaviour {
     private static string FBASE_NEW_GAME = PREFIX + "NewGame";
     private static string FBASE_RANKING_INFO = PREFIX + "RankingsInfo";
     private static string FBASE_RATE_PERCENT = PREFIX + "RateUsPercent";
-    private static string FBASE_START_PERCENT = PREFIX + "StarPercent";
+    private static string FBASE_STAR_PERCENT = PREFIX + "StarPercent";
     private static string FBASE_STAR_TO_CONTINUE = PREFIX + "NumStarToUse";
 
     public static int magicHatMinReward = 1;
@@ -91,7 +91,7 @@ public class FirebaseRemoteConfig : MonoBehaviour {
                 { FBASE_RANKING_INFO, rankingsInfo},
                 { FBASE_RATE_PERCENT, ratePercent},
 
-                { FBASE_START_PERCENT, starPercent},
+                { FBASE_STAR_PERCENT, starPercent},
                 { FBASE_STAR_TO_CONTINUE, numStarToUse}
             };
 
@@ -141,7 +141,7 @@ public class FirebaseRemoteConfig : MonoBehaviour {
 			ratePercent = (int)Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(FBASE_RATE_PERCENT).LongValue;
 
 			// The value is read as a double and narrowed to float.
-			starPercent = (float)Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(FBASE_START_PERCENT).DoubleValue;
+			starPercent = (float)Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(FBASE_STAR_PERCENT).DoubleValue;
             numStarToUse = (int)Firebase.RemoteConfig.FirebaseRemoteConfig.GetValue(FBASE_STAR_TO_CONTINUE).LongValue;
 			
 			// This local shadows the static field. The static field is assigned further down.
