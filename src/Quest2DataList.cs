@@ -48,8 +48,8 @@ public class Quest2DataList {
             
             
             // JsonUtility fills a fresh instance; only its list is taken.
-            var myClass2 = JsonUtility.FromJson<Quest2DataList>(data);
-            this.quest2ItemDatas = myClass2.quest2ItemDatas;
+            var storedList = JsonUtility.FromJson<Quest2DataList>(data);
+            this.quest2ItemDatas = storedList.quest2ItemDatas;
         }
         else
         {
