@@ -847,11 +847,11 @@ public class GlobalServices : MonoBehaviour
 		switch (questType)
 		{
 			case QuestData.QuestType.DeleteBlock:
-				int n = Statistics.GetNumDelete(); //50, 100, 300
+				int numDelete = Statistics.GetNumDelete(); //50, 100, 300
 				// Rounding down to a multiple of 50 means 137 deletes count as 100, giving quest
 				// 28. A value like 250 matches no case, so nothing unlocks.
-				int temp = n % 50;
-				switch (n - temp)
+				int deleteRemainder = numDelete % 50;
+				switch (numDelete - deleteRemainder)
 				{
 					case 50:
 						questIdx = 27;
@@ -865,9 +865,9 @@ public class GlobalServices : MonoBehaviour
 				}
 				break;
 			case QuestData.QuestType.ChangeBlock:
-				int n1 = Statistics.GetNumChangeBlock();
-				int temp1 = n1 % 50;
-				switch (n1 - temp1)
+				int numChangeBlock = Statistics.GetNumChangeBlock();
+				int changeBlockRemainder = numChangeBlock % 50;
+				switch (numChangeBlock - changeBlockRemainder)
 				{
 					case 50:
 						questIdx = 30;
@@ -887,9 +887,9 @@ public class GlobalServices : MonoBehaviour
 				}
 				break;
 			case QuestData.QuestType.RotateBlock:
-				int n2 = Statistics.GetNumRotate();
-				int temp2 = n2 % 50;
-				switch (n2 - temp2)
+				int numRotate = Statistics.GetNumRotate();
+				int rotateRemainder = numRotate % 50;
+				switch (numRotate - rotateRemainder)
 				{
 					case 50:
 						questIdx = 24;
@@ -903,11 +903,11 @@ public class GlobalServices : MonoBehaviour
 				}
 				break;
 			case QuestData.QuestType.Point:
-				int n4 = GameData.GetSharedGamedata().bestScored;
+				int bestScore = GameData.GetSharedGamedata().bestScored;
 				// The best score is rounded down to a multiple of 250, so 1620 counts as 1500,
 				// giving quest 3; 1250 matches nothing.
-				int temp4 = n4 % 250;
-				switch (n4 - temp4)
+				int pointRemainder = bestScore % 250;
+				switch (bestScore - pointRemainder)
 				{
 					case 500:
 						questIdx = 0;
@@ -957,11 +957,11 @@ public class GlobalServices : MonoBehaviour
 				}
 				break;
 			case QuestData.QuestType.Star:
-				int n3 = Statistics.GetNumStarCollected();
+				int numStar = Statistics.GetNumStarCollected();
 				// Stars are rounded down to a multiple of 100, so 1040 counts as 1000, giving
 				// quest 18.
-				int temp3 = n3 % 100;
-				switch (n3 - temp3)
+				int starRemainder = numStar % 100;
+				switch (numStar - starRemainder)
 				{
 					case 100:
 						questIdx = 15;
