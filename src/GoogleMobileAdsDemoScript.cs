@@ -23,7 +23,7 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 
 	public Action callBackInterstitial;
 
-	private int time = 10;
+	private int disableAdsMinutes = 10;
 	public static String keyAdsAppearTime = "ads_appear_time_next";
 
 	public delegate void UpdateRATempTimeDelegate (TimeSpan timeSpan);
@@ -122,14 +122,14 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns false only while the deadline is strictly in the future and at most time minutes
-	/// away. A missing key (zero span), a passed deadline, or one more than time minutes ahead, as
-	/// after the device clock moves back, all count as expired.
+	/// Returns false only while the deadline is strictly in the future and at most
+	/// disableAdsMinutes away. A missing key (zero span), a passed deadline, or one more than
+	/// disableAdsMinutes ahead, as after the device clock moves back, all count as expired.
 	/// </summary>
 	public bool IsAdsDisableExpired ()
 	{
 		TimeSpan timeSpan = GetAdsAppearCountdown ();
-		if (timeSpan.TotalMinutes > 0 && timeSpan.TotalMinutes <= time * 1f)
+		if (timeSpan.TotalMinutes > 0 && timeSpan.TotalMinutes <= disableAdsMinutes * 1f)
 			return false;
 		return true;
 	}
@@ -156,7 +156,7 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 	{
 		// Stores the deadline rather than a duration, so the pause survives restarts. A pause at
 		// 14:00 stores 14:10.
-		DateTime d = DateTime.Now.Add (new TimeSpan (0, time, 0));
+		DateTime d = DateTime.Now.Add (new TimeSpan (0, disableAdsMinutes, 0));
 		PlayerPrefs.SetString (keyAdsAppearTime, d.ToBinary ().ToString ());
 
 		var gameData = GameData.GetSharedGamedata ();
@@ -181,7 +181,7 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs every second during a pause. While the deadline is within (0, time * 60] seconds it
+	/// Runs every second during a pause. While the deadline is within (0, disableAdsMinutes * 60] s it
 	/// stores and broadcasts the remaining time. Otherwise it re-enables ads, notifies the stop
 	/// listener and cancels its own repeat. For example, 600 s left reports 10:00, and at 0 s ads
 	/// return.
@@ -190,7 +190,7 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
 	{
 		TimeSpan timeSpan = instance.GetAdsAppearCountdown ();
 
-		if (timeSpan.TotalSeconds > 0 && timeSpan.TotalSeconds <= time * 60) {
+		if (timeSpan.TotalSeconds > 0 && timeSpan.TotalSeconds <= disableAdsMinutes * 60) {
 			currentTimeSpan = timeSpan;
 			if (myUpdateRATempTimeDelegate != null)
 				myUpdateRATempTimeDelegate (timeSpan);
