@@ -328,13 +328,13 @@ namespace JALBEVIK
 
             // A star landing hides itself, replays the particle burst and plays the collision
             // sound for its index.
-            var FuncHidingStar = new System.Action<GameObject, int>((gGo, starIdx) =>
+            var FuncHidingStar = new System.Action<GameObject, int>((starObj, starIdx) =>
             {
                 // Skipped when no panel instance exists, so late callbacks after teardown do
                 // nothing.
                 if (instance)
                 {
-                    var star = gGo.GetComponent<Star>();
+                    var star = starObj.GetComponent<Star>();
                     star.StartCoroutine(star.HidingStarWithDestroy());
 
                     if (!GlobalServices.isSavingBattery)
@@ -348,11 +348,11 @@ namespace JALBEVIK
                 }
             });
 
-            void InvokeCoroutine(GameObject gGo, Vector3 endPosition, Vector3 midPosition, float duration, float startDelay,
+            void FlyStar(GameObject starObj, Vector3 endPosition, Vector3 midPosition, float duration, float startDelay,
                 int starIdx)
             {
-                Utilities.AnimateStarMove2(gGo, endPosition, midPosition, duration, startDelay, () => { },
-                    () => { FuncHidingStar(gGo, starIdx); });
+                Utilities.AnimateStarMove2(starObj, endPosition, midPosition, duration, startDelay, () => { },
+                    () => { FuncHidingStar(starObj, starIdx); });
             }
 
             float animDuration = 0.7f;
@@ -370,26 +370,26 @@ namespace JALBEVIK
                         Vector3 middlePos2 = GetMiddlePos(go[1].transform.position);
                         // All following stars reuse the first star's middle point, so they share
                         // one curve.
-                        InvokeCoroutine(go[1], starHolderPosition, middlePos, animDuration + (delay * 2), delay * 2, 1);
+                        FlyStar(go[1], starHolderPosition, middlePos, animDuration + (delay * 2), delay * 2, 1);
                     }
                     else if (go.Length == 3)
                     {
                         Vector3 middlePos2 = GetMiddlePos(go[1].transform.position);
-                        InvokeCoroutine(go[1], starHolderPosition, middlePos, animDuration + (delay * 2), delay * 2, 1);
+                        FlyStar(go[1], starHolderPosition, middlePos, animDuration + (delay * 2), delay * 2, 1);
 
                         Vector3 middlePos3 = GetMiddlePos(go[2].transform.position);
-                        InvokeCoroutine(go[2], starHolderPosition, middlePos, animDuration + (delay * 3), delay * 3, 2);
+                        FlyStar(go[2], starHolderPosition, middlePos, animDuration + (delay * 3), delay * 3, 2);
                     }
                     else if (go.Length == 4)
                     {
                         Vector3 middlePos2 = GetMiddlePos(go[1].transform.position);
-                        InvokeCoroutine(go[1], starHolderPosition, middlePos, animDuration + (delay * 2), delay * 2, 1);
+                        FlyStar(go[1], starHolderPosition, middlePos, animDuration + (delay * 2), delay * 2, 1);
 
                         Vector3 middlePos3 = GetMiddlePos(go[2].transform.position);
-                        InvokeCoroutine(go[2], starHolderPosition, middlePos, animDuration + (delay * 3), delay * 3, 2);
+                        FlyStar(go[2], starHolderPosition, middlePos, animDuration + (delay * 3), delay * 3, 2);
 
                         Vector3 middlePos4 = GetMiddlePos(go[3].transform.position);
-                        InvokeCoroutine(go[3], starHolderPosition, middlePos, animDuration + (delay * 4), delay * 4, 3);
+                        FlyStar(go[3], starHolderPosition, middlePos, animDuration + (delay * 4), delay * 4, 3);
                     }
                 }, () =>
                 {
