@@ -155,9 +155,9 @@ namespace JALBEVIK
         {
             while (Math.Abs(TransitoryValue - progressValue.AsFloat) > 0.001f)
             {
-                float Dvalue = progressValue.AsFloat - TransitoryValue;
+                float delta = progressValue.AsFloat - TransitoryValue;
 
-                if (Dvalue > 0f)
+                if (delta > 0f)
                 {
                     TransitoryValue += Time.smoothDeltaTime;
                     if (TransitoryValue > progressValue.AsFloat)
@@ -165,7 +165,7 @@ namespace JALBEVIK
                         TransitoryValue = progressValue.AsFloat;
                     }
                 }
-                else if (Dvalue < 0f)
+                else if (delta < 0f)
                 {
                     TransitoryValue -= Time.smoothDeltaTime;
                     if (TransitoryValue < progressValue.AsFloat)
