@@ -285,7 +285,7 @@ public class GlobalServices : MonoBehaviour
 					// Only a share started from a share button is rewarded; the stars fly from
 					// that button. Outside the menu (the game-over button) the hats are added at once
 					// and the game's counter shows them.
-					if (SceneManager.GetActiveScene().name == "MainMenuScene")
+					if (SceneManager.GetActiveScene().name == VersionConfig.SCENE_MAIN_MENU_NAME)
 					{
 						AddRewardedMagicHats(FirebaseRemoteConfig.shareSocialReward);
 					}
@@ -527,7 +527,7 @@ public class GlobalServices : MonoBehaviour
 	/// </summary>
 	public static void AddRewardedMagicHats(int numHat)
 	{
-		if (SceneManager.GetActiveScene().name == "MainMenuScene")
+		if (SceneManager.GetActiveScene().name == VersionConfig.SCENE_MAIN_MENU_NAME)
 		{
 			GameData gameData = GameData.GetSharedGamedata();
 			var prefab = Resources.Load("Prefab/CanvasClaimReward") as GameObject;
