@@ -105,11 +105,11 @@ public class CanvasGameOver : CanvasGame
 	IEnumerator AnimUIOut(float timeToWait, float delay, System.Action callback)
 	{
 		yield return new WaitForSeconds(timeToWait);
-		DoScale((GameObject)listUI[0], 0f, 0.3f, Ease.InBack);
+		DoScale(listUI[0], 0f, 0.3f, Ease.InBack);
 		yield return new WaitForSeconds(0.3f);
 		for (int i = 1; i < listUI.Length; ++i)
 		{
-			DoScale((GameObject)listUI[i], 0f, 0.3f, Ease.InBack);
+			DoScale(listUI[i], 0f, 0.3f, Ease.InBack);
 		}
 
 		yield return new WaitForSeconds(0.3f);
@@ -234,7 +234,7 @@ public class CanvasGameOver : CanvasGame
 		panelDark.SetActive(true);
 
 		GameObject newBestEffect = (GameObject)Resources.Load("Prefab/NewBestEffect");
-		effectNewBestScore = ((GameObject)Instantiate(newBestEffect)).GetComponent<EffectNewBestScore>();
+		effectNewBestScore = Instantiate(newBestEffect).GetComponent<EffectNewBestScore>();
 	}
 
 	public void SetScaleButton()

@@ -382,7 +382,7 @@ public class CanvasMainGame : CanvasGame
 			return score - int.Parse((listRank[4][1]));
 		}
 		
-		return score - (int)int.Parse((listRank[5][1]));
+		return score - int.Parse((listRank[5][1]));
 	}
 
 	/// <summary>
