@@ -37,8 +37,6 @@ public class ButtonMoreGames : MonoBehaviour {
     }
     public string GetUrl(string _appID)
     {
-        string url = string.Empty;
-        url = "market://details?id=" + _appID;
-        return url;
+        return "market://details?id=" + _appID;
     }
 }

@@ -11,10 +11,9 @@ public class CanvasAddMagicHat : MonoBehaviour
     {
         // The static count must be set before this canvas is instantiated, since Start reads it
         // once.
-        int numHatAdded = numHatsRewarded;
         if (textMessage)
         {
-            textMessage.text = "You received " + numHatAdded + " Magic Hats!";
+            textMessage.text = "You received " + numHatsRewarded + " Magic Hats!";
         }
     }
 

@@ -56,13 +56,11 @@ public class CanvasGame : MonoBehaviour
         Vector3 outPut = new Vector3(Screen.width / 2.0f, Screen.height / 2.0f);
 		if (anchor == PopUpAnchor.Right)
 		{
-			float r = Screen.width;
-			outPut = outPut + new Vector3(r, 0, 0);
+			outPut = outPut + new Vector3(Screen.width, 0, 0);
 		}
 		else if (anchor == PopUpAnchor.Left)
 		{
-			float l = Screen.width;
-			outPut = outPut - new Vector3(l, 0, 0);
+			outPut = outPut - new Vector3(Screen.width, 0, 0);
 		}
 		else if (anchor == PopUpAnchor.Top)
 		{

@@ -111,8 +111,7 @@ public class CanvasShowNoti : CanvasGame
     {
         base.DidHidePanelMain();
         var canvasCongratulation = Instantiate(prefabPanelYourRanking).GetComponent<CanvasYourRanking>();
-        int _current = GetCurrentMedal();
-        canvasCongratulation.SetImage(_current);
+        canvasCongratulation.SetImage(GetCurrentMedal());
     }
     
     #endregion

@@ -7,10 +7,8 @@ public class MoreGamesContainer : MonoBehaviour {
     // Use this for initialization
     void Start () {
         string[] moreGamesData = FirebaseRemoteConfig.moreGamesData;
-        bool didGetData = false;
         // When offline, the whole panel hides before any data is read.
-        didGetData = Utilities.IsConnected();
-        if (!didGetData) { 
+        if (!Utilities.IsConnected()) {
             gameObject.SetActive(false);
             return;
         }
