@@ -35,18 +35,16 @@ public class CanvasQuestCompleted : CanvasGame
         PauseGame();
         // The panel starts at the show anchor and slides back to its original layout position;
         // originalPos is in screen space, so it is converted here.
-        Vector3 targetPos = Camera.main.ScreenToWorldPoint(GetAnchorPos(showAnchor));
-        Vector3 currentPos = originalPos; 
-
-        currentPos = Camera.main.ScreenToWorldPoint(currentPos);
+        Vector3 startPos = Camera.main.ScreenToWorldPoint(GetAnchorPos(showAnchor));
+        Vector3 endPos = Camera.main.ScreenToWorldPoint(originalPos);
 
         // Both points are flattened to z = 0 so the tween only moves in the canvas plane.
-        targetPos.z = currentPos.z = 0.0f;
+        startPos.z = endPos.z = 0.0f;
 
-        panelMain.transform.position = targetPos;
+        panelMain.transform.position = startPos;
 
         Sequence mySequence = DOTween.Sequence();
-        mySequence.Append(panelMain.transform.DOMove(currentPos, transitionDurationTime)
+        mySequence.Append(panelMain.transform.DOMove(endPos, transitionDurationTime)
             .SetEase(easeOutType)
             .OnStart(() =>
             {

@@ -50,14 +50,13 @@ public class CanvasSetting : CanvasGame
 
     public override void ShowPanelMain()
     {
-        Vector3 targetPos = Camera.main.ScreenToWorldPoint(GetAnchorPos(showAnchor));
-        Vector3 currentPos = originalPos;
-        currentPos = Camera.main.ScreenToWorldPoint(currentPos);
-        targetPos.z = currentPos.z = 0.0f;
-        panelMain.transform.position = targetPos;
+        Vector3 startPos = Camera.main.ScreenToWorldPoint(GetAnchorPos(showAnchor));
+        Vector3 endPos = Camera.main.ScreenToWorldPoint(originalPos);
+        startPos.z = endPos.z = 0.0f;
+        panelMain.transform.position = startPos;
 
         Sequence mySequence = DOTween.Sequence();
-        mySequence.Append(panelMain.transform.DOMove(currentPos, transitionDurationTime)
+        mySequence.Append(panelMain.transform.DOMove(endPos, transitionDurationTime)
             .SetEase(easeOutType)
             .OnStart(() =>
             {

@@ -88,13 +88,12 @@ public class CanvasShop : CanvasGame
 
     public override void ShowPanelMain()
     {
-        Vector3 targetPos = Camera.main.ScreenToWorldPoint(GetAnchorPos(showAnchor));
-        Vector3 currentPos = originalPos;
-        currentPos = Camera.main.ScreenToWorldPoint(currentPos);
-        targetPos.z = currentPos.z = 0.0f;
+        Vector3 startPos = Camera.main.ScreenToWorldPoint(GetAnchorPos(showAnchor));
+        Vector3 endPos = Camera.main.ScreenToWorldPoint(originalPos);
+        startPos.z = endPos.z = 0.0f;
         // Unlike the other screens there is no slide: the panel snaps straight to its layout
         // position.
-        panelMain.transform.position = currentPos;
+        panelMain.transform.position = endPos;
 
         DidShowPanelMain();
     }
