@@ -18,7 +18,7 @@ public class ButtonGift: MonoBehaviour
     public Sprite spriteButtonGiftNormalHover;
     public Sprite spriteButtonGiftDisable;
 
-    private System.DateTime timeToPlayDailyAgain;
+    private System.DateTime nextGiftTime;
 
     void Start()
     {
@@ -27,13 +27,13 @@ public class ButtonGift: MonoBehaviour
         if (PlayerPrefs.HasKey(keyTime))
         {
             long baseTime = System.Convert.ToInt64(PlayerPrefs.GetString(keyTime));
-            timeToPlayDailyAgain = System.DateTime.FromBinary(baseTime);
+            nextGiftTime = System.DateTime.FromBinary(baseTime);
             InvokeRepeating("UpdateDailyModeCountDown", 0f, 1f);
         }
         else
         {
-            timeToPlayDailyAgain = System.DateTime.Now;
-            PlayerPrefs.SetString(keyTime, timeToPlayDailyAgain.ToBinary().ToString());
+            nextGiftTime = System.DateTime.Now;
+            PlayerPrefs.SetString(keyTime, nextGiftTime.ToBinary().ToString());
         }
     }
 
@@ -51,9 +51,9 @@ public class ButtonGift: MonoBehaviour
         {
             // The next time is saved before the reward is granted, so the gift is already spent if
             // the grant fails.
-            timeToPlayDailyAgain = System.DateTime.Now;
-            timeToPlayDailyAgain = timeToPlayDailyAgain.AddHours(FirebaseRemoteConfig.freeGiftTime);
-            PlayerPrefs.SetString(keyTime, timeToPlayDailyAgain.ToBinary().ToString());
+            nextGiftTime = System.DateTime.Now;
+            nextGiftTime = nextGiftTime.AddHours(FirebaseRemoteConfig.freeGiftTime);
+            PlayerPrefs.SetString(keyTime, nextGiftTime.ToBinary().ToString());
             InvokeRepeating("UpdateDailyModeCountDown", 0f, 1f);
             GlobalServices.AddRewardedMagicHats(FirebaseRemoteConfig.freeGiftValue);
             FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_free_gift");
@@ -63,7 +63,7 @@ public class ButtonGift: MonoBehaviour
     private void UpdateDailyModeCountDown()
     {
         System.DateTime currentTime = System.DateTime.Now;
-        System.TimeSpan diffTime = timeToPlayDailyAgain - currentTime;
+        System.TimeSpan diffTime = nextGiftTime - currentTime;
         // The gift is ready once the saved time has passed. A remaining time of a full
         // freeGiftTime or more, which a clock set backwards produces, also counts as ready.
         if (diffTime.TotalHours >= FirebaseRemoteConfig.freeGiftTime || diffTime.TotalHours < 0)

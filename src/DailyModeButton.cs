@@ -33,8 +33,8 @@ public class DailyModeButton : MonoBehaviour
             {
                 // The time is stored as the string form of DateTime.ToBinary, since PlayerPrefs
                 // has no 64-bit slot; a non-numeric string here throws.
-                long expirationTimeInFrom = Convert.ToInt64(PlayerPrefs.GetString(keyTime));
-                timeToPlayDailyAgain = DateTime.FromBinary(expirationTimeInFrom);
+                long nextTimeBinary = Convert.ToInt64(PlayerPrefs.GetString(keyTime));
+                timeToPlayDailyAgain = DateTime.FromBinary(nextTimeBinary);
             }
             else
             {
