@@ -159,7 +159,7 @@ public class CanvasGameOverContinue : CanvasGameOver
 
 	}
 
-	public void StarCountDown()
+	public void StartCountDown()
 	{
 		timeRemaining = 6.0f;
 		isCountDown = true;
@@ -248,8 +248,8 @@ public class CanvasGameOverContinue : CanvasGameOver
 		{
 			// Two trailing spaces pad the text when there is no new best, matching the padding in
 			// the base UpdateUI.
-			string starBest = (GameController.instance != null && GameController.instance.isBeatHighScore) ? string.Empty : "  ";
-			textBest.text = bestScore.ToString(VersionConfig.FORMAT_NUMBER) + starBest;
+			string bestPadding = (GameController.instance != null && GameController.instance.isBeatHighScore) ? string.Empty : "  ";
+			textBest.text = bestScore.ToString(VersionConfig.FORMAT_NUMBER) + bestPadding;
 		}
 	}
 
