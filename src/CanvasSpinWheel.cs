@@ -621,9 +621,9 @@ public class CanvasSpinWheel : CanvasGame
 
 	private IEnumerator AnimationLedWhenSpin()
 	{
-		float starSpinDuration = 8.823529f;
+		float startSpinDuration = 8.823529f;
 
-		float timeCounter = starSpinDuration;
+		float timeCounter = startSpinDuration;
 		bool isOdd = false;
 		while (true)
 		{
@@ -660,13 +660,13 @@ public class CanvasSpinWheel : CanvasGame
 
 			// Each step shrinks the interval by 1/8.82 of itself until it would drop below 2/8.82
 			// s, about 0.227 s. It starts at 1 s, then about 0.887 s, and so on.
-			if (timeCounter - (timeCounter / starSpinDuration) >= 2)
+			if (timeCounter - (timeCounter / startSpinDuration) >= 2)
 			{
-				timeCounter -= timeCounter / starSpinDuration;
+				timeCounter -= timeCounter / startSpinDuration;
 			}
 
-			// Interval in seconds is timeCounter / starSpinDuration.
-			yield return new WaitForSeconds(timeCounter / starSpinDuration);
+			// Interval in seconds is timeCounter / startSpinDuration.
+			yield return new WaitForSeconds(timeCounter / startSpinDuration);
 		}
 	}
 
