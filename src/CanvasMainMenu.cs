@@ -100,7 +100,7 @@ public class CanvasMainMenu : CanvasGame
 		// Zero or negative means no cooldown: the stored spin time is dropped and the wheel icon
 		// spins again.
 		if (offlineTime <= 0) {
-			PlayerPrefs.DeleteKey("KEY_LAST_TIME_SPIN");
+			PlayerPrefs.DeleteKey(Constants.KEY_LAST_TIME_SPIN);
 			buttonSpinWheel.gameObject.SetActive(true);
 			panelMoreSpin.SetActive(false);
 			SpinInfinity();
@@ -138,13 +138,13 @@ public class CanvasMainMenu : CanvasGame
 	/// cooldown is over. Example: NEXT_SPIN 3600 and 600 seconds elapsed gives 3000.
 	/// </summary>
 	public float GetOfflineTime () {
-		if(PlayerPrefs.HasKey("KEY_LAST_TIME_SPIN")){
+		if(PlayerPrefs.HasKey(Constants.KEY_LAST_TIME_SPIN)){
 			DateTime currentDate = System.DateTime.Now;
 			
 			// The key holds DateTime.ToBinary output as a decimal string; a string that is not an
 			// integer makes Convert throw.
-			long tempNextSpin = Convert.ToInt64(PlayerPrefs.GetString("KEY_LAST_TIME_SPIN"));
-			DateTime oldDate = DateTime.FromBinary(tempNextSpin);
+			long lastSpinBinary = Convert.ToInt64(PlayerPrefs.GetString(Constants.KEY_LAST_TIME_SPIN));
+			DateTime oldDate = DateTime.FromBinary(lastSpinBinary);
 			print ("oldDate: " + oldDate);
 			
 			TimeSpan difference = currentDate.Subtract(oldDate);
@@ -331,8 +331,8 @@ public class CanvasMainMenu : CanvasGame
 
 	public void ButtonWatchAds () {
 		// Max is raised by one because the int overload of Random.Range excludes the upper bound.
-		int price = UnityEngine.Random.Range (FirebaseRemoteConfig.magicHatMinReward, FirebaseRemoteConfig.magicHatMaxReward+1);
-        GoogleMobileAdsDemoScript.instance.ShowRewardAds(price);
+		int numHat = UnityEngine.Random.Range (FirebaseRemoteConfig.magicHatMinReward, FirebaseRemoteConfig.magicHatMaxReward+1);
+        GoogleMobileAdsDemoScript.instance.ShowRewardAds(numHat);
         // Hidden after use; it is shown again only by Start if an ad is loaded.
         buttonWatchAd.gameObject.SetActive(false);
         FirebaseAnalytics.LogEvent(VersionConfig.PREFIX + "home_click_reward_ads");
