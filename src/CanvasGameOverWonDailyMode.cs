@@ -145,6 +145,6 @@ public class CanvasGameOverWonDailyMode : CanvasGame
 
     public void ButtonOK()
     {
-        SceneManager.LoadScene("MainMenuScene");
+        SceneManager.LoadScene(VersionConfig.SCENE_MAIN_MENU_NAME);
     }
 }
