@@ -92,7 +92,7 @@ public class CanvasGameOverContinue : CanvasGameOver
                 btnWatchAdsToContinue.SetActive(true);
             }));
 		}
-		UpdateUI2();
+		UpdateScoreTexts();
 		// Square only (hex spends its hat on btnContinue): shown when the hats pay for a continue.
 		btnUseStarToContinue.SetActive(useHat && GameController.instance != null);
 
@@ -223,7 +223,7 @@ public class CanvasGameOverContinue : CanvasGameOver
 		}
 	}
 
-	public void UpdateUI2()
+	public void UpdateScoreTexts()
 	{
 		int currentPoints = 0;
 		int bestScore = 0;

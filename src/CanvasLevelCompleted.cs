@@ -197,7 +197,7 @@ public class CanvasLevelCompleted : CanvasGame
 	/// Variant used after the free double claim: the whole fade-out, including disabling both
 	/// buttons, starts only when the background fade starts, after the given delay.
 	/// </summary>
-	public void HidePanelMain2(float delay)
+	public void HidePanelMainAfterDelay(float delay)
 	{
 		// Animate panelBgr
 		Sequence s = DOTween.Sequence();
@@ -511,7 +511,7 @@ public class CanvasLevelCompleted : CanvasGame
 	{
 		AnimCloseGift(() =>
 		{
-			HidePanelMain2(.2f);
+			HidePanelMainAfterDelay(.2f);
 		}, .4f);
 	}
 
