@@ -111,7 +111,7 @@ public static partial class Views
             ViewKit.At(ViewKit.AddText(panelMain, "TextTitle", "Quests"), 0f, 780f);
             quest.imgLight = ViewKit.At(ViewKit.AddImage(panelMain, "ImgLight"), 0f, 780f);
             quest.content = ViewKit.Panel(panelMain, "Content", 1000f, 1500f, 0f, -50f).transform;
-            ViewKit.Add<VerticalListLayout>(quest.content.gameObject);
+            ViewKit.Add<VerticalLayoutGroup>(quest.content.gameObject).spacing = 10f;
             quest.btnBack = ViewKit.At(ViewKit.AddButton(panelMain, "ButtonBack", quest, "ButtonCloseQuest", "Back"), -420f, 780f);
             quest.btnBack.interactable = false;
 
@@ -611,32 +611,6 @@ public static partial class Views
             var go = ViewKit.Child(null, "PointLight");
             ViewKit.AddSprite(go, "point_light");
             return go;
-        }
-    }
-}
-
-/// <summary>
-/// The vertical layout group of a scrolling list's Content (the quest rows): stacks the active
-/// children from the top by their heights.
-/// </summary>
-public class VerticalListLayout : MonoBehaviour
-{
-    public float spacing = 10f;
-
-    void Update()
-    {
-        float top = ((RectTransform)transform).sizeDelta.y / 2f;
-        for (int i = 0; i < transform.childCount; i++)
-        {
-            var child = transform.GetChild(i);
-            if (!child.gameObject.activeSelf)
-            {
-                continue;
-            }
-            var rect = child as RectTransform;
-            float height = rect != null ? rect.sizeDelta.y : 0f;
-            child.localPosition = new Vector3(0f, top - height / 2f, child.localPosition.z);
-            top -= height + spacing;
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): Canvas, Graphic, Image,
-// RawImage, Text, Selectable, Button, UnityEvent and EventTrigger. Nothing is drawn; taps come from StandIn.Click.
+// RawImage, Text, Selectable, Button, VerticalLayoutGroup, UnityEvent and EventTrigger. Nothing is drawn; taps come from
+// StandIn.Click.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -257,6 +258,30 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !IsInteractable()) return;
             m_OnClick.Invoke();
+        }
+    }
+
+    /// <summary>Stacks the active children from the top by their heights, spacing apart (each frame).</summary>
+    public class VerticalLayoutGroup : UIBehaviour
+    {
+        [SerializeField] float m_Spacing;
+        public float spacing { get => m_Spacing; set => m_Spacing = value; }
+
+        void Update()
+        {
+            float top = ((RectTransform)transform).sizeDelta.y / 2f;
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                var child = transform.GetChild(i);
+                if (!child.gameObject.activeSelf)
+                {
+                    continue;
+                }
+                var rect = child as RectTransform;
+                float height = rect != null ? rect.sizeDelta.y : 0f;
+                child.localPosition = new Vector3(0f, top - height / 2f, child.localPosition.z);
+                top -= height + spacing;
+            }
         }
     }
 }
