@@ -38,7 +38,7 @@ public class CustomEventTrigger : EventTrigger {
             // A click enlarges the button and blocks it for 0.3 s to stop repeated clicks.
             isClicked = true;
             this.gameObject.transform.DOScale(localScale * ratioScale, duration);
-            StartCoroutine(HideUnhide());
+            StartCoroutine(BlockRepeatedClicks());
         }
     }
 
@@ -80,7 +80,7 @@ public class CustomEventTrigger : EventTrigger {
         }
     }
 
-    private IEnumerator HideUnhide()
+    private IEnumerator BlockRepeatedClicks()
     {
         // While interactable is false, every handler here does nothing, including the sound and
         // the scale changes.
