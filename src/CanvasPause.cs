@@ -160,12 +160,12 @@ public class CanvasPause : CanvasGame
 		GameData gamedata = GameData.GetSharedGamedata();
 		// Interstitial chance: a roll from 1 to 100 at or under intersReplayPercent, e.g. 30 gives
 		// 30%.
-		bool shownInters = gamedata.isAdmobEnable && gamedata.isAdmobEnableTemp && !(UnityEngine.Random.Range (1, 101) > FirebaseRemoteConfig.intersReplayPercent);
+		bool isShowInter = gamedata.isAdmobEnable && gamedata.isAdmobEnableTemp && !(UnityEngine.Random.Range (1, 101) > FirebaseRemoteConfig.intersReplayPercent);
 
 		GoogleMobileAdsDemoScript mAd = GlobalServices.shareInstance.admob;
         if (mAd.IsInterstitialLoaded())
         {
-			if (shownInters) {
+			if (isShowInter) {
 				// No ad before level 2; when one shows, hiding waits 0.35 s so the ad opens first.
 				if (ProgressBarManager.instance.GetCurrentLevel() >= 2) {
 					mAd.ShowInterstitial ();
