@@ -159,7 +159,7 @@ public class CanvasGameOverContinue : CanvasGameOver
 
 	}
 
-	public void StartCountDown()
+	public void StarCountDown()
 	{
 		timeRemaining = 6.0f;
 		isCountDown = true;

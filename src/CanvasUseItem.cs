@@ -79,7 +79,7 @@ public class CanvasUseItem : CanvasGame
 	/// Like HidePanelMain, but after the fade it deactivates the whole object instead of calling
 	/// DidHidePanelMain.
 	/// </summary>
-	public void HidePanelMainAndDeactivate()
+	public void HidePanelMainV2()
 	{
 		panelMain.transform.GetChild(0).gameObject.SetActive(false);
 		panelBgr.GetComponent<Image>().DOFade(0, transitionDurationTime).OnComplete(()=>{
